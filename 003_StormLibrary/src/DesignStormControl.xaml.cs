@@ -1,0 +1,19 @@
+using System.Windows;
+using System.Windows.Controls;
+using StormLibrary.BusinessObjects;
+using VALRENO.Graphing;
+
+namespace StormLibrary
+{
+    /// <summary>
+    /// Interaction logic for DesignStormControl.xaml
+    /// </summary>
+    public partial class DesignStormControl : UserControl
+    {
+        public DesignStormControl()
+        {
+            // Only loads its XAML, which defines an empty grid.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System.Windows;
+using System.Windows.Controls;
+using StormLibrary.BusinessObjects;
+using VALRENO.Graphing;
+
+namespace StormLibrary
+{
+    /// <summary>
+    /// Interaction logic for DesignStormIDFControl.xaml
+    /// </summary>
+    public partial class DesignStormIDFControl : UserControl
+    {
+        public DesignStormIDFControl()
+        {
+            // Only loads its XAML, which defines an empty grid.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using VO3.BusinessObjects.COtthymo;
+
+namespace VO3.BusinessObjects.Data
+{
+    /// <summary>
+    /// Holds the water balance and water quality results side by side; both start null until
+    /// assigned.
+    /// </summary>
+    public class WaterCalculations
+    {
+        public WaterBalance WaterBalance { get; set; }
+
+        public WaterQuality WaterQuality { get; set; }
+
+        public WaterCalculations()
+        {
+        }
+    }
+}

@@ -1,0 +1,131 @@
+using VALRENO;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.Windows.Controls.WpfPropertyGrid.Restrictions;
+using VO3.BusinessObjects.Properties;
+using ThirdParty.Logger;
+using System.Data.SQLite;
+
+namespace VO3.BusinessObjects.Data
+{
+	/// <summary>
+	/// A water quality case holding TSS and TP loads per land use.
+	/// </summary>
+	[Serializable]
+	[DataContract(IsReference = true)]
+	public class WaterQuality : ClimateDatabaseItem
+	{
+		#region Declarations
+		[DataMember]
+		private ObservableCollection<WaterQualityLandUse> _waterqualityLandUse;
+		#endregion
+
+		public WaterQuality()
+            : base() { }
+
+		public WaterQuality(string name, string description = "")
+            : base(name, description)
+		{
+		}
+
+
+		public virtual ObservableCollection<WaterQualityLandUse> WaterQualityLandUse
+		{
+			get
+			{
+				// Loaded from the database on first read; if the load fails, the error is logged
+				// and the list starts empty.
+				return _waterqualityLandUse ?? (_waterqualityLandUse = new ObservableCollection<WaterQualityLandUse>(GetLandUseData()));
+			}
+			set
+			{
+				if (value != _waterqualityLandUse)
+				{
+					_waterqualityLandUse = value;
+					this.OnPropertyChanged("WaterQualityLandUse");
+				}
+			}
+		}
+
+
+		/// <summary>
+		/// True only when every land use in wq has a case-insensitive name match in the project's
+		/// first water quality case.
+		/// </summary>
+		public bool ValidateLandUse(Project Project, WaterQuality wq)
+		{
+			bool validateLandUse = false;
+
+			foreach (var item in wq.WaterQualityLandUse)
+			{
+				if (!Project.WaterQualitys[0].WaterQualityLandUse.Any(x => x.Name.ToLower() == item.Name.ToLower()))
+				{
+					// Returns at the first unmatched name; an empty wq list also returns false,
+					// because the flag is set only inside the loop.
+					return validateLandUse = false;
+				}
+
+				validateLandUse = true;
+			}
+
+			return validateLandUse;
+		}
+
+		public IEnumerable<WaterQualityLandUse> GetLandUseData()
+		{
+
+			List<WaterQualityLandUse> _landUses = new List<WaterQualityLandUse>();
+
+			try
+			{
+				SQLiteTransaction _dbContextTransaction = Project.ActiveProject.DBContext.GetStartTransaction() as SQLiteTransaction;
+				using (SQLiteCommand data = _dbContextTransaction.Connection.CreateCommand())
+				{
+
+					data.Transaction = _dbContextTransaction;
+					// Rows are ordered by name, so the collection order follows the names, not the
+					// insertion order.
+					data.CommandText = "Select Name, TSS, TP from WaterQualityLandUse where WaterQualityId = ? Order by Name asc";
+					data.Parameters.AddWithValue("WaterQualityId", Id);
+					using (SQLiteDataReader dataReader = data.ExecuteReader())
+					{
+						while (dataReader.Read())
+						{
+							_landUses.Add(
+								new WaterQualityLandUse()
+								{
+									Name = Convert.ToString(dataReader["Name"]),
+									TSS = Convert.ToDouble(dataReader["TSS"]),
+									TP = Convert.ToDouble(dataReader["TP"])
+								});
+						}
+						
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				Logger.Log.Debug(ex);
+			}
+			return _landUses;
+		}
+
+		public override VALRENO.VALRENOObject Clone()
+		{
+			// Each land use in the copy is pointed at the copy's new Id and object, so saving it
+			// does not link rows to the source case.
+			WaterQuality _WaterQuality = (base.Clone() as WaterQuality);
+			_WaterQuality.Id = Guid.NewGuid();
+			foreach(var _waterqualityLandUse in _WaterQuality.WaterQualityLandUse)
+			{
+				_waterqualityLandUse.WaterQualityId = _WaterQuality.Id;
+				_waterqualityLandUse.WaterQuality = _WaterQuality;
+			}
+			return _WaterQuality;
+		}
+	
+	}
+}

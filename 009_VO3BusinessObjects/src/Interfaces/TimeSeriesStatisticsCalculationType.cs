@@ -1,0 +1,10 @@
+namespace VO3.BusinessObjects.Interfaces
+{
+    public enum TimeSeriesStatisticsCalculationType
+    {
+        Min,
+        Max,
+        Avg,
+        Sum
+    }
+}

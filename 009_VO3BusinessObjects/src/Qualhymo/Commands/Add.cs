@@ -1,0 +1,134 @@
+using System.Runtime.Serialization;
+using VALRENO.Common.Metadata;
+using System.Linq;
+using VO3.BusinessObjects.CustomEditors;
+using VO3.BusinessObjects.Metadata;
+using ThirdParty.Logger;
+using VO3.BusinessObjects.Properties;
+using System.Collections.Generic;
+using System.Windows.Controls.WpfPropertyGrid;
+using System;
+
+namespace VO3.BusinessObjects.Qualhymo.Commands
+{
+    /// <summary>
+    /// Glyph representing a Qualhymo Addition operation.
+    /// </summary>
+    [DataContract]
+    [GlyphGroup(GlyphGroupType.Operations)]
+    public class Add : Glyph
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="Add"/> class.
+        /// </summary>
+        public Add()
+        {
+
+        }
+
+        /// <summary>
+        /// Determines whether this instance can have a parent.
+        /// </summary>
+        /// <param name="childGlyph">Child glyph</param>
+        /// <returns>Always true.</returns>
+        protected override bool ValidateParentLink(Glyph childGlyph)
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Always true.
+        /// </summary>
+        /// <param name="childGlyph">Child glyph</param>
+        /// <returns>True</returns>
+        protected override bool ValidateChildLink(Glyph childGlyph)
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Perform error validation
+        /// </summary>
+        /// <param name="columnName">Name of property under validation.</param>
+        /// <returns>Error message.</returns>
+        public override string this[string columnName]
+        {
+            get
+            {
+                var result = string.Empty;
+                result += base[columnName];
+
+                // The source-count check runs only for a whole-object query or the ParentGlyphs
+                // column, not for other properties.
+                if ((string.IsNullOrEmpty(columnName)) || (columnName == "ParentGlyphs"))
+                {
+                    // An addition needs two incoming flows, so fewer than two parents is an error.
+                    if (ParentGlyphs.Count < 2)
+                    {
+                        result += Resources.HYDROGRAPH_E_SOURCEREQURIED + Environment.NewLine;
+                    }
+                }
+                // Removes the trailing newline so a valid glyph returns an empty string.
+                result = result.TrimEnd();
+
+                ErrorFlag = !(string.IsNullOrEmpty(result));
+                return result;
+            }
+        }
+
+        /// <summary>
+        /// Populates properties from list of parameters.
+        /// </summary>
+        /// <param name="parameters">Glyph parameters.</param>
+        /// <param name="glyphIdBlocks">Collection of glyph ids to lookup.</param>
+        /// <param name="hasRainfall">Rainfall data structure.</param>
+        /// <param name="hasTemperature">Temperature data structure.</param>
+        public override void PopulateProperties(List<decimal> parameters, Dictionary<int, Tuple<Glyph, int>> glyphIdBlocks, bool hasRainfall, bool hasTemperature)
+        {           
+            var index = 0;
+            try
+            {
+                // The first value is this glyph's own id, registered in glyphIdBlocks with -1
+                // before the two source ids are connected.
+                InsertIntoGlyphIdBlocks(glyphIdBlocks, Convert.ToInt32(parameters[index++]), -1);
+
+                var nhyd = parameters[index++].ToString();
+                // Same naming rule as Store: the count of glyphs whose NHYD starts with the number
+                // is appended to keep names distinct.
+                var count = Scenario.Glyphs.Where(item => item.NHYD.StartsWith(nhyd)).Count();
+                NHYD = nhyd + (count > 0 ? count.ToString() : string.Empty);
+                
+                // The next two values are the ids of the two flows being added, connected in the
+                // order they appear.
+                ConnectGlyphBlocks(glyphIdBlocks, Convert.ToInt32(parameters[index++]));
+                ConnectGlyphBlocks(glyphIdBlocks, Convert.ToInt32(parameters[index++]));
+            }
+            catch (Exception e)
+            {
+                // Failures, such as a list with fewer than four values, are only logged, leaving
+                // the glyph partly populated.
+                Logger.Log.Debug(e);
+            }
+        }
+
+        /// <summary>
+        /// Generate array of parameters from glyph properties.
+        /// </summary>
+        /// <returns>Array of parameters from glyph.</returns>
+        public override float[] GenerateParameters()
+        {
+            Parameters.Clear();
+            Builder.Clear();
+
+            ProcessProperty("ID", NHYD);
+            ProcessProperty("ISER", NHYD);
+
+            // ID1 and ID2 are always written as the fixed values 1 and 2, not taken from the
+            // connected parents.
+            ProcessProperty("ID1", 1);
+            ProcessProperty("ID2", 2);
+
+            return Parameters.ToArray();
+        }
+    }
+}

@@ -1,0 +1,216 @@
+using System.ComponentModel;
+using System.IO;
+using System.Runtime.Serialization;
+using VALRENO.Common.Metadata;
+using System.Linq;
+using VO3.BusinessObjects.CustomEditors;
+using VO3.BusinessObjects.Metadata;
+using ThirdParty.Logger;
+using VO3.BusinessObjects.Properties;
+using System.Collections.Generic;
+using System.Windows.Controls.WpfPropertyGrid;
+using System;
+using System.Xml.Serialization;
+
+namespace VO3.BusinessObjects.Qualhymo.Commands
+{
+    /// <summary>
+    /// Glyph representing a Qualhymo storage.
+    /// </summary>
+    [DataContract]
+    [GlyphGroup(GlyphGroupType.Utility)]
+    public class Store : Glyph
+    {
+        /// <summary>
+        /// Path to flow file.
+        /// </summary>
+        [DataMember]
+        private string _flowFile;
+
+        /// <summary>
+        /// Unit of input flow.
+        /// </summary>
+        [DataMember]
+        private Unit _ifeng = Unit.Metric;
+
+        /// <summary>
+        /// Time step of flow.
+        /// </summary>
+        [DataMember]
+        private int _dt = 1;
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="Store"/> class.
+        /// </summary>
+        public Store()
+        {
+
+        }
+        /// <summary>
+        /// Gets or sets path to flow file.
+        /// </summary>
+        [Category("Parameter")]
+        [DisplayName("Flow File")]
+        [Description("Flow file path")]
+        [FilePathEdit("Flow Files (*.dat)|*.dat")]
+        [MergableProperty(true)]
+        public string FlowFile
+        {
+            get { return _flowFile; }
+            set
+            {
+                SetModified(_flowFile, value);
+                _flowFile = value;
+                this.OnPropertyChanged("FlowFile");
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets unit of input flow.
+        /// </summary>        
+        [Category("Parameter")]
+        [DisplayName("IFENG")]
+        [Description("Unit of input flow.")]
+        public Unit IFENG
+        {
+            get { return _ifeng; }
+            set
+            {
+                SetModified(this, "Unit", _ifeng, value);
+                _ifeng = value;
+                this.OnPropertyChanged("Unit");
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets time step of flow.
+        /// </summary>        
+        [Category("Parameter")]
+        [PropertyOrder(10)]
+        [DisplayName("DT [Hr]")]
+        [Description("Time step of flow records")]
+        [NumberRange(1, 24, 0)]
+        public int DT
+        {
+            get { return _dt; }
+            set
+            {
+                SetModified(this, this.GetPropertyName(() => this.DT), this._dt, value);
+                _dt = value;
+                OnPropertyChanged("DT");
+            }
+        }
+
+        /// <summary>
+        /// Not applicable for this type.
+        /// </summary>
+        /// <param name="childGlyph">Child glyph</param>
+        /// <returns>False for all cases.</returns>
+        protected override bool ValidateParentLink(Glyph childGlyph)
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Performs error validation.
+        /// </summary>
+        /// <param name="columnName">Name of the property where validation is performed.</param>
+        /// <returns>Error message.</returns>
+        public override string this[string columnName]
+        {
+            get
+            {
+                var result = string.Empty;
+                result += base[columnName];
+
+                // Checked on every property query, whatever columnName is, so a missing or
+                // unreadable flow file marks the whole glyph as in error.
+                if (string.IsNullOrEmpty(_flowFile))
+                {
+                    result += Resources.READ_E_FILEREQUIRED + "\n";
+                }
+                else if (!File.Exists(_flowFile))
+                {
+                    result += Resources.READ_E_READFILE + "\n";
+                }
+                // Drops the trailing newline left by the last message; an empty result stays
+                // empty.
+                result = result.TrimEnd();
+
+                // The indexer also sets ErrorFlag as a side effect, so reading any column
+                // refreshes the glyph's error state.
+                ErrorFlag = !(string.IsNullOrEmpty(result));
+                return result;
+            }
+        }
+
+        /// <summary>
+        /// Generate array of parameters from glyph properties.
+        /// </summary>
+        /// <returns>Array of parameters from the glyph.</returns>
+        public override float[] GenerateParameters()
+        {
+            Parameters.Clear();
+            Builder.Clear();
+
+            // Parameter order is ID, ISER, DT, IFENG; PopulateProperties reads values back in this
+            // same order.
+            ProcessProperty("ID", NHYD);
+            ProcessProperty("ISER", NHYD);
+
+            ProcessProperty(GetPropertyName(() => DT));
+            // Metric is written as 0 and any other unit as -1, matching the import rule that a
+            // value of zero or more means Metric.
+            ProcessProperty("IFENG", _ifeng == Unit.Metric ? 0 : -1);
+
+            return Parameters.ToArray();
+        }
+
+        /// <summary>
+        /// Populate properties from parameters.
+        /// </summary>
+        /// <param name="parameters">List of parameters to populate properties from</param>
+        /// <param name="glyphIdBlocks">Collection of glyph ids to lookup.</param>
+        /// <param name="hasRainfall">Rainfall data structure.</param>
+        /// <param name="hasTemperature">Temperature data structure.</param>
+        public override void PopulateProperties(List<decimal> parameters, Dictionary<int, Tuple<Glyph, int>> glyphIdBlocks, bool hasRainfall, bool hasTemperature)
+        {
+            var index = 0;
+            try
+            {
+                // The first value is the glyph id used to connect this glyph to its entry in
+                // glyphIdBlocks.
+                ConnectGlyphBlocks(glyphIdBlocks, Convert.ToInt32(parameters[index++]));
+
+                var nhyd = parameters[index++].ToString();
+                // Counts every glyph whose NHYD starts with the imported number, so "5" also
+                // matches "50" or "51".
+                var count = Scenario.Glyphs.Where(item => item.NHYD.StartsWith(nhyd)).Count();
+                // Appends the count to keep the name distinct, e.g. "5" with two matching glyphs
+                // becomes "52"; with none it stays "5".
+                NHYD = nhyd + (count > 0 ? count.ToString() : string.Empty);
+
+                DT = Convert.ToInt32(parameters[index++]);
+
+                // Any negative value imports as English, zero or positive as Metric.
+                IFENG = (parameters[index++] >= 0 ? Unit.Metric : Unit.English);
+            }
+            catch (Exception e)
+            {
+                // A short or malformed list stops the import here; properties set before the
+                // failure keep their new values.
+                Logger.Log.Debug(e);
+            }
+        }
+
+        /// <summary>
+        /// Not applicable for this type.
+        /// </summary>
+        /// <param name="childGlyph">Child glyph</param>
+        /// <returns>Always true.</returns>
+        protected override bool ValidateChildLink(Glyph childGlyph)
+        {
+            return true;
+        }
+    }
+}
