@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using StormLibrary.BusinessObjects;
-using VALRENO.Graphing;
 
 namespace StormLibrary
 {

@@ -51,7 +51,19 @@ namespace LicenseManager
         public bool IsPresent()
         {
             // The session is terminated first, so the check below starts from a fresh session.
-            KFUNC(Terminate, 0, 0, 0);
+            // Without the key driver installed there is no key to find.
+            try
+            {
+                KFUNC(Terminate, 0, 0, 0);
+            }
+            catch (DllNotFoundException)
+            {
+                return false;
+            }
+            catch (EntryPointNotFoundException)
+            {
+                return false;
+            }
             UInt32 ulVal = KFUNC(KLCheck, KeyLokCodes.ValidateCode1, KeyLokCodes.ValidateCode2, KeyLokCodes.ValidateCode3);
             // The response is split into a low word and a high word. Each word feeds the next
             // call's arguments, so both calls must run in this order.

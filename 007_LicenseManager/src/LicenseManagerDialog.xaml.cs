@@ -76,10 +76,10 @@ namespace LicenseManager
 				{
 					if (System.IO.File.Exists(filepath))
 					{
-						// Initial value only; AddCloudLicenseFile sets status through the out
+						// Initial value only; AddCloudLicenseFile sets status through the ref
 						// parameter and it is shown when the add fails.
 						AbstractLicenseValidator.LicenseStatus status = AbstractLicenseValidator.LicenseStatus.Disabled;
-						if (!LicenseService.Singleton.AddCloudLicenseFile(filepath, out status))
+						if (!LicenseService.Singleton.AddCloudLicenseFile(filepath, ref status))
 						{
 							MessageBox.Show(
 								Properties.Resources.LICENSEMANAGER_E_INVALIDLICENSEFILE + string.Format("(Status: {0})", status),

@@ -232,7 +232,7 @@ namespace VO3.BusinessObjects
         {
             _id = Guid.NewGuid();
 
-            State = State.Unmodified;
+            State = VALRENO.State.Saved;
         }
 
         #region CheckTimeStep

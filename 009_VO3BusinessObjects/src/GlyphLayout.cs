@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using QuickGraph;
+using QuikGraph;
 using GraphSharp.Algorithms.Layout;
 using GraphSharp.Algorithms.Layout.Simple.Hierarchical;
-using QuickGraph.Algorithms;
+using QuikGraph.Algorithms;
 using ThirdParty.Logger;
 
 namespace VO3.BusinessObjects

@@ -246,13 +246,13 @@ namespace VO3.BusinessObjects
                 var state = base.State;
                 // The project counts as Modified if any scenario is not in the Default state, even
                 // when its own state is Default.
-                if (state == VALRENO.State.Default)
+                if (state == VALRENO.State.Saved)
                 {
                     foreach (Scenario scenario in Scenarios)
                     {
-                        if (scenario != null && scenario.State != VALRENO.State.Default)
+                        if (scenario != null && scenario.State != VALRENO.State.Saved)
                         {
-                            state = VALRENO.State.Modified;
+                            state = VALRENO.State.Unsave;
                             break;
                         }
                     }
@@ -262,13 +262,13 @@ namespace VO3.BusinessObjects
             set
             {
                 //Set all scenario states to default
-                if (value == VALRENO.State.Default)
+                if (value == VALRENO.State.Saved)
                 {
                     foreach (var item in this.Scenarios)
                     {
                         if (item != null)
                         {
-                            item.State = VALRENO.State.Default;
+                            item.State = VALRENO.State.Saved;
                         }
                     }
                 }
@@ -861,7 +861,7 @@ namespace VO3.BusinessObjects
                     CopyDataAndResults(FilePath);
                     MessageBox.Show(Resources.VO3_S_SAVE, Resources.VO3_SAVE,
                         MessageBoxButtons.OK, MessageBoxIcon.Information);
-                    State = VALRENO.State.Default;
+                    State = VALRENO.State.Saved;
                     result = true;
                 }
             }
@@ -904,7 +904,7 @@ namespace VO3.BusinessObjects
                     // "Site".
                     Name = path.Substring(path.LastIndexOf('\\') + 1, path.Length - path.LastIndexOf('\\') - 5);
                     FilePath = path;
-                    State = VALRENO.State.Default;
+                    State = VALRENO.State.Saved;
                     // The autosave content is cleared because the project now lives at the new
                     // path.
                     Autosave.Singleton.Clear();

@@ -699,8 +699,8 @@ namespace VO3.BusinessObjects {
 		public override VALRENO.State State {
 			get {
 				foreach(VALRENOObject item in Glyphs.ToList()) {
-					if(item.State != VALRENO.State.Unchanged) {
-						State = VALRENO.State.Modified;
+					if(item.State != VALRENO.State.Saved) {
+						State = VALRENO.State.Unsave;
 						break;
 					}
 				}
@@ -950,7 +950,7 @@ namespace VO3.BusinessObjects {
 
 		#region Abtract and Virtual Methods
 		public virtual bool Save() {
-            this.State = VALRENO.State.Unchanged;
+            this.State = VALRENO.State.Saved;
 			return true;
 		}
 

@@ -573,7 +573,7 @@ namespace VALRENO.Common
                 {
                     // Only VALRENOObject items add to the bounds; the rect starts empty so the
                     // union begins with the first one.
-                    r.Union(glyph.Bound);
+                    r.Union(((IVisualObject)glyph).Bound);
                 }
 
                 // Adds a 100 unit margin on every side of the image.

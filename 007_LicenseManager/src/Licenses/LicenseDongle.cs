@@ -1,5 +1,4 @@
 using System;
-using LicenseManager.Service;
 using NLog;
 
 namespace LicenseManager.Licenses

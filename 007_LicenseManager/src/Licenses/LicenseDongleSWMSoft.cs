@@ -1,4 +1,3 @@
-using LicenseManager.Service;
 
 namespace LicenseManager.Licenses
 {

@@ -1,5 +1,4 @@
 using System;
-using LicenseManager.Service;
 
 namespace LicenseManager.Licenses
 {

@@ -3,7 +3,6 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Reflection;
 using VALRENO.Common.Belletec;
-using LicenseManager.Service;
 using System.Windows;
 using ThirdParty.Logger;
 

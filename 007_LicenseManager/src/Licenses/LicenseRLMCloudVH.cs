@@ -1,6 +1,5 @@
 using System;
 using VALRENO.Common.Belletec;
-using LicenseManager.Service;
 
 namespace LicenseManager.Licenses
 {

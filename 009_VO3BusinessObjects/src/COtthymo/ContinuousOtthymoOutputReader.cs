@@ -445,7 +445,7 @@ namespace VO3.BusinessObjects.COtthymo
         public List<IDateTimeValue> GetResult(Glyph glyph, int resultIndex, ContinuousOtthymoDataSummaryIntervalType summaryType)
         {
             List<IDateTimeValue> _results = GetResult(glyph, resultIndex);
-            if (summaryType == ContinuousOtthymoDataSummaryIntervalType.OriginalData)
+            if (summaryType == ContinuousOtthymoDataSummaryIntervalType.Original)
             {
                 return _results;
             }
@@ -549,7 +549,7 @@ namespace VO3.BusinessObjects.COtthymo
             else if (glyph is Pavement)
             {
                 ContinuousOtthymoPavementResultType _resultType = (ContinuousOtthymoPavementResultType)resultIndex;
-                if (_resultType == ContinuousOtthymoPavementResultType.InflowPavement || _resultType == ContinuousOtthymoPavementResultType.PondVolumeofWaterStored || _resultType == ContinuousOtthymoPavementResultType.Overflow 
+                if (_resultType == ContinuousOtthymoPavementResultType.Inflow || _resultType == ContinuousOtthymoPavementResultType.PondVolumeofWaterStored || _resultType == ContinuousOtthymoPavementResultType.Overflow 
                     || _resultType == ContinuousOtthymoPavementResultType.VolumeofWaterStored || _resultType == ContinuousOtthymoPavementResultType.Infiltration || _resultType == ContinuousOtthymoPavementResultType.SoilMoisture 
                     || _resultType == ContinuousOtthymoPavementResultType.Seepage || _resultType == ContinuousOtthymoPavementResultType.Underdrainflow || _resultType == ContinuousOtthymoPavementResultType.AverageTSS
                     || _resultType == ContinuousOtthymoPavementResultType.AverageTP)
@@ -560,7 +560,7 @@ namespace VO3.BusinessObjects.COtthymo
             else if (glyph is RainGarden)
             {
                 ContinuousOtthymoRainGardenResultType _resultType = (ContinuousOtthymoRainGardenResultType)resultIndex;
-                if (_resultType == ContinuousOtthymoRainGardenResultType.InflowPavement || _resultType == ContinuousOtthymoRainGardenResultType.Overflow || _resultType == ContinuousOtthymoRainGardenResultType.Evapotranspiration 
+                if (_resultType == ContinuousOtthymoRainGardenResultType.Inflow || _resultType == ContinuousOtthymoRainGardenResultType.Overflow || _resultType == ContinuousOtthymoRainGardenResultType.Evapotranspiration 
                     || _resultType == ContinuousOtthymoRainGardenResultType.PondVolumeofWaterStored || _resultType == ContinuousOtthymoRainGardenResultType.VolumeofWaterStored || _resultType == ContinuousOtthymoRainGardenResultType.InfiltrationRate 
                     || _resultType == ContinuousOtthymoRainGardenResultType.Seepage || _resultType == ContinuousOtthymoRainGardenResultType.AverageTSS || _resultType == ContinuousOtthymoRainGardenResultType.AverageTP)
                 {
@@ -570,7 +570,7 @@ namespace VO3.BusinessObjects.COtthymo
             else if (glyph is GreenRoof)
             {
                 ContinuousOtthymoGreenRoofResultType _resultType = (ContinuousOtthymoGreenRoofResultType)resultIndex;
-                if (_resultType == ContinuousOtthymoGreenRoofResultType.InflowPavement || _resultType == ContinuousOtthymoGreenRoofResultType.Overflow || _resultType == ContinuousOtthymoGreenRoofResultType.Evapotranspiration 
+                if (_resultType == ContinuousOtthymoGreenRoofResultType.Inflow || _resultType == ContinuousOtthymoGreenRoofResultType.Overflow || _resultType == ContinuousOtthymoGreenRoofResultType.Evapotranspiration 
                     || _resultType == ContinuousOtthymoGreenRoofResultType.PondVolumeofWaterStored || _resultType == ContinuousOtthymoGreenRoofResultType.SoilMoisture || _resultType == ContinuousOtthymoGreenRoofResultType.VolumeofWaterStored 
                     || _resultType == ContinuousOtthymoGreenRoofResultType.Infiltration || _resultType == ContinuousOtthymoGreenRoofResultType.Seepage || _resultType == ContinuousOtthymoGreenRoofResultType.Underdrainflow 
                     || _resultType == ContinuousOtthymoGreenRoofResultType.AverageTSS || _resultType == ContinuousOtthymoGreenRoofResultType.AverageTP)
@@ -581,7 +581,7 @@ namespace VO3.BusinessObjects.COtthymo
             else if (glyph is Bioretention)
             {
                 ContinuousOtthymoBioretentionResultType _resultType = (ContinuousOtthymoBioretentionResultType)resultIndex;
-                if (_resultType == ContinuousOtthymoBioretentionResultType.InflowPavement || _resultType == ContinuousOtthymoBioretentionResultType.Overflow || _resultType == ContinuousOtthymoBioretentionResultType.Evapotranspiration
+                if (_resultType == ContinuousOtthymoBioretentionResultType.Inflow || _resultType == ContinuousOtthymoBioretentionResultType.Overflow || _resultType == ContinuousOtthymoBioretentionResultType.Evapotranspiration
                     || _resultType == ContinuousOtthymoBioretentionResultType.PondVolumeofWaterStored || _resultType == ContinuousOtthymoBioretentionResultType.VolumeofWaterStored || _resultType == ContinuousOtthymoBioretentionResultType.SoilMoisture
                     || _resultType == ContinuousOtthymoBioretentionResultType.Infiltration || _resultType == ContinuousOtthymoBioretentionResultType.Outflow || _resultType == ContinuousOtthymoBioretentionResultType.Underdrainflow
                     || _resultType == ContinuousOtthymoBioretentionResultType.AverageTSS || _resultType == ContinuousOtthymoBioretentionResultType.AverageTP)

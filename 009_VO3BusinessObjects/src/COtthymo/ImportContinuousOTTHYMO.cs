@@ -19,7 +19,7 @@ namespace VO3.BusinessObjects.COtthymo
             _processedGlyph.Clear();
             // Only the listed source project type can be converted, into a continuous project;
             // anything else gives null.
-            if (scenario_vo == null || scenario_vo.Project.Type != ProjectType.ContinuousOtthymo0155 || project == null || project.Type != ProjectType.ContinuousOtthymo)
+            if (scenario_vo == null || scenario_vo.Project.Type != ProjectType.Otthymo || project == null || project.Type != ProjectType.ContinuousOtthymo)
                 return null;
 
             //------------------------------

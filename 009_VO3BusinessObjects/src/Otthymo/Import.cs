@@ -11,7 +11,7 @@ using VO3.BusinessObjects.Otthymo.Operation;
 using VO3.BusinessObjects.Otthymo.Route;
 using VO3.BusinessObjects.Otthymo.Utility;
 using VO3.BusinessObjects.Schema;
-using VO3.MetaDrawHelper;
+using PELRARIX.MetaDrawHelper;
 
 namespace VO3.BusinessObjects.Otthymo
 {

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Runtime.Serialization;
 using ESRI.ArcGIS.Geodatabase;
-using VO3.MetaDrawHelper;
 using System.ComponentModel;
 using VO3.BusinessObjects.Otthymo.DesignStorms;
 using VO3.BusinessObjects.Schema;

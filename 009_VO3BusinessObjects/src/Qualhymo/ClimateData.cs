@@ -8,7 +8,6 @@ using System.Windows.Forms;
 
 using VO3.BusinessObjects.Properties;
 
-using Excel = Microsoft.Office.Interop.Excel;
 using EL = ThirdParty.Logger;
 
 namespace VO3.BusinessObjects.Qualhymo

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.IO;
-using VO3.BusinessObjects.DataImport;
 using VO3.BusinessObjects.Qualhymo.Commands;
 
 namespace VO3.BusinessObjects.Qualhymo

@@ -17,7 +17,7 @@ namespace VO3.BusinessObjects.Qualhymo
 {
     [XmlRoot("VO3.BusinessObject.Glyph.Qualhymo.Zone")]
     [DataContract]
-    [ShapeType(ShapeTypes.Polygon)]
+    [ShapeType(ShapeTypes.Polygons)]
     public class Zone : Glyph, IRainGauge
     {
         #region Private

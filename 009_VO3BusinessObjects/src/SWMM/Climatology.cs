@@ -1,5 +1,4 @@
 using VALRENO;
-using VALRENO.Interfaces;
 using System.Linq;
 using System.Xml.Serialization;
 using System.Collections.ObjectModel;
@@ -697,7 +696,7 @@ namespace VO3.BusinessObjects.SWMM
                         // Any token other than FILE, case-insensitive, is treated as monthly
                         // averages.
                         WindSpeedSource wind = parameters[1].ToUpper() == "FILE" ?
-                            WindSpeedSource.ExternalClimateFile : WindSpeedSource.MonthlyAverages;
+                            WindSpeedSource.FromClimateFile : WindSpeedSource.MonthlyAverages;
                         WindSpeedSource = wind;
                         if (wind == WindSpeedSource.MonthlyAverages)
                         {

@@ -1,5 +1,4 @@
 using VALRENO;
-using QuickGraph;
 using System.ComponentModel;
 using System.Runtime.Serialization;
 using System.Windows.Controls.WpfPropertyGrid;

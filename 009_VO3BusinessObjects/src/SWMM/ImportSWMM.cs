@@ -6,12 +6,10 @@ using System.Text.RegularExpressions;
 
 using ESRI.ArcGIS.Geometry;
 
-using GraphSharp.Algorithms.Layout.Simple.Tree;
 
 using ThirdParty.Logger;
 
 using VO3.BusinessObjects.Data;
-using VO3.BusinessObjects.Extensions;
 using VO3.BusinessObjects.LID;
 using VO3.BusinessObjects.SWMM.Curves;
 using VO3.BusinessObjects.SWMM.Hydraulics;

@@ -6,13 +6,11 @@ using System.Windows;
 
 using VALRENO;
 using VALRENO.Common.Metadata;
-using VALRENO.MapCartoStrategy;
 
 using VO3.BusinessObjects.Data;
 
 using ESRI.ArcGIS.Geometry;
 using ThirdParty.Logger;
-using VO3.BusinessObjects.SWMM.Output;
 using ESRI.ArcGIS.Geodatabase;
 using System.IO;
 using System.Runtime.Serialization;

@@ -8,8 +8,6 @@ using VO3.BusinessObjects.SWMM.Hydrology;
 using VO3.BusinessObjects.SWMM.Hydraulics.Nodes;
 using VO3.BusinessObjects.SWMM.Hydraulics.Links;
 using VO3.BusinessObjects.Interfaces;
-using VO3.BusinessObjects.SWMM.Hydraulics.Inflow;
-using VO3.BusinessObjects.SWMM.LIDControls;
 using System.Collections.ObjectModel;
 
 namespace VO3.BusinessObjects.SWMM
@@ -413,7 +411,7 @@ namespace VO3.BusinessObjects.SWMM
         /// <summary>
         /// Glyphs that are not a subcatchment, node or link fall back to POLLUTANTS.
         /// </summary>
-        public SWMMObject GetSwmmResult(Common.Glyph glyph)
+        public SWMMObject GetSwmmResult(Glyph glyph)
         {
             ResultType type = ResultType.POLLUTANTS;
 
@@ -427,7 +425,7 @@ namespace VO3.BusinessObjects.SWMM
             return GetSwmmResult(glyph.NHYD, type);
         }
 
-        public List<IDateTimeValue> GetSwmmResult(Common.Glyph glyph, Enum enumValue)
+        public List<IDateTimeValue> GetSwmmResult(Glyph glyph, Enum enumValue)
         {
             List<IDateTimeValue> res = new List<IDateTimeValue>();
             string fieldIndex;
@@ -449,7 +447,7 @@ namespace VO3.BusinessObjects.SWMM
             return res;
         }
 
-        public List<IDateTimeValue> GetFlow(Common.Glyph glyph)
+        public List<IDateTimeValue> GetFlow(Glyph glyph)
         {
             if(!(glyph is Node))
             {
@@ -458,7 +456,7 @@ namespace VO3.BusinessObjects.SWMM
             return GetSwmmResult(glyph, NodeFields.TotalInflow);
         }
 
-        public List<IDateTimeValue> GetPrecipitation(Common.Glyph glyph)
+        public List<IDateTimeValue> GetPrecipitation(Glyph glyph)
         {
             if(!(glyph is Subcatchment))
             {
@@ -466,7 +464,7 @@ namespace VO3.BusinessObjects.SWMM
             }
             return GetSwmmResult(glyph, SubcatchmentFields.Rainfall);
         }
-        public List<IDateTimeValue> GetSoilMoisture(Common.Glyph glyph)
+        public List<IDateTimeValue> GetSoilMoisture(Glyph glyph)
         {
             if(!(glyph is Subcatchment))
             {

@@ -24,7 +24,6 @@ using VO3.BusinessObjects.SWMM.Quality;
 using VO3.BusinessObjects.Common;
 using VO3.BusinessObjects.SWMM;
 using System.Collections.ObjectModel;
-using VO3Enst04;
 
 namespace VO3.BusinessObjects.SWMM
 {
@@ -716,7 +715,7 @@ namespace VO3.BusinessObjects.SWMM
                 // the type cannot be changed from outside.
                 if(_type == ScenarioType.Undefined)
                 {
-                    _type = (VHPermission.Singleton.LicenseService.HasPermission(VHPermission.ArcLicensed) && VHPermission.Singleton.LicenseService.HasPermission(VHPermission.EnableGISSWMM)) ? ScenarioType.GIS : ScenarioType.Simple;
+                    _type = (VHPermission.Singleton.LicenseService.HasPermission(VHPermission.ArcLicensed) && VHPermission.Singleton.LicenseService.HasPermission(VHPermission.EnableGISSWMM)) ? ScenarioType.GISAndTreeview : ScenarioType.Treeview;
                 }
                 return _type;
             }

@@ -7,7 +7,6 @@ using System.Runtime.Serialization;
 
 using VALRENO;
 using VALRENO.Common.Metadata;
-using VALRENO.MapCartoStrategy;
 
 using ESRI.ArcGIS.Carto;
 using ESRI.ArcGIS.Geodatabase;

@@ -10,7 +10,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows.Controls.WpfPropertyGrid;
 using VO3.BusinessObjects.Schema;
-using VO3.BusinessObjects.Schema.HydroGraph;
 
 namespace VO3.BusinessObjects.COtthymo.HydroGraph
 {

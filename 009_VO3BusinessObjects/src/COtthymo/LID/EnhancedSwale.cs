@@ -8,14 +8,12 @@ namespace VO3.BusinessObjects.COtthymo.LID
     using VALRENO;
     using VALRENO.Common;
     using VALRENO.Common.Metadata;
-    using VALRENO.Data;
-    using GIS.BusinessObjects;
+    using global::GIS.BusinessObjects;
     using global::GIS.BusinessObjects.Attributes;
     using VO3.BusinessObjects;
     using VO3.BusinessObjects.Interfaces;
     using VO3.BusinessObjects.Otthymo;
     using VO3.BusinessObjects.Otthymo.LID;
-    using VO3.BusinessObjects.Otthymo.PointSource;
     using VO3.BusinessObjects.Properties;
     using VO3.BusinessObjects.Schema;
 

@@ -101,7 +101,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
         [Category("Climate")]
         [DisplayName("Precip ID")]
         [System.Windows.Controls.WpfPropertyGrid.PropertyOrder(51)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable]
         [Description("The index of the precipitation time series data in selected precipitation group. If it doesn't exist, the first precipitation time series data will be used.")]
         public int StormIndex
         {
@@ -129,7 +129,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
         [DisplayName("Temp ID")]
         [Description("The index of the temperature time series data in selected temperature group. If it doesn't exist, the first temperature time series data will be used.")]
         [System.Windows.Controls.WpfPropertyGrid.PropertyOrder(51)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable]
         [NumberRange(1, 1000000, 0)]
         public int TemperatureIndex
         {
@@ -155,7 +155,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
         [DisplayName("Evap ID")]
         [Description("The index of the evaporation time series data in selected evaporation group. If it doesn't exist, the first evaparation time series data will be used.")]
         [System.Windows.Controls.WpfPropertyGrid.PropertyOrder(52)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable]
         [NumberRange(1, 1000000, 0)]
         public int EvaporationIndex
         {
@@ -182,7 +182,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
         [Description("The dominant land cover of pervious area.")]
         [System.Windows.Controls.WpfPropertyGrid.PropertyOrder(100)]
         [System.Windows.Controls.WpfPropertyGrid.VisibleInFormulaAttribute(true)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable]
         public LandCoverType LandCoverType
         {
             get { return _land_cover; }
@@ -214,7 +214,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
         [NumberRange(0, 2, 0)]
         [System.Windows.Controls.WpfPropertyGrid.PropertyOrder(101)]
         [System.Windows.Controls.WpfPropertyGrid.VisibleInFormulaAttribute(true)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable]
         public decimal GrowthIndexPanEvaporationRatio
         {
             get { return _gi_pan; }
@@ -238,7 +238,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
         [NumberRange(0, 10, 0)]
         [System.Windows.Controls.WpfPropertyGrid.PropertyOrder(102)]
         [System.Windows.Controls.WpfPropertyGrid.VisibleInFormulaAttribute(true)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable]
         public decimal ETOpportunityCoefficient
         {
             get { return _veg_k3; }
@@ -260,7 +260,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
         [NumberRange(0, 1, 0)]
         [System.Windows.Controls.WpfPropertyGrid.PropertyOrder(11)]
         [System.Windows.Controls.WpfPropertyGrid.VisibleInFormulaAttribute(true)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable]
         public virtual decimal EngineeredMoisture
         {
             get { return _initalSoilMoisture; }
@@ -279,7 +279,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
         [PropertyUnitsAttribute("m", "ft", 3.2808399, 3)]
         [System.Windows.Controls.WpfPropertyGrid.PropertyOrder(12)]
         [System.Windows.Controls.WpfPropertyGrid.VisibleInFormulaAttribute(true)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable]
         public virtual decimal EngineeredDepth
         {
             get { return _soil_depth; }
@@ -319,7 +319,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
         [NumberRange(0, 1, 0)]
         [System.Windows.Controls.WpfPropertyGrid.PropertyOrder(28)]
         [System.Windows.Controls.WpfPropertyGrid.VisibleInFormulaAttribute(true)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable]
         public decimal FieldCapacity
         {
             get { return _soil_field_capacity; }
@@ -341,7 +341,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
         [NumberRange(0, 1, 0)]
         [System.Windows.Controls.WpfPropertyGrid.PropertyOrder(29)]
         [System.Windows.Controls.WpfPropertyGrid.VisibleInFormulaAttribute(true)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable]
         public decimal WiltingPoint
         {
             get { return _soil_wilting_point; }
@@ -363,7 +363,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
         [NumberRange(0, 10000, 0)]
         [System.Windows.Controls.WpfPropertyGrid.PropertyOrder(30)]
         [System.Windows.Controls.WpfPropertyGrid.VisibleInFormulaAttribute(true)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable]
         public decimal SaturatedHydaulicConductivity
         {
             get { return _soil_k; }
@@ -385,7 +385,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
         [NumberRange(0, 10000, 0)]
         [System.Windows.Controls.WpfPropertyGrid.PropertyOrder(31)]
         [System.Windows.Controls.WpfPropertyGrid.VisibleInFormulaAttribute(true)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable]
         public decimal WettingFrontSuctionHead
         {
             get { return _soil_wetting_front_suctionhead; }

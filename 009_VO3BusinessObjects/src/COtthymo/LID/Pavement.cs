@@ -8,7 +8,6 @@ using VO3.BusinessObjects.CustomEditors;
 using VALRENO;
 using VALRENO.Common.Metadata;
 using VO3.BusinessObjects.Interfaces;
-using VO3.BusinessObjects.Reports;
 using VO3.BusinessObjects.Properties;
 
 namespace VO3.BusinessObjects.COtthymo.LID
@@ -34,7 +33,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
         [NumberRange(0, 2, 0)]
         [System.Windows.Controls.WpfPropertyGrid.PropertyOrder(30)]
         [System.Windows.Controls.WpfPropertyGrid.VisibleInFormulaAttribute(true)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable]
         public decimal Depth
         {
             get { return _soil_depth; }
@@ -60,7 +59,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
         [NumberRange(0, 1, 0)]
         [System.Windows.Controls.WpfPropertyGrid.PropertyOrder(31)]
         [System.Windows.Controls.WpfPropertyGrid.VisibleInFormulaAttribute(true)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable]
         public decimal Moisture
         {
             get { return _initalSoilMoisture; }
@@ -111,7 +110,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
         [NumberRange(0, 1, 0)]
         [System.Windows.Controls.WpfPropertyGrid.PropertyOrder(25)]
         [System.Windows.Controls.WpfPropertyGrid.VisibleInFormulaAttribute(true)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable]
         public decimal TotalPorosity
         {
             get { return _soil_total_porosity; }
@@ -133,7 +132,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
         [NumberRange(0, 1, 0)]
         [System.Windows.Controls.WpfPropertyGrid.PropertyOrder(26)]
         [System.Windows.Controls.WpfPropertyGrid.VisibleInFormulaAttribute(true)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable]
         public decimal FieldCapacity
         {
             get { return _soil_field_capacity; }
@@ -155,7 +154,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
         [NumberRange(0, 1, 0)]
         [System.Windows.Controls.WpfPropertyGrid.PropertyOrder(27)]
         [System.Windows.Controls.WpfPropertyGrid.VisibleInFormulaAttribute(true)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable]
         public decimal WiltingPoint
         {
             get { return _soil_wilting_point; }
@@ -177,7 +176,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
         [NumberRange(0, 10000, 0)]
         [System.Windows.Controls.WpfPropertyGrid.PropertyOrder(28)]
         [System.Windows.Controls.WpfPropertyGrid.VisibleInFormulaAttribute(true)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable]
         public decimal SaturatedHydaulicConductivity
         {
             get { return _soil_k; }
@@ -199,7 +198,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
         [NumberRange(0, 10000, 0)]
         [System.Windows.Controls.WpfPropertyGrid.PropertyOrder(29)]
         [System.Windows.Controls.WpfPropertyGrid.VisibleInFormulaAttribute(true)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable]
         public decimal WettingFrontSuctionHead
         {
             get { return _soil_wetting_front_suctionhead; }

@@ -11,7 +11,6 @@ using GIS.BusinessObjects.Attributes;
 using VO3.BusinessObjects.Schema;
 using Microsoft.Win32;
 using System.IO;
-using VO3.BusinessObjects.Util;
 using Path = Pri.LongPath.Path;
 using File = Pri.LongPath.File;
 using System.ComponentModel;

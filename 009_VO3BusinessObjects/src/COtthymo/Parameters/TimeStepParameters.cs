@@ -9,7 +9,6 @@ using GIS.BusinessObjects.Attributes;
 using VO3.BusinessObjects.Schema;
 using Microsoft.Win32;
 using System.IO;
-using VO3.BusinessObjects.Util;
 using Path = Pri.LongPath.Path;
 using File = Pri.LongPath.File;
 

@@ -7,7 +7,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.Serialization;
-using System.Windows.Controls.ValidationBinders;
 using System.Windows.Controls.WpfPropertyGrid;
 using VO3.BusinessObjects.CustomEditors;
 using VO3.BusinessObjects.Schema;

@@ -3,9 +3,7 @@ using System.Runtime.Serialization;
 using VALRENO;
 using GIS.BusinessObjects;
 using GIS.BusinessObjects.Attributes;
-using VO3.BusinessObjects.Util;
 using VO3.BusinessObjects.Metadata;
-using VO3.MetaDrawHelper;
 
 namespace VO3.BusinessObjects.COtthymo.Utility
 {

@@ -8,12 +8,11 @@ namespace VO3.BusinessObjects.Otthymo.DesignStorms
     using System.Runtime.Serialization;
     using VALRENO;
     using VALRENO.Common.Metadata;
-    using GIS.BusinessObjects;
+    using global::GIS.BusinessObjects;
     using Properties;
     using ThirdParty.Logger;
     using VO3.BusinessObjects.Data;
     using VO3.BusinessObjects.Metadata;
-    using VO3.BusinessObjects.Persistence.Entity;
     using VO3.BusinessObjects.Schema;
     using System.Windows;
     using System.Windows.Controls.WpfPropertyGrid;
@@ -139,7 +138,7 @@ namespace VO3.BusinessObjects.Otthymo.DesignStorms
         public DesignStorm(string name, string description, RainGauge rainGauge)
             : base(name, description, rainGauge)
         {
-            this.State = VALRENO.State.Added;
+            this.State = VALRENO.State.New;
         }
         #endregion
 

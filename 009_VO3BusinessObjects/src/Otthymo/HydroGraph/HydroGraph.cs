@@ -1,7 +1,7 @@
 namespace VO3.BusinessObjects.Otthymo.HydroGraph
 {
     using VALRENO.Common.Metadata;
-    using GIS.BusinessObjects.Attributes;
+    using global::GIS.BusinessObjects.Attributes;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
@@ -24,7 +24,7 @@ namespace VO3.BusinessObjects.Otthymo.HydroGraph
     /// </summary>
     [XmlRoot("VO3.BusinessObject.Glyph.Otthymo.HydroGraph.HydroGraph")]
     [DataContract, KnownType(typeof(RainGauge))]
-    [ShapeType(GIS.BusinessObjects.ShapeTypes.Point)]
+    [ShapeType(global::GIS.BusinessObjects.ShapeTypes.Points)]
     [GlyphGroup(GlyphGroupType.Hydrographs)]
     public class HydroGraph : Glyph, IRainGauge
     {

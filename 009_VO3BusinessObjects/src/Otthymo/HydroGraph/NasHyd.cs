@@ -7,7 +7,6 @@ using System.Runtime.Serialization;
 using System.Windows.Controls.WpfPropertyGrid;
 
 
-using VO3.BusinessObjects.Conversions;
 using VO3.BusinessObjects.CustomEditors;
 using VO3.BusinessObjects.Qualhymo;
 using VO3.BusinessObjects.Qualhymo.Commands;
@@ -19,14 +18,8 @@ using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
 using ESRI.ArcGIS.Carto;
 using ThirdParty.Logger;
-using LanduseGroup = VO3.BusinessObjects.Otthymo.LandUse.Group;
-using LanduseLand = VO3.BusinessObjects.Otthymo.LandUse.Land;
 
-using VO3.BusinessObjects.Otthymo.LandUse;
-using VO3.BusinessObjects.Otthymo.LossMethod;
 using System.Text.RegularExpressions;
-using SWMMNamespace = VO3.BusinessObjects.Swmm;
-using VO3.BusinessObjects.Swmm;
 
 
 namespace VO3.BusinessObjects.Otthymo.HydroGraph
@@ -488,7 +481,7 @@ namespace VO3.BusinessObjects.Otthymo.HydroGraph
                     StandHyd retHyd = retGlyph as StandHyd;
                     // StandHyd holds the curve number inside its loss method, so SCS is chosen
                     // before Cn is copied. Ia becomes StandHyd's Dpsi.
-                    retHyd.LossMethod.Type = LossMethod.LossMethodType.SCS;
+                    retHyd.LossMethod.Type = LossMethodType.SCS;
                     retHyd.LossMethod.Cn = this.Cn;
                     retHyd.Dpsi = this.Ia;
                     retHyd.Name = this.Name;

@@ -7,7 +7,6 @@ using System.Runtime.Serialization;
 using System.Windows.Controls.WpfPropertyGrid;
 
 
-using VO3.BusinessObjects.Conversions;
 using VO3.BusinessObjects.CustomEditors;
 using VO3.BusinessObjects.Qualhymo;
 using VO3.BusinessObjects.Qualhymo.Commands;
@@ -19,15 +18,9 @@ using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
 using ESRI.ArcGIS.Carto;
 using ThirdParty.Logger;
-using LanduseGroup = VO3.BusinessObjects.Otthymo.LandUse.Group;
-using LanduseLand = VO3.BusinessObjects.Otthymo.LandUse.Land;
 
 
-using VO3.BusinessObjects.Otthymo.LandUse;
-using VO3.BusinessObjects.Otthymo.LossMethod;
 using System.Text.RegularExpressions;
-using SWMMNamespace = VO3.BusinessObjects.Swmm;
-using VO3.BusinessObjects.Swmm;
 
 
 
@@ -267,7 +260,7 @@ namespace VO3.BusinessObjects.Otthymo.HydroGraph
                     (retGlyph as StandHyd).Dwf = this.Dwf;
                     StandHyd retHyd = retGlyph as StandHyd;
                     // SCS is chosen as the loss method so the copied Cn has a place in StandHyd.
-                    retHyd.LossMethod.Type = LossMethod.LossMethodType.SCS;
+                    retHyd.LossMethod.Type = LossMethodType.SCS;
                     retHyd.LossMethod.Cn = this.Cn;
                 }
                 else if (type == typeof(NasHyd))

@@ -12,9 +12,7 @@ using VO3.BusinessObjects.CustomEditors;
 using VO3.BusinessObjects.Otthymo.Operation;
 using VALRENO.Common;
 using System.Runtime.Serialization;
-using GIS.Common.Expressions;
 using VALRENO;
-using VALRENO.Drawing;
 using System.Linq.Expressions;
 
 namespace VO3.BusinessObjects.Otthymo.LID

@@ -1,7 +1,6 @@
 using VALRENO;
 using VALRENO.Common.Metadata;
 using GIS.BusinessObjects.Attributes;
-using Logger;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -9,7 +8,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows.Controls.WpfPropertyGrid;
-using VO3.BusinessObjects.Attributes;
 using VO3.BusinessObjects.CustomEditors;
 using VO3.BusinessObjects.Metadata;
 using VO3.BusinessObjects.Schema;

@@ -115,7 +115,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
         [NumberRange(0, 1, 0)]
         [PropertyOrder(14)]
         [VisibleInFormula(true)]
-        [ShowInAttributeTableAttribute]
+        [ShowInAttributeTable]
         public virtual decimal Depth
         {
             get { return this._storagelayer_depth; }
@@ -187,7 +187,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
         [PropertyOrder(12)]
         [PropertyUnits("m/hr", "ft/hr", 3.28084, 3)]
         [VisibleInFormula(true)]
-        [ShowInAttributeTableAttribute]
+        [ShowInAttributeTable]
         public virtual decimal Seepage
         {
             get { return this._soil_seepage; }
@@ -208,7 +208,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
         [NumberRange(0, 1, 0)]
         [PropertyOrder(11)]
         [VisibleInFormula(true)]
-        [ShowInAttributeTableAttribute]
+        [ShowInAttributeTable]
                   public virtual decimal TotalPorosity
         {
             get { return this._soil_total_porosity; }
@@ -228,7 +228,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
         [NumberRange(0, 1, 0)]
         [PropertyOrder(10)]
         [VisibleInFormula(true)]
-       [ShowInAttributeTableAttribute]
+       [ShowInAttributeTable]
         public virtual decimal Moisture
         {
             get { return this._initalSoilMoisture; }
@@ -250,7 +250,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
         [NumberRange(0, 1, 0)]
         [PropertyOrder(9)]
         [VisibleInFormula(true)]
-        [ShowInAttributeTableAttribute]
+        [ShowInAttributeTable]
         public virtual decimal SoilDepth
         {
             get { return this._soil_depth; }
@@ -299,7 +299,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
         [PropertyOrder(13)]
         [PropertyUnits("m/hr", "ft/hr", 3.28084, 3)]
         [VisibleInFormula(true)]
-        [ShowInAttributeTableAttribute]
+        [ShowInAttributeTable]
         public virtual decimal EngineeredInfil
         {
             get { return this._soil_infil; }

@@ -17,12 +17,10 @@ using VO3.BusinessObjects.Schema;
 
 using VALRENO;
 using VALRENO.Common;
-using VALRENO.Common.DataTypeConverters;
 using VALRENO.Common.Metadata;
 using VO3.BusinessObjects.Properties;
 using System.Windows.Forms;
 using VO3.BusinessObjects.COtthymo;
-using VO3.BusinessObjects.COtthymo.Operation.RunoffHDMethod;
 using GIS.BusinessObjects.Attributes;
 
 namespace VO3.BusinessObjects.Otthymo.LID

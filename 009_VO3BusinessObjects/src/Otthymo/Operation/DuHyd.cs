@@ -14,7 +14,6 @@ using VO3.BusinessObjects.Otthymo.LID;
 using VO3.BusinessObjects.Otthymo.LID.Chamber;
 using VO3.BusinessObjects.Otthymo.HydroGraph;
 using VO3.BusinessObjects.Otthymo.Route;
-using VO3.BusinessObjects.Otthymo.Junction;
 using VO3.BusinessObjects.Metadata;
 using VO3.BusinessObjects.Otthymo;
 using System.Text.RegularExpressions;

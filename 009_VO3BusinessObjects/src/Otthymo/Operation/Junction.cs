@@ -6,12 +6,10 @@ namespace VO3.BusinessObjects.Otthymo.Operation
     using System.Runtime.Serialization;
     using System.Windows.Controls.WpfPropertyGrid;
     using VALRENO;
-    using GIS.BusinessObjects;
+    using global::GIS.BusinessObjects;
     using Properties;
     using VO3.BusinessObjects.Data;
-    using VO3.BusinessObjects.DataProvider;
     using VO3.BusinessObjects.Metadata;
-    using VO3.BusinessObjects.Persistence.Entity;
     using VO3.BusinessObjects.Schema;
     using System.Linq;
 

@@ -12,11 +12,8 @@ using System.Xml.Serialization;
 using VO3.BusinessObjects.Metadata;
 using VO3.BusinessObjects.Properties;
 using VO3.BusinessObjects.Schema;
-using VO3.BusinessObjects.StormWise;
-using VO3.Common.Metadata;
 using VO3.BusinessObjects.Otthymo.HydroGraph;
 using VO3.BusinessObjects.Otthymo.Route;
-using VO3.BusinessObjects.Otthymo.Operation.RouteOperation;
 using VO3.BusinessObjects.Otthymo.LID;
 
 namespace VO3.BusinessObjects.Otthymo.Operation

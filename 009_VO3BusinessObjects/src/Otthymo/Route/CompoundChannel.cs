@@ -7,8 +7,6 @@ using System.Windows.Media.Media3D;
 using VALRENO.Common.Metadata;
 using GIS.BusinessObjects.Attributes;
 using VO3.BusinessObjects.Schema;
-using VO3.BusinessObjects.StormWise;
-using VO3.Common.Metadata;
 using W = System.Windows.Controls.WpfPropertyGrid.PropertyOrderAttribute;
 using WpfPropertyGrid = System.Windows.Controls.WpfPropertyGrid;
 using System.Windows.Controls.WpfPropertyGrid;

@@ -13,10 +13,6 @@ using GIS.BusinessObjects;
 using GIS.BusinessObjects.Attributes;
 using VO3.BusinessObjects.Metadata;
 using VO3.BusinessObjects.Schema;
-using VO3.BusinessObjects.StormWise;
-using VO3.Common.Metadata;
-using VO3.Common;
-using VO3.BusinessObjects.Warnings;
 using System.Xml.Schema;
 using System.Text.RegularExpressions;
 using VO3.BusinessObjects.Properties;
@@ -29,7 +25,7 @@ namespace VO3.BusinessObjects.Otthymo.Route
     /// cross-section points.
     /// </summary>
     [DataContract(Name = "Channel2")]
-    [ShapeType(ShapeTypes.Route)]
+    [ShapeType(ShapeTypes.Polylines)]
     public class MuskingumCunge : RouteChannel
     {
       #region Fields

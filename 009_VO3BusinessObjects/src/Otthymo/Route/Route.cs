@@ -7,7 +7,6 @@ using System.Windows.Controls.WpfPropertyGrid;
 using VALRENO.Common.Metadata;
 using GIS.BusinessObjects.Attributes;
 using VO3.BusinessObjects.Metadata;
-using VO3.BusinessObjects.Attributes;
 
 namespace VO3.BusinessObjects.Otthymo.Route
 {

@@ -10,7 +10,7 @@ namespace VO3.BusinessObjects.Otthymo.Route
     using System.Windows.Controls.WpfPropertyGrid;
     using VALRENO.Common.Metadata;
     using ESRI.ArcGIS.Geometry;
-    using GIS.BusinessObjects.Attributes;
+    using global::GIS.BusinessObjects.Attributes;
     using ThirdParty.Logger;
     using VO3.BusinessObjects.CustomEditors;
     using VO3.BusinessObjects.Schema;
@@ -19,7 +19,7 @@ namespace VO3.BusinessObjects.Otthymo.Route
     /// Defines a channel route.
     /// </summary>
     [DataContract(Name="Channel1")]
-    [ShapeType(ShapeTypes.Polyline)]
+    [ShapeType(global::GIS.BusinessObjects.ShapeTypes.Polylines)]
     public class RouteChannel : Route
     {
         /// <summary>

@@ -9,7 +9,6 @@ using VALRENO;
 using System.Runtime.Serialization;
 using System.Text.RegularExpressions;
 using GIS.BusinessObjects.Attributes;
-using KPI.BusinessObjects;
 using System.Linq.Expressions;
 using ThirdParty.Logger;
 using VALRENO.Common.Metadata;
@@ -22,7 +21,7 @@ namespace VO3.BusinessObjects.Otthymo.Route
     /// solver as one record whose field count depends on the shape.
     /// </summary>
     [DataContract(Name = "Pipe")]
-    [ShapeType(GIS.BusinessObjects.ShapeTypes.Polyline)]
+    [ShapeType(global::GIS.BusinessObjects.ShapeTypes.Polylines)]
     public class RoutePipe : Route
     {
         #region Private Variables

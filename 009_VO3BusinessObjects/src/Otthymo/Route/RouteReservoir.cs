@@ -13,7 +13,6 @@ using System.Windows.Media;
 using System.Text.RegularExpressions;
 using VO3.BusinessObjects.CustomEditors;
 using GIS.BusinessObjects.Attributes;
-using KPI.BusinessObjects;
 using System.Linq.Expressions;
 using System.Windows;
 using ThirdParty.Logger;

@@ -8,7 +8,7 @@ namespace VO3.BusinessObjects.Otthymo.Utility
     using System.Runtime.Serialization;
     using System.Windows.Controls.WpfPropertyGrid;
     using VALRENO.Common.Metadata;
-    using GIS.BusinessObjects.Attributes;
+    using global::GIS.BusinessObjects.Attributes;
     using VO3.BusinessObjects;
     using VO3.BusinessObjects.CustomEditors;
     using VO3.BusinessObjects.Metadata;

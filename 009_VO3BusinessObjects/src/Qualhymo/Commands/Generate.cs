@@ -1,4 +1,3 @@
-using VO3.BusinessObjects.Chemicals;
 using System;
 using System.Linq;
 using System.Diagnostics.CodeAnalysis;
@@ -12,8 +11,6 @@ using VALRENO;
 using ThirdParty.Logger;
 using VO3.BusinessObjects.Schema;
 using VO3.BusinessObjects.CustomEditors;
-using VO3.BusinessObjects.Manure.Tables;
-using VO3.BusinessObjects.Manure;
 using VO3.BusinessObjects.Metadata;
 using VALRENO.Common.Metadata;
 

@@ -29,7 +29,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
     [CategoryOrder("Arbitrary Channel Input", 110)]
     [CategoryOrder("Trapezoidal Channel Input", 120)]
     [GlyphGroup(GlyphGroupType.Routes)]
-    [ShapeType(ShapeTypes.Line)]
+    [ShapeType(ShapeTypes.Polylines)]
     public class Reach : Glyph
     {
         [DataMember]

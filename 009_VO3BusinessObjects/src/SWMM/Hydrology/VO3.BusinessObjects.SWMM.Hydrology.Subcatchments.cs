@@ -11,7 +11,6 @@ using VALRENO.Common.Metadata;
 using VO3.BusinessObjects.CustomEditors;
 using ThirdParty.Logger;
 using System.Windows;
-using VO3.BusinessObjects.Helpers;
 
 namespace VO3.BusinessObjects.SWMM.Hydrology
 {

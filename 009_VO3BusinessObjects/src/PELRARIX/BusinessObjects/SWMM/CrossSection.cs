@@ -1,4 +1,4 @@
-namespace PELRARIX.BusinessObjects.SWMM
+namespace VO3.BusinessObjects.SWMM
 {
     using System;
     using System.Collections.Generic;
@@ -11,10 +11,10 @@ namespace PELRARIX.BusinessObjects.SWMM
     using VALRENO;
     using VALRENO.Common.Metadata;
 
-    using PELRARIX.BusinessObjects.CustomEditors;
-    using PELRARIX.BusinessObjects.SWMM.Curves;
-    using PELRARIX.BusinessObjects.SWMM.Hydraulics;
-    using PELRARIX.BusinessObjects.SWMM.Hydraulics.Links;
+    using VO3.BusinessObjects.CustomEditors;
+    using VO3.BusinessObjects.SWMM.Curves;
+    using VO3.BusinessObjects.SWMM.Hydraulics;
+    using VO3.BusinessObjects.SWMM.Hydraulics.Links;
 
     /// <summary>
     /// Cross-section of a conduit: a shape plus the dimensions that shape uses. The dimension

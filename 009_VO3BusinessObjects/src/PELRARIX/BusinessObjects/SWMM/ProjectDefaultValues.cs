@@ -1,10 +1,10 @@
-namespace PELRARIX.BusinessObjects.SWMM
+namespace VO3.BusinessObjects.SWMM
 {
     using System.Runtime.Serialization;
 
     using VALRENO;
 
-    using PELRARIX.BusinessObjects.SWMM.Infiltration;
+    using VO3.BusinessObjects.SWMM.Infiltration;
 
     /// <summary>
     /// The project defaults property values that are used when creating a new scenario

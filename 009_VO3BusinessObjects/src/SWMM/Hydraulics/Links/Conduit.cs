@@ -121,9 +121,9 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
         {
             get
             {
-                // While the shape is Unknown, the cached _maxDepth is kept rather than the shape's
+                // While the shape is NONE, the cached _maxDepth is kept rather than the shape's
                 // depth, so a depth set before a shape is chosen is not lost.
-                if (_shape != null && _shape.PipeShape != PipeShape.Unknown)
+                if (_shape != null && _shape.PipeShape != PipeShape.NONE)
                     _maxDepth = _shape.MaxDepth;
                 return _maxDepth;
             }
@@ -884,8 +884,8 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
                 if (string.IsNullOrEmpty(columnName) || columnName == "Shape")
                 {
                     // This reads _shape directly so that validation does not create a cross
-                    // section. A missing or Unknown shape counts as an error.
-                    if ((_shape == null || _shape.PipeShape == PipeShape.Unknown))
+                    // section. A missing or NONE shape counts as an error.
+                    if ((_shape == null || _shape.PipeShape == PipeShape.NONE))
                         err = err + (Resources.CONDUIT_E_PIPESHAPE) + Environment.NewLine;
                 }
 

@@ -17,7 +17,6 @@ using VALRENO.Common.Utility;
 using VO3.BusinessObjects.Properties;
 using System.Reflection;
 using VO3.BusinessObjects.SWMM.Hydraulics.Nodes;
-using QuickGraph;
 using VO3.BusinessObjects.Metadata;
 
 namespace VO3.BusinessObjects.SWMM.Hydraulics.Links

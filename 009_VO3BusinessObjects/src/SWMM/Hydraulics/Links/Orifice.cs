@@ -198,7 +198,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
                 // absolute invert adds the node's invert elevation. Example: offset 0.5 and node
                 // invert 10.0 give 10.5. With no scenario, another offset mode, or no FromNode,
                 // the raw offset is returned unchanged.
-                if (currentScenario != null && currentScenario.SwmmOptions.LinkOffsets == LinkOffsets.DepthOffset && FromNode != null)
+                if (currentScenario != null && currentScenario.SwmmOptions.LinkOffsets == LinkOffsets.Depth && FromNode != null)
                 {
                     val += FromNode.InvertEl; 
                 }
@@ -210,7 +210,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
                 // Reverse of the getter: in depth-offset mode an absolute invert of 10.5 over a
                 // node invert of 10.0 is stored as offset 0.5. The node's invert must be current
                 // when this runs, or the stored offset shifts with it.
-                if (currentScenario != null && currentScenario.SwmmOptions.LinkOffsets == LinkOffsets.DepthOffset && FromNode != null)
+                if (currentScenario != null && currentScenario.SwmmOptions.LinkOffsets == LinkOffsets.Depth && FromNode != null)
                 {
                     value -= FromNode.InvertEl; 
                 }

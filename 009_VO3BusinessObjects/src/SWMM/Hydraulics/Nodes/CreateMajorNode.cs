@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using VO3.BusinessObjects.GIS;
 using VO3.BusinessObjects.SWMM.Hydraulics.Links;
-using VO3.BusinessObjects.SWMM.Hydraulics.Nodes.HeadWalls;
 using ESRI.ArcGIS.ADF;
 using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Carto;
@@ -12,9 +11,9 @@ using ESRI.ArcGIS.Geometry;
 using ESRI.ArcGIS.Display;
 using ESRI.ArcGIS.Geodatabase;
 using ThirdParty.Logger;
-using QuickGraph;
-using QuickGraph.Algorithms;
-using QuickGraph.Algorithms.ShortestPath;
+using QuikGraph;
+using QuikGraph.Algorithms;
+using QuikGraph.Algorithms.ShortestPath;
 using GIS.BusinessObjects;
 #endregion
 

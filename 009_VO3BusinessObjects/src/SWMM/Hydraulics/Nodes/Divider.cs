@@ -16,7 +16,6 @@ using VO3.BusinessObjects.SWMM.Hydraulics.Links;
 using Pri.LongPath;
 using VO3.BusinessObjects.Properties;
 using ThirdParty.Logger;
-using QuickGraph;
 using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Geometry;
 

@@ -75,7 +75,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
         [Category("Parameter")]
         [PropertyUnits("m", "ft", 3.2808399, 3)]
         [NumberRange(0, 1000000, 0)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable("", "")]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable("", "")]
         [PropertyOrderAttribute(5)]
         [VisibleInFormulaAttribute(true)]
         [RequiredImportLayer]
@@ -98,7 +98,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
         [Category("Parameter")]
         [PropertyUnits("m", "ft", 3.2808399, 3)]
         [NumberRange(0, 1000000, 0)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable("", "")]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable("", "")]
         [PropertyOrderAttribute(6)]
         [VisibleInFormulaAttribute(true)]
         public double InitialDepth
@@ -120,7 +120,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
         [Category("Parameter")]
         [PropertyUnits("m²", "ft²", 10.7639104, 3)]
         [NumberRange(0, 1000000, 0)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable("", "")]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable("", "")]
         [PropertyOrderAttribute(7)]
         [VisibleInFormulaAttribute(true)]
         public double PondedArea
@@ -141,7 +141,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
         [Description("The fraction of the potential evaporation from the storage unit's water surface that is actually realized")]
         [Category("Parameter")]
         [NumberRange(0, 1000000, 0)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable("", "")]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable("", "")]
         [PropertyOrderAttribute(8)]
         [VisibleInFormulaAttribute(true)]
         public double EvapFactor
@@ -162,7 +162,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
         [Description("Infiltration Option")]
         [Category("Parameter")]
         [NumberRange(0, 1000000, 0)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable("", "")]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable("", "")]
         [PropertyOrderAttribute(9)]
         [WPGEdit]
         public GreenAmpt Infiltration
@@ -186,7 +186,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
         [Category("Parameter")]
         [NumberRange(0, 1000000, 0)]
         [PropertyUnits("m²", "ft²", 10.7639104, 3)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable("", "")]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable("", "")]
         [PropertyOrderAttribute(10)]
         public StorageCurveMethod StorageCurveMethod
         {
@@ -206,7 +206,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
         [Description("A-value in expression Area = A*Depth^B + C for Depth in ft")]
         [Category("Functional Curve")]
         [PropertyOrderAttribute(21)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable("", "")]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable("", "")]
         [VisibleInFormulaAttribute(true)]
         public double FunctionalCurveCoefficient
         {
@@ -226,7 +226,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
         [Description("B-value in expression Area = A*Depth^B + C for Depth in ft")]
         [Category("Functional Curve")]
         [PropertyOrderAttribute(22)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable("", "")]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable("", "")]
         [VisibleInFormulaAttribute(true)]
         public double FunctionalCurveExponent
         {
@@ -246,7 +246,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
         [Description("C-value in expression Area = A*Depth^B + C for Depth in ft")]
         [Category("Functional Curve")]
         [PropertyOrderAttribute(23)]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable("", "")]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable("", "")]
         [VisibleInFormulaAttribute(true)]
         public double FunctionalCurveConstant
         {
@@ -287,7 +287,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
         [Description("If the junction represents a roof node.")]
         [PropertyOrderAttribute(57)]
         [Category("GIS Attributes")]
-        [GIS.BusinessObjects.Attributes.ShowInAttributeTable("", "")]
+        [global::GIS.BusinessObjects.Attributes.ShowInAttributeTable("", "")]
         [VisibleInFormulaAttribute(true)]
         public int IsRoofNode
         {

@@ -7,7 +7,6 @@ using System.Windows;
 using ESRI.ArcGIS.Geometry;
 using VO3.BusinessObjects.SWMM.Hydraulics.Nodes;
 using VO3.BusinessObjects.SWMM.Hydraulics.Links;
-using VO3.BusinessObjects.SWMM.Climate;
 using VO3.BusinessObjects.Metadata;
 using VALRENO.Common.Metadata;
 using GIS.BusinessObjects.Attributes;
@@ -241,7 +240,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Support
         /// </summary>
         /// <param name="childGlyph">The child glyph.</param>
         /// <returns>True if the linkage is valid; false otherwise.</returns>
-        protected override bool ValidateChildLink(VO3.BusinessObjects.SWMM.Hydraulics.Glyph childGlyph)
+        protected override bool ValidateChildLink(VO3.BusinessObjects.Glyph childGlyph)
         {
             // At most one child is allowed, and it must be a Node; this keeps OutletNode
             // unambiguous.
@@ -253,7 +252,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Support
         /// </summary>
         /// <param name="parentGlyph">The parent glyph.</param>
         /// <returns>True if the linkage is valid; false otherwise.</returns>
-        protected override bool ValidateParentLink(VO3.BusinessObjects.SWMM.Hydraulics.Glyph parentGlyph)
+        protected override bool ValidateParentLink(VO3.BusinessObjects.Glyph parentGlyph)
         {
             // A catch basin can never be linked as a child of another glyph.
             return false;

@@ -5,7 +5,6 @@ using System.Windows.Controls.WpfPropertyGrid;
 using System.Xml.Serialization;
 using ESRI.ArcGIS.Geometry;
 using VO3.BusinessObjects.SWMM.Hydraulics.Nodes;
-using VO3.BusinessObjects.SWMM.Climate;
 using GIS.BusinessObjects.Attributes;
 
 namespace VO3.BusinessObjects.SWMM.Hydraulics.Support
@@ -83,7 +82,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Support
         /// </summary>
         /// <param name="childGlyph">The child glyph.</param>
         /// <returns>True if the linkage is valid; false otherwise.</returns>
-        protected override bool ValidateChildLink(VO3.BusinessObjects.SWMM.Hydraulics.Glyph childGlyph)
+        protected override bool ValidateChildLink(VO3.BusinessObjects.Glyph childGlyph)
         {
             // At most one child is allowed, and it must be a Node.
             return (childGlyph is Node && ChildGlyphs.Count == 0);
@@ -94,7 +93,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Support
         /// </summary>
         /// <param name="parentGlyph">The parent glyph.</param>
         /// <returns>True if the linkage is valid; false otherwise.</returns>
-        protected override bool ValidateParentLink(VO3.BusinessObjects.SWMM.Hydraulics.Glyph parentGlyph)
+        protected override bool ValidateParentLink(VO3.BusinessObjects.Glyph parentGlyph)
         {
             // A delineation node can never be the child of another glyph.
             return false;

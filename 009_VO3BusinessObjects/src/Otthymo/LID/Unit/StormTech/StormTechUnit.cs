@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using VO3.BusinessObjects.PostProcessor.Helper;
 
 namespace VO3.BusinessObjects.Otthymo.LID.Unit.StormTech
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using VO3.BusinessObjects.Presentations;
 using VO3.BusinessObjects.Schema;
 
 namespace VO3.BusinessObjects.Otthymo.LID.Unit.Triton
