@@ -11,6 +11,7 @@ namespace GIS.BusinessObjects
     /// </summary>
     Points,
     Polylines,
-    Polygons
+    Polygons,
+    Unknown
   }
 }

@@ -80,7 +80,7 @@ namespace VO3.Tests.VALRENO
             string file = Path.Combine(_folder, "licence.lic");
             File.WriteAllLines(file, new[] { "aid=any ver=any expiry=never hostid=any", "checksum=" + Convert.ToBase64String(new byte[128]) });
 
-            Assert.Equal(0, Parser.Parsefile(file, "vo", 1.0).Count);
+            Assert.Empty(Parser.Parsefile(file, "vo", 1.0));
         }
     }
 }

@@ -7,6 +7,7 @@ namespace VO3.BusinessObjects.COtthymo
     {
         Year,
         Month,
-        Season
+        Season,
+        SingleStorm
     }
 }

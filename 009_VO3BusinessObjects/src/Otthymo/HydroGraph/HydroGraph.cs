@@ -171,7 +171,7 @@ namespace VO3.BusinessObjects.Otthymo.HydroGraph
         [PropertyOrder(50)]
         [PropertyUnits(false)]
         [Description("RainGauge")]
-        [ComboBoxEdit("RainGauges")]
+        [ComboBoxEdit("RainGauges", false)]
         [Browsable(false)]
         public RainGauge RainGauge
         {

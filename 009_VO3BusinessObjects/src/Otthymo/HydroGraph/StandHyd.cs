@@ -713,7 +713,7 @@ namespace VO3.BusinessObjects.Otthymo.HydroGraph
         /// <param name="parameter"></param>
         /// <param name="glyphIdBlocks"></param>
         public override void PopulateProperties(string parameter, 
-            Dictionary<int, Tuple<BusinessObjects.Otthymo.HydroGraph.Glyph, int>> glyphIdBlocks)
+            Dictionary<int, Tuple<Glyph, int>> glyphIdBlocks)
         {
             try
             {

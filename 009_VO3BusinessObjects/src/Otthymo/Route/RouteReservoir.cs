@@ -84,7 +84,7 @@ namespace VO3.BusinessObjects.Otthymo.Route
         [MergableProperty(true)]
         [PropertyOrder(20)]
         [VO3.BusinessObjects.CustomEditors.CollectionEditor("Discharge Storage Editor",
-            CollectionEditorType.TreeView, MaxRows = 20,
+            MaxRows = 20,
         DisplayChart =  true, ChartTitle="Route Reservoir", ChartXAxis = "Storage", ChartYAxis = "Discharge",
         SortedColumnName = "Storage")]
         public virtual ObservableCollection<DischargeStorage> DischargeStorage

@@ -33,7 +33,7 @@ namespace VO3.BusinessObjects.SWMM.Hydrology
     [KnownType(typeof(Horton))]
     [KnownType(typeof(GreenAmpt))]
     [KnownType(typeof(CurveNumber))]
-    [ShapeType(ShapeTypes.Polygon)]
+    [ShapeType(ShapeTypes.Polygons)]
     [GlyphGroup(GlyphGroupType.Hydrology)]
     public class Subcatchment : Glyph, IRainGauge
     {

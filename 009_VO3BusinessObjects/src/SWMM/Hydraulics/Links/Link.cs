@@ -26,7 +26,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
     /// the from node and the first child glyph is the to node.
     /// </summary>
     [DataContract]
-    [ShapeType(ShapeTypes.PolylineArrowPointNode)]
+    [ShapeType(ShapeTypes.Polylines)]
     [GlyphGroup(GlyphGroupType.Links)]
     public class Link : Glyph
     {

@@ -10,7 +10,7 @@ namespace VO3.BusinessObjects.Otthymo.LID.Unit.Triton
     /// <summary>
     /// A Triton / Pentair type base class
     /// </summary>
-    public class TritonUnit : LID.Triton
+    public class TritonUnit : global::VO3.BusinessObjects.Otthymo.LID.Triton
     {
         /// <summary>
         /// The units actual Chamber Length
