@@ -58,7 +58,7 @@ namespace VALRENO
         /// Writes values as DataContract XML through GZip. T is the root contract type, and types
         /// adds known types for members declared as a base type or object.
         /// </summary>
-        public static Byte[] CompressedSerialize<T>(object values, IEnumerable<Type> types = null, DataContractResolver resolver = null)
+        public static Byte[] CompressedSerialize<T>(this T values, IEnumerable<Type> types = null, DataContractResolver resolver = null)
         {
             DataContractSerializer serializer = new DataContractSerializer(typeof(T), types, Int32.MaxValue, false, true, null, resolver);
             using (MemoryStream stream = new MemoryStream())
@@ -78,7 +78,7 @@ namespace VALRENO
         /// Null or empty data, a corrupt stream or a type mismatch all give default(T), with no
         /// exception and no log entry.
         /// </summary>
-        public static T CompressedDeserialize<T>(Byte[] data, IEnumerable<Type> types = null, DataContractResolver resolver = null)
+        public static T CompressedDeserialize<T>(this Byte[] data, IEnumerable<Type> types = null, DataContractResolver resolver = null)
         {
             T returnObject = default(T);
             try
