@@ -6,7 +6,7 @@ using System;
 namespace System.Windows.Controls.WpfPropertyGrid
 {
     /// <summary>Position of a property within its category; lower comes first.</summary>
-    [AttributeUsage(AttributeTargets.Property, AllowMultiple = false, Inherited = true)]
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false, Inherited = true)]
     public class PropertyOrderAttribute : Attribute
     {
         public PropertyOrderAttribute(int order)
@@ -18,7 +18,7 @@ namespace System.Windows.Controls.WpfPropertyGrid
     }
 
     /// <summary>Position of a category within the grid; lower comes first.</summary>
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface, AllowMultiple = true, Inherited = true)]
     public class CategoryOrderAttribute : Attribute
     {
         public CategoryOrderAttribute(string category, int order)
@@ -38,9 +38,15 @@ namespace System.Windows.Controls.WpfPropertyGrid
     }
 
     /// <summary>Whether a property is offered to formulas.</summary>
-    [AttributeUsage(AttributeTargets.Property, AllowMultiple = false, Inherited = true)]
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false, Inherited = true)]
     public class VisibleInFormulaAttribute : Attribute
     {
+        /// <summary>The bare attribute marks the property as visible.</summary>
+        public VisibleInFormulaAttribute()
+            : this(true)
+        {
+        }
+
         public VisibleInFormulaAttribute(bool visibleInFormula)
         {
             VisibleInFormula = visibleInFormula;
@@ -50,7 +56,7 @@ namespace System.Windows.Controls.WpfPropertyGrid
     }
 
     /// <summary>Whether a property is one that users change often.</summary>
-    [AttributeUsage(AttributeTargets.Property, AllowMultiple = false, Inherited = true)]
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false, Inherited = true)]
     public class FrequentlyModifiedAttribute : Attribute
     {
         public FrequentlyModifiedAttribute(bool frequentlyModified)
@@ -65,7 +71,7 @@ namespace System.Windows.Controls.WpfPropertyGrid
     /// Names the PropertyEditor type ("Namespace.Type, Assembly") that edits a property; the grid
     /// creates it with Params as the constructor arguments.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Property, AllowMultiple = false, Inherited = true)]
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false, Inherited = true)]
     public class PropertyEditorAttribute : Attribute
     {
         public PropertyEditorAttribute(string editorType)

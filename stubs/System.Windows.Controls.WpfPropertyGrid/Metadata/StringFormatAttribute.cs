@@ -2,7 +2,7 @@
 // System.Windows.Controls.WpfPropertyGrid.Metadata): the format a property's value is shown in.
 namespace System.Windows.Controls.WpfPropertyGrid.Metadata
 {
-    [AttributeUsage(AttributeTargets.Property, AllowMultiple = false, Inherited = true)]
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false, Inherited = true)]
     public class StringFormatAttribute : Attribute
     {
         public StringFormatAttribute(string format)
