@@ -1,6 +1,5 @@
 #region
 
-using C5;
 using VALRENO;
 using ESRI.ArcGIS.ADF;
 using ESRI.ArcGIS.Carto;
@@ -433,6 +432,23 @@ namespace GIS.BusinessObjects
             // An empty alias falls back to the full unqualified input name, dots included.
             fieldsEdit.AliasName_2 = string.IsNullOrEmpty(alias) ? name : alias;
             fieldsEdit.Type_2 = type;
+            return fieldClass;
+        }
+
+        /// <summary>
+        /// Builds the geometry field of a feature class: points, polylines or polygons in the given spatial reference.
+        /// </summary>
+        public static IField CreateShapeField(string name, ShapeTypes shapeType, ISpatialReference spatialReference)
+        {
+            var geometryDef = new GeometryDefClass();
+            var geometryDefEdit = (IGeometryDefEdit) geometryDef;
+            geometryDefEdit.GeometryType_2 = shapeType == ShapeTypes.Points
+                ? esriGeometryType.esriGeometryPoint
+                : shapeType == ShapeTypes.Polylines ? esriGeometryType.esriGeometryPolyline : esriGeometryType.esriGeometryPolygon;
+            geometryDefEdit.SpatialReference_2 = spatialReference;
+
+            var fieldClass = CreateField(name, "", esriFieldType.esriFieldTypeGeometry);
+            ((IFieldEdit) fieldClass).GeometryDef_2 = geometryDef;
             return fieldClass;
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Windows.Forms;
-using ESRI.ArcGIS.ADF.Connection.Local;
 using ESRI.ArcGIS.Carto;
 using ESRI.ArcGIS.DataSourcesGDB;
 using ESRI.ArcGIS.DataSourcesRaster;
@@ -85,6 +84,14 @@ namespace GIS.BusinessObjects
             return new Cursor((IntPtr)mouseCursor.Cursor);
         }
 
+
+        /// <summary>
+        /// Converts a drawing colour into an ArcObjects RGB colour.
+        /// </summary>
+        public static IRgbColor ToRGBColor(this Color color)
+        {
+            return new RgbColorClass { Red = color.R, Green = color.G, Blue = color.B };
+        }
 
         public static IRasterRenderer ClassifyRenderer(IRaster raster)
         {
@@ -282,7 +289,7 @@ namespace GIS.BusinessObjects
         #endregion  
         #region Geometry transformations
 
-        public static IGeometry CreateGeometryFromPointCollection(ObservableCollection<GenericPoint> points, ShapeTypes shapeType)
+        public static IGeometry CreateGeometryFromPointCollection(this ObservableCollection<GenericPoint> points, ShapeTypes shapeType)
         {
             IGeometry returnValue = null;
 
@@ -293,7 +300,7 @@ namespace GIS.BusinessObjects
                 {
                     // For a point shape only the first point is used, and any further points are
                     // ignored.
-                    if (shapeType == ShapeTypes.Point)
+                    if (shapeType == ShapeTypes.Points)
                     {
                         // Z is assigned only when it is a number, so a NaN Z leaves the point
                         // two-dimensional.
@@ -509,7 +516,7 @@ namespace GIS.BusinessObjects
         /// <param name="WhereClause">The where clause.</param>
         /// <returns>A cursor over the matching features</returns>
         public static IFeatureCursor SelectByLocation(ILayer TargetLayer, IGeometry SearchGeometry,
-            esriSpatialRelEnum SpatialRelation, string WhereClause)
+            esriSpatialRelEnum SpatialRelation, string WhereClause = "")
         {
             return SelectByLocation((IFeatureLayer)TargetLayer, SearchGeometry, SpatialRelation, WhereClause);
         }
@@ -783,7 +790,7 @@ namespace GIS.BusinessObjects
         /// <param name="pnt1">The PNT1.</param>
         /// <param name="pnt2">The PNT2.</param>
         /// <returns></returns>
-        public static IPolyline GetSubCurve(IPolyline inPolyLine, IPoint pnt1, IPoint pnt2)
+        public static IPolyline GetSubCurve(this IPolyline inPolyLine, IPoint pnt1, IPoint pnt2)
         {
             // get distance along for from and to points
             double Distance1 = GetDistanceAlong(inPolyLine, pnt1);
@@ -831,7 +838,7 @@ namespace GIS.BusinessObjects
         /// <param name="polyLine">The poly line.</param>
         /// <param name="pnt">The PNT.</param>
         /// <returns></returns>
-        public static double GetDistanceAlong(IPolyline polyLine, IPoint pnt)
+        public static double GetDistanceAlong(this IPolyline polyLine, IPoint pnt)
         {
             // declare parameters
             IPoint rtnPnt = new PointClass();

@@ -447,7 +447,7 @@ namespace GIS.BusinessObjects
                     // The MINIMUM mosaic keeps the lower of the DEM and the spline surface in
                     // every cell, so the culvert can only cut into the terrain, never raise it.
                     success = CreateMosiac(new List<ILayer> { (rasterLayer as ILayer), LoadEsriLayer(rasterWorkspace.PathName + "SplineLayer") },
-                        outputFolder, ((rasterLayer as IRasterLayer).Raster as IRasterProps).PixelType, MosiacOperator.MINIMUM);
+                        outputFolder, ((rasterLayer as IRasterLayer).Raster as IRasterProps).PixelType, MosiacOperator.MINIMUM, MosiacColormap.FIRST);
                 }
             }
             catch (Exception ex2)

@@ -404,7 +404,7 @@ namespace GIS.BusinessObjects
         /// <param name="layer">Layer intance to match</param>
         /// <param name="layerIndex">Returned group layer index</param>
         /// <returns>Group layer</returns>
-        public static IGroupLayer GetGroupLayer(IMapControl3 map, ILayer layer, out int layerIndex)
+        public static IGroupLayer GetGroupLayer(IMapControl3 map, ILayer layer, ref int layerIndex)
         {
             layerIndex = -1;
 
@@ -520,7 +520,7 @@ namespace GIS.BusinessObjects
         /// </summary>
         /// <param name="layer">Layer to change</param>
         /// <param name="spatialReference">New spatial reference</param>
-        public static void ChangeSpatialReference(ILayer layer, object spatialReference)
+        public static void ChangeSpatialReference(this ILayer layer, object spatialReference)
         {
             try
             {
@@ -695,39 +695,6 @@ namespace GIS.BusinessObjects
         }
 
         /// <summary>
-        /// Gets an IEnumerable collection of selected features from the input IFeatureLayer
-        /// </summary>
-        /// <param name="fl">Featurelayer input</param>
-        /// <returns>Selected features</returns>
-        public static IEnumerable<IFeature> GetSelectedFeatures(IFeatureLayer fl)
-        {
-            if (fl != null)
-            {
-                IFeatureClass pTable = fl.FeatureClass;
-
-                IQueryFilter queryFilter = new QueryFilterClass();
-                // Selection is matched through the display field, using an IN list built from the
-                // selected IDs. Rows whose display-field values equal those IDs are returned.
-                queryFilter.WhereClause = fl.DisplayField + " in (" + GetSelectedFeatureIDs(fl) + ")";
-
-                using (ComReleaser comReleaser = new ComReleaser())
-                {
-                    IFeatureCursor cursor = pTable.Search(queryFilter, false);
-
-                    comReleaser.ManageLifetime(cursor);
-
-                    IFeature feature = cursor.NextFeature();
-
-                    while (feature != null)
-                    {
-                       yield return feature;
-                       feature = cursor.NextFeature();
-                    }
-                }
-            }
-        }
-
-        /// <summary>
         /// Gets a collection of featurelayers from the input IMap instance
         /// </summary>
         /// <param name="map">IMap input</param>
@@ -810,7 +777,7 @@ namespace GIS.BusinessObjects
         /// <param name="whereClause">Where criteria</param>
         /// <return>Enumerable result</return>
         /// <param name="recyleCursor">Recycle cursor boolean</param>
-        public static IEnumerable<IFeature> GetFeatures(IFeatureClass layer, string whereClause = "", bool recyleCursor = false)
+        public static IEnumerable<IFeature> GetFeatures(this IFeatureClass layer, string whereClause = "", bool recyleCursor = false)
         {
             IFeatureCursor featureCursor = null;
 

@@ -7,6 +7,7 @@ using ESRI.ArcGIS.Display;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
 using ESRI.ArcGIS.SystemUI;
+using ICommand = System.Windows.Input.ICommand;
 using VALRENO;
 using VALRENO.Common;
 
@@ -590,6 +591,15 @@ namespace GIS.BusinessObjects
             _newLineFeedback = null;
             _selectedFromFeature = null;
             _selectedToFeature = null;
+        }
+
+        /// <summary>
+        /// Clears the features selected on the map and redraws the selection.
+        /// </summary>
+        private void ClearSelections()
+        {
+            _mapControl.Map.ClearSelection();
+            _mapControl.ActiveView.PartialRefresh(esriViewDrawPhase.esriViewGeoSelection, null, null);
         }
 
         /// <summary>

@@ -16,6 +16,10 @@ namespace GIS.BusinessObjects
         Routes = 5,
         Operations = 6,
         Utility = 7,
-        Support = 8
+        Support = 8,
+        DrainageConduitLookup = 9,
+        DrainageGrassedLookup = 10,
+        DrainageInletLookupCombination = 11,
+        DrainageInletLookupOldRoundCurb = 12
     }
 }

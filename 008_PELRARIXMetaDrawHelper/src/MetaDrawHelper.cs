@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using AxMDrawProLib;
 using System.Windows.Forms;
 
-namespace PELRARIX.MetaDrawHelper
+namespace VO3.MetaDrawHelper
 {
     public class SymbolInfo
     {

@@ -5,7 +5,7 @@ using System.Linq;
 using NetTopologySuite.Geometries;
 using NetTopologySuite.Simplify;
 
-using GeoAPI.Geometries;
+using GeoAPI = NetTopologySuite;
 
 namespace GIS.BusinessObjects.Analysis
 {

@@ -4,7 +4,7 @@ using System.Linq;
 
 using NetTopologySuite.Geometries;
 using NetTopologySuite.Simplify;
-using GeoAPI.Geometries;
+using GeoAPI = NetTopologySuite;
 
 namespace GIS.BusinessObjects.Analysis
 {
@@ -102,7 +102,7 @@ namespace GIS.BusinessObjects.Analysis
             }
         }
 
-        public void CreateGridAndAverageValue(List<double> values, out double[,] grid, out double averageValue)
+        public void CreateGridAndAverageValue(List<double> values, ref double[,] grid, ref double averageValue)
         {
             grid = new double[Width, Height];
             try
