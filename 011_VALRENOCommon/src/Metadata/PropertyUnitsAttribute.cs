@@ -39,9 +39,10 @@ namespace VALRENO.Common.Metadata
         public bool ConvertUnits { get; private set; }
 
         /// <summary>
-        /// This form always turns conversion on. DecimalPlaces defaults to 3 when omitted.
+        /// This form always turns conversion on. Without a factor the values are shown as they are
+        /// (a factor of 1), and DecimalPlaces defaults to 3 when omitted.
         /// </summary>
-        public PropertyUnitsAttribute(string metric, string imperial, double conversionFactor, int decimalPlaces = 3 /*Default*/)
+        public PropertyUnitsAttribute(string metric, string imperial, double conversionFactor = 1, int decimalPlaces = 3 /*Default*/)
         {
             Metric = metric;
             Imperial = imperial;
