@@ -122,7 +122,7 @@ namespace StormLibrary.BusinessObjects
             {
                 // The delete joins the context's open transaction and is not committed here; it
                 // only takes effect when the caller commits.
-                SQLiteTransaction transaction = Singleton.DBContext.GetStartTransaction() as SQLiteTransaction;
+                SQLiteTransaction transaction = StormLibrary.Singleton.DBContext.GetStartTransaction() as SQLiteTransaction;
                 using (SQLiteCommand command = transaction.Connection.CreateCommand())
                 {
                     command.Transaction = transaction;
@@ -147,7 +147,7 @@ namespace StormLibrary.BusinessObjects
         /// </summary>
         public bool SaveTimeSeries(IEnumerable<IDataWithTimeStamp> timeseries)
         {
-            return SaveTimeSeries(timeseries, Singleton.DBContext);
+            return SaveTimeSeries(timeseries, StormLibrary.Singleton.DBContext);
         }
         public bool SaveTimeSeries(IEnumerable<IDataWithTimeStamp> timeseries, StormLibraryContext context)
         {
@@ -212,7 +212,7 @@ namespace StormLibrary.BusinessObjects
 
         public ObservableCollection<IDataWithTimeStamp> GetTimeSeries()
         {
-            return GetTimeSeries(Singleton.DBContext);
+            return GetTimeSeries(StormLibrary.Singleton.DBContext);
         }
         /// <summary>
         /// Read failures are logged and swallowed, so a partial or empty collection can come back

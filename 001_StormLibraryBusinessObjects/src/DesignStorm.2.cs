@@ -15,13 +15,6 @@ namespace StormLibrary.BusinessObjects
         double C { get; set; }
     }
 
-    public interface IDataWithTimeStamp
-    {
-        DateTime DateTime_DateTime { get; set; }
-        double Value1 { get; }
-        double Value2 { get; }
-    }
-
     public interface IStorm
     {
         void Add2RainGroup(ProjectType projectType, RainGroup rg);

@@ -10,7 +10,6 @@ using System.Linq;
 using System.Text;
 using System.Windows.Controls.WpfPropertyGrid;
 using System.Windows.Data;
-using StormLibrary.BusinessObjects.Resources;
 using VO3.BusinessObjects;
 using VO3.BusinessObjects.Data;
 using VO3.BusinessObjects.Interfaces;
@@ -360,9 +359,9 @@ namespace StormLibrary.BusinessObjects
                 _values.Add(new DataValue(new DateTime(1, 1, 1).AddMinutes((item as DesignStormTimeSeries).DateTime), item.Value1));
             }
             storm.SaveTimeSeries(_values, true);
-            storm.Type = StormFileType.Intensity;
+            storm.Type = StormFileType.Read;
             storm.Description = this.Name;
-            storm.DataSource = Storm.DataSourceType.Input;
+            storm.DataSource = Storm.DataSourceType.Imported;
         }
 
         /// <summary>
@@ -388,10 +387,10 @@ namespace StormLibrary.BusinessObjects
         public Storm toRainGroupStormContinuous()
         {
             var _newStorm = new StormContinuousOtthymo(Name, Description);
-            List<StormTimeSeries> _data = new List<StormTimeSeries>();
+            List<VO3.BusinessObjects.Data.StormTimeSeries> _data = new List<VO3.BusinessObjects.Data.StormTimeSeries>();
             foreach (var item in DesignStormTimeSeries)
             {
-                _data.Add(new StormTimeSeries
+                _data.Add(new VO3.BusinessObjects.Data.StormTimeSeries
                 {
                     DateTime = item.DateTime_DateTime,
                     Value = item.Value1 * TimeStepMinute / 60.0d
@@ -428,7 +427,7 @@ namespace StormLibrary.BusinessObjects
         protected override System.Data.DbType TimeSeriesDataDateTimeType => DbType.Int32;
 
         protected override string TimeSeriesDataTableName =>
-            nameof(StormLibrary.BusinessObjects.DesignStormTimeSeries);
+            nameof(global::StormLibrary.BusinessObjects.DesignStormTimeSeries);
 
         protected override string TimeSeriesDataValueColumns => "Amount";
 
@@ -468,7 +467,7 @@ namespace StormLibrary.BusinessObjects
 
 
             Storm _newStorm=null;
-            if (projectType == ProjectType.Continuous)
+            if (projectType == ProjectType.ContinuousOtthymo)
             {
                 _newStorm = toRainGroupStormContinuous();
             }
@@ -477,7 +476,7 @@ namespace StormLibrary.BusinessObjects
                 _newStorm = toRainGroupStorm();
                 if (this is DesignStormMass)
                 {
-                    (_newStorm as StormOtthymo).DataSource = Storm.DataSourceType.Input;
+                    (_newStorm as StormOtthymo).DataSource = Storm.DataSourceType.Imported;
                 }
             }
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Controls.WpfPropertyGrid;
 using VO3.BusinessObjects.Data;
-using StormLibrary.BusinessObjects.Resources;
 
 #endregion
 

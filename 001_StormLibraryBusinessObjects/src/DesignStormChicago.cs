@@ -228,8 +228,8 @@ namespace StormLibrary.BusinessObjects
                 storm.Ratio = Convert.ToDecimal(PeakRatio);
                 // Curves given by coefficients export A, B and C; data-pair curves export their
                 // duration and intensity pairs instead.
-                storm.IDFType = ((IDFCurve as IDFCurveAB)!=null || (IDFCurve as IDFCurveABC)!=null) ? ChicagoICase.InputABC : ChicagoICase.InputValue;
-                if (storm.IDFType == ChicagoICase.InputABC)
+                storm.IDFType = ((IDFCurve as IDFCurveAB)!=null || (IDFCurve as IDFCurveABC)!=null) ? ChicagoICase.RegressionEquation : ChicagoICase.TimeIntensityPairs;
+                if (storm.IDFType == ChicagoICase.RegressionEquation)
                 {
                     storm.A = Convert.ToDecimal(IDFCurve.A);
                     storm.B = Convert.ToDecimal(IDFCurve.B);

@@ -1,4 +1,3 @@
-using VALRENO.BusinessObjects.Interfaces;
 using GongSolutions.Wpf.DragDrop;
 using System;
 using System.ComponentModel;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using System.Collections.ObjectModel;
 using System.IO;
-using VALRENO.BusinessObjects.Interfaces;
 using VO3.BusinessObjects.Data;
 using VO3.BusinessObjects.Interfaces;
 using ThirdParty.Logger;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using ThirdParty.Logger;
-using VALRENO.BusinessObjects.Interfaces;
 using System.Data.Entity;
 using VO3.BusinessObjects;
 using VO3.BusinessObjects.Data;
@@ -30,7 +29,7 @@ namespace StormLibrary.BusinessObjects
         {
 
             // Each instance, including the one made by HasData, takes a new unique id.
-            this.Id = StormLibraryContext.GetUniqueID(Singleton.DBContext.CurrentDesignStormReads);
+            this.Id = StormLibraryContext.GetUniqueID(StormLibrary.Singleton.DBContext.CurrentDesignStormReads);
             this.DesignStormType = DesignStormType.Read;
             this.OriginalDesignStormType = OriginalDesignStormType.Chicago;
             if (existingReadStorm != null)
@@ -328,7 +327,7 @@ namespace StormLibrary.BusinessObjects
             {
                 anwser.Type = StormFileType.Read;
                 ((ClimateDatabaseItem)anwser).Description = String.IsNullOrEmpty(Description) ? Name : Description;
-                anwser.DataSource = Storm.DataSourceType.StormLibrary;
+                anwser.DataSource = Storm.DataSourceType.Imported;
                 saveTimeSeriesToOtthymoStorm(anwser);
             }
             return anwser;
@@ -345,7 +344,7 @@ namespace StormLibrary.BusinessObjects
 
         public override void toResourceLibraryStorm(StormOtthymo storm)
         {
-            this.Id=StormLibraryContext.GetUniqueID(Singleton.DBContext.CurrentDesignStormReads);
+            this.Id=StormLibraryContext.GetUniqueID(StormLibrary.Singleton.DBContext.CurrentDesignStormReads);
             this.DesignStormType=DesignStormType.Read;
             this.OriginalDesignStormType=OriginalDesignStormType.Chicago;
             FilePath = storm.AbsoluteFilePath;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using VALRENO.BusinessObjects.Interfaces;
 using VO3.BusinessObjects.Data;
 using VO3.BusinessObjects.Interfaces;
 

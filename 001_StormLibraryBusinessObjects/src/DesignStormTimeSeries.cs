@@ -81,6 +81,14 @@ namespace StormLibrary.BusinessObjects
                 OnPropertyChanged("DateTime_uint");
             }
         }
+        /// <summary>
+        /// The stored form of this reading's time is its minute offset.
+        /// </summary>
+        string IDataWithTimeStamp.DateTime
+        {
+            get { return DateTime.ToString(); }
+            set { DateTime = Convert.ToInt32(value); }
+        }
         [NotMapped]
         public double Value1 { get { return Amount; } }
         [NotMapped]

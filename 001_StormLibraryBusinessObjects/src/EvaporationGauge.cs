@@ -62,16 +62,15 @@ namespace StormLibrary.BusinessObjects
         {
             get
             {
-                // Stored values outside the LakeEvaporation to
-                // CalculatedPotentialEvapotranspiration range, or null, read back as
-                // CalculatedPotentialEvapotranspiration.
-                if (DataType.HasValue && DataType.Value >= Convert.ToInt32(EvaporationType.LakeEvaporation) && DataType.Value <= Convert.ToInt32(EvaporationType.CalculatedPotentialEvapotranspiration))
+                // Stored values outside the Lake to Potential range, or null, read back as
+                // Potential.
+                if (DataType.HasValue && DataType.Value >= Convert.ToInt32(EvaporationType.Lake) && DataType.Value <= Convert.ToInt32(EvaporationType.Potential))
                 {
                     return (EvaporationType)(DataType);
                 }
                 else
                 {                    
-                    return EvaporationType.CalculatedPotentialEvapotranspiration;
+                    return EvaporationType.Potential;
                 } 
             }
             set
@@ -128,7 +127,7 @@ namespace StormLibrary.BusinessObjects
             ItemCollectionView.Refresh();
 
             // Registered with the context as imported so it can be handled as new data.
-            Singleton.DBContext.ImportedItems.Add(evap);
+            StormLibrary.Singleton.DBContext.ImportedItems.Add(evap);
 
             return evap;
         }
@@ -164,7 +163,7 @@ namespace StormLibrary.BusinessObjects
         /// </summary>
         public void RemoveMonitoredEvaporation(MonitoredEvaporation evap)
         {
-            Singleton.DBContext.RemoveItem(evap);
+            StormLibrary.Singleton.DBContext.RemoveItem(evap);
             MonitoredEvaporations.Remove(evap);
             Items.Remove(evap);
             OnPropertyChanged("Items");

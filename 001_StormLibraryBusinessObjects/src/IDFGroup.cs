@@ -11,7 +11,6 @@ namespace StormLibrary.BusinessObjects
     using System.Text;
     using System.Windows.Data;
     using System.Xml.Serialization;
-    using VO3.Resource;
     using System.Collections;
     using System.Text.RegularExpressions;
 
@@ -257,7 +256,7 @@ namespace StormLibrary.BusinessObjects
                 newIDF = existingIDFGroup;
                 // Only a newly added copy is recorded in ImportedItems; a name already present
                 // returns null and adds nothing.
-                Singleton.DBContext.ImportedItems.Add(existingIDFGroup);
+                StormLibrary.Singleton.DBContext.ImportedItems.Add(existingIDFGroup);
             }
 
             return newIDF;
@@ -305,7 +304,7 @@ namespace StormLibrary.BusinessObjects
             // The database removal comes first, then the item is taken out of both in-memory
             // collections.
             if (deleteFromDatabase)
-                Singleton.DBContext.RemoveItem(idf);
+                StormLibrary.Singleton.DBContext.RemoveItem(idf);
 
             this.IDFGroups.Remove(idf);
             this.Items.Remove(idf);
@@ -387,7 +386,7 @@ namespace StormLibrary.BusinessObjects
                 foreach (object item in e.OldItems)
                 {
                     var c = item as IDFCurve;
-                    Singleton.DBContext.RemoveItem(c);
+                    StormLibrary.Singleton.DBContext.RemoveItem(c);
                 }
             }
         }
@@ -588,7 +587,7 @@ namespace StormLibrary.BusinessObjects
 
         public void RemoveIDFCurve(IDFCurve curve)
         {
-            Singleton.DBContext.RemoveItem(curve);
+            StormLibrary.Singleton.DBContext.RemoveItem(curve);
 
             // The list is chosen from the runtime type of the curve, not from UsingABC.
             if (curve is IDFCurveABC)

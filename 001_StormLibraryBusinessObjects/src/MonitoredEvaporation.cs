@@ -12,7 +12,6 @@ using System.ComponentModel;
 using VO3.BusinessObjects.Properties;
 using System.IO;
 using ThirdParty.Logger;
-using VO3.BusinessObjects.Utilities;
 using VALRENO.Common;
 
 
@@ -32,7 +31,7 @@ namespace StormLibrary.BusinessObjects
         public MonitoredEvaporation(MonitoredEvaporation ExistingEvaporation)
             : base(ExistingEvaporation)
         {
-            this.Id = StormLibraryContext.GetUniqueID(Singleton.DBContext.CurrentMonitoredEvaporations);
+            this.Id = StormLibraryContext.GetUniqueID(StormLibrary.Singleton.DBContext.CurrentMonitoredEvaporations);
 
             if (ExistingEvaporation != null)
             {

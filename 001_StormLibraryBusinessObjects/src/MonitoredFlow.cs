@@ -8,7 +8,6 @@ using VO3.BusinessObjects;
 using VO3.BusinessObjects.Data;
 using System.Data.SQLite;
 using System.Data;
-using VALRENO.VOtable;
 
 namespace StormLibrary.BusinessObjects
 {

@@ -12,7 +12,6 @@ using System.ComponentModel;
 using VO3.BusinessObjects.Properties;
 using System.IO;
 using ThirdParty.Logger;
-using VO3.BusinessObjects.Utilities;
 using VALRENO.Common;
 
 namespace StormLibrary.BusinessObjects
@@ -59,7 +58,7 @@ namespace StormLibrary.BusinessObjects
         public MonitoredGroundwater(MonitoredGroundwater ExistingGroundwater)
             : base(ExistingGroundwater)
         {
-            this.Id = StormLibraryContext.GetUniqueID(Singleton.DBContext.CurrentMonitoredGroundwaters);
+            this.Id = StormLibraryContext.GetUniqueID(StormLibrary.Singleton.DBContext.CurrentMonitoredGroundwaters);
 
             if (ExistingGroundwater != null)
             {

@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
-using VALRENO.Monitoring.Objects;
 using VO3.BusinessObjects;
 using VO3.BusinessObjects.Data;
 using VO3.BusinessObjects.Interfaces;
@@ -50,7 +49,7 @@ namespace StormLibrary.BusinessObjects
         [Browsable(false)]
         public virtual RainGauge RainGauge { get; set; }
 
-        public override VALRENO.Monitoring.Objects.Gauge Gauge
+        public override Gauge Gauge
         {
             // This storm is tied to a RainGauge instead, so asking for the base Gauge always
             // throws.
@@ -139,7 +138,7 @@ namespace StormLibrary.BusinessObjects
 
             try
             {
-                ClimateData aesData = new ClimateData("", InputFileType.Qualhymo_AverageRainfall);
+                ClimateData aesData = new ClimateData("", InputFileType.Rainfall);
                 ClimateData.ParseRainfallAsAES(aesData, aesFile);
 
                 this._dataCollection = new System.Collections.ObjectModel.ObservableCollection<IDataWithTimeStamp>();
@@ -267,7 +266,7 @@ namespace StormLibrary.BusinessObjects
             {
                 aStorm = toRainGroupStorm();
             }
-            else if (projectType == ProjectType.OtthymoContinuous)
+            else if (projectType == ProjectType.ContinuousOtthymo)
             {
                 aStorm = this.toRainGroupStormContinuous();
             }
@@ -289,7 +288,7 @@ namespace StormLibrary.BusinessObjects
             // RainGauge must be set here; the continuous version below falls back to Name when it
             // is null.
             StormOtthymo storm = new StormOtthymo(this.RainGauge.Name, this.Description);
-            storm.Type = StormFileType.Event;
+            storm.Type = StormFileType.Read;
             DateTime previousDate, initialDate;
             previousDate = initialDate = StartingTime;
             List<IDateTimeValue> items = new List<IDateTimeValue>();
@@ -310,8 +309,8 @@ namespace StormLibrary.BusinessObjects
             storm.SaveTimeSeries(items, true);
 
             storm.TimeStep = Convert.ToDecimal(TimeStepMinute_TimeSeries);
-            storm.Type = StormFileType.Event;
-            storm.DataSource = Storm.DataSourceType.UserProvided;
+            storm.Type = StormFileType.Read;
+            storm.DataSource = Storm.DataSourceType.Imported;
             
             return storm;
         }
@@ -319,11 +318,11 @@ namespace StormLibrary.BusinessObjects
         {
             StormContinuousOtthymo storm = new StormContinuousOtthymo(this.RainGauge != null ? this.RainGauge.Name : this.Name, this.Description);
 
-            List<StormTimeSeries> items = new List<StormTimeSeries>();
+            List<VO3.BusinessObjects.Data.StormTimeSeries> items = new List<VO3.BusinessObjects.Data.StormTimeSeries>();
             foreach (var item in this.MonitoredStormTimeSeries)
             {
                 // Values are passed through as read, with no conversion to intensity.
-                items.Add(new StormTimeSeries() { DateTime= item.DateTime_DateTime , Value= item.Value1 });// rainfall , mm/hr
+                items.Add(new VO3.BusinessObjects.Data.StormTimeSeries() { DateTime= item.DateTime_DateTime , Value= item.Value1 });// rainfall , mm/hr
             }
             storm.SaveTimeSeries(items, false);
 

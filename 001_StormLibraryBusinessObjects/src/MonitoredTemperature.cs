@@ -34,7 +34,7 @@ namespace StormLibrary.BusinessObjects
             : base(ExistingTemperature)
         {
             // A new Id is drawn even when copying, so a copy never shares the source's key.
-            this.Id = StormLibraryContext.GetUniqueID(Singleton.DBContext.CurrentMonitoredTemperatures);
+            this.Id = StormLibraryContext.GetUniqueID(StormLibrary.Singleton.DBContext.CurrentMonitoredTemperatures);
 
             if (ExistingTemperature != null)
             {

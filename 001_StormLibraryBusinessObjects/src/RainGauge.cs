@@ -178,7 +178,7 @@ namespace StormLibrary.BusinessObjects
             OnPropertyChanged("Items");
             this.ItemCollectionView.Refresh();
 
-            Singleton.DBContext.ImportedItems.Add(storm);
+            StormLibrary.Singleton.DBContext.ImportedItems.Add(storm);
             
             return storm;
         }
@@ -221,7 +221,7 @@ namespace StormLibrary.BusinessObjects
         {
             // Removes the storm from the database context before taking it out of both in-memory
             // collections.
-            Singleton.DBContext.RemoveItem(storm);
+            StormLibrary.Singleton.DBContext.RemoveItem(storm);
             this.MonitoredStorms.Remove(storm);
             this._items.Remove(storm);
             OnPropertyChanged("Items");

@@ -12,9 +12,9 @@ namespace StormLibrary.BusinessObjects
             IIDFABC tmp = abc;
             // A two-parameter curve is converted to its three-parameter form first so A, B and C
             // are always filled from the same shape.
-            if (tmp is VO3.BusinessObjects.Qualhymo.IDFCurveAB)
+            if (tmp is IDFCurveAB)
             {
-                tmp = (tmp as VO3.BusinessObjects.Qualhymo.IDFCurveAB).toIDFCurveABC();
+                tmp = (tmp as IDFCurveAB).toIDFCurveABC();
             }
             A = tmp.A;
             B = tmp.B;

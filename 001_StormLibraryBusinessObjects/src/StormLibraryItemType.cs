@@ -3,7 +3,6 @@ using System.Data.SQLite;
 using System.Data.Entity;
 using System.Data.Entity.Infrastructure;
 using VO3.BusinessObjects;
-using Environment = VO3.BusinessObjects.Environment;
 using VO3.BusinessObjects.Data;
 using System.Data.SqlClient;
 using System.Security;

@@ -1,7 +1,6 @@
 using System;
 using System.Data.Entity;
 using System.Data.SQLite;
-using VALRENO.Common.Helpers;
 using System.Windows;
 using System.Xml.Serialization;
 using Microsoft.Win32;

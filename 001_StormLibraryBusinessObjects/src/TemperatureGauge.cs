@@ -70,7 +70,7 @@ namespace StormLibrary.BusinessObjects
             OnPropertyChanged("Items");
             ItemCollectionView.Refresh();
 
-            Singleton.DBContext.ImportedItems.Add(tmp);
+            StormLibrary.Singleton.DBContext.ImportedItems.Add(tmp);
 
             return tmp;
         }
@@ -103,7 +103,7 @@ namespace StormLibrary.BusinessObjects
         /// </summary>
         public void RemoveMonitoredTemperature(MonitoredTemperature temp)
         {
-            Singleton.DBContext.RemoveItem(temp);
+            StormLibrary.Singleton.DBContext.RemoveItem(temp);
             MonitoredTemperatures.Remove(temp);
             Items.Remove(temp);
             OnPropertyChanged("Items");

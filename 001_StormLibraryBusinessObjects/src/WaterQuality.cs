@@ -200,7 +200,7 @@ namespace StormLibrary.BusinessObjects
         /// </summary>
         public IEnumerable<WaterQualityLandUse> GetLandUse()
         {
-            StormLibraryContext dBContext = Singleton.DBContext;
+            StormLibraryContext dBContext = StormLibrary.Singleton.DBContext;
             if (string.IsNullOrEmpty(WaterQualityLandUseTableName) ||
                string.IsNullOrEmpty(WaterQualityForeignKey))
             {

@@ -71,7 +71,7 @@ namespace VO3
 						new FrameworkPropertyMetadata(XmlLanguage.GetLanguage(CultureInfo.CurrentCulture.Name))
 					);
 
-				LicenseService.Singleton.Initialize(LicenseService.ApplicationTypeEnum.Commercial, Assembly.GetEntryAssembly().GetName().Version);
+				LicenseService.Singleton.Initialize(LicenseService.ApplicationTypeEnum.VO, Assembly.GetEntryAssembly().GetName().Version);
 				// The licence is valid only if it grants at least one of the three model object
 				// permissions.
 				LicenseService.Singleton.LicenseValidationFunction = license => LicenseService.Singleton.HasPermission(VHPermission.ObjectsOtthymo) || LicenseService.Singleton.HasPermission(VHPermission.ObjectsQualhymo) || LicenseService.Singleton.HasPermission(VHPermission.ObjectsSWMM);

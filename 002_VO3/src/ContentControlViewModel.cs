@@ -3,7 +3,6 @@
 using System;
 using System.Windows.Controls;
 using VALRENO.Common;
-using VALRENO.GIS.BusinessObjects;
 using ThirdParty.Logger;
 
 #endregion

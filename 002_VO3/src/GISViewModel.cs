@@ -1157,7 +1157,7 @@ namespace VO3
                             {
 
                                 string message = "hydrographs";
-                                if (_scenario.Project.Type == ProjectType.Sewage)
+                                if (_scenario.Project.Type == ProjectType.SWMM)
                                     message = "sub-catchments";
 
                                 // The checks run in order: cover, then cut, then overlap. Overlap
@@ -1414,14 +1414,14 @@ namespace VO3
         {
             try
             {
-                if (Scenario.Project.Type == ProjectType.Surface)
+                if (Scenario.Project.Type == ProjectType.Otthymo)
                 {
                     DRMTRainGroup drmtRainGroup = new DRMTRainGroup();
                     drmtRainGroup.Owner = Application.Current.MainWindow;
                     drmtRainGroup.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                     drmtRainGroup.ShowDialog();
                 }
-                else if (Scenario.Project.Type == ProjectType.Continuous)
+                else if (Scenario.Project.Type == ProjectType.ContinuousOtthymo)
                 {
                     ContinuousDRMTRainGroup drmtRainGroup = new ContinuousDRMTRainGroup();
                     drmtRainGroup.Owner = Application.Current.MainWindow;
@@ -3311,6 +3311,40 @@ namespace VO3
 
         #region GIS Related Methods
 
+        /// <summary>
+        /// Builds the map and table-of-contents controls of this pane, shows the scenario's map in
+        /// them, and hooks the map, table-of-contents and editor events and the context menus.
+        /// </summary>
+        public void InitializeMapControls()
+        {
+            MapControl = new AxMapControl();
+            TableOfContentsControl = new AxTOCControl();
+            MainMapHost = new WindowsFormsHost { Child = MapControl };
+            TableOfContentsHost = new WindowsFormsHost { Child = TableOfContentsControl };
+            // The ActiveX controls take their properties only once their handles exist.
+            MapControl.CreateControl();
+            TableOfContentsControl.CreateControl();
+
+            MapControl.Map = _scenario.GISMap.ArcMap;
+            _scenario.GISMap.ActiveView = MapControl.ActiveView;
+            TableOfContentsControl.SetBuddyControl(MapControl);
+            ScenarioMainViewModel.TableOfContentsHost = TableOfContentsHost;
+
+            MapControl.OnMouseMove += mapControl_OnMouseMove;
+            MapControl.OnMouseDown += mapControl_OnMouseDown;
+            MapControl.OnMouseUp += mapControl_OnMouseUp;
+            MapControl.OnOleDrop += mapControl_OnOleDrop;
+            TableOfContentsControl.OnMouseUp += tocControl_OnMouseUp;
+            TableOfContentsControl.OnMouseMove += tocControl_OnMouseMove;
+
+            EngineEditEvents.OnSelectionChanged += EngineEditor_OnSelectionChanged;
+            EngineEditEvents.OnVertexMoved += EngineEditEvents_OnVertexMoved;
+            EngineEditEvents.OnChangeFeature += EngineEditor_OnChangeFeature;
+
+            CreateTocContextMenu();
+            CreateGISContextMenu();
+        }
+
         public void InitializeMapCommands()
         {
             _fullExtentICommand = new ControlsMapFullExtentCommandClass();
@@ -3320,7 +3354,7 @@ namespace VO3
             _fixedZoomOutICommand = new ControlsMapZoomOutFixedCommandClass();
             _findICommand = new ControlsMapFindCommandClass();
 
-            _editingEditTool = new GIS.MapTools.EditSelectToolClass();
+            _editingEditTool = new ControlsEditingEditToolClass();
             _identifyTool = new ControlsMapIdentifyToolClass();
             _zoomInTool = new ControlsMapZoomInToolClass();
             _zoomOutTool = new ControlsMapZoomOutToolClass();
@@ -3346,6 +3380,7 @@ namespace VO3
             (_panTool as ESRI.ArcGIS.SystemUI.ICommand).OnCreate(MapControl.Object);
             (_mapMeasureTool as ESRI.ArcGIS.SystemUI.ICommand).OnCreate(MapControl.Object);
             (_selectionTool as ESRI.ArcGIS.SystemUI.ICommand).OnCreate(MapControl.Object);
+            GISGeometryCaptureEvent = new GeometryCaptureEvents(MapControl, _selectionTool);
 
             // The editing tool becomes active from the start.
             SetCurrentTool(ToolType.None, null);
@@ -3356,7 +3391,7 @@ namespace VO3
             SetCurrentTool(GISViewModel.ToolType.Select, _selectionTool);
         }
 
-        public void SetCurrentTool(ToolType toolType, ITool tool)
+        public void SetCurrentTool(ToolType toolType, ITool tool = null)
         {
             try
             {
@@ -4012,7 +4047,7 @@ namespace VO3
                     typeMenuItem = CreateMenuItem(type.Name, parentMenuItem);
                     typeMenuItem.Command = AddGlyphCommand;
                     typeMenuItem.CommandParameter = type;
-                    if (_scenario.Project.Type == ProjectType.Surface || _scenario.Project.Type == ProjectType.Continuous)
+                    if (_scenario.Project.Type == ProjectType.Otthymo || _scenario.Project.Type == ProjectType.ContinuousOtthymo)
                     {
                         if (type.Equals(typeof(Raingauge)))
                         {
@@ -4026,7 +4061,7 @@ namespace VO3
                 }
             }
 
-            if (Scenario.Project.Type == ProjectType.Surface || Scenario.Project.Type == ProjectType.Continuous)
+            if (Scenario.Project.Type == ProjectType.Otthymo || Scenario.Project.Type == ProjectType.ContinuousOtthymo)
             {
                 parentMenuItem.Items.Add(new Separator());
                 menuItem = CreateMenuItem("Link", parentMenuItem, null, AddLinkCommand);
@@ -4034,7 +4069,7 @@ namespace VO3
                 menuItem.Icon = new Image { Source = new BitmapImage(new Uri("pack://application:,,,/VO;component/images/Operation/addlink.png")) };
             }
 
-            if (_scenario.Project.Type == ProjectType.Surface || _scenario.Project.Type == ProjectType.Continuous)
+            if (_scenario.Project.Type == ProjectType.Otthymo || _scenario.Project.Type == ProjectType.ContinuousOtthymo)
             {
                 parentMenuItem = CreateMenuItem("Generate selected geometry as...");
                 parentMenuItem.ToolTip = "Create new glyphs and associate the selected geometry with them. This utilizes existing GIS data to create model structures.";
@@ -4057,7 +4092,7 @@ namespace VO3
             // "Add" menu otherwise.
             parentMenuItem.Items.Add(new Separator());
 
-            if (_scenario.Project.Type == ProjectType.Sewage)
+            if (_scenario.Project.Type == ProjectType.SWMM)
             {
                 convertMenuItem = CreateMenuItem("Convert To...");
                 CreateMenuItem("Junction", convertMenuItem).Command = ScenarioMainViewModel.NodeConvertToJunctionCommand;
@@ -4069,7 +4104,7 @@ namespace VO3
                 CreateMenuItem("Pump", convertMenuItem).Command = ScenarioMainViewModel.LinkConvertToPumpCommand;
                 CreateMenuItem("Weir", convertMenuItem).Command = ScenarioMainViewModel.LinkConvertToWeirCommand;
             }
-            else if (_scenario.Project.Type == ProjectType.Surface)
+            else if (_scenario.Project.Type == ProjectType.Otthymo)
             {
                 convertMenuItem = CreateMenuItem("Convert To...");
                 convertMenuItem.ToolTip = "Change selected polygon-glyphs to another type. A common case is to convert a NasHyd to a StandHyd for post-development scenario.";
@@ -4078,7 +4113,7 @@ namespace VO3
                 CreateMenuItem("WilHyd", convertMenuItem, null, ScenarioMainViewModel.HydrographConvertToWilHydCommand).Icon = new Image { Source = new BitmapImage(new Uri("pack://application:,,,/VO;component/images/VO/VO3.BusinessObjects.Otthymo.HydroGraph.WilHyd.png")) };
                 CreateMenuItem("ScsHyd", convertMenuItem, null, ScenarioMainViewModel.HydrographConvertToScsHydlCommand).Icon = new Image { Source = new BitmapImage(new Uri("pack://application:,,,/VO;component/images/VO/VO3.BusinessObjects.Otthymo.HydroGraph.ScsHyd.png")) };
             }
-            else if (_scenario.Project.Type == ProjectType.Continuous)
+            else if (_scenario.Project.Type == ProjectType.ContinuousOtthymo)
             {
                 convertMenuItem = CreateMenuItem("Convert To...");
                 convertMenuItem.ToolTip = "Change selected polygon-glyphs to another type. A common case is to convert a NasHyd to a StandHyd for post-development scenario.";

@@ -17,7 +17,6 @@ using VO3.BusinessObjects;
 using VO3.BusinessObjects.Data;
 using VO3.BusinessObjects.Interfaces;
 using VO3.BusinessObjects.Otthymo;
-using VO3.Commands;
 using VO3.Converters;
 using VO3.Windows;
 
@@ -95,15 +94,15 @@ namespace VO3
         {
             get
             {
-                if (VO3MainViewModel.Singleton.CurrentProject.Type == ProjectType.OTTHYMO)
+                if (VO3MainViewModel.Singleton.CurrentProject.Type == ProjectType.Otthymo)
                 {
                     return typeof(VO3.BusinessObjects.Otthymo.SimulationSummaryOtthymo);
                 }
-                else if (VO3MainViewModel.Singleton.CurrentProject.Type == ProjectType.QUALHYMO)
+                else if (VO3MainViewModel.Singleton.CurrentProject.Type == ProjectType.Qualhymo)
                 {
                     return typeof(VO3.BusinessObjects.Qualhymo.SimulationSummaryQualhymo);
                 }
-                else if (VO3MainViewModel.Singleton.CurrentProject.Type == ProjectType.CONTINUOUSOTTHYMO)
+                else if (VO3MainViewModel.Singleton.CurrentProject.Type == ProjectType.ContinuousOtthymo)
                 {
                     return typeof(VO3.BusinessObjects.COtthymo.SimulationSummaryContinuousOtthymo);
                 }
@@ -144,7 +143,7 @@ namespace VO3
             SimulationSummaryBaseType = typeof(VO3.BusinessObjects.SimulationSummary);
             
             _scenario = VO3MainViewModel.Singleton.CurrentScenario;
-            if (_scenario != null && _scenario.Project.Type == ProjectType.CONTINUOUSOTTHYMO)
+            if (_scenario != null && _scenario.Project.Type == ProjectType.ContinuousOtthymo)
             {
                 Title = Properties.Resources.HYDROGRAPHRESULTSVIEWMODEL_TITLE_WATERBALANCE;
             }
@@ -318,7 +317,7 @@ namespace VO3
 
             if (_scenario != null)
             {
-                if (_scenario.Project.Type == BusinessObjects.ProjectType.OTTHYMO)
+                if (_scenario.Project.Type == BusinessObjects.ProjectType.Otthymo)
                 {
                     // Determine the runs that have results
                     projectRuns = new List<RunGroup>(
@@ -326,7 +325,7 @@ namespace VO3
                          where item.SimulationSummary.FirstOrDefault() != null
                          select item).ToList());
                 }
-                else if (this._scenario.Project.Type == VO3.BusinessObjects.ProjectType.CONTINUOUSOTTHYMO)
+                else if (this._scenario.Project.Type == VO3.BusinessObjects.ProjectType.ContinuousOtthymo)
                 {
                     projectRuns = new List<RunGroup>(
                         (from item in this._scenario.ScenarioRuns.OfType<VO3.BusinessObjects.Data.RunGroupContinuousOtthymo>()
@@ -346,7 +345,7 @@ namespace VO3
                 // never read.
                 if (IsHydrograph == false)//for WaterQuality
                 {
-                    if (this._scenario.Project.Type == BusinessObjects.ProjectType.CONTINUOUSOTTHYMO)
+                    if (this._scenario.Project.Type == BusinessObjects.ProjectType.ContinuousOtthymo)
                     {
                         qualitySimulationSummaries = GetSimulationSummaries(this._scenario).Where(item => (item is VO3.BusinessObjects.COtthymo.WaterQualitySimulationSummaryContinuousOtthymo)).ToList();
                     }
@@ -419,7 +418,7 @@ namespace VO3
 
                     if (IsHydrograph == false)//for WaterQuality
                     {
-                        if (VO3MainViewModel.Singleton.CurrentProject.Type == BusinessObjects.ProjectType.OTTHYMO)
+                        if (VO3MainViewModel.Singleton.CurrentProject.Type == BusinessObjects.ProjectType.Otthymo)
                         {
                             // Add the WaterQualitySimulationSummaryOtthymo columns
                             foreach (PropertyInfo propertyInfo in
@@ -430,7 +429,7 @@ namespace VO3
                                 AddDataGridColumns(propertyInfo, false, true, null);
                             }
                         }
-                        else if (VO3MainViewModel.Singleton.CurrentProject.Type == BusinessObjects.ProjectType.CONTINUOUSOTTHYMO)
+                        else if (VO3MainViewModel.Singleton.CurrentProject.Type == BusinessObjects.ProjectType.ContinuousOtthymo)
                         {
                             // Add the WaterQualitySimulationSummaryContinuousOtthymo columns
                             foreach (PropertyInfo propertyInfo in
@@ -510,7 +509,7 @@ namespace VO3
         {
             // Lazy iterator: the runs are read each time the result is enumerated, which happens
             // more than once in ResetSimulationSummaries. Other project types yield nothing.
-            if (scenario.Project.Type == VO3.BusinessObjects.ProjectType.OTTHYMO)
+            if (scenario.Project.Type == VO3.BusinessObjects.ProjectType.Otthymo)
             {
                 foreach (RunGroupOtthymo run in scenario.ScenarioRuns.OfType<RunGroupOtthymo>())
                 {
@@ -520,7 +519,7 @@ namespace VO3
                     }
                 }
             }
-            else if (scenario.Project.Type == ProjectType.CONTINUOUSOTTHYMO)
+            else if (scenario.Project.Type == ProjectType.ContinuousOtthymo)
             {
                 foreach (RunGroupContinuousOtthymo run in scenario.ScenarioRuns.OfType<RunGroupContinuousOtthymo>())
                 {

@@ -6,14 +6,11 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using VALRENO.Common;
-using VALRENO.GIS.BusinessObjects;
 using ThirdParty.Controls;
 using ThirdParty.Logger;
 using VO3.BusinessObjects;
 using VO3.BusinessObjects.COtthymo;
 using VO3.BusinessObjects.Data;
-using VO3.BusinessObjects.Hyetograph;
-using VO3.BusinessObjects.Runoff;
 using VO3.BusinessObjects.SWMM;
 using VO3.Properties;
 using ZedGraph;
@@ -413,7 +410,7 @@ namespace VO3
 
             // SWMM projects get min, max and volume with percent differences; C-Otthymo projects
             // get R² and NSE; any other type gets an empty table.
-            if (Project.ActiveProject.Type == ProjectType.SWMMProject)
+            if (Project.ActiveProject.Type == ProjectType.SWMM)
             {
                 Rect measuredRect = CalculateStatistics(_measuredPoints, out measuredFlowVolume, minX, maxX);
                 Rect modeledRect = CalculateStatistics(_modeledPoints, out modeledFlowVolume, minX, maxX);
@@ -455,7 +452,7 @@ namespace VO3
                 row["Volume"] = modeledRect == Rect.Empty || measuredRect == Rect.Empty || measuredFlowVolume == 0 ? "~" : ((modeledFlowVolume - measuredFlowVolume) / measuredFlowVolume * 100).ToString(format);
                 statisticsTable.Rows.Add(row);
             }
-            else if (Project.ActiveProject.Type == ProjectType.COtthymoProject)
+            else if (Project.ActiveProject.Type == ProjectType.ContinuousOtthymo)
             {
                 double r2 = 0, nse = 0;
                 CalculateStatistics(_measuredPoints, _modeledPoints, out r2, out nse, minX, maxX);

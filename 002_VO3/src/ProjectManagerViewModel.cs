@@ -10,7 +10,6 @@ using System.Windows.Input;
 using GongSolutions.Wpf.DragDrop;
 using Microsoft.Practices.Prism.Commands;
 using VO3.BusinessObjects;
-using VO3.BusinessObjects.Attributes;
 using VO3.BusinessObjects.Data;
 using VO3.BusinessObjects.Interfaces;
 using VO3.BusinessObjects.SWMM;
@@ -22,8 +21,6 @@ using VALRENO.Common;
 using GIS.BusinessObjects;
 using ThirdParty.Logger;
 using StormLibrary.BusinessObjects;
-using VO3.BusinessObjects.InfoObjects;
-using VO3.BusinessObjects.InfoObjects.InfoAttribute;
 
 namespace VO3
 {

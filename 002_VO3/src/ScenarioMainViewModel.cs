@@ -838,7 +838,7 @@ namespace VO3
             {
                 if (_exportChannelCrossSectionCommand == null)
                 {
-                    _exportChannelCrossSectionCommand = new RelayCommand(param => this.ExportChannelExecute(2),
+                    _exportChannelCrossSectionCommand = new RelayCommand(param => this.ExportChannelExecute(2, param),
                         param => this.ExportChannelCanExecute());
                 }
                 return _exportChannelCrossSectionCommand;
@@ -855,7 +855,7 @@ namespace VO3
             {
                 if (_exportChannelRoughnessCommand == null)
                 {
-                    _exportChannelRoughnessCommand = new RelayCommand(param => this.ExportChannelExecute(1),
+                    _exportChannelRoughnessCommand = new RelayCommand(param => this.ExportChannelExecute(1, param),
                         param => this.ExportChannelCanExecute());
                 }
                 return _exportChannelRoughnessCommand;
@@ -871,7 +871,7 @@ namespace VO3
             return VO3.BusinessObjects.Scenario.ActiveScenario.Glyphs.OfType<RouteChannel>().Count() > 0;
         }
 
-        private void ExportChannelExecute(int dataType)
+        private void ExportChannelExecute(int dataType, object scope)
         {
             try
             {
@@ -882,9 +882,9 @@ namespace VO3
                     {
                         var selectedChannels = VO3.BusinessObjects.Scenario.ActiveScenario.SelectedGlyphs.OfType<RouteChannel>();
                         var channels = VO3.BusinessObjects.Scenario.ActiveScenario.Glyphs.OfType<RouteChannel>();
-                        // Selected channels take priority. With none selected, every channel in
-                        // the active scenario is exported.
-                        if (selectedChannels.Count() > 0)
+                        // Selected channels take priority. With none selected, or with scope 0
+                        // (all), every channel in the active scenario is exported.
+                        if (selectedChannels.Count() > 0 && !Equals(scope, 0))
                         {
                             channels = selectedChannels;
                         }
@@ -1913,11 +1913,11 @@ namespace VO3
         {
             // The OTTHYMO and continuous OTTHYMO projects use different StandHyd classes. Any
             // other project type does nothing.
-            if (_scenario.Project.Type == ProjectType.OTTHYMO)
+            if (_scenario.Project.Type == ProjectType.Otthymo)
             {
                 ConvertTo(typeof(StandHyd));
             }
-            else if (_scenario.Project.Type == ProjectType.CONTINUOUSOTTHYMO)
+            else if (_scenario.Project.Type == ProjectType.ContinuousOtthymo)
             {
                 ConvertTo(typeof(VO3.BusinessObjects.COtthymo.HydroGraph.StandHyd));
             }
@@ -1926,11 +1926,11 @@ namespace VO3
         {
             // Enabled when at least one selected hydrograph is not already of the target type,
             // checked against the project's own StandHyd class.
-            if (_scenario.Project.Type == ProjectType.OTTHYMO)
+            if (_scenario.Project.Type == ProjectType.Otthymo)
             {
                 return _scenario.SelectedGlyphs.OfType<HydroGraph>().Where(g => !g.GlyphType.Equals(typeof(StandHyd))).Count() > 0;
             }
-            else if (_scenario.Project.Type == ProjectType.CONTINUOUSOTTHYMO)
+            else if (_scenario.Project.Type == ProjectType.ContinuousOtthymo)
             {
                 return _scenario.SelectedGlyphs.OfType<HydroGraph>().Where(g => !g.GlyphType.Equals(typeof(VO3.BusinessObjects.COtthymo.HydroGraph.StandHyd))).Count() > 0;
             }
@@ -1958,11 +1958,11 @@ namespace VO3
         /// </summary>
         private void HydrographConvertToNashHydCommandExecute()
         {
-            if (_scenario.Project.Type == ProjectType.OTTHYMO)
+            if (_scenario.Project.Type == ProjectType.Otthymo)
             {
                 ConvertTo(typeof(NasHyd));
             }
-            else if (_scenario.Project.Type == ProjectType.CONTINUOUSOTTHYMO)
+            else if (_scenario.Project.Type == ProjectType.ContinuousOtthymo)
             {
                 ConvertTo(typeof(VO3.BusinessObjects.COtthymo.HydroGraph.NasHyd));
             }
@@ -1970,11 +1970,11 @@ namespace VO3
         private bool HydrographConvertToNashHydCommandCanExecute()
         {
             // Enabled if any selected hydrograph is not already a NasHyd of the matching engine.
-            if (_scenario.Project.Type == ProjectType.OTTHYMO)
+            if (_scenario.Project.Type == ProjectType.Otthymo)
             {
                 return _scenario.SelectedGlyphs.OfType<HydroGraph>().Where(g => !g.GlyphType.Equals(typeof(NasHyd))).Count() > 0;
             }
-            else if (_scenario.Project.Type == ProjectType.CONTINUOUSOTTHYMO)
+            else if (_scenario.Project.Type == ProjectType.ContinuousOtthymo)
             {
                 return _scenario.SelectedGlyphs.OfType<HydroGraph>().Where(g => !g.GlyphType.Equals(typeof(VO3.BusinessObjects.COtthymo.HydroGraph.NasHyd))).Count() > 0;
             }
@@ -2004,7 +2004,7 @@ namespace VO3
         private bool HydrographConvertToWilHydCommandCanExecute()
         {
             // WilHyd conversion is offered only for OTTHYMO projects.
-            if (_scenario.Project.Type == ProjectType.OTTHYMO)
+            if (_scenario.Project.Type == ProjectType.Otthymo)
             {
                 return _scenario.SelectedGlyphs.OfType<HydroGraph>().Where(g => !g.GlyphType.Equals(typeof(WilHyd))).Count() > 0;
             }
@@ -2034,7 +2034,7 @@ namespace VO3
         private bool HydrographConvertToScsHydCommandCanExecute()
         {
             // ScsHyd conversion is offered only for OTTHYMO projects.
-            if (_scenario.Project.Type == ProjectType.OTTHYMO)
+            if (_scenario.Project.Type == ProjectType.Otthymo)
             {
                 return _scenario.SelectedGlyphs.OfType<HydroGraph>().Where(g => !g.GlyphType.Equals(typeof(ScsHyd))).Count() > 0;
             }
@@ -2073,7 +2073,7 @@ namespace VO3
         {
             // Compound channel conversion applies only to OTTHYMO projects with at least one
             // RouteChannel selected.
-            return _scenario.Project.Type == ProjectType.OTTHYMO && _scenario.SelectedGlyphs.OfType<RouteChannel>().Count() > 0;
+            return _scenario.Project.Type == ProjectType.Otthymo && _scenario.SelectedGlyphs.OfType<RouteChannel>().Count() > 0;
         }
         #endregion
 
@@ -2275,7 +2275,7 @@ namespace VO3
         private bool RunSimulationContinuousCanExecute()
         {
             // Continuous runs apply only to continuous OTTHYMO and WEELS projects.
-            return Scenario.Project.Type == ProjectType.CONTINUOUSOTTHYMO || Scenario.Project.Type == ProjectType.WEELS;
+            return Scenario.Project.Type == ProjectType.ContinuousOtthymo || Scenario.Project.Type == ProjectType.WEELS;
         }
         #endregion
         #region viewHydrograph
@@ -3102,7 +3102,7 @@ namespace VO3
             {
                 // No results or gauge checks are made here; the SWMM calibration window opens
                 // directly for the active scenario.
-                var dialog = new VO3.Windows.SWMM.PlotCalibrationData(VO3.BusinessObjects.Scenario.ActiveScenario) { Owner = Application.Current.MainWindow };
+                var dialog = new VO3.Windows.PlotCalibrationSetup(VO3.BusinessObjects.Scenario.ActiveScenario) { Owner = Application.Current.MainWindow };
                 HelpProvider.SetHelpString(dialog, "plotCalibrationdata_helpfile");
                 dialog.ShowDialog();
             }
@@ -3139,7 +3139,7 @@ namespace VO3
             {
                 // Only continuous OTTHYMO projects get the rain-group dialog. Other project types
                 // do nothing.
-                if (this.Scenario.Project.Type == VO3.BusinessObjects.ProjectType.CONTINUOUSOTTHYMO)
+                if (this.Scenario.Project.Type == VO3.BusinessObjects.ProjectType.ContinuousOtthymo)
                 {
                     ContinuousDRMTRainGroup dlg = new ContinuousDRMTRainGroup();
                     dlg.Owner = Application.Current.MainWindow;

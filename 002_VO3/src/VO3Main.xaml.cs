@@ -80,7 +80,12 @@ namespace VO3
 
                 this._viewModel.PropertyChanged += ViewModel_PropertyChanged;
 
-                AssignScenarioToPropertyGrid();
+                // No scenario is open yet at start; the grid follows the first one through
+                // ViewModel_PropertyChanged.
+                if (this._viewModel.ScenarioExists)
+                {
+                    AssignScenarioToPropertyGrid();
+                }
 
                 SetupGlyphSelectionTimer();
 
@@ -97,8 +102,8 @@ namespace VO3
                     if (this._viewModel.AvailableVersion != null)
                     {
                         // The upgrade dialog appears only when a newer version is known, it is
-                        // higher than the installed one, and the reminder check returns false.
-                        if (!this._viewModel.ValidateReminder() 
+                        // higher than the installed one, and the reminder check returns true.
+                        if (this._viewModel.ValidateReminder() 
                             && this._viewModel.ExistingVersion < this._viewModel.AvailableVersion)
                         {
 

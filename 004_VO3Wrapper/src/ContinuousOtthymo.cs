@@ -11,6 +11,8 @@ using VO3.BusinessObjects.COtthymo.Utility;
 using VO3.BusinessObjects.Data;
 using VO3.BusinessObjects.Interfaces;
 using VO3.BusinessObjects.Otthymo.HydroGraph;
+using NasHyd = VO3.BusinessObjects.COtthymo.HydroGraph.NasHyd;
+using StandHyd = VO3.BusinessObjects.COtthymo.HydroGraph.StandHyd;
 
 namespace VO3.Wrapper
 {
@@ -286,10 +288,10 @@ namespace VO3.Wrapper
                 this.Initialize();
 
                 TimeSeriesData outputStorm,outputTT,outputCDess,outputGW;
-                string stormFile = getClimateFile(glyph, BusinessObjects.COtthymo.TimeSeriesType.Storm, out outputStorm);
-                qdsfTTFile = getClimateFile(glyph, BusinessObjects.COtthymo.TimeSeriesType.TimeTable, out outputTT);
+                string stormFile = getClimateFile(glyph, BusinessObjects.COtthymo.TimeSeriesType.Precipitation, out outputStorm);
+                qdsfTTFile = getClimateFile(glyph, BusinessObjects.COtthymo.TimeSeriesType.Temperature, out outputTT);
                 evaporationFile = getClimateFile(glyph, BusinessObjects.COtthymo.TimeSeriesType.Evaporation, out outputCDess);
-                string gwFile = getClimateFile(glyph, BusinessObjects.COtthymo.TimeSeriesType.Groundwater,out outputGW);
+                string gwFile = getClimateFile(glyph, BusinessObjects.COtthymo.TimeSeriesType.GroundwaterElevation,out outputGW);
                 // Storm data is assumed present and of type Storm; a missing or other series fails
                 // here. Evaporation type is None when evaporation is off, Constant when it is on
                 // but no series exists, otherwise the series' own type.
@@ -307,7 +309,7 @@ namespace VO3.Wrapper
                 this.Initialize();
 
                 TimeSeriesData output;
-                hydroGraphFile = this.getClimateFile(glyph, BusinessObjects.COtthymo.TimeSeriesType.HydroGraph,out output);
+                hydroGraphFile = this.getClimateFile(glyph, BusinessObjects.COtthymo.TimeSeriesType.Flow,out output);
 
                 // Without a hydrograph series nothing is opened, and OO_RUN(7) still follows in
                 // ExecuteCommand.

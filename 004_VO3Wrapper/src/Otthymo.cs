@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using ThirdParty.Logger;
 using VO3.BusinessObjects;
-using VO3.BusinessObjects.Data.Infiltration;
 using VO3.BusinessObjects.Interfaces;
 using VO3.BusinessObjects.Otthymo;
 using VO3.BusinessObjects.Otthymo.HydroGraph;
@@ -113,6 +112,111 @@ namespace VO3.Wrapper
             _readSummary = null;
 
             Directory.Delete(_tempPath, true);
+        }
+
+        /// <summary>
+        /// Runs the engine command of one glyph: puts the hydrograph its parent left for it in the
+        /// engine, sends the glyph's parameters, calls the command and stores what it leaves for
+        /// each child.
+        /// </summary>
+        /// <param name="glyph">The glyph.</param>
+        protected override void ExecuteCommand(Glyph glyph)
+        {
+            var eMsg = new string(' ', 400);
+            int waterQuality = _currentRun.WaterQuality == null ? 0 : 1;
+            var lid = glyph as BusinessObjects.Otthymo.LID.LID;
+            int underdrain = lid != null && lid.SimulateUnderdrain ? 1 : 0;
+
+            if (glyph is BusinessObjects.Otthymo.Route.CompoundChannel && (glyph as BusinessObjects.Otthymo.Route.CompoundChannel).UseCompoundChannelAlgorithm)
+            {
+                RunCompoundChannel(glyph);
+                return;
+            }
+
+            if (glyph is AddHyd || glyph is Junction)
+            {
+                // ADD HYD sums ID= 1 and ID= 2 into ID= 3: the parents are added one at a time, each
+                // sum going back into ID= 1 for the next. A single parent passes through unchanged.
+                var parents = glyph.ParentGlyphs.OrderBy(item => item.NHYD).Distinct().ToList();
+                RefillGlyphOutFlow(parents[0], glyph, (int)DataIndex.OUTHYD);
+                if (parents.Count == 1)
+                    CopyHydrograph((int)DataIndex.OUTHYD, (int)DataIndex.SUMHYD);
+                for (int i = 1; i < parents.Count; i++)
+                {
+                    if (i > 1)
+                        CopyHydrograph((int)DataIndex.SUMHYD, (int)DataIndex.OUTHYD);
+                    RefillGlyphOutFlow(parents[i], glyph, (int)DataIndex.INHYD);
+                    SendParameterData(glyph.GenerateParameters());
+                    ADHYD2(eMsg);
+                }
+            }
+            else
+            {
+                if (glyph is HydroGraph)
+                {
+                    PopulateRainFall(_currentRun.GetStorm(glyph as IRainGauge) as BusinessObjects.Data.StormOtthymo);
+                    PopulateWaterQuality(glyph);
+                }
+                else if (glyph.ParentGlyphs.Count > 0)
+                {
+                    // DIVIDE HYD reads its inflow from ID= 1, the other commands from ID= 2.
+                    RefillGlyphOutFlow(glyph.ParentGlyphs[0], glyph, glyph is DivertHyd ? (int)DataIndex.OUTHYD : (int)DataIndex.INHYD);
+                }
+
+                SendParameterData(glyph.GenerateParameters());
+
+                if (glyph is NasHyd)
+                    NASHYD2(waterQuality, eMsg);
+                else if (glyph is StandHyd)
+                    URBHYD2(waterQuality, eMsg);
+                else if (glyph is ScsHyd)
+                    SCSHYD(waterQuality, eMsg);
+                else if (glyph is WilHyd)
+                    CMPHY2(waterQuality, eMsg);
+                else if (glyph is BusinessObjects.Otthymo.Utility.StoreHyd)
+                    STHYD2(eMsg);
+                else if (glyph is BusinessObjects.Otthymo.Utility.ReadHyd)
+                    READHYD(eMsg, NormalizeString((glyph as BusinessObjects.Otthymo.Utility.ReadHyd).FilePN ?? string.Empty, 255));
+                else if (glyph is DuHyd)
+                    DUHYD2(eMsg);
+                else if (glyph is ShiftHyd)
+                    LAGHYD2(eMsg);
+                else if (glyph is DivertHyd)
+                    DIVIDE2(eMsg);
+                else if (glyph is RouteReservoir)
+                    RESVO2(eMsg, (glyph as RouteReservoir).SimulateOverflow ? 1 : 0);
+                else if (glyph is RoutePipe)
+                    PIPERO2(eMsg);
+                else if (glyph is MuskingumCunge)
+                    RTCHANNEL_CL(eMsg);
+                else if (glyph is RouteChannel)
+                    RTCHANNEL(0, 1, eMsg);
+                else if (glyph is BusinessObjects.Otthymo.LID.SoakawayPit)
+                    SOAK2(eMsg, underdrain);
+                else if (glyph is BusinessObjects.Otthymo.LID.Chamber.Chamber)
+                    CHAM2(eMsg, (glyph as BusinessObjects.Otthymo.LID.Chamber.Chamber).Impermeable ? 0 : 1, (glyph as BusinessObjects.Otthymo.LID.Chamber.Chamber).SimulateOutflow ? 1 : 0, underdrain);
+                else if (glyph is BusinessObjects.Otthymo.LID.Pavement)
+                    PAVE2(eMsg, underdrain);
+                else if (glyph is BusinessObjects.Otthymo.LID.RainGarden)
+                    GARDEN2(eMsg);
+                else if (glyph is BusinessObjects.Otthymo.LID.GreenRoof)
+                    GROOF2(eMsg, underdrain);
+                else if (glyph is BusinessObjects.Otthymo.LID.Bioretention)
+                    BIORET2(eMsg, (glyph as BusinessObjects.Otthymo.LID.Bioretention).SimulateOutflow ? 1 : 0, underdrain);
+                else if (glyph is BusinessObjects.Otthymo.LID.EnhancedSwale)
+                    ENHSWALE2(eMsg, underdrain);
+                else if (glyph is BusinessObjects.Otthymo.LID.Filter)
+                    FILTER2(eMsg);
+            }
+
+            if (!string.IsNullOrEmpty(eMsg.Trim()))
+                throw new Exception(eMsg.Trim());
+
+            // One stored hydrograph for each child, read from the slot that feeds it.
+            if (glyph.ChildGlyphs.Count == 0)
+                FillGlyphOutFlow(glyph, GetOutputIndex(glyph, null));
+            for (int i = 0; i < glyph.ChildGlyphs.Count; i++)
+                FillGlyphOutFlow(glyph, GetOutputIndex(glyph, glyph.ChildGlyphs[i]), i);
         }
 
         #endregion
@@ -266,7 +370,7 @@ namespace VO3.Wrapper
             SendParameterData(designStorm.GenerateParameters());
             if (designStorm.Type == BusinessObjects.StormFileType.Chicago)
                 CHICSTM2(eMsg);
-            else if (designStorm.Type == BusinessObjects.StormFileType.User)
+            else if (designStorm.Type == BusinessObjects.StormFileType.Mass)
                 MASSCURVE2(eMsg, outFile);
             else
                 READSTORM(eMsg, outFile);
@@ -296,7 +400,7 @@ namespace VO3.Wrapper
                 summary.DT = tstep;
                 summary.GlyphId = designStorm.Id;
                 // The factor 25.4 is applied to rainfall in metric scenarios and 1 otherwise.
-                summary.OutflowFactor = _scenario.Unit == Unit.METRIC ? 25.4f : 1f;
+                summary.OutflowFactor = _scenario.Unit == Unit.Metric ? 25.4f : 1f;
                 _currentRun.SimulationSummary.Add(summary);
             }
         }
@@ -352,7 +456,7 @@ namespace VO3.Wrapper
 
             if (summary == null)
             {
-                if (dataIndex == (int)FlowType.Underdrain || dataIndex == (int)FlowType.OUTFLOW_AFTER_SOAKAGE)
+                if (dataIndex == (int)DataIndex.UNDERDRAIN || dataIndex == (int)DataIndex.OUTFLOW_AFTER_SOAKAGE)
                 {
                     summary = new WaterQualitySimulationSummaryOtthymo(_currentRun);
                 }
@@ -388,14 +492,14 @@ namespace VO3.Wrapper
             summary.GlyphId = parentGlyph.Id;
             // Flows are converted to metric by dividing by 35.31467. In imperial units the factor
             // stays 1.
-            summary.OutflowFactor = _scenario.Unit == Unit.METRIC ? 1.0f / 35.31467f : 1f;
+            summary.OutflowFactor = _scenario.Unit == Unit.Metric ? 1.0f / 35.31467f : 1f;
             summary.OutFlow = outFlow;
             // For DuHyd, the OVERFLOW and OUTFLOW engine indexes are mapped onto the summary flow
             // types Overflow and Outflow. Otherwise index 7 becomes Underdrain and any other index
             // is used as the flow type directly.
-            if (parentGlyph is DuHyd && (dataIndex == (int)FlowType.OVERFLOW || dataIndex == (int)FlowType.OUTFLOW))
+            if (parentGlyph is DuHyd && (dataIndex == (int)DataIndex.OVERFLOW || dataIndex == (int)DataIndex.OUTFLOW))
             {
-                summary.FlowType = (FlowType)(dataIndex == (int)FlowType.OVERFLOW ? (int)FlowType.Overflow : (int)FlowType.Outflow);
+                summary.FlowType = (FlowType)(dataIndex == (int)DataIndex.OVERFLOW ? (int)FlowType.Overflow : (int)FlowType.Outflow);
             }
             else
             {
@@ -405,8 +509,8 @@ namespace VO3.Wrapper
             if (_currentRun.SimulationSummary.IndexOf(summary) < 0)
             {
                 // A summary is added when it has more than the closing zero step or when the glyph
-                // has a child at this index. LagHyd summaries are kept only for the OUTFLOW index.
-                if ((outFlow.Length > 1 || parentGlyph.ChildGlyphs.Count > childIndex) && (!(parentGlyph is LagHyd) || (parentGlyph is LagHyd && dataIndex == (int)FlowType.OUTFLOW)))
+                // has a child at this index. ShiftHyd (lag) summaries are kept only for the OUTFLOW index.
+                if ((outFlow.Length > 1 || parentGlyph.ChildGlyphs.Count > childIndex) && (!(parentGlyph is ShiftHyd) || (parentGlyph is ShiftHyd && dataIndex == (int)DataIndex.OUTFLOW)))
                 {
                     _currentRun.SimulationSummary.Add(summary);
                     return;
@@ -414,7 +518,7 @@ namespace VO3.Wrapper
             }
 
             //populate empty columns
-            if (dataIndex == (int)FlowType.Underdrain || dataIndex == (int)FlowType.OUTFLOW_AFTER_SOAKAGE)
+            if (dataIndex == (int)DataIndex.UNDERDRAIN || dataIndex == (int)DataIndex.OUTFLOW_AFTER_SOAKAGE)
             {
                 (summary as WaterQualitySimulationSummaryOtthymo).TPAvgC = summary.TPPC;
                 (summary as WaterQualitySimulationSummaryOtthymo).TSSAvgC = summary.TSSC;
@@ -476,6 +580,40 @@ namespace VO3.Wrapper
             //put hydrograph summary and flow to graphic engine
             VBPUTHYDDATA(ref itemIndex, ref hydraulic[0], ref hydraulicInt[0]);
             VBPUTFLOWDATA(ref itemIndex, ref length, ref summary.OutFlow[0]);
+        }
+
+        /// <summary>
+        /// The engine slot holding what a glyph leaves for the given child (null: no child).
+        /// </summary>
+        private int GetOutputIndex(Glyph glyph, Glyph child)
+        {
+            if (glyph is AddHyd || glyph is Junction)
+                return (int)DataIndex.SUMHYD;
+            // DIVIDE HYD writes its five outputs to ID= 2 to ID= 6, one for each child in order.
+            if (glyph is DivertHyd)
+                return Math.Max(0, glyph.ChildGlyphs.IndexOf(child)) + 2;
+            if (glyph is DuHyd)
+                return child != null && child == (glyph as DuHyd).MajorFlowGlyph ? (int)DataIndex.OVERFLOW : (int)DataIndex.OUTFLOW;
+
+            switch (child == null ? FlowType.Default : child.GetInflowType(glyph))
+            {
+                case FlowType.Overflow:
+                    return (int)DataIndex.OVERFLOW;
+                case FlowType.Underdrain:
+                    return (int)DataIndex.UNDERDRAIN;
+                default:
+                    return (int)DataIndex.OUTHYD;
+            }
+        }
+
+        private void CopyHydrograph(int fromIndex, int toIndex)
+        {
+            float[] hydraulic = new float[20];
+            int[] hydraulicInt = new int[20];
+            var flow = GetFlow(fromIndex);
+            VBGETHYDDATA(ref fromIndex, ref hydraulic[0], ref hydraulicInt[0]);
+            VBPUTHYDDATA(ref toIndex, ref hydraulic[0], ref hydraulicInt[0]);
+            SendFlow(flow, toIndex);
         }
 
         private void SendFlow(float[] flow, int dataIndex)
@@ -670,7 +808,7 @@ namespace VO3.Wrapper
             summary.GlyphId = glyph.Id;
             // The metric factor 0.02831788 is close to 1/35.31467, the factor used in
             // FillGlyphOutFlow.
-            summary.OutflowFactor = _scenario.Unit == Unit.METRIC ? 0.02831788f : 1f;
+            summary.OutflowFactor = _scenario.Unit == Unit.Metric ? 0.02831788f : 1f;
             summary.OutFlow = result;
             summary.FlowType = FlowType.Outflow;
             summary.ChildGlyphId = glyph.ChildGlyphs.Count <= 0 ? (Guid?)null : (Guid?)glyph.ChildGlyphs[0].Id;
@@ -688,7 +826,7 @@ namespace VO3.Wrapper
             Write2Detail("");
             Write2Detail("                                  <---- hydrograph ---->   <-pipe / channel->");
             Write2Detail("                            AREA    QPEAK   TPEAK   R.V.   MAX DEPTH  MAX VEL");
-            if (_scenario.Unit == Unit.IMPERIAL)
+            if (_scenario.Unit == Unit.Imperial)
             {
                 Write2Detail("                            (ac)    (cfs)   (hrs)   (in)     (ft)      (ft/s)");
             }

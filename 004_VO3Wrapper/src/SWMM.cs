@@ -24,7 +24,6 @@ using VO3.BusinessObjects.SWMM.Hydraulics.Links;
 using VO3.BusinessObjects.SWMM.Hydraulics.Nodes;
 using VO3.BusinessObjects.SWMM.Hydrology;
 using VO3.BusinessObjects.SWMM.Infiltration;
-using VO3.BusinessObjects.SWMM.Inflows;
 using VO3.BusinessObjects.SWMM.Quality;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
@@ -285,10 +284,10 @@ namespace VO3.Wrapper
                 case InfiltrationModel.Horton:
                     parameters.AppendLine(AddParameter("INFILTRATION", "HORTON", padding));
                     break;
-                case InfiltrationModel.Green_Ampt:
+                case InfiltrationModel.GreenAmpt:
                     parameters.AppendLine(AddParameter("INFILTRATION", "GREEN_AMPT", padding));
                     break;
-                case InfiltrationModel.Curve_Number:
+                case InfiltrationModel.CurveNumber:
                     parameters.AppendLine(AddParameter("INFILTRATION", "CURVE_NUMBER", padding));
                     break;
             }
@@ -296,13 +295,13 @@ namespace VO3.Wrapper
             // Routing
             switch (options.RoutingModel)
             {
-                case RoutingModel.Steady:
+                case RoutingModel.SteadyFlow:
                     parameters.AppendLine(AddParameter("FLOW_ROUTING", "STEADY", padding));
                     break;
-                case RoutingModel.Kinematic_Wave:
+                case RoutingModel.KinematicWave:
                     parameters.AppendLine(AddParameter("FLOW_ROUTING", "KINWAVE", padding));
                     break;
-                case RoutingModel.Dynamic_Wave:
+                case RoutingModel.DynamicWave:
                     parameters.AppendLine(AddParameter("FLOW_ROUTING", "DYNWAVE", padding));
                     break;
             }
@@ -311,7 +310,7 @@ namespace VO3.Wrapper
             parameters.AppendLine(AddParameter("LINK_OFFSETS", options.LinkOffsets == LinkOffsets.Depth ? "DEPTH" : "ELEVATION", padding));
 
             // Force Main Equation
-            parameters.AppendLine(AddParameter("FORCE_MAIN_EQUATION", options.ForceMainEquation == ForceMainEquation.H_W ? "H-W" : "D-W", padding));
+            parameters.AppendLine(AddParameter("FORCE_MAIN_EQUATION", options.ForceMainEquation == ForceMainEquation.HazenWilliams ? "H-W" : "D-W", padding));
 
             // Ignore Inflows
             parameters.AppendLine(AddParameter("IGNORE_RAINFALL", ConvertBoolToString(!options.RainFallRunoff), padding));
@@ -353,13 +352,13 @@ namespace VO3.Wrapper
             // Other Text Options
             switch (options.InertialTerms)
             {
-                case InertialTerms.None:
+                case InertialTerms.Keep:
                     parameters.AppendLine(AddParameter("INERTIAL_DAMPING", "NONE", padding));
                     break;
-                case InertialTerms.Partial:
+                case InertialTerms.Dampen:
                     parameters.AppendLine(AddParameter("INERTIAL_DAMPING", "PARTIAL", padding));
                     break;
-                case InertialTerms.Full:
+                case InertialTerms.Ignore:
                     parameters.AppendLine(AddParameter("INERTIAL_DAMPING", "FULL", padding));
                     break;
             }
@@ -368,7 +367,7 @@ namespace VO3.Wrapper
                 case SupercriticalFlowDefinition.Slope:
                     parameters.AppendLine(AddParameter("NORMAL_FLOW_LIMITED", "SLOPE", padding));
                     break;
-                case SupercriticalFlowDefinition.Froude:
+                case SupercriticalFlowDefinition.FroudeNo:
                     parameters.AppendLine(AddParameter("NORMAL_FLOW_LIMITED", "FROUDE", padding));
                     break;
                 case SupercriticalFlowDefinition.Both:
@@ -398,7 +397,7 @@ namespace VO3.Wrapper
 
             foreach (var item in storms.OfType<StormSWMM>())
             {
-                if (item.DataSource == RainGaugeDataSource.TimeSeries)
+                if (item.DataSource == RainGaugeDataSource.TIMESERIES)
                     parameters.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0,-16} {1,-9} {2,-6} {3, -6} {4, -6} {5}", GetStormName(item), item.RainFormat.ConvertToString(), item.TimeInterval.ConvertToString(), item.SnowCatchFactor, "TIMESERIES", GetStormName(item)));
                 else
                     parameters.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0,-16} {1,-9} {2,-6} {3, -6} {4, -6} {5} {6} {7}", GetStormName(item), item.RainFormat.ConvertToString(), item.TimeInterval.ConvertToString(), item.SnowCatchFactor, "FILE", "\"" + item.FilePath + "\"", item.StationID, item.RainUnits.ToString()));
@@ -490,10 +489,10 @@ namespace VO3.Wrapper
                 // Maps the LID type to its code. An unlisted type writes an empty code.
                 switch (item.Type)
                 {
-                    case LIDType.BioRetention:
+                    case LIDType.RainBarrel:
                         type = "RB";
                         break;
-                    case LIDType.GreenRoof:
+                    case LIDType.BioRetentionCell:
                         type = "BC";
                         break;
                     case LIDType.InfiltrationTrench:
@@ -509,12 +508,12 @@ namespace VO3.Wrapper
                 parameters.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0,-16} {1,-16}", item.Name, type));
 
                 // Surface
-                var Hassurface = item.Type == LIDType.GreenRoof || item.Type == LIDType.PorousPavement ||
+                var Hassurface = item.Type == LIDType.BioRetentionCell || item.Type == LIDType.PorousPavement ||
                                  item.Type == LIDType.InfiltrationTrench || item.Type == LIDType.VegetativeSwale;
                 var HasPavement = item.Type == LIDType.PorousPavement;
-                var HasSoil = item.Type == LIDType.GreenRoof;
-                var HasStorage = item.Type == LIDType.GreenRoof || item.Type == LIDType.PorousPavement ||
-                                 item.Type == LIDType.InfiltrationTrench || item.Type == LIDType.BioRetention;
+                var HasSoil = item.Type == LIDType.BioRetentionCell;
+                var HasStorage = item.Type == LIDType.BioRetentionCell || item.Type == LIDType.PorousPavement ||
+                                 item.Type == LIDType.InfiltrationTrench || item.Type == LIDType.RainBarrel;
                 var HasDrain = HasStorage;
 
                 if (Hassurface)
@@ -611,7 +610,7 @@ namespace VO3.Wrapper
         {
             var climatology = _currentScenario.Climatology;
             var parameterValue = string.Empty;
-            if (climatology.TemperatureDataSource != TemperatureDataSource.NoTemperature)
+            if (climatology.TemperatureDataSource != TemperatureDataSource.NoData)
             {
                 parameters.AppendLine(string.Empty);
                 parameters.AppendLine("[TEMPERATURE]");
@@ -621,7 +620,7 @@ namespace VO3.Wrapper
                     case TemperatureDataSource.TimeSeries:
                         parameters.AppendLine(AddParameter("TIMESERIES", GetTableVariableName(climatology.TemperatureTimeSeries)));
                         break;
-                    case TemperatureDataSource.ExternalFile:
+                    case TemperatureDataSource.ExternalClimateFile:
                         if (climatology.StartReadingFileAt)
                             parameterValue = " " + climatology.StartReadingFileAtDate.ToString(DATEFORMAT);
                         parameters.AppendLine(AddParameter("FILE", climatology.TemperatureExternalFile + parameterValue));
@@ -630,10 +629,10 @@ namespace VO3.Wrapper
 
                 switch (climatology.WindSpeedSource)
                 {
-                    case WindSpeedSource.File:
+                    case WindSpeedSource.FromClimateFile:
                         parameters.AppendLine(AddParameter("WINDSPEED", "FILE"));
                         break;
-                    case WindSpeedSource.Monthly:
+                    case WindSpeedSource.MonthlyAverages:
                         var temp = string.Empty;
                         foreach (var item in climatology.MonthlyWindSpeed)
                             temp += " " + item.WindSpeed;
@@ -666,21 +665,21 @@ namespace VO3.Wrapper
 
             switch (climatology.EvaporationRateSource)
             {
-                case EvaporationRateSource.CONSTANT:
+                case EvaporationRateSource.Constant:
                     parameters.AppendLine(AddParameter("CONSTANT", climatology.ConstantValue.ToString(CultureInfo.InvariantCulture)));
                     break;
-                case EvaporationRateSource.TIMESERIES:
+                case EvaporationRateSource.TimeSeries:
                     parameters.AppendLine(AddParameter("TIMESERIES", GetTableVariableName(climatology.TemperatureTimeSeries)));
                     break;
-                case EvaporationRateSource.FILE:
+                case EvaporationRateSource.File:
                     foreach (var item in climatology.PanCoefficients)
                         parameterValue += " " + item.Coefficient;
                     parameters.AppendLine(AddParameter("FILE", parameterValue));
                     break;
-                case EvaporationRateSource.TEMPERATURE:
+                case EvaporationRateSource.Temperature:
                     parameters.AppendLine(AddParameter("TEMPERATURE", string.Empty));
                     break;
-                case EvaporationRateSource.MONTHLY:
+                case EvaporationRateSource.Monthly:
                     foreach (var item in climatology.MonthlyEvaporation)
                         parameterValue += " " + item.Evaporation;
                     parameters.AppendLine(AddParameter("MONTHLY", parameterValue));
@@ -719,7 +718,7 @@ namespace VO3.Wrapper
                         parameters.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0,-16} {1,-10} {2,-10} {3,-10} {4,-10} {5,-10}", item.NHYD, data.MaxInfiltrationRate, data.MinInfiltrationRate, data.DecayConstant, data.DryingTime, data.MaxInfiltrationVolume, item.PercentRouted));
                     }
                     break;
-                case InfiltrationModel.Green_Ampt:
+                case InfiltrationModel.GreenAmpt:
                     parameters.AppendLine(";;Subcatchment   Suction    HydCon     IMDmax    ");
                     parameters.AppendLine(";;-------------- ---------- ---------- ----------");
                     foreach (Subcatchment item in subcatchments)
@@ -728,7 +727,7 @@ namespace VO3.Wrapper
                         parameters.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0,-16} {1,-10} {2,-10} {3,-10}", item.NHYD, data.SuctionHead, data.Conductivity, data.InitialDeficit));
                     }
                     break;
-                case InfiltrationModel.Curve_Number:
+                case InfiltrationModel.CurveNumber:
                     parameters.AppendLine(";;Subcatchment   CurveNum   HydCon     DryTime   ");
                     parameters.AppendLine(";;-------------- ---------- ---------- ----------");
                     foreach (Subcatchment item in subcatchments)
@@ -798,10 +797,10 @@ namespace VO3.Wrapper
             {
                 switch (item.OutfallType)
                 {
-                    case OutfallType.FIXED:
+                    case OutfallType.Fixed:
                         data = item.FixedStage.ToString(CultureInfo.InvariantCulture);
                         break;
-                    case OutfallType.TIDAL:
+                    case OutfallType.Tidal:
                         data = GetTableVariableName(item.TidalCurve);
                         break;
                     default:
@@ -978,9 +977,9 @@ namespace VO3.Wrapper
                     item.ChildGlyphs.Count > 0 ? item.ChildGlyphs[0].NHYD.ToString(CultureInfo.InvariantCulture) : "*", 
                     item.InletOffset,
                     item.RatingCurveMethod.ConvertToString(),
-                    (item.RatingCurveMethod == RatingCurveMethod.Tabular || item.RatingCurveMethod == RatingCurveMethod.Tabular_with_Submergence) ? 
+                    (item.RatingCurveMethod == RatingCurveMethod.TABULAR_DEPTH || item.RatingCurveMethod == RatingCurveMethod.TABULAR_HEAD) ? 
                             GetTableVariableName(item.RatingCurve) : item.Coefficient.ToString(CultureInfo.InvariantCulture),
-                    (item.RatingCurveMethod == RatingCurveMethod.Tabular || item.RatingCurveMethod == RatingCurveMethod.Tabular_with_Submergence) ? string.Empty : 
+                    (item.RatingCurveMethod == RatingCurveMethod.TABULAR_DEPTH || item.RatingCurveMethod == RatingCurveMethod.TABULAR_HEAD) ? string.Empty : 
                             item.Exponent.ToString(CultureInfo.InvariantCulture),
                     item.FlapGate.ConvertToString()));
             }
@@ -1007,14 +1006,14 @@ namespace VO3.Wrapper
                 // shape from the previous weir, or the empty starting value.
                 switch (item.Type)
                 {
-                    case WeirType.Transverse:
-                    case WeirType.Side:
+                    case WeirType.TRANSVERSE:
+                    case WeirType.SIDEFLOW:
                         param = "RECT_OPEN";
                         break;
-                    case WeirType.Trapezoidal:
+                    case WeirType.TRAPEZOIDAL:
                         param = "TRAPEZOIDAL";
                         break;
-                    case WeirType.V_Notch:
+                    case WeirType.VNOTCH:
                         param = "TRIANGULAR";
                         break;
                 }
@@ -1110,7 +1109,7 @@ namespace VO3.Wrapper
             {
                 var name = GetTableVariableName(item);
                 parameters.AppendLine(";" + item.Description);
-                if (item.DataEntry == DataEntry.Internal)
+                if (item.DataEntry == DataEntry.DirectDataEntry)
                 {
                     foreach (var timeSeries in item.TimeSeriesCollection)
                     {
@@ -1133,7 +1132,7 @@ namespace VO3.Wrapper
                         _currentScenario.UnitHydrographs.Select(GetStorm)).Distinct();
 
             //write the storms
-            foreach (var item in storms.OfType<StormSWMM>().Where(storm => storm.DataSource == RainGaugeDataSource.TimeSeries))
+            foreach (var item in storms.OfType<StormSWMM>().Where(storm => storm.DataSource == RainGaugeDataSource.TIMESERIES))
             {
                 var name = GetStormName(item);
                 foreach (var timeSeries in item.TimeSeriesCollection)
@@ -1255,8 +1254,8 @@ namespace VO3.Wrapper
                         GetTableVariableName(item.BuildupPollutant), 
                         item.BuildupFunction.ConvertToString(), 
                         item.MaxBuildup, 
-                        item.BuildupFunction != BuildupFunction.Time_Series ? item.RateConstant : item.ScalingFactor, 
-                        item.BuildupFunction != BuildupFunction.Time_Series ? item.PowerSatConstant.ToString(CultureInfo.InvariantCulture) : GetTableVariableName(item.TimeSeries, string.Empty), 
+                        item.BuildupFunction != BuildupFunction.EXT ? item.RateConstant : item.ScalingFactor, 
+                        item.BuildupFunction != BuildupFunction.EXT ? item.PowerSatConstant.ToString(CultureInfo.InvariantCulture) : GetTableVariableName(item.TimeSeries, string.Empty), 
                         item.Normalizer.ConvertToString()));
                 }
             }

@@ -10,7 +10,6 @@ using VO3.BusinessObjects.Common;
 using VO3.BusinessObjects.Data;
 using VO3.BusinessObjects.Otthymo;
 using System.Runtime.InteropServices;
-using VO3.BusinessObjects.Tools;
 using VALRENO;
 using VO3.BusinessObjects.Interfaces;
 using ESRI.ArcGIS.Geometry;
@@ -34,6 +33,7 @@ namespace VO3.Wrapper
         protected bool _stopProcessing;
         protected bool _sucessfullRun;
         private int _glyphSequence = 1;
+        private int _runNumber;
 
 
         public string CurrentCommand { get; protected set; }
@@ -94,7 +94,7 @@ namespace VO3.Wrapper
 
                 List<IRunSimulationSummary> runs = new List<IRunSimulationSummary>();
 
-                if (_project.Type == ProjectType.Otthymo)
+                if (_project.Type == ProjectType.Otthymo || _project.Type == ProjectType.Qualhymo)
                 {
                     foreach (RunGroupOtthymo runGroup in Project.ActiveProject.RunGroups.OfType<RunGroupOtthymo>())
                     {
@@ -105,7 +105,7 @@ namespace VO3.Wrapper
 
                     }
                 }
-                else if (_project.Type == ProjectType.ContinuousSimulation)
+                else if (_project.Type == ProjectType.ContinuousOtthymo)
                 {
                     foreach (RunGroupContinuousOtthymo runGroup in Project.ActiveProject.RunGroups.OfType<RunGroupContinuousOtthymo>())
                     {
@@ -126,6 +126,7 @@ namespace VO3.Wrapper
                 foreach (var run in runs)
                 {
                     _currentRun = run;
+                    _runNumber = runs.IndexOf(run);
                     _currentRun.ClearSimulationResults();
 
 
@@ -253,7 +254,7 @@ namespace VO3.Wrapper
         protected virtual void Initialize() { }
         protected virtual void InitializeRun() { }
         protected virtual void CleanUp() { }
-        protected virtual void ExecuteCommand(Glyph glyph) { }
+        protected virtual void ExecuteCommand(Glyph glyph) { this.ExecuteCommand(glyph, _runNumber); }
         protected virtual void ExecuteCommand(Glyph glyph, int runNumber) { }
 
 

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using VALRENO;
 using VALRENO.Common;
-using VALRENO.Common.Helper;
 using VO3.BusinessObjects.Properties;
 
 namespace VO3.BusinessObjects
@@ -81,7 +80,15 @@ namespace VO3.BusinessObjects
         Otthymo = 0,
         Qualhymo = 1,
         SWMM = 2,
-        ContinuousOtthymo = 3
+        ContinuousOtthymo = 3,
+        OtthymoQ2O = 4,
+        All = 5,
+        WEELS = 6,
+        TUFLOW = 7,
+        RCS = 8,
+        MicroDrainage = 9,
+        MassDevelopment = 10,
+        Calibration_COtthymo = 11
     }
 
     public enum GlyphGroupType
@@ -139,6 +146,7 @@ namespace VO3.BusinessObjects
     [TypeConverter(typeof(LocalizedEnumConverter))]
     public enum ChicagoICase
     {
+        Empty = 0,
         RegressionEquation=1,
         TimeIntensityPairs=2
     }

@@ -719,7 +719,7 @@ namespace VO3.BusinessObjects
                 // single source.
                 if (_scenario != null && _geometry == null && _points != null && _points.Count > 0 && _scenario.HasGIS)
                 {
-                    _geometry = _points.CreateGeometryFromPointCollection(ShapeTypeAttribute.GetShapeType(GlyphType));
+                    _geometry = GISFunctions.CreateGeometryFromPointCollection(_points, ShapeTypeAttribute.GetShapeType(GlyphType));
                     _points = null;
                 }
 
@@ -1308,7 +1308,7 @@ namespace VO3.BusinessObjects
                             if (Scenario.Run is IRunSimulationSummary)
                             {
                                 table = (Scenario.Run as IRunSimulationSummary).GetSimulationSummary(Id);
-                                if (Scenario.Project.Type == ProjectType.OTTHYMO)
+                                if (Scenario.Project.Type == ProjectType.Otthymo)
                                 {
                                     if (this is Otthymo.LID.LID)
                                     {
@@ -1347,7 +1347,7 @@ namespace VO3.BusinessObjects
                                     {
                                         // For OTTHYMO LIDs, rows that are not water quality
                                         // summaries are skipped.
-                                        if (!((Scenario.Project.Type == ProjectType.OTTHYMO) && (this is Otthymo.LID.LID) && !(simulationSummary is Otthymo.WaterQualitySimulationSummaryOtthymo)))
+                                        if (!((Scenario.Project.Type == ProjectType.Otthymo) && (this is Otthymo.LID.LID) && !(simulationSummary is Otthymo.WaterQualitySimulationSummaryOtthymo)))
                                         {
                                             if (prop.PropertyType.Equals(typeof(DateTime)))
                                             {
@@ -1666,7 +1666,7 @@ namespace VO3.BusinessObjects
 
             else
             {
-                if (Project.ActiveProject.Type == ProjectType.OTTHYMO)
+                if (Project.ActiveProject.Type == ProjectType.Otthymo)
                 {
                     // Only the first parent is looked at, and the list must not be empty.
                     if (ParentGlyphs[0] is Otthymo.HydroGraph.HydroGraph || !(this is Otthymo.Operation.Junction) && (ParentGlyphs[0] is Otthymo.Route.RoutePipe || ParentGlyphs[0] is Otthymo.Route.RouteChannel || ParentGlyphs[0] is Otthymo.Route.MuskingumCunge || ParentGlyphs[0] is Otthymo.Operation.AddHyd || ParentGlyphs[0] is Otthymo.Operation.ShiftHyd || ParentGlyphs[0] is Otthymo.Operation.DivertHyd || ParentGlyphs[0] is Otthymo.Operation.DuHyd || ParentGlyphs[0] is Otthymo.Operation.Junction))
@@ -1871,7 +1871,7 @@ namespace VO3.BusinessObjects
                             {
                                 result += Resources.GLYPH_E_DUPLICATED + Environment.NewLine;
                             }
-                            else if (Scenario.Project.Type == ProjectType.OTTHYMO || Scenario.Project.Type == ProjectType.Qualhymo)
+                            else if (Scenario.Project.Type == ProjectType.Otthymo || Scenario.Project.Type == ProjectType.Qualhymo)
                             {
                                 int value;
 

@@ -1,3 +1,4 @@
+using VALRENO;
 using VALRENO.Common;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using VO3.BusinessObjects.Interfaces;
 using System.Runtime.Serialization;
 using VO3.BusinessObjects.Data;
 using VO3.BusinessObjects.SWMM;
-using VO3.BusinessObjects.Quality;
 
 namespace VO3.BusinessObjects
 {

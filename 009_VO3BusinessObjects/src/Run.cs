@@ -6,7 +6,6 @@ using VO3.BusinessObjects.Interfaces;
 using VO3.BusinessObjects.SWMM;
 using System.Windows;
 using VO3.BusinessObjects.Data;
-using VO3.BusinessObjects.Quality;
 using System.Runtime.Serialization;
 using VO3.BusinessObjects.COtthymo;
 

@@ -748,7 +748,7 @@ namespace VO3.BusinessObjects {
 					isImperial = ((this as VO3.BusinessObjects.Qualhymo.ScenarioQualhymo).Unit == VO3.BusinessObjects.Unit.Imperial);
 				}
                 else if (this is VO3.BusinessObjects.SWMM.ScenarioSWMM) {
-					isImperial = ((this as VO3.BusinessObjects.SWMM.ScenarioSWMM).Unit == VO3.BusinessObjects.SWMM.SWMMUnits.US ||
+					isImperial = ((this as VO3.BusinessObjects.SWMM.ScenarioSWMM).Unit == VO3.BusinessObjects.SWMM.SWMMUnits.CFS ||
 								  (this as VO3.BusinessObjects.SWMM.ScenarioSWMM).Unit == VO3.BusinessObjects.SWMM.SWMMUnits.GPM ||
                                           (this as VO3.BusinessObjects.SWMM.ScenarioSWMM).Unit == VO3.BusinessObjects.SWMM.SWMMUnits.MGD);
 				}
@@ -1193,7 +1193,7 @@ namespace VO3.BusinessObjects {
                 if (this.HasGIS && glyph.Geometry != null) {
 					// The method stops if the map rejects the glyph, so nothing else is registered
 					// for it.
-					if (GISMap.AddGlyph(glyph, isQueueViewRefresh: true) == null) {
+					if (GISMap.AddGlyph(glyph, true) == null) {
 						return false;
 					}
 				}
@@ -1238,7 +1238,7 @@ namespace VO3.BusinessObjects {
 						GlyphConnector connector = new GlyphConnector(this, glyph, childGlyph, type2);
 						VisualItemSource.AddVisualObject(connector);
 
-						GISMap.AddConnector(glyph, childGlyph, isQueueViewRefresh: false, connector: connector);
+						GISMap.AddConnector(glyph, childGlyph, false, connector);
 					}
 				}
 
@@ -1723,7 +1723,7 @@ namespace VO3.BusinessObjects {
 				foreach(Glyph child in glyphConnectionCollection[parent]) {
 					// Links are made between the pasted copies, using the index built from the
 					// originals.
-					clonedGlyphIndex[parent].AddLink(clonedGlyphIndex[child], isContainedGlyph: false, glyph: child);
+					clonedGlyphIndex[parent].AddLink(clonedGlyphIndex[child], false, child);
 				}
 			}
 		}
@@ -1751,7 +1751,7 @@ namespace VO3.BusinessObjects {
 					break;
 				case ProjectType.SWMM:
 					scenario = new SWMM.ScenarioSWMM(project);
-					(scenario as SWMM.ScenarioSWMM).Unit = Settings.Singleton.Unit == Unit.Metric ? SWMMUnits.Metric : SWMMUnits.US;
+					(scenario as SWMM.ScenarioSWMM).Unit = Settings.Singleton.Unit == Unit.Metric ? SWMMUnits.CMS : SWMMUnits.CFS;
 					break;
 			}
 			return scenario;

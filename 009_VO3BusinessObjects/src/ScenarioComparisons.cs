@@ -8,7 +8,6 @@ using System.Windows.Media;
 using System.Runtime.Serialization;
 using VO3.BusinessObjects.Interfaces;
 using VO3.BusinessObjects.COtthymo;
-using VO3.MetaDrawHelper.Interfaces;
 
 namespace VO3.BusinessObjects
 {

@@ -5,7 +5,6 @@ using VO3.BusinessObjects;
 using VO3.BusinessObjects.Extention;
 using VALRENO.Common.Metadata;
 using VO3.BusinessObjects.SWMM;
-using VO3.BusinessObjects.VALRENO;
 using ThirdParty.Logger;
 
 namespace VO3.Converters

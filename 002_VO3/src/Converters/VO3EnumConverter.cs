@@ -4,7 +4,6 @@ using VALRENO;
 using VO3.BusinessObjects;
 using VO3.GIS;
 using VO3.Properties;
-using VO3.Skin;
 using System.Windows.Interop;
 using VO3.Windows;
 using VO3.Converters;

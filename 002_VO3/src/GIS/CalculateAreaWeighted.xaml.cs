@@ -1,5 +1,4 @@
 using VALRENO;
-using VALRENO.BusinessObjects;
 using VALRENO.Common;
 using System;
 using System.Windows;
@@ -7,10 +6,7 @@ using System.Windows.Controls;
 using System.Data;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using GIS.BusinessObjects.Grid;
 using ThirdParty.Logger;
-using VO3.Models.Swmm;
-using VO3.BusinessObjects.Swmm;
 using VO3.BusinessObjects;
 
 namespace VO3.GIS

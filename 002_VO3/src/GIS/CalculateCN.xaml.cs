@@ -12,16 +12,11 @@ using VO3.BusinessObjects.Data;
 using VO3.BusinessObjects.GIS;
 using VO3.BusinessObjects.Otthymo.HydroGraph;
 using VO3.GIS;
-using VO3.Otthymo;
 using VO3.Properties;
-using VO3.View;
-using VO3.UserUtilities;
 using System.Data;
 using System.Collections.ObjectModel;
-using IXRARIX.Core.WPF;
 using System.IO;
 using System.Diagnostics;
-using IXRARIX.Utilities;
 using VO3.Windows.PropertyEditor;
 using System.Runtime.Serialization;
 using ZedGraph;
@@ -32,10 +27,7 @@ using ThirdParty.Logger;
 using VO3.BusinessObjects.Interfaces;
 using System.Windows.Controls;
 using Excel;
-using VO3.BusinessObjects.Extensions;
 using LicenseManager;
-using LicenseManager.View;
-using VO3.BusinessObjects.Constant;
 
 namespace VO3.GIS
 {

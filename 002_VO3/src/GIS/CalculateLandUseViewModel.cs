@@ -11,7 +11,6 @@ using ThirdParty.Logger;
 using VO3.BusinessObjects;
 using VO3.BusinessObjects.Data;
 using VO3.BusinessObjects.Otthymo.HydroGraph;
-using VO3.BusinessObjects.Otthymo.Schema;
 using VO3.BusinessObjects.Schema;
 
 namespace VO3.GIS

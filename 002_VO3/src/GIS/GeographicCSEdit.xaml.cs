@@ -1,4 +1,3 @@
-using VALRENO.Windows;
 using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Geometry;
 using GIS.BusinessObjects;

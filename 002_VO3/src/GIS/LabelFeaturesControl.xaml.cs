@@ -51,7 +51,7 @@ namespace VO3.GIS
             }
             catch (Exception ex)
             {
-                Logger.Logger.Log.Debug(ex);
+                ThirdParty.Logger.Logger.Log.Debug(ex);
             }
         }
 

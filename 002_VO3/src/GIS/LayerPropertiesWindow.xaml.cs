@@ -6,7 +6,6 @@ using VO3.BusinessObjects.GIS;
 using GIS.BusinessObjects;
 using VO3.BusinessObjects.GIS.Layer;
 using ESRI.ArcGIS.Carto;
-using GIS.BusinessObjects.Symbology;
 using ESRI.ArcGIS.Display;
 using ThirdParty.Controls;
 using System.Windows.Controls;

@@ -10,16 +10,11 @@ using VO3.BusinessObjects;
 using VO3.BusinessObjects.Data;
 using VO3.BusinessObjects.Otthymo.HydroGraph;
 using VO3.GIS;
-using VO3.Otthymo;
 using VO3.Properties;
-using VO3.View;
-using VO3.UserUtilities;
-using IXRARIX.Core;
 using VO3.BusinessObjects.Otthymo;
 using ThirdParty.Logger;
 using System.IO;
 using System.Diagnostics;
-using VO3.BusinessObjects.GenericResult;
 
 namespace VO3.GIS
 {

@@ -75,7 +75,7 @@ namespace VO3.GIS
             }
             catch (Exception Ex)
             {
-                Logger.Logger.Log.Debug(Ex);
+                ThirdParty.Logger.Logger.Log.Debug(Ex);
             }
         }
         #endregion
@@ -105,7 +105,7 @@ namespace VO3.GIS
             }
             catch (Exception Ex)
             {
-                Logger.Logger.Log.Debug(Ex);
+                ThirdParty.Logger.Logger.Log.Debug(Ex);
             }
         }
         /// <summary>
@@ -129,7 +129,7 @@ namespace VO3.GIS
             }
             catch (Exception Ex)
             {
-                Logger.Logger.Log.Debug(Ex);
+                ThirdParty.Logger.Logger.Log.Debug(Ex);
             }
         }
 
@@ -177,7 +177,7 @@ namespace VO3.GIS
             }
             catch (Exception Ex)
             {
-                Logger.Logger.Log.Debug(Ex);
+                ThirdParty.Logger.Logger.Log.Debug(Ex);
             }
         }
 

@@ -45,7 +45,7 @@ namespace VO3.GIS
             }
             catch (Exception Ex)
             {
-                Logger.Logger.Log.Debug(Ex);
+                ThirdParty.Logger.Logger.Log.Debug(Ex);
             }
         }
         #endregion
@@ -74,7 +74,7 @@ namespace VO3.GIS
             }
             catch (Exception Ex)
             {
-                Logger.Logger.Log.Debug(Ex);
+                ThirdParty.Logger.Logger.Log.Debug(Ex);
             }
         }
         /// <summary>
@@ -106,7 +106,7 @@ namespace VO3.GIS
             }
             catch (Exception Ex)
             {
-                Logger.Logger.Log.Debug(Ex);
+                ThirdParty.Logger.Logger.Log.Debug(Ex);
             }
         }
 

@@ -47,7 +47,7 @@ namespace VO3.GIS
             }
             catch (Exception Ex)
             {
-                Logger.Logger.Log.Debug(Ex);
+                ThirdParty.Logger.Logger.Log.Debug(Ex);
             }
         }
         #endregion
@@ -75,7 +75,7 @@ namespace VO3.GIS
             }
             catch (Exception Ex)
             {
-                Logger.Logger.Log.Debug(Ex);
+                ThirdParty.Logger.Logger.Log.Debug(Ex);
             }
         }
         /// <summary>
@@ -91,7 +91,7 @@ namespace VO3.GIS
                     MessageBox.Show(Properties.Resources.VO3_E_OUTPUTFOLDERREQUIRED, this.Title, MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
                     return;
                 }
-                else if (GISFunctions.RasterToPolygon(((this.SelectedRaster as Layer.ImportedLayer).FilePath).CurrentFilePath, this.SelectedField, this.OutputFilePath, this.IsSimplify ? "1" : "0"))
+                else if (GISFunctions.RasterToPolygon(((this.SelectedRaster as VO3.BusinessObjects.GIS.Layer.ImportedLayer).FilePath).CurrentFilePath, this.SelectedField, this.OutputFilePath, this.IsSimplify ? "1" : "0"))
                 {
                     // A path typed without an extension is loaded as a shapefile by appending
                     // ".shp".
@@ -107,7 +107,7 @@ namespace VO3.GIS
             }
             catch (Exception Ex)
             {
-                Logger.Logger.Log.Debug(Ex);
+                ThirdParty.Logger.Logger.Log.Debug(Ex);
             }
         }
 

@@ -6,9 +6,7 @@ using VO3.BusinessObjects.GIS;
 using ESRI.ArcGIS.Carto;
 using GIS.BusinessObjects;
 using System.IO;
-using ESRI.ArcGIS.Conversion;
 using ESRI.ArcGIS.Geodatabase;
-using ESRI.ArcGIS.Analyst3D;
 using ESRI.ArcGIS.Geometry;
 using ESRI.ArcGIS.DataSourcesRaster;
 using ESRI.ArcGIS.DataManagementTools;
@@ -68,7 +66,7 @@ namespace VO3.GIS
             }
             catch (Exception ex)
             {
-                Logger.Logger.Log.Debug(ex);
+                ThirdParty.Logger.Logger.Log.Debug(ex);
             }
             finally
             {
@@ -93,7 +91,7 @@ namespace VO3.GIS
 
         public bool IsSimplify { get; set; }
 
-        public Layer.ImportedLayer SelectedRaster { get; set; }
+        public VO3.BusinessObjects.GIS.Layer.ImportedLayer SelectedRaster { get; set; }
 
         #endregion
         #region Constructor
@@ -133,7 +131,7 @@ namespace VO3.GIS
             }
             catch (Exception Ex)
             {
-                Logger.Logger.Log.Debug(Ex);
+                ThirdParty.Logger.Logger.Log.Debug(Ex);
             }
         }
         /// <summary>
@@ -175,7 +173,7 @@ namespace VO3.GIS
             }
             catch (Exception ex)
             {
-                Logger.Logger.Log.Debug(ex);
+                ThirdParty.Logger.Logger.Log.Debug(ex);
             }
 
             return success;

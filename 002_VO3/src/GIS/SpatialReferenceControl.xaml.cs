@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using VO3.BusinessObjects.GIS.Geometry.CoordinateSystem;
 using VO3.BusinessObjects.GIS;
-using GIS.BusinessObjects.GISFunctions;
+using GIS.BusinessObjects;
 using ESRI.ArcGIS.Geometry;
 using Microsoft.Win32;
 using VO3.BusinessObjects.GIS.Geometry;

@@ -2,7 +2,7 @@ using VALRENO.Common;
 using ESRI.ArcGIS.Carto;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
-using GIS.BusinessObjects.GISFunctions;
+using GIS.BusinessObjects;
 using System.Collections.Generic;
 using System.Linq;
 using ThirdParty.Logger;

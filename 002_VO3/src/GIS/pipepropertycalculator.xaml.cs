@@ -2,7 +2,7 @@ using VALRENO.Common;
 using ESRI.ArcGIS.Carto;
 using ESRI.ArcGIS.Controls;
 using ESRI.ArcGIS.Geodatabase;
-using GIS.BusinessObjects.GISFunctions;
+using GIS.BusinessObjects;
 using System;
 using System.Windows;
 using VO3.BusinessObjects;

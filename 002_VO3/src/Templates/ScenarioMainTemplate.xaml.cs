@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using AvalonDock;
 using ThirdParty.Logger;
-using VO3.SplashScreen;
 
 namespace VO3.Templates
 {

@@ -188,7 +188,7 @@ namespace VO3.Windows
                 VALRENOObject.EnableUndoRedo = false;
                 System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
                 int RoundPrecision = 4;
-                var scenarioSWMM = new ScenarioSWMM(new Project(ProjectType.STORMSWMM));
+                var scenarioSWMM = new ScenarioSWMM(new Project(ProjectType.SWMM));
                 // The file is read into a temporary project, which becomes active during the read.
                 // The finally block always restores the previous active scenario, the cursor and
                 // undo/redo.

@@ -119,7 +119,7 @@ namespace VO3.Windows
                 // add nothing and leave minX and maxX untouched.
                 if (_hydrograph.Count == 0 && _hydrographOutputViewModel.SelectedRun != null)
                 {
-                    if (_hydrographOutputViewModel.SelectedRun.Scenario.Project.Type == ProjectType.Creek)
+                    if (_hydrographOutputViewModel.SelectedRun.Scenario.Project.Type == ProjectType.ContinuousOtthymo)
                     {
                         ContinuousOtthymoOutputReader creekOutput = new ContinuousOtthymoOutputReader(_hydrographOutputViewModel.SelectedRun.TempFolderPath + "timeseries.out");
                     

@@ -12,7 +12,6 @@ using VO3.BusinessObjects.Otthymo.LID;
 using VO3.BusinessObjects.Otthymo.LID.Chamber;
 using VO3.BusinessObjects.Data;
 using VO3.BusinessObjects.Otthymo.Route;
-using VO3.GraphUtilities;
 
 
 namespace VO3.Windows
@@ -110,7 +109,7 @@ namespace VO3.Windows
                             }
 
                             //convert time unit for continuous type
-                            if(Project.ActiveProject.Type!= ProjectType.Event)
+                            if(Project.ActiveProject.Type!= ProjectType.Otthymo)
                             {
                                 xValue = dataValues.DateTime.ToOADate();
                                 

@@ -14,7 +14,6 @@ using VO3.BusinessObjects.Otthymo.Route;
 using VO3.BusinessObjects.Otthymo.Operation;
 using VO3.BusinessObjects.Otthymo;
 using VO3.BusinessObjects.Interfaces;
-using VO3.GraphUtilities;
 
 namespace VO3.Windows
 {

@@ -91,7 +91,7 @@ namespace VO3.Windows
                         // project's simulation summary, Glyph, WaterBalance, then the water
                         // quality summary. A name found on none of them is dropped and is not
                         // written back on OK.
-                        if (Project.ActiveProject.Type == ProjectType.OtthymoContinuous)
+                        if (Project.ActiveProject.Type == ProjectType.ContinuousOtthymo)
                         { prop = typeof(SimulationSummaryContinuousOtthymo).GetProperty(propName); }
                         else
                         { prop = typeof(VO3.BusinessObjects.Otthymo.SimulationSummaryOtthymo).GetProperty(propName); }
@@ -105,7 +105,7 @@ namespace VO3.Windows
                             prop = typeof(WaterBalance).GetProperty(propName);
                         }
 
-                        if (Project.ActiveProject.Type == ProjectType.OtthymoContinuous && prop == null)
+                        if (Project.ActiveProject.Type == ProjectType.ContinuousOtthymo && prop == null)
                         { prop = typeof(WaterQualitySimulationSummaryContinuousOtthymo).GetProperty(propName); }
                         else if (prop == null && Project.ActiveProject.Type == ProjectType.Otthymo)
                         { prop = typeof(WaterQualitySimulationSummaryOtthymo).GetProperty(propName); }
@@ -188,7 +188,7 @@ namespace VO3.Windows
                     //OtthymoContinuous VALRENO
                     if (!(prop.Name.Equals("NHYD") || prop.Name.Equals("Name")))
                     {
-                        if (Project.ActiveProject.Type == ProjectType.OtthymoContinuous && !(g is NasHyd || g is StandHyd || g is AddHyd || g is Junction || g is RouteReservoir || g is SoakawayPit || g is Pavement || g is EnhancedSwale || g is RainGarden || g is GreenRoof || g is Chamber || g is Bioretention))
+                        if (Project.ActiveProject.Type == ProjectType.ContinuousOtthymo && !(g is NasHyd || g is StandHyd || g is AddHyd || g is Junction || g is RouteReservoir || g is SoakawayPit || g is Pavement || g is EnhancedSwale || g is RainGarden || g is GreenRoof || g is Chamber || g is Bioretention))
                         {
                             continue;
                         }

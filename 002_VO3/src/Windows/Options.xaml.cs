@@ -36,7 +36,7 @@ namespace VO3.Windows
 
                 if (VHPermission.Singleton.HasPermission(VHPermission.ObjectsSWMM))
                 {
-                    availableProjectTypes.Add(ProjectType.Swmm);
+                    availableProjectTypes.Add(ProjectType.SWMM);
                 }
 
                 return availableProjectTypes;

@@ -201,7 +201,7 @@ namespace VO3.Windows
         {
             get
             {
-                return this._project.Type == ProjectType.Swmm;
+                return this._project.Type == ProjectType.SWMM;
             }
         }
         #endregion

@@ -62,7 +62,7 @@ namespace VO3.Windows
                     Window plotcalibrationgraph = null;
                     // COtthymo projects use their own graph window; every other project type uses
                     // PlotCalibrationGraph.
-                    if (Project.ActiveProject.Type == ProjectType.COtthymo)
+                    if (Project.ActiveProject.Type == ProjectType.ContinuousOtthymo)
                     {
                         plotcalibrationgraph = new PlotCalibrationGraphCOtthymo(this._viewModel.Scenario, _config);
                     }

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using ThirdParty.Controls;
-using VO;
 using VO3.BusinessObjects;
 using VO3.BusinessObjects.SWMM;
 using VO3.Wrapper;

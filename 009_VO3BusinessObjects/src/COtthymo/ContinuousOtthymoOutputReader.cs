@@ -7,7 +7,6 @@ using VO3.BusinessObjects.COtthymo.HydroGraph;
 using VO3.BusinessObjects.COtthymo.Operation;
 using VO3.BusinessObjects.COtthymo.Route;
 using VO3.BusinessObjects.COtthymo.Utility;
-using VO3.BusinessObjects.Otthymo.LID;
 using VO3.BusinessObjects.COtthymo.LID;
 
 namespace VO3.BusinessObjects.COtthymo

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.Serialization;
-using GIS.BusinessObjects.Components;
 using VO3.BusinessObjects.COtthymo.Route;
 
 #endregion

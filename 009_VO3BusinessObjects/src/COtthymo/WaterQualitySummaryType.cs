@@ -7,7 +7,6 @@ namespace VO3.BusinessObjects.COtthymo
     {
         Year,
         Month,
-        Season,
-        SingleStorm
+        Season
     }
 }

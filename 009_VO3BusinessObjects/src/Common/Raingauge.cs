@@ -4,6 +4,8 @@ using VO3.BusinessObjects.Metadata;
 using VO3.BusinessObjects.SWMM;
 using System.ComponentModel;
 using System.Runtime.Serialization;
+using System.Windows.Controls.WpfPropertyGrid;
+using VALRENO.Common.Metadata;
 
 namespace VO3.BusinessObjects.Common
 {
@@ -23,7 +25,7 @@ namespace VO3.BusinessObjects.Common
 
         [Category("Parameter"), DisplayName("Raingauge"), Description("Raingauge")]
         [CustomEditors.ComboBoxEdit("RainGauges", true, false)]
-        [PropertyUnits(isPixelBased: false), PropertyOrder(0), Browsable(false)]
+        [PropertyUnits(false), PropertyOrder(0), Browsable(false)]
         public RainGauge RainGauge
         {
             get

@@ -18,7 +18,7 @@ namespace VO3.BusinessObjects.Data
     /// </summary>
     public enum EvaporationType
     {
-        Lake,Pan,Potential
+        Lake,Pan,Potential,None,Constant
     }
 
     [CategoryOrder("General",0)]

@@ -1,4 +1,3 @@
-using EntityFramework.Extensions;
 using Microsoft.Scripting.Utils;
 using System;
 using System.Collections.Generic;
@@ -531,13 +530,13 @@ namespace VO3.BusinessObjects.Data
 
             return waterBalanceSummaries;
         }
-        public IEnumerable<WaterQuality> GetMonthlyWaterQuality(Glyph glyph)
+        public IEnumerable<COtthymo.WaterQuality> GetMonthlyWaterQuality(Glyph glyph)
         {
             // Junctions carry no water-quality rows of their own, so they get an empty list
             // without reading the file.
             if (glyph is Junction)
-                return new List<WaterQuality>();
-            List<WaterQuality> waterBalanceSummaries = new List<WaterQuality>();
+                return new List<COtthymo.WaterQuality>();
+            List<COtthymo.WaterQuality> waterBalanceSummaries = new List<COtthymo.WaterQuality>();
 
             ContinuousOtthymoMonthlySummaryReader reader = new ContinuousOtthymoMonthlySummaryReader(TempFolderPath + ContinuousOtthymoMonthlySummaryReader.DEFAULT_NAME);
             if (reader.HasResult)
@@ -899,7 +898,7 @@ namespace VO3.BusinessObjects.Data
         /// Null when the element's summary is not a water-quality one. Unknown summary types fall
         /// back to seasonal rows.
         /// </summary>
-        public IEnumerable<WaterQuality> GetWaterQualityFromSumulationSummary(Glyph glyph, WaterQualitySummaryType summaryType)
+        public IEnumerable<COtthymo.WaterQuality> GetWaterQualityFromSumulationSummary(Glyph glyph, WaterQualitySummaryType summaryType)
         {
             WaterQualitySimulationSummaryContinuousOtthymo simulationSummaryContinuousOtthymo = GetSimulationSummary(glyph, null) as WaterQualitySimulationSummaryContinuousOtthymo;
             if (simulationSummaryContinuousOtthymo == null)

@@ -11,12 +11,7 @@ using System.Windows.Controls.WpfPropertyGrid;
 using System.Windows;
 using ESRI.ArcGIS.Geometry;
 
-using VO3.BusinessObjects.CalibClasses;
 using VO3.BusinessObjects.Interfaces;
-using VO3.BusinessObjects.OutputViewClasses;
-using VO3.BusinessObjects.OutputViewClasses.Interfaces;
-using VO3.BusinessObjects.StaticMethods;
-using VO3.BusinessObjects.StaticClasses;
 
 using ESRI.ArcGIS.Geodatabase;
 

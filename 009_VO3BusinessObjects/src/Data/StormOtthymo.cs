@@ -7,7 +7,6 @@ using System.Data.Entity.Core.Objects.DataClasses;
 using VALRENO;
 using VALRENO.Common.Metadata;
 using System.Linq;
-using VALRENO.Common.Serialization;
 using System.Windows.Controls.WpfPropertyGrid;
 using System.IO;
 using VO3.BusinessObjects.Properties;
@@ -976,7 +975,7 @@ namespace VO3.BusinessObjects.Data
                     {
                         // Setting TimeStep and IUnit here raises change events, so reading also
                         // changes the object.
-                        IUnit = Convert.ToInt32(sw.ReadLine().Trim()) == 1 ? Unit.Metric : Unit.Imperic;
+                        IUnit = Convert.ToInt32(sw.ReadLine().Trim()) == 1 ? Unit.Metric : Unit.Imperial;
                     }
                     Description = sw.ReadLine().Trim();
                     TimeStep = Convert.ToDecimal(sw.ReadLine().Trim());
@@ -1216,7 +1215,7 @@ namespace VO3.BusinessObjects.Data
                     case StormFileType.Chicago:
                         // Unit code 1 maps to Metric and any other code maps to Imperic, the same
                         // as the file reader.
-                        IUnit = base.ParseInt32(param[0].Value) == 1 ? Unit.Metric : Unit.Imperic;
+                        IUnit = base.ParseInt32(param[0].Value) == 1 ? Unit.Metric : Unit.Imperial;
                         TotalDuration = Convert.ToDecimal(param[1].Value);
                         Ratio = Convert.ToDecimal(param[2].Value);
                         TimeStep = Convert.ToDecimal(param[3].Value);

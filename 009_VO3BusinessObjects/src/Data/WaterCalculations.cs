@@ -10,7 +10,7 @@ namespace VO3.BusinessObjects.Data
     {
         public WaterBalance WaterBalance { get; set; }
 
-        public WaterQuality WaterQuality { get; set; }
+        public COtthymo.WaterQuality WaterQuality { get; set; }
 
         public WaterCalculations()
         {

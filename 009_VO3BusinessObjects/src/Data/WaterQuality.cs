@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Runtime.Serialization;
-using System.Windows.Controls.WpfPropertyGrid.Restrictions;
 using VO3.BusinessObjects.Properties;
 using ThirdParty.Logger;
 using System.Data.SQLite;

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Data.Entity.Core.Objects.DataClasses;
 using System.Runtime.Serialization;
 using VO3.BusinessObjects.Properties;
-using VO3.BusinessObjects.Wrappers;
 
 namespace VO3.BusinessObjects.Data
 {

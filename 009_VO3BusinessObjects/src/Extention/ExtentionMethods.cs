@@ -12,9 +12,12 @@ using System.Reflection;
 using System.ComponentModel;
 using System.Windows.Data;
 using System.Windows.Controls.WpfPropertyGrid.Metadata;
+using VALRENO.Common.Converters;
 using VALRENO.Common.Validators;
 using System.Collections;
-using VALRENO.Common.Converters;
+using System.Collections.ObjectModel;
+using ESRI.ArcGIS.Geometry;
+using GIS.BusinessObjects;
 
 namespace VO3.BusinessObjects.Extention
 {
@@ -328,6 +331,30 @@ namespace VO3.BusinessObjects.Extention
             {
                 yield return property.Name;
             }
+        }
+
+        /// <summary>
+        /// The vertices of a geometry as generic points, in order; a point gives one. Inverse of
+        /// GISFunctions.CreateGeometryFromPointCollection.
+        /// </summary>
+        public static ObservableCollection<GenericPoint> CreatePointCollectionFromGeometry(this IGeometry geometry)
+        {
+            ObservableCollection<GenericPoint> points = new ObservableCollection<GenericPoint>();
+            if (geometry is IPoint)
+            {
+                IPoint point = geometry as IPoint;
+                points.Add(new GenericPoint { X = point.X, Y = point.Y, Z = point.Z });
+            }
+            else if (geometry is IPointCollection)
+            {
+                IPointCollection collection = geometry as IPointCollection;
+                for (int i = 0; i < collection.PointCount; i++)
+                {
+                    IPoint point = collection.get_Point(i);
+                    points.Add(new GenericPoint { X = point.X, Y = point.Y, Z = point.Z });
+                }
+            }
+            return points;
         }
     }
 }

@@ -12,7 +12,6 @@ using ThirdParty.Logger;
 using System.Collections;
 using ESRI.ArcGIS.Controls;
 using ESRI.ArcGIS.Display;
-using VO3.BusinessObjects.ModelRelations;
 using System.Windows.Media;
 
 namespace VO3.BusinessObjects.GIS
@@ -393,6 +392,53 @@ namespace VO3.BusinessObjects.GIS
                 {
                     this.ParentMap.ActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Puts the stored symbology on the ArcObjects layer: the unique-value symbols on the
+        /// stored field, else the single symbol, or the colour ramp of a raster layer. A layer with
+        /// nothing stored keeps the renderer it was created with.
+        /// </summary>
+        protected void SetupSymbolRenderer()
+        {
+            try
+            {
+                string field = UniqueSymbolWrappers.Keys.FirstOrDefault();
+                if (RendererType == LayerRendererType.UniqueValue && field != null && _arcLayer is IFeatureLayer)
+                {
+                    GISFunctions.SetFeatureLayerSymbols(_arcLayer as IFeatureLayer, field, GetLayerSymbols());
+                }
+                else if (SymbolWrapper != null && _arcLayer is IGeoFeatureLayer)
+                {
+                    ISymbol symbol = SymbolWrapper.LoadSymbol();
+                    if (symbol != null)
+                    {
+                        (_arcLayer as IGeoFeatureLayer).Renderer = new SimpleRendererClass { Symbol = symbol, Label = SymbolWrapper.Label };
+                    }
+                }
+                else if (_arcLayer is IRasterLayer)
+                {
+                    IRasterLayer rasterLayer = _arcLayer as IRasterLayer;
+                    IColorRamp colorRamp = SymbolWrapper == null ? null : SymbolWrapper.LoadColorRamp();
+                    if (colorRamp != null)
+                    {
+                        IRasterStretchColorRampRenderer renderer = new RasterStretchColorRampRendererClass();
+                        renderer.Raster = rasterLayer.Raster;
+                        renderer.Update();
+                        renderer.ColorRamp = colorRamp;
+                        renderer.Update();
+                        rasterLayer.Renderer = renderer;
+                    }
+                    else if (RendererType == LayerRendererType.Classify)
+                    {
+                        rasterLayer.Renderer = GISFunctions.ClassifyRenderer(rasterLayer.Raster);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Log.Debug(ex);
             }
         }
 

@@ -22,8 +22,6 @@ using VO3.BusinessObjects.SWMM;
 using VO3.BusinessObjects.SWMM.Hydraulics.Links;
 using VO3.BusinessObjects.SWMM.Hydraulics.Nodes;
 using VO3.BusinessObjects.SWMM.Hydrology;
-using GIS.BusinessObjects.GISDataset;
-using VO3.BusinessObjects.Utilities;
 using VO3.BusinessObjects.Properties;
 using Pri.LongPath;
 using OpenFileDialog = System.Windows.Forms.OpenFileDialog;
@@ -31,8 +29,6 @@ using Application = System.Windows.Forms.Application;
 using SaveFileDialog = System.Windows.Forms.SaveFileDialog;
 using Point = System.Windows.Point;
 using VO3.BusinessObjects.GIS.Geometry.CoordinateSystem;
-using VO3.BusinessObjects.GIS.Projection;
-using VO3.BusinessObjects.GIS.Projection.Transformation;
 using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Geoprocessing;
 
@@ -710,7 +706,7 @@ namespace VO3.BusinessObjects.GIS
             {
                 // "Overlaps" only matches partial overlap. A polygon that fully contains another
                 // is caught by IsGeometryCoverOtherGlyphs.
-                var cursor = GISFunctions.SelectByLocation(layer.ArcLayer, newPolygon, esriSpatialRelEnum.esriSpatialRelOverlaps);
+                var cursor = GISFunctions.SelectByLocation(layer.ArcLayer, newPolygon, esriSpatialRelEnum.esriSpatialRelOverlaps, string.Empty);
                 comReleaser.ManageLifetime(cursor);
                 IFeature feature = cursor.NextFeature();
                 while (feature != null)
@@ -759,7 +755,7 @@ namespace VO3.BusinessObjects.GIS
 
             using (ComReleaser comReleaser = new ComReleaser())
             {
-                var cursor = GISFunctions.SelectByLocation(layer.ArcLayer, newPolygon, esriSpatialRelEnum.esriSpatialRelContains);
+                var cursor = GISFunctions.SelectByLocation(layer.ArcLayer, newPolygon, esriSpatialRelEnum.esriSpatialRelContains, string.Empty);
                 comReleaser.ManageLifetime(cursor);
                 IFeature feature = cursor.NextFeature();
                 while (feature != null)
@@ -809,7 +805,7 @@ namespace VO3.BusinessObjects.GIS
 
             using (ComReleaser comReleaser = new ComReleaser())
             {
-                var cursor = GISFunctions.SelectByLocation(layer.ArcLayer, newPolygon, esriSpatialRelEnum.esriSpatialRelOverlaps);
+                var cursor = GISFunctions.SelectByLocation(layer.ArcLayer, newPolygon, esriSpatialRelEnum.esriSpatialRelOverlaps, string.Empty);
                 comReleaser.ManageLifetime(cursor);
                 IFeature feature = cursor.NextFeature();
                 while (feature != null)
@@ -1454,6 +1450,17 @@ namespace VO3.BusinessObjects.GIS
                 {
                     yield return feature;
                 }
+            }
+        }
+
+        /// <summary>
+        /// Clears the feature selection of every layer of the map.
+        /// </summary>
+        public void ClearFeatureSelection()
+        {
+            if (this.Scenario.HasGIS)
+            {
+                this.ArcMap.ClearSelection();
             }
         }
 

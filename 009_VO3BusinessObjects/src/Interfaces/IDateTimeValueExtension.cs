@@ -42,7 +42,7 @@ namespace VO3.BusinessObjects.Interfaces
             var list = timeseries.Where(item => item.Value != double.MaxValue).GroupBy(item => new DateTime(item.DateTime.Year, 1, 1), (year,data) => new ContinuousOtthymoTimeSeries()
             {
                 DateTime = year,
-                Value = summaryType == ContinouOtthymoDataSummaryType.Total ? data.Sum(d => d.Value) : data.Average(d => d.Value)
+                Value = summaryType == ContinouOtthymoDataSummaryType.Summation ? data.Sum(d => d.Value) : data.Average(d => d.Value)
             });
             return list;
         }
@@ -94,7 +94,7 @@ namespace VO3.BusinessObjects.Interfaces
                     if (tsSumCount < tsSumCountMax * DateTime.DaysInMonth(tsSum.DateTime.Year,tsSum.DateTime.Month))
                         yield return new ContinuousOtthymoTimeSeries() { DateTime = tsSum.DateTime, Value = double.MaxValue };
                     else
-                        yield return new ContinuousOtthymoTimeSeries() { DateTime = tsSum.DateTime, Value = summaryType == ContinouOtthymoDataSummaryType.Total ? tsSumValue : tsSumValue / tsSumCount };
+                        yield return new ContinuousOtthymoTimeSeries() { DateTime = tsSum.DateTime, Value = summaryType == ContinouOtthymoDataSummaryType.Summation ? tsSumValue : tsSumValue / tsSumCount };
 
                     tsSumValue = 0;
                     tsSumCount = 0;
@@ -114,7 +114,7 @@ namespace VO3.BusinessObjects.Interfaces
             // The last month is not checked against the completeness threshold, so a partial final
             // month is still summarised unless it has no valid values.
             if (tsSumCount == 0) yield return new ContinuousOtthymoTimeSeries() { DateTime = tsSum.DateTime, Value = double.MaxValue };
-            else yield return new ContinuousOtthymoTimeSeries() { DateTime = tsSum.DateTime, Value = summaryType == ContinouOtthymoDataSummaryType.Total ? tsSumValue : tsSumValue / tsSumCount };
+            else yield return new ContinuousOtthymoTimeSeries() { DateTime = tsSum.DateTime, Value = summaryType == ContinouOtthymoDataSummaryType.Summation ? tsSumValue : tsSumValue / tsSumCount };
 
         }
 
@@ -141,7 +141,7 @@ namespace VO3.BusinessObjects.Interfaces
                     if (tsSumCount < tsSumCountMax)
                         yield return new ContinuousOtthymoTimeSeries() { DateTime = tsSum.DateTime, Value = double.MaxValue };
                     else
-                        yield return new ContinuousOtthymoTimeSeries() { DateTime = tsSum.DateTime, Value = summaryType == ContinouOtthymoDataSummaryType.Total ? tsSumValue : tsSumValue / tsSumCount };
+                        yield return new ContinuousOtthymoTimeSeries() { DateTime = tsSum.DateTime, Value = summaryType == ContinouOtthymoDataSummaryType.Summation ? tsSumValue : tsSumValue / tsSumCount };
 
                     tsSumValue = 0;
                     tsSumCount = 0;
@@ -156,7 +156,7 @@ namespace VO3.BusinessObjects.Interfaces
                 }
             }
             if (tsSumCount == 0) yield return new ContinuousOtthymoTimeSeries() { DateTime = tsSum.DateTime, Value = double.MaxValue };
-            else yield return new ContinuousOtthymoTimeSeries() { DateTime = tsSum.DateTime, Value = summaryType == ContinouOtthymoDataSummaryType.Total ? tsSumValue : tsSumValue / tsSumCount };
+            else yield return new ContinuousOtthymoTimeSeries() { DateTime = tsSum.DateTime, Value = summaryType == ContinouOtthymoDataSummaryType.Summation ? tsSumValue : tsSumValue / tsSumCount };
 
         }
 

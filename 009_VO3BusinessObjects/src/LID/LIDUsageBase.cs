@@ -3,7 +3,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 using VALRENO;
 using VALRENO.Common.Metadata;
-using VO3.BusinessObjects.SWMMRefControls;
 using System.ComponentModel;
 using VO3.BusinessObjects.CustomEditors;
 using System.Windows.Controls.WpfPropertyGrid;

@@ -11,7 +11,7 @@ using VO3.BusinessObjects.Otthymo.Operation;
 using VO3.BusinessObjects.Otthymo.Route;
 using VO3.BusinessObjects.Otthymo.Utility;
 using VO3.BusinessObjects.Schema;
-using PELRARIX.MetaDrawHelper;
+using VO3.MetaDrawHelper;
 
 namespace VO3.BusinessObjects.Otthymo
 {

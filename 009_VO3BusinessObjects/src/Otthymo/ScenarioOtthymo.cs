@@ -260,7 +260,7 @@ namespace VO3.BusinessObjects.Otthymo
                 {
                     _type = (VHPermission.Singleton.LicenseService.HasPermission(VHPermission.ArcLicensed)
                         && VHPermission.Singleton.LicenseService.HasPermission(VHPermission.EnabledGISOtthymo))
-                        ? ScenarioType.GIS : ScenarioType.Standalone;
+                        ? ScenarioType.GISAndTreeview : ScenarioType.Treeview;
                 }
                 return _type;
             }

@@ -89,6 +89,7 @@ namespace VO3.BusinessObjects.Qualhymo
         HEC = 2,
         WSCHourly = 3,
         WSCDaily = 4,
+        PreQuali = 8,
     }
     #endregion
     #region InputFileType

@@ -35,7 +35,7 @@ namespace VO3.BusinessObjects.Qualhymo
             // The field is shared across calls on this instance, so it must be emptied before each
             // conversion.
             _processedGlyph.Clear();
-            if (scenario_vo == null || scenario_vo.Project.Type != ProjectType.OTTHYMO || project == null || project.Type != ProjectType.Qualhymo)
+            if (scenario_vo == null || scenario_vo.Project.Type != ProjectType.Otthymo || project == null || project.Type != ProjectType.Qualhymo)
                 return null;
             ScenarioQualhymo scenario = new ScenarioQualhymo(project);
             scenario.Name = scenario_vo.Name;

@@ -201,8 +201,8 @@ namespace VO3.BusinessObjects.Qualhymo
                     this._type = (!VHPermission.Singleton.LicenseService.HasPermission(VHPermission.ArcLicensed) ||
                                   !VHPermission.Singleton.LicenseService.HasPermission(
                                       VHPermission.EnableGISQualhymo))
-                                     ? ScenarioType.S98
-                                     : ScenarioType.S97;
+                                     ? ScenarioType.Treeview
+                                     : ScenarioType.GISAndTreeview;
                 }
 
                 return this._type;

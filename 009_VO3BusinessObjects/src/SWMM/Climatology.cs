@@ -110,7 +110,7 @@ namespace VO3.BusinessObjects.SWMM
 
         [Category("Temperature")]
         [DisplayName("Time Series")]
-        [ComboBoxEdit("TimeSeries", canEdit: true, canDelete: true, displayMemberPath: "", searchMemberPath: "")]
+        [ComboBoxEdit("TimeSeries", includeEmpty: true, showEditor: true, displayPath: "")]
         public TimeSeries TemperatureTimeSeries
         {
             // The series is resolved lazily from its stored Id because only the Id is serialized.
@@ -256,7 +256,7 @@ namespace VO3.BusinessObjects.SWMM
 
         [Category("Evaporation")]
         [DisplayName("Time Series")]
-        [ComboBoxEdit("TimeSeries", canEdit: true, canDelete: true, displayMemberPath: "", searchMemberPath: "")]
+        [ComboBoxEdit("TimeSeries", includeEmpty: true, showEditor: true, displayPath: "")]
         public TimeSeries EvaporationTimeSeries
         {
             get

@@ -34,7 +34,7 @@ namespace VO3.BusinessObjects.SWMM {
         [Description("Selects the constituent")]
         [Category("Direct")]
         [PropertyOrder(1)]
-        [VO3.BusinessObjects.CustomEditors.ComboBoxEdit(_propertyName: "Pollutants", isEditable:true, isRequired:true, defaultValue:"FLOW", unitsPropertyName:"")]
+        [VO3.BusinessObjects.CustomEditors.ComboBoxEdit("Pollutants", true, true, "FLOW")]
         public Pollutant DirectPollutant {
             get { return _directPollutant; }
             // Switching the constituent points every direct property at a different entry, so each
@@ -87,7 +87,7 @@ namespace VO3.BusinessObjects.SWMM {
         [Description("An optional time pattern whose factors adjust the baseline inflow")]
         [Category("Direct")]
         [PropertyOrder(4)]
-        [VO3.BusinessObjects.CustomEditors.ComboBoxEdit(_propertyName: "TimePatterns", isEditable: true, isRequired: true, defaultValue: "", unitsPropertyName: "")]
+        [VO3.BusinessObjects.CustomEditors.ComboBoxEdit("TimePatterns", true, true, "")]
         public TimePattern BaselinePattern {
             // The stored Guid is resolved against the scenario on every read. An id with no match,
             // including Guid.Empty, yields null.
@@ -113,7 +113,7 @@ namespace VO3.BusinessObjects.SWMM {
         [DisplayName("Time Series")]
         [Description("Rainfall time series")]
         [Category("Direct")]
-        [VO3.BusinessObjects.CustomEditors.ComboBoxEdit(_propertyName: "TimeSeries", isEditable: true, isRequired: true, defaultValue: "", unitsPropertyName: "")]
+        [VO3.BusinessObjects.CustomEditors.ComboBoxEdit("TimeSeries", true, true, "")]
         [PropertyOrder(6)]
         public TimeSeries TimeSeries {
             get {
@@ -205,7 +205,7 @@ namespace VO3.BusinessObjects.SWMM {
         [Description("constituent (FLOW or one of the project's specified pollutants) whose dry weather inflow will be specified")]
         [Category("Dry Weather")]
         [PropertyOrder(1)]
-        [VO3.BusinessObjects.CustomEditors.ComboBoxEdit(_propertyName: "Pollutants", isEditable: true, isRequired: true, defaultValue: "FLOW", unitsPropertyName: "")]
+        [VO3.BusinessObjects.CustomEditors.ComboBoxEdit("Pollutants", true, true, "FLOW")]
         public Pollutant DryWeatherPollutant {
             get { return _dryWeatherPollutant; }
             // Same re-notification as DirectPollutant, for the dry-weather properties.
@@ -274,7 +274,7 @@ namespace VO3.BusinessObjects.SWMM {
         [Description("Specifies the names of the time patterns")]
         [Category("Dry Weather")]
         [PropertyOrder(4)]
-        [VO3.BusinessObjects.CustomEditors.ComboBoxEdit(_propertyName: "TimePatterns", isEditable: true, isRequired: true, defaultValue: "", unitsPropertyName: "")]
+        [VO3.BusinessObjects.CustomEditors.ComboBoxEdit("TimePatterns", true, true, "")]
         public TimePattern TimePattern1 {
             get {
                 DryWeatherInflow currentEntry = GetDryWeatherInflow();
@@ -297,7 +297,7 @@ namespace VO3.BusinessObjects.SWMM {
         [DisplayName("Time Pattern 2")]
         [Description("Specifies the names of the time patterns")]
         [Category("Dry Weather")]
-        [VO3.BusinessObjects.CustomEditors.ComboBoxEdit(_propertyName: "TimePatterns", isEditable: true, isRequired: true, defaultValue: "", unitsPropertyName: "")]
+        [VO3.BusinessObjects.CustomEditors.ComboBoxEdit("TimePatterns", true, true, "")]
         [PropertyOrder(6)]
         public TimePattern TimePattern2 {
             get {
@@ -321,7 +321,7 @@ namespace VO3.BusinessObjects.SWMM {
         [DisplayName("Time Pattern 3")]
         [Description("Specifies the names of the time patterns")]
         [Category("Dry Weather")]
-        [VO3.BusinessObjects.CustomEditors.ComboBoxEdit(_propertyName: "TimePatterns", isEditable: true, isRequired: true, defaultValue: "", unitsPropertyName: "")]
+        [VO3.BusinessObjects.CustomEditors.ComboBoxEdit("TimePatterns", true, true, "")]
         [PropertyOrder(8)]
         public TimePattern TimePattern3 {
             get {
@@ -345,7 +345,7 @@ namespace VO3.BusinessObjects.SWMM {
         [DisplayName("Time Pattern 4")]
         [Description("Specifies the names of the time patterns")]
         [Category("Dry Weather")]
-        [VO3.BusinessObjects.CustomEditors.ComboBoxEdit(_propertyName: "TimePatterns", isEditable: true, isRequired: true, defaultValue: "", unitsPropertyName: "")]
+        [VO3.BusinessObjects.CustomEditors.ComboBoxEdit("TimePatterns", true, true, "")]
         [PropertyOrder(10)]
         public TimePattern TimePattern4 {
             get {
@@ -436,7 +436,7 @@ namespace VO3.BusinessObjects.SWMM {
         [DisplayName("Unit Hydrograph Group")]
         [Description("")]
         [Category("RDII")]
-        [VO3.BusinessObjects.CustomEditors.ComboBoxEdit(_propertyName: "UnitHydrographs", isEditable: true, isRequired: true, defaultValue: "", unitsPropertyName: "")]
+        [VO3.BusinessObjects.CustomEditors.ComboBoxEdit("UnitHydrographs", true, true, "")]
         [PropertyOrder(1)]
         public UnitHydrograph UnitHydrograph {
             get {

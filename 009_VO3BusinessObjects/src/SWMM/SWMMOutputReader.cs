@@ -307,19 +307,19 @@ namespace VO3.BusinessObjects.SWMM
                     case ResultType.SUBCATCH:
                         foreach (var n in Enum.GetValues(typeof(SubcatchmentFields)))
                         {
-                            fieldNames.Add((n as Enum).ConvertToString());
+                            fieldNames.Add(ResourceEnumConverter.ConvertToString(n as Enum));
                         }
                         break;
                     case ResultType.NODE:
                         foreach (var n in Enum.GetValues(typeof(NodeFields)))
                         {
-                            fieldNames.Add((n as Enum).ConvertToString());
+                            fieldNames.Add(ResourceEnumConverter.ConvertToString(n as Enum));
                         }
                         break;
                     case ResultType.LINK:
                         foreach (var n in Enum.GetValues(typeof(LinkFields)))
                         {
-                            fieldNames.Add((n as Enum).ConvertToString());
+                            fieldNames.Add(ResourceEnumConverter.ConvertToString(n as Enum));
                         }
                         break;
                 }
@@ -438,7 +438,7 @@ namespace VO3.BusinessObjects.SWMM
 
             // The enum's string form must match a column name built in SetupDataTable. Otherwise
             // the lookup throws.
-            fieldIndex = enumValue.ConvertToString();
+            fieldIndex = ResourceEnumConverter.ConvertToString(enumValue);
             foreach (DataRow r in obj.Results.Rows)
             {
                 res.Add(new SWMMTimeSeries() { DateTime = (DateTime)r["Date"], Value = Convert.ToDouble(r[fieldIndex]) });

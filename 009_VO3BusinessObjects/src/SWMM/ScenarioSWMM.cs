@@ -838,7 +838,7 @@ namespace VO3.BusinessObjects.SWMM
         /// <returns>Scenario.</returns>
         public override Scenario Clone(IList<DuplicateOption> options)
         {
-            State tmp = this.State;
+            VALRENO.State tmp = this.State;
 
             Scenario clone = null;
             bool cloneGlyphs = true;

@@ -5,7 +5,6 @@ using VO3.BusinessObjects.Schema;
 using VO3.BusinessObjects.GIS.Calculation;
 
 using VALRENO.Common.Metadata;
-using VALRENO.Common.DataHandling;
 using VALRENO;
 
 

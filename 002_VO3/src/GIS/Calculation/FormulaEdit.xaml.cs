@@ -14,7 +14,6 @@ using VALRENO.Common;
 using ThirdParty.Controls;
 using ThirdParty.Logger;
 using VO3.BusinessObjects.GIS.Calculation;
-using VO3.BusinessObjects.Scenario;
 using Binding = System.Windows.Data.Binding;
 using StackPanel = System.Windows.Controls.StackPanel;
 using VO3.Properties;

@@ -1,4 +1,3 @@
-using GIS.BusinessObjects.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -15,7 +14,6 @@ using VO3.BusinessObjects.GIS.Calculation.VariableType;
 using VO3.BusinessObjects.GIS.Calculation;
 using ThirdParty.Controls;
 using VO3.Properties;
-using VO3.BusinessObjects.GIS.Model.Hydrology.SubCatchment;
 using VO3.Custom_Controls.GIS.Calculation;
 using ESRI.ArcGIS.Carto;
 

@@ -50,7 +50,7 @@ namespace VO3.GIS.Converters
             }
             catch (Exception ex)
             {
-                Logger.Logger.Log.Debug(ex);
+                ThirdParty.Logger.Logger.Log.Debug(ex);
             }
             // Any error leaves the layers gathered so far, which may be a partial list.
             return layers;
@@ -111,7 +111,7 @@ namespace VO3.GIS.Converters
             }
             catch (Exception ex)
             {
-                Logger.Logger.Log.Debug(ex);
+                ThirdParty.Logger.Logger.Log.Debug(ex);
             }
             return fieldsName;
         }

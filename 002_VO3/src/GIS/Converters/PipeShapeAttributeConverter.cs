@@ -26,7 +26,7 @@ namespace VO3.GIS.Converters
             }
             catch (Exception ex)
             {
-                Logger.Logger.Log.Debug(ex);
+                ThirdParty.Logger.Logger.Log.Debug(ex);
             }
             return attribtues;
         }

@@ -30,7 +30,7 @@ namespace VO3.GIS.Converters
             }
             catch (Exception ex)
             {
-                Logger.Logger.Log.Debug(ex);
+                ThirdParty.Logger.Logger.Log.Debug(ex);
             }
             return null;
         }
@@ -49,7 +49,7 @@ namespace VO3.GIS.Converters
             }
             catch (Exception ex)
             {
-                Logger.Logger.Log.Debug(ex);
+                ThirdParty.Logger.Logger.Log.Debug(ex);
             }
             return null;
 

@@ -35,7 +35,7 @@ namespace VO3.GIS.Converters
             }
             catch (Exception ex)
             {
-                Logger.Logger.Log.Debug(ex);
+                ThirdParty.Logger.Logger.Log.Debug(ex);
             }
             return null;
         }
@@ -62,7 +62,7 @@ namespace VO3.GIS.Converters
             }
             catch (Exception ex)
             {
-                Logger.Logger.Log.Debug(ex);
+                ThirdParty.Logger.Logger.Log.Debug(ex);
             }
             return null;
 

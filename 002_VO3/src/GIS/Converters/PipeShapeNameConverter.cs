@@ -28,7 +28,7 @@ namespace VO3.GIS.Converters
             }
             catch (Exception ex)
             {
-                Logger.Logger.Log.Debug(ex);
+                ThirdParty.Logger.Logger.Log.Debug(ex);
             }
             return name;
         }

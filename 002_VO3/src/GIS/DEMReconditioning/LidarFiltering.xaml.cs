@@ -63,7 +63,7 @@ namespace VO3.GIS.DEMReconditioning
             }
             catch (Exception ex)
             {
-                Logger.Logger.Log.Debug(ex);
+                ThirdParty.Logger.Logger.Log.Debug(ex);
             }
             finally
             {

@@ -1,7 +1,7 @@
 namespace VO3.GIS.SWMM {
     #region using directives
 
-    using GIS.BusinessObjects;
+    using global::GIS.BusinessObjects;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
@@ -16,11 +16,8 @@ namespace VO3.GIS.SWMM {
     using VO3.BusinessObjects;
     using VO3.BusinessObjects.SWMM;
     using VO3.BusinessObjects.SWMM.Hydraulics;
-    using VO3.BusinessObjects.SWMM.Network;
     using VO3.BusinessObjects.Extention;
     using VO3.Properties;
-    using GIS.BusinessObjects.GraphicTools;
-    using GIS.BusinessObjects.Tools;
     using System.Collections.ObjectModel;
     using System.Reflection;
     using VO3.BusinessObjects.SWMM.Hydraulics.Links;
@@ -132,7 +129,7 @@ using ThirdParty.Controls;
             // only the scenario's transect list changes.
             foreach (var channelFeature in _channelFeatures) {
                 channelFeature.Shape.Transect = Transect;
-                channelFeature.Shape.PipeShape = PipeShape.Irregular;
+                channelFeature.Shape.PipeShape = PipeShape.IRREGULAR;
             }
             Close();
         }

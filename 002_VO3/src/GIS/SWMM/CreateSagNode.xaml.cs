@@ -5,7 +5,7 @@ using VO3.BusinessObjects.SWMM.Hydraulics.Nodes;
 
 namespace VO3.GIS.SWMM
 {
-    using GIS.BusinessObjects;
+    using global::GIS.BusinessObjects;
     using System;
     using System.ComponentModel;
     using System.Diagnostics.CodeAnalysis;
@@ -19,7 +19,6 @@ namespace VO3.GIS.SWMM
     using ESRI.ArcGIS.Carto;
     using ESRI.ArcGIS.Geodatabase;
     using ESRI.ArcGIS.Geometry;
-    using global::GIS.BusinessObjects;
     using Properties;
     using ThirdParty.Logger;
 

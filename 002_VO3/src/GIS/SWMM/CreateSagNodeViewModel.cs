@@ -1,4 +1,3 @@
-using GIS.BusinessObjects.Tools;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;

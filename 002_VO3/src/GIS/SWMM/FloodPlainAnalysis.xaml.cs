@@ -11,35 +11,15 @@ using System.Windows.Input;
 using VO3.Properties;
 using VALRENO.Common;
 using GIS.BusinessObjects;
-using VO3.BusinessObjects.CustomExceptions;
 using ThirdParty.Logger;
 using VO3.BusinessObjects;
 using VO3.BusinessObjects.Data;
 using VO3.BusinessObjects.GIS.Layer;
 using VO3.BusinessObjects.GIS;
-using VO3.BusinessObjects.GIS.Map;
-using VO3.BusinessObjects.GIS.Symbology;
 using VO3.BusinessObjects.SWMM;
 using VO3.BusinessObjects.SWMM.Hydraulics.Links;
 using VO3.BusinessObjects.SWMM.Hydraulics.Nodes;
 using VO3.BusinessObjects.SWMM.Hydrology;
-using VO3.LeftPanel.Components;
-using VO3.LeftPanel;
-using VO3.Model;
-using VO3.WPF.BusinessObjects;
-using VO3.WPF.UserControls;
-using VO3.WPF.UserControls.Data;
-using VO3.WPF.UserControls.Map;
-using VO3.WPF.UserControls.SWMM;
-using VO3.WPF.UserControls.SWMM.Hydraulics.Links;
-using VO3.WPF.UserControls.SWMM.Hydraulics.Nodes;
-using VO3.WPF.Views;
-using VO3.WPF.Views.Data;
-using VO3.WPF.Views.Map;
-using VO3.WPF.Views.Map.Symbology;
-using VO3.WPF.Views.Map.Symbology.Editors;
-using VO3.WPF.Views.SWMM.Hydraulics;
-using VO3.WPF.Views.SWMM.Hydraulics.Links;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
 using ESRI.ArcGIS.ADF;
@@ -68,14 +48,14 @@ namespace VO3.GIS.SWMM
 
         public FloodPlainAnalysis(Scenario scenario)
         {
-            if (VO3.WPF.BusinessObjects.VO3MainViewModel.Singleton.CurrentProject.DirectoryPath != null)
+            if (VO3.VO3MainViewModel.Singleton.CurrentProject.DirectoryPath != null)
             {
                 int i = 1;
                 do
                 {
                     // The post-increment makes the first candidate FloodPlain1. The loop stops at
                     // the first name that is not an existing directory.
-                    this.OutputFilePath = VO3.WPF.BusinessObjects.VO3MainViewModel.Singleton.CurrentProject.DirectoryPath + "\\FloodPlain" + (i++);
+                    this.OutputFilePath = VO3.VO3MainViewModel.Singleton.CurrentProject.DirectoryPath + "\\FloodPlain" + (i++);
                 } while (Directory.Exists(this.OutputFilePath));
             }
             this.Scenario = scenario;

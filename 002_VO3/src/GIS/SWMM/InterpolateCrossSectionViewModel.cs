@@ -12,7 +12,6 @@ using VO3.BusinessObjects;
 using ESRI.ArcGIS.ADF;
 using System.Windows;
 using System.Collections.ObjectModel;
-using VALRENO.Common.VALRENOTab;
 using VO3.Properties;
 
 namespace VO3.GIS.SWMM

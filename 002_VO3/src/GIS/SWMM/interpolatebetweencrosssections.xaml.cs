@@ -1,4 +1,3 @@
-using GIS.BusinessObjects.Layers;
 using System;
 using System.Windows;
 using System.Windows.Controls;

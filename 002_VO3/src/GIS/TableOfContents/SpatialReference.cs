@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Runtime.InteropServices;
 using ESRI.ArcGIS.ADF.BaseClasses;
-using ESRI.ArcGIS.ADF.CATIDs;
 using ESRI.ArcGIS.Controls;
 using ESRI.ArcGIS.Carto;
 using ESRI.ArcGIS.Geometry;

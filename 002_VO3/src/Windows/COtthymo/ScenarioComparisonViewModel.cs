@@ -1,14 +1,8 @@
 using VALRENO.Common;
-using ClosedXML.Excel;
-using DocumentFormat.OpenXml.Vml;
 using ESRI.ArcGIS.ADF.BaseClasses;
 using ESRI.ArcGIS.Geodatabase;
 using GIS.BusinessObjects;
 using IronPython.Modules;
-using Microsoft.Practices.Prism.Modularity;
-using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Prism.ViewModel;
-using Microsoft.Practices.Prism.Logging;
 using System;
 using System.Linq;
 using System.Collections.Generic;
@@ -1068,7 +1062,7 @@ namespace VO3.Windows.COtthymo
                 // adds nothing to the project.
                 if (_scenarioComparison == null)
                 {
-                    var ownerWindow = new ScenarioComparisonName { Owner = Application.Current.MainWindow };
+                    var ownerWindow = new _3_GeneralWindows.ScenarioComparisonName { Owner = Application.Current.MainWindow };
                     ownerWindow.ShowDialog();
 
                     if (ownerWindow.DialogResult.HasValue && ownerWindow.DialogResult.Value == true)

@@ -1,5 +1,4 @@
 using VALRENO;
-using StormLibrary.BusinessObjects.GlobalCollections;
 using System;
 using System.Data;
 using System.Drawing;

@@ -1,11 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using VALRENO.LicenseEngine;
 using VO3.BusinessObjects.Extention;
-using VO3.BusinessObjects.Establishment;
-using VO3.BusinessObjects.SelectionTree;
-using VO3.BusinessObjects.Types;
 using VO3.BusinessObjects.Qualhymo;
 using VO3.BusinessObjects.COtthymo;
 

@@ -4,7 +4,7 @@ namespace VO3.Windows.RainGaugeManagement
     {
         BusinessObjects.Data.Storm _selectedStorm;
         System.Collections.Generic.List<BusinessObjects.Interfaces.IDateTimeValue> _timeSeriesCollection;
-        VO3.Converters.DesignStormDateTimeTimeStepConverter _converter = new VO3.Converters.DesignStormDateTimeTimeStepConverter();
+        VO3.Converters.StormDateTimeStringConverter _converter = new VO3.Converters.StormDateTimeStringConverter();
 
         public System.Collections.Generic.List<HierarchicalStormData> Storms { get; set; }
 

@@ -8,12 +8,9 @@ using System.Windows.Controls;
 using System.Windows.Controls.WpfPropertyGrid;
 using System.Windows.Input;
 using VALRENO.Common;
-using GongSolutions.Wpf.DragDrop.Utilities;
 using Microsoft.Practices.Prism.Commands;
 using VO3.BusinessObjects;
 using VO3.BusinessObjects.Data;
-using VO3.BusinessObjects.Data.DataContexts;
-using VO3.BusinessObjects.Globals;
 using VO3.BusinessObjects.Interfaces;
 using VO3.Converters;
 using VO3.Properties;
@@ -44,7 +41,7 @@ namespace VO3.Windows.RainGaugeManagement
             {
                 _viewModel = new RainEditorViewModelOtthymo(rain);
             }
-            else if (Project.ActiveProject.Type == ProjectType.Swmm)
+            else if (Project.ActiveProject.Type == ProjectType.SWMM)
             {
                 _viewModel = new RainEditorViewModelSWMM(rain);
             }
@@ -577,7 +574,7 @@ namespace VO3.Windows.RainGaugeManagement
             get { return "Time Series Viewer"; }
         }
 
-        DesignStormDateTimeTimeStepConverter _converter = new DesignStormDateTimeTimeStepConverter();
+        StormDateTimeStringConverter _converter = new StormDateTimeStringConverter();
         public RainEditorViewModelOtthymo(RainGroup rain) : base(rain)
         {
         }
@@ -646,7 +643,7 @@ namespace VO3.Windows.RainGaugeManagement
             get
             {
                 var iPointList = new PointPairList();
-                DesignStormDateTimeTimeStepConverter converter = new DesignStormDateTimeTimeStepConverter();
+                StormDateTimeStringConverter converter = new StormDateTimeStringConverter();
                 TimeSeriesCollection.ForEach(dataValue => iPointList.Add(converter.ConvertToDouble(dataValue.DateTime), Convert.ToSingle(dataValue.Value)));
                 return iPointList;
             }

@@ -12,7 +12,6 @@ using ThirdParty.Controls;
 using VO3.BusinessObjects;
 using VO3.BusinessObjects.SWMM;
 using VO3.BusinessObjects.SWMM.Curves;
-using VO3.BusinessObjects.SWMM.Transects;
 using System.Data;
 using ThirdParty.Logger;
 using VO3.BusinessObjects.SWMM.Hydraulics.Links;

@@ -23,11 +23,8 @@ using VO3.BusinessObjects;
 using VO3.BusinessObjects.SWMM;
 using VO3.BusinessObjects.SWMM.Hydraulics.Links;
 using VO3.BusinessObjects.SWMM.Hydraulics.Nodes;
-using VO3.Helpers;
-using VO3.Services.Project;
 using Point = System.Drawing.Point;
 using Link = VO3.BusinessObjects.SWMM.Hydraulics.Links.Link;
-using VO3.Services.Utils;
 using ZedGraph;
 namespace VO3.Windows.SWMM
 {

@@ -11,10 +11,8 @@ using VO3.BusinessObjects.SWMM;
 using VO3.BusinessObjects.SWMM.Curves;
 using VO3.BusinessObjects.SWMM.Hydraulics.Links;
 using VO3.BusinessObjects.SWMM.Hydraulics.Nodes;
-using VO3.BusinessObjects.SWMM.Hydraulics.Subcatchments;
 using VO3.BusinessObjects.SWMM.Hydraulics.Support;
 using VO3.Properties;
-using VO3.Wrapper.Common;
 using ThirdParty.Logger;
 
 namespace VO3.Windows.SWMM

@@ -6,9 +6,7 @@ using System.Windows.Input;
 using VALRENO.Common;
 using GongSolutions.Wpf.DragDrop;
 using VO3.BusinessObjects;
-using VO3.BusinessObjects.DataSetOutput;
 using VO3.BusinessObjects.SWMM;
-using VO3.BusinessObjects.SWMM.Commands;
 using VO3.Properties;
 using ThirdParty.Controls;
 
@@ -57,7 +55,7 @@ namespace VO3.Windows.SWMM
     private void AddCalibrationFileExecute()
     {
       // A null name means the dialog was cancelled.
-      string fileName = FileDialogs.OpenFileDialog(string.Empty,  SWMMScenarioFactory.GetFileDialogFilter(this.GetType()));
+      string fileName = FileDialogs.OpenFileDialog(SWMMScenarioFactory.GetFileDialogFilter(this.GetType()), string.Empty);
       if (fileName != null)
       {
         List<CalibrationData> listOfData = CalibrationData.ReadFile(fileName);

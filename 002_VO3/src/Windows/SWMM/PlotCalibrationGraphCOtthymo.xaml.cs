@@ -906,7 +906,7 @@ namespace VO3.Windows.SWMM
             _summaryTimeSeriesTable.Rows.Clear();
             _summaryTimeSeriesTable.Columns.Clear();
 
-			if (_scenario.Project.Type == ProjectType.COtthymoContinuous)
+			if (_scenario.Project.Type == ProjectType.ContinuousOtthymo)
 			{
 				var timeSeries = CalculateStatistics(this.Measured.getPointList(this.SelectedInterval), out outflow, minX, maxX);
 				var emgaamte = CalculateStatistics(this.Modeled.getPointList(this.SelectedInterval), out influent, minX, maxX);

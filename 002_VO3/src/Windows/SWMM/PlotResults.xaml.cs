@@ -12,9 +12,7 @@ using ThirdParty.Logger;
 using ZedGraph;
 using VALRENO;
 using VALRENO.Common;
-using VO3.Commands;
 using VO3.BusinessObjects;
-using VO3.BusinessObjects.Operation;
 using VO3.BusinessObjects.SWMM;
 using VO3.BusinessObjects.SWMM.Hydraulics.Links;
 using VO3.BusinessObjects.SWMM.Hydraulics.Nodes;
@@ -59,7 +57,7 @@ namespace VO3.Windows.SWMM
             viewMasterPane.Title.IsVisible = true;
             // The master title names the model family, Continuous OTTHYMO or SWMM, followed by the
             // scenario name on a second line.
-            viewMasterPane.Title.Text = String.Format(VO3MainViewModel.Singleton.CurrentScenario.Project.Type == ProjectType.CONTINUOUSOTTHYMO ? "Continuous OTTHYMO Output Plots\n{0}" : "SWMM Output Plots\n{0}", VO3MainViewModel.Singleton.CurrentScenario.Name);
+            viewMasterPane.Title.Text = String.Format(VO3MainViewModel.Singleton.CurrentScenario.Project.Type == ProjectType.ContinuousOtthymo ? "Continuous OTTHYMO Output Plots\n{0}" : "SWMM Output Plots\n{0}", VO3MainViewModel.Singleton.CurrentScenario.Name);
             viewMasterPane.IsFontsScaled = false;
             viewMasterPane.Margin.All = 2;
             viewMasterPane.IsFontsScaled = true;
@@ -368,7 +366,7 @@ namespace VO3.Windows.SWMM
             {
                 List<System.Type> ret = new List<System.Type>();
 
-                if (SelectedRun != null && SelectedRun.Scenario.Project.Type == ProjectType.CONTINUOUSOTTHYMO)
+                if (SelectedRun != null && SelectedRun.Scenario.Project.Type == ProjectType.ContinuousOtthymo)
                 {
                     if (SelectedRun.Scenario.SelectedGlyphs.OfType<VO3.BusinessObjects.COtthymo.HydroGraph.NasHyd>().Count() > 0) ret.Add(typeof(VO3.BusinessObjects.COtthymo.HydroGraph.NasHyd));
                     if (SelectedRun.Scenario.SelectedGlyphs.OfType<VO3.BusinessObjects.COtthymo.HydroGraph.StandHyd>().Count() > 0) ret.Add(typeof(VO3.BusinessObjects.COtthymo.HydroGraph.StandHyd));
@@ -442,7 +440,7 @@ namespace VO3.Windows.SWMM
         {
             get
             {
-                if (SelectedRun != null && SelectedRun.Scenario.Project.Type == ProjectType.CONTINUOUSOTTHYMO)
+                if (SelectedRun != null && SelectedRun.Scenario.Project.Type == ProjectType.ContinuousOtthymo)
                 {
                     if (SelectedType == typeof(VO3.BusinessObjects.COtthymo.HydroGraph.NasHyd))
                         return Enum.GetValues(typeof(VO3.BusinessObjects.COtthymo.ContinuousOtthymoNasHydResultType));
@@ -513,7 +511,7 @@ namespace VO3.Windows.SWMM
                     {
                         FlowPane.YAxis.Title.Text = ScenarioSWMM.GetSWMMUnits(_selectedField);
                     }
-                    else if (SelectedRun.Scenario.Project.Type == ProjectType.CONTINUOUSOTTHYMO)
+                    else if (SelectedRun.Scenario.Project.Type == ProjectType.ContinuousOtthymo)
                     {
                         FlowPane.YAxis.Title.Text = VALRENO.ResourceEnumConverter.ConvertToString(_selectedField);
                     }

@@ -74,7 +74,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
         [Category("Parameter")]
         [DisplayName("RAINGAUGE")]
         [Description("RainGauge")]
-        [ComboBoxEdit("RainGauges")]
+        [ComboBoxEdit("RainGauges", false)]
         [PropertyOrder(50)]
         [PropertyUnits(false)]
         [Browsable(false)]
@@ -492,7 +492,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
                     // This is the clear spacing between pipe rows. For example, Diameter 1.0,
                     // PipeRows 2, DValue 0.2 gives (1.0 - 0.4) / 2 = 0.3. A warning is raised if
                     // 0.3 is less than YValue. PipeRows of zero would divide by zero.
-                    Decimal rowSpacing = (Diameter - PipeRows * DValue) / PipeRows;
+                    Double rowSpacing = (Diameter - PipeRows * DValue) / PipeRows;
                     if (rowSpacing < YValue)
                     {
                         result += VO3.BusinessObjects.Properties.Resources.SOAKAWAYPIT_VALIDATE_UNDERDRAIN_WARNING;

@@ -311,7 +311,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
         {
             get
             {
-                return Enum.GetValues(typeof(VO3.BusinessObjects.ContinuousOtthymoChamberResultType));
+                return Enum.GetValues(typeof(VO3.BusinessObjects.COtthymo.ContinuousOtthymoChamberResultType));
             }
         }
 
@@ -435,8 +435,8 @@ namespace VO3.BusinessObjects.COtthymo.LID
             // parameters are built.
             parameters.Add(ParentGlyphs[0].RunSequence);//Sequence number
 
-            parameters.Add(BottomArea);
-            parameters.Add(MaxStorage);
+            parameters.Add((float)BottomArea);
+            parameters.Add((float)MaxStorage);
 
             parameters.Add(Impermeable ? 1 : 0);
             parameters.Add(SimulateOutflow ? 1 : 0);
@@ -457,7 +457,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
             parameters.Add(DischargeStorage.Count);
             // With a stage-discharge outlet the invert is written as 0 and the curve gives the
             // outflow.
-            parameters.Add(OutletType == LIDOutletType.StageDischarge ? 0.0f : Invert);
+            parameters.Add(OutletType == LIDOutletType.StageDischarge ? 0.0f : (float)Invert);
 
             parameters.Add(DepthStorage.Count);
             for (var i = 0; i < DischargeStorage.Count; i++)

@@ -17,7 +17,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
     /// the engine reads.
     /// </summary>
     [DataContract(Name = "C_VO_OTT_GREENROOF", Namespace = "http://schemas.datacontract.org/2004/07/VO3.BusinessObjects.COtthymo.LID")]
-    public class GreenRoof : VO3.BusinessObjects.Otthymo.LID.GreenRoof, VO3.BusinessObjects.Interfaces.IContinuousGlyph, VO3.BusinessObjects.Interfaces.IRainGauge, VO3.BusinessObjects.Interfaces.ILandCover
+    public class GreenRoof : VO3.BusinessObjects.Otthymo.LID.GreenRoof, VO3.BusinessObjects.COtthymo.IContinuousGlyph, VO3.BusinessObjects.Interfaces.IRainGauge, VO3.BusinessObjects.COtthymo.ILandCover
     {
         [DataMember(Name = "StormIndex")]
         private int _stormIndex;

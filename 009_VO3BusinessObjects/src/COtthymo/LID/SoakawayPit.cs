@@ -280,7 +280,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
         {
             get
             {
-                return Enum.GetValues(typeof(VO3.BusinessObjects.ContinuousOtthymoSoakawayPitResultType));
+                return Enum.GetValues(typeof(VO3.BusinessObjects.COtthymo.ContinuousOtthymoSoakawayPitResultType));
             }
         }
 
@@ -354,7 +354,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
 
             parameters.Add(SimulateUnderdrain ? 1 : 0);
             // With a stage-discharge outlet the invert is written as 0.
-            parameters.Add(OutletType == LIDOutletType.StageDischarge ? 0.0f : Invert);
+            parameters.Add(OutletType == LIDOutletType.StageDischarge ? 0.0f : (float)Invert);
 
             // This count is not capped, but the loop below writes at most 100 pairs.
             parameters.Add(DepthCurve.Count());

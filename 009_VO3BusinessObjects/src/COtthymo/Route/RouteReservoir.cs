@@ -1,7 +1,6 @@
 using VALRENO;
 using VALRENO.Common.Metadata;
 using GIS.BusinessObjects.Attributes;
-using GIS.BusinessObjects.Schema;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

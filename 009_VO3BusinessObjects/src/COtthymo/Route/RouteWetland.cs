@@ -16,7 +16,7 @@ using VO3.BusinessObjects.Schema;
 namespace VO3.BusinessObjects.COtthymo.Route
 {
     [DataContract]
-    [ShapeType(ShapeTypes.Polylines)]
+    [ShapeType(global::GIS.BusinessObjects.ShapeTypes.Polylines)]
     [GlyphGroup(GlyphGroupType.Routes)]
     public class RouteWetland : VO3.BusinessObjects.Otthymo.Route.Route, ISoil, ILandCover, IContinuousGlyph, IRainGauge
     {

@@ -32,7 +32,7 @@ namespace VO3.BusinessObjects.GIS.Layer
 
         public ShapeTypes ShapeType
         {
-            get { return ShapeTypes.Polyline; }
+            get { return ShapeTypes.Polylines; }
         }
 
         public override ILayer ArcLayer

@@ -264,6 +264,18 @@ namespace VO3.BusinessObjects.GIS.Layer
         }
 
 
+        /// <summary>
+        /// Line layers get an arrow marker at the end of each line, so the flow direction shows;
+        /// other layers keep the default symbol of the created layer.
+        /// </summary>
+        private void EditDefaultMarker()
+        {
+            if (ShapeType == ShapeTypes.Polylines)
+            {
+                AddArrowHeader(_arcLayer as IFeatureLayer2);
+            }
+        }
+
         private void AddArrowHeader(IFeatureLayer2 ArcLayer)
         {
             if (ArcLayer != null)
@@ -288,10 +300,10 @@ namespace VO3.BusinessObjects.GIS.Layer
             }
         }
 
-        protected IEnumerable<KeyValuePair<string, ISymbol>> GetLayerSymbols() 
+        protected override IEnumerable<KeyValuePair<string, ISymbol>> GetLayerSymbols() 
         {
-            // Meter point layers list the rain gauge image before the base symbols.
-            if (Type == FeatureLayerTypes.MeterPoints) {
+            // Rain gauge layers list the rain gauge image before the base symbols.
+            if (Type == FeatureLayerTypes.Raingauge) {
                 yield return new KeyValuePair<string, ISymbol>(string.Empty, GISFunctions.GetImageSymbol(typeof(RainGauge).ToString()));
             } 
             foreach (KeyValuePair<string, ISymbol> kvp in base.GetLayerSymbols()) { 

@@ -6,7 +6,6 @@ using VO3.BusinessObjects.GIS.Layer;
 using ThirdParty.Logger;
 using GIS.BusinessObjects;
 using VO3.BusinessObjects.Properties;
-using VALRENO.CustomEventArgs;
 using ESRI.ArcGIS.Carto;
 using ESRI.ArcGIS.Geodatabase;
 

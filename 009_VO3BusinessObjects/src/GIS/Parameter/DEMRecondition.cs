@@ -12,7 +12,6 @@ using GIS.BusinessObjects;
 using ESRI.ArcGIS.Geoprocessing;
 using System.IO;
 using ThirdParty.Logger;
-using VALRENO.CustomEventArgs;
 
 namespace VO3.BusinessObjects.GIS.Parameter
 {

@@ -11,7 +11,6 @@ using VO3.BusinessObjects.Properties;
 using System.IO;
 using ESRI.ArcGIS.Geoprocessing;
 using ThirdParty.Logger;
-using VALRENO.CustomEventArgs;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Carto;
 

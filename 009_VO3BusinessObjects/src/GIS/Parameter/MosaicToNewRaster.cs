@@ -9,7 +9,6 @@ using ESRI.ArcGIS.Geodatabase;
 using GIS.BusinessObjects;
 using VO3.BusinessObjects.GIS.Layer;
 using VO3.BusinessObjects.Properties;
-using VALRENO.CustomEventArgs;
 using System.Collections.ObjectModel;
 using ThirdParty.Logger;
 
@@ -26,7 +25,7 @@ namespace VO3.BusinessObjects.GIS.Parameter
         /// <summary>
         /// The computational data type
         /// </summary>
-        private MosiacPixelType _pixelType = MosiacPixelType.PT_FLOAT;
+        private MosiacPixelType _pixelType = MosiacPixelType._32_BIT_FLOAT;
         public MosiacPixelType PixelType
         {
             get { return _pixelType; }
@@ -41,7 +40,7 @@ namespace VO3.BusinessObjects.GIS.Parameter
         /// <summary>
         /// The computational operatior to use in the overlaping areas
         /// </summary>
-        private MosiacOperator _operator = MosiacOperator.OP_MEAN;
+        private MosiacOperator _operator = MosiacOperator.MEAN;
         public MosiacOperator Operator
         {
             get { return _operator; }

@@ -443,7 +443,7 @@ namespace VO3.BusinessObjects.Otthymo.DesignStorms
                 // matched only by the second alternative.
                 System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"[0-9]+\.?[0-9]+|\.?[0-9]+");
                 var matches = regex.Matches(parameter);
-                IUnits = ParseInt32(matches[0].Value) == 1 ? Unit.Metric : Unit.English;
+                IUnits = ParseInt32(matches[0].Value) == 1 ? Unit.Metric : Unit.Imperial;
                 TotalDuration = Convert.ToDecimal(matches[1].Value);
                 Ratio = Convert.ToDecimal(matches[2].Value);
                 TimeStep = Convert.ToDecimal(matches[3].Value);

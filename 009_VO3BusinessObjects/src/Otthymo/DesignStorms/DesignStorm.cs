@@ -209,7 +209,7 @@ namespace VO3.BusinessObjects.Otthymo.DesignStorms
                             // even when it ends up empty.
                             if (stormFile != null && stormFile.ReadStormFile(file))
                             {
-                                physicalFolder.Content.Add(stormFile);
+                                ((System.Collections.IList)physicalFolder.Content).Add(stormFile);
                             }
                         }
                         // Adds through the property while it is being built; this works only
@@ -303,7 +303,7 @@ namespace VO3.BusinessObjects.Otthymo.DesignStorms
                 {
                     switch (mode)
                     {
-                        case 1: { if (isReadStorm) { ((ReadStorm)this).Units = (Convert.ToInt32(temporaryLineStorage.Trim()) == 1) ? Unit.English : Unit.MetricSI; } else { this.Description = temporaryLineStorage.Trim(); } break; }
+                        case 1: { if (isReadStorm) { ((ReadStorm)this).Units = (Convert.ToInt32(temporaryLineStorage.Trim()) == 1) ? Unit.Imperial : Unit.Metric; } else { this.Description = temporaryLineStorage.Trim(); } break; }
                         case 2: { if (isReadStorm) { this.Description = temporaryLineStorage.Trim(); } else { this.TimeStep = Convert.ToDecimal(temporaryLineStorage.Trim()); } break; }
                         case 3: { if (isReadStorm) { this.TimeStep = Convert.ToDecimal(temporaryLineStorage.Trim()); } else { this.NumberOfIncrements = Convert.ToInt32(temporaryLineStorage.Trim()); } break; }
                         // A mass storm has only three header lines, so its fourth line is already

@@ -224,7 +224,7 @@ namespace VO3.BusinessObjects.Otthymo.DesignStorms
         /// </returns>
         public override string ToString()
         {
-            return ICase.ConvertToString();
+            return ResourceEnumConverter.ConvertToString(ICase);
         }
 
         /// <summary>

@@ -174,7 +174,7 @@ namespace VO3.BusinessObjects.Otthymo.DesignStorms
                 var matches = regex.Matches(parameter);
 
                 // Any code other than 1 is read as XK.
-                this.Type = ParseInt32(matches[0].Value) == 1 ? ModifyStormType.Factor : ModifyStormType.XK;
+                this.Type = ParseInt32(matches[0].Value) == 1 ? ModifyStormType.Factor : ModifyStormType.Equation;
                 this.NShift = ParseInt32(matches[1].Value);
                 if (this.Type == ModifyStormType.Factor)
                 {

@@ -88,7 +88,7 @@ namespace VO3.BusinessObjects.Otthymo.HydroGraph
 
             set
             {
-                ConnectGlyphChildViaProperty(OutletNode, value, "Outlet");
+                ConnectGlyphChildViaProperty<Glyph>(OutletNode, value, "Outlet");
             }
         }
 
@@ -133,7 +133,7 @@ namespace VO3.BusinessObjects.Otthymo.HydroGraph
 
             set
             {
-                SetModified("DT", _dt, value);
+                SetModified(this, "DT", _dt, value);
                 _dt = value;
                 OnPropertyChanged("DT");
             }
@@ -219,7 +219,7 @@ namespace VO3.BusinessObjects.Otthymo.HydroGraph
                 // Assigning null changes nothing but still raises PropertyChanged.
                 if (value != null)
                 {
-                    SetModified("RainGauge", _rainGauge, value);
+                    SetModified(this, "RainGauge", _rainGauge, value);
                     _rainGauge = value;
                     _rainGaugeId = _rainGauge.Id;
                 }
@@ -251,7 +251,7 @@ namespace VO3.BusinessObjects.Otthymo.HydroGraph
                     return;
                 }
 
-                SetModified("StormIndex", _stormIndex, value);
+                SetModified(this, "StormIndex", _stormIndex, value);
                 _stormIndex = value;
                 OnPropertyChanged("StormIndex");
             }
@@ -282,7 +282,7 @@ namespace VO3.BusinessObjects.Otthymo.HydroGraph
                     return;
                 }
 
-                SetModified("LandUseGroup", _waterquality, value);
+                SetModified(this, "LandUseGroup", _waterquality, value);
                 _waterquality = value;
                 OnPropertyChanged("LandUseGroup");
             }
@@ -315,7 +315,7 @@ namespace VO3.BusinessObjects.Otthymo.HydroGraph
                     return;
                 }
 
-                SetModified("TSS", _tss, value);
+                SetModified(this, "TSS", _tss, value);
                 _tss = value;
                 OnPropertyChanged("TSS");
             }
@@ -336,7 +336,7 @@ namespace VO3.BusinessObjects.Otthymo.HydroGraph
                     return;
                 }
 
-                SetModified("TP", _tp, value);
+                SetModified(this, "TP", _tp, value);
                 _tp = value;
                 OnPropertyChanged("TP");
             }

@@ -13,7 +13,6 @@ using VO3.BusinessObjects.Qualhymo.Commands;
 using VO3.BusinessObjects.Schema;
 using GIS.BusinessObjects.Attributes;
 using VALRENO.Common.Metadata;
-using GIS.BusinessObjects.Layers;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
 using ESRI.ArcGIS.Carto;

@@ -781,7 +781,7 @@ namespace VO3.BusinessObjects.Otthymo.HydroGraph
                 
                 // The command is registered under its block number so later blocks can refer to
                 // it.
-                glyphIdBlocks[block] = new Tuple<BusinessObjects.Otthymo.HydroGraph.Glyph, int>(this, -1);
+                glyphIdBlocks[block] = new Tuple<Glyph, int>(this, -1);
             }
             catch (Exception e)
             {

@@ -225,7 +225,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
             }
             set
             {
-                if (ConnectGlyphChildViaProperty(MajorFlowGlyph, value, "MajorFlow"))
+                if (ConnectGlyphChildViaProperty<Glyph>(MajorFlowGlyph, value, "MajorFlow"))
                     MajorFlowGlyph = ChildGlyphs.Where(item => item.NHYD == value).FirstOrDefault();
             }
         }
@@ -263,7 +263,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
                 // The major flow glyph is captured before connecting so MajorFirst can still be
                 // computed when ConnectGlyphChildViaProperty returns false.
                 Glyph old = MajorFlowGlyph;
-                if (ConnectGlyphChildViaProperty(MinorFlowGlyph, value, "MinorFlow"))
+                if (ConnectGlyphChildViaProperty<Glyph>(MinorFlowGlyph, value, "MinorFlow"))
                     old = MinorFlowGlyph = ChildGlyphs.Where(item => item.NHYD == value).FirstOrDefault();
 
                 // MajorFirst is true when the glyph held in old is the first child. If the
@@ -307,7 +307,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
             }
             set
             {
-                if (ConnectGlyphChildViaProperty(UnderdrainFlowGlyph, value, "UnderdrainFlow"))
+                if (ConnectGlyphChildViaProperty<Glyph>(UnderdrainFlowGlyph, value, "UnderdrainFlow"))
                     UnderdrainFlowGlyph = ChildGlyphs.Where(item => item.NHYD == value).FirstOrDefault();
             }
         }

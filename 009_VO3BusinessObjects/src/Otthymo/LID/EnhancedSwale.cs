@@ -323,7 +323,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
                 {
                     // In imperial, each pass adds a rounded +0.164 step and then a further +0.05.
                     // From a = 0, this records 0.2 and then a becomes 0.25.
-                    if (Settings.Singleton.Unit == Unit.Imperial)
+                    if (Settings.Singleton.Unit == VO3.BusinessObjects.Unit.Imperial)
                     {
                         listOfValuesForDepthStorage.Add(Math.Round(a + 0.164M, 1));
                         a = Math.Round(a + 0.164M, 1);

@@ -228,7 +228,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
 			}
 			set
 			{
-				this.ConnectGlyphChildViaProperty(MajorFlowGlyph, value, "MajorFlow");
+				this.ConnectGlyphChildViaProperty<Glyph>(MajorFlowGlyph, value, "MajorFlow");
 			}
 		}
 		[Browsable(false)]
@@ -271,7 +271,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
 				// match where it now sits in ChildGlyphs.
 				Glyph oldMajor = MajorFlowGlyph;
 
-				this.ConnectGlyphChildViaProperty(MinorFlowGlyph, value, "MinorFlow");
+				this.ConnectGlyphChildViaProperty<Glyph>(MinorFlowGlyph, value, "MinorFlow");
 
 				MajorFirst = (oldMajor == ChildGlyphs.FirstOrDefault());
 			}
@@ -370,7 +370,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
 			}
 			set
 			{
-				ConnectGlyphChildViaProperty(OutletNode, value, "Outlet");
+				ConnectGlyphChildViaProperty<Glyph>(OutletNode, value, "Outlet");
 			}
 		}
 		[Browsable(false)]
@@ -1054,7 +1054,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
 			{
 				if (temp < _height)
 				{
-					if (Settings.Singleton.Unit == Unit.Imperial)
+					if (Settings.Singleton.Unit == VO3.BusinessObjects.Unit.Imperial)
 					{
 						// Rounding to one decimal after each step makes the imperial step 0.3 in
 						// practice: 0.3, 0.6 (from 0.628), 0.9 (from 0.928).

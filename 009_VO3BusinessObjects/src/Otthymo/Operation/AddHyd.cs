@@ -49,7 +49,7 @@ namespace VO3.BusinessObjects.Otthymo.Operation
             set
             {
                 // Gets glyph using NHYD
-                ConnectGlyphChildViaProperty(OutletNode, value, "Outlet");
+                ConnectGlyphChildViaProperty<Glyph>(OutletNode, value, "Outlet");
             }
         }
 

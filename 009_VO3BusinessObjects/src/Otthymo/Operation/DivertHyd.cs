@@ -139,7 +139,7 @@ namespace VO3.BusinessObjects.Otthymo.Operation
                         type = 3;
                     }
                 }
-                else if (ParentGlyphs[0] is VO3.BusinessObjects.Otthymo.HydroGraph.HydroGraph || ParentGlyphs[0] is Junction.Junction)
+                else if (ParentGlyphs[0] is VO3.BusinessObjects.Otthymo.HydroGraph.HydroGraph || ParentGlyphs[0] is Junction)
                 {
                     // Hydrograph and junction parents give 2, and any parent type not listed gives
                     // 1.

@@ -89,7 +89,7 @@ namespace VO3.BusinessObjects.Otthymo.Operation
             set
             {
                 // Gets glyph using NHYD
-                ConnectGlyphChildViaProperty(MajorFlowGlyph, value, "MajorFlow");
+                ConnectGlyphChildViaProperty<Glyph>(MajorFlowGlyph, value, "MajorFlow");
             }
         }
 
@@ -142,7 +142,7 @@ namespace VO3.BusinessObjects.Otthymo.Operation
                 // reorder ChildGlyphs. MajorFirst is then reset so the same glyph stays major.
                 Glyph major = MajorFlowGlyph;
                 // Gets glyph using NHYD
-                ConnectGlyphChildViaProperty(MinorFlowGlyph, value, "MinorFlow");
+                ConnectGlyphChildViaProperty<Glyph>(MinorFlowGlyph, value, "MinorFlow");
 
                 // Check if major is now minor
                 MajorFirst = major == ChildGlyphs.FirstOrDefault();
@@ -306,7 +306,7 @@ namespace VO3.BusinessObjects.Otthymo.Operation
                         type = 3;
                     }
                 }
-                else if (ParentGlyphs[0] is VO3.BusinessObjects.Otthymo.HydroGraph.HydroGraph || ParentGlyphs[0] is Junction.Junction)
+                else if (ParentGlyphs[0] is VO3.BusinessObjects.Otthymo.HydroGraph.HydroGraph || ParentGlyphs[0] is Junction)
                 {
                     type = 2;
                 }

@@ -36,7 +36,7 @@ namespace VO3.BusinessObjects.Otthymo.Operation
             }
             set
             {
-                this.ConnectGlyphChildViaProperty(this.OutletNode, value, "Outlet");
+                this.ConnectGlyphChildViaProperty<Glyph>(this.OutletNode, value, "Outlet");
             }
         }
 

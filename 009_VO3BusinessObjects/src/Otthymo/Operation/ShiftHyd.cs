@@ -45,7 +45,7 @@ namespace VO3.BusinessObjects.Otthymo.Operation
             }
             set
             {
-                ConnectGlyphChildViaProperty(OutletNode, value, "Outlet");
+                ConnectGlyphChildViaProperty<Glyph>(OutletNode, value, "Outlet");
             }
         }
         [Browsable(false)]

@@ -106,15 +106,15 @@ namespace VO3.BusinessObjects.Otthymo.Route
                         // route that matches none of them keeps Default.
                         if (this == (ParentGlyphs[0] as LID.LID).MajorFlowGlyph)
                         {
-                            type = Attributes.FlowType.Outflow;
+                            type = FlowType.Outflow;
                         }
                         else if (this == (ParentGlyphs[0] as LID.LID).MinorFlowGlyph)
                         {
-                            type = Attributes.FlowType.Overflow;
+                            type = FlowType.Overflow;
                         }
                         else if (this == (ParentGlyphs[0] as LID.LID).UnderdrainFlowGlyph)
                         {
-                            type = Attributes.FlowType.Underdrain;
+                            type = FlowType.Underdrain;
                         }
                     }
                     //LIDs have different roles when connecting CM, except Chamber
@@ -124,11 +124,11 @@ namespace VO3.BusinessObjects.Otthymo.Route
                         // minor glyph carries underdrain. Any other route keeps Default.
                         if (this == (ParentGlyphs[0] as LID.LID).MajorFlowGlyph)
                         {
-                            type = Attributes.FlowType.Overflow;
+                            type = FlowType.Overflow;
                         }
                         else if (this == (ParentGlyphs[0] as LID.LID).MinorFlowGlyph)
                         {
-                            type = Attributes.FlowType.Underdrain;
+                            type = FlowType.Underdrain;
                         }
                     }
                 }
@@ -136,7 +136,7 @@ namespace VO3.BusinessObjects.Otthymo.Route
                 {
                     //TheeD only accept inflow when chanining the HYG
                     //Channel, Pipe, MuskingumCunge
-                    if (VO3.BusinessObjects.Project.Project.ActiveProject.Type == ProjectType.TheeD)
+                    if (VO3.BusinessObjects.Project.ActiveProject.Type == ProjectType.Otthymo)
                     {
                         // In a TheeD project, a non-channel route fed by a hydrograph, channel,
                         // pipe, MuskingumCunge or AddHyd is treated as inflow. Every other non-LID
@@ -149,12 +149,12 @@ namespace VO3.BusinessObjects.Otthymo.Route
                                 || this.ParentGlyphs[0] is MuskingumCunge
                                 || this.ParentGlyphs[0] is Operation.AddHyd)
                             {
-                                type = Attributes.FlowType.Inflow;
+                                type = FlowType.Inflow;
                                 return (int)type;
                             }
                         }
                     }
-                    return (int)Attributes.FlowType.Outflow;
+                    return (int)FlowType.Outflow;
                 }
                 
                 return (int)type;

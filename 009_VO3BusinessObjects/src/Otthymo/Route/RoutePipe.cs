@@ -63,7 +63,7 @@ namespace VO3.BusinessObjects.Otthymo.Route
             }
             set
             {
-                SetModified("PipeId", _pipeId, value);
+                SetModified(this, "PipeId", _pipeId, value);
                 _pipeId = value;
                 OnPropertyChanged("PipeId");
             }
@@ -86,7 +86,7 @@ namespace VO3.BusinessObjects.Otthymo.Route
             set
             {
                 
-                SetModified("Length", _length, value); 
+                SetModified(this, "Length", _length, value); 
                 _length = value;
                 OnPropertyChanged("Length");
 
@@ -112,7 +112,7 @@ namespace VO3.BusinessObjects.Otthymo.Route
             }
             set
             {
-                SetModified("Rough", _rough, value);
+                SetModified(this, "Rough", _rough, value);
                 _rough = value;
                 OnPropertyChanged("Rough");
             }
@@ -132,7 +132,7 @@ namespace VO3.BusinessObjects.Otthymo.Route
             }
             set
             {
-                SetModified("Slope", _slope, value);
+                SetModified(this, "Slope", _slope, value);
                 _slope = value;
                 OnPropertyChanged("Slope");
             }
@@ -150,7 +150,7 @@ namespace VO3.BusinessObjects.Otthymo.Route
             }
             set
             {
-                SetModified("Type", _type, value);
+                SetModified(this, "Type", _type, value);
                 _type = value;
                 OnPropertyChanged("Type");
             }
@@ -171,7 +171,7 @@ namespace VO3.BusinessObjects.Otthymo.Route
             }
             set
             {
-                SetModified("Diameter", _diameter, value);
+                SetModified(this, "Diameter", _diameter, value);
                 _diameter = value;
                 OnPropertyChanged("Diameter");
             }
@@ -192,7 +192,7 @@ namespace VO3.BusinessObjects.Otthymo.Route
             }
             set
             {
-                SetModified("Width", _width, value);
+                SetModified(this, "Width", _width, value);
                 _width = value;
                 OnPropertyChanged("Width");
             }
@@ -213,7 +213,7 @@ namespace VO3.BusinessObjects.Otthymo.Route
             }
             set
             {
-                SetModified("Height", _height, value);
+                SetModified(this, "Height", _height, value);
                 _height = value;
                 OnPropertyChanged("Height");
             }

@@ -54,7 +54,7 @@ namespace VO3.BusinessObjects.Otthymo.Route
             }
             set
             {
-                SetModified("SimulateOverflow", _overflow, value);
+                SetModified(this, "SimulateOverflow", _overflow, value);
                 _overflow = value;
 
                 // Turning overflow off while two children are linked is undone at once by
@@ -268,7 +268,7 @@ namespace VO3.BusinessObjects.Otthymo.Route
                 if (_tssEfficiency == value)
                     return;
 
-                SetModified("TSSRemovalEfficiency", _tssEfficiency, value);
+                SetModified(this, "TSSRemovalEfficiency", _tssEfficiency, value);
                 _tssEfficiency = value;
                 OnPropertyChanged("TSSRemovalEfficiency");
             }
@@ -292,7 +292,7 @@ namespace VO3.BusinessObjects.Otthymo.Route
                 if (_phosphorousEfficiency == value)
                     return;
 
-                SetModified("TPRemovalEfficiency", _phosphorousEfficiency, value);
+                SetModified(this, "TPRemovalEfficiency", _phosphorousEfficiency, value);
                 _phosphorousEfficiency = value;
                 OnPropertyChanged("TPRemovalEfficiency");
             }

@@ -50,7 +50,7 @@ namespace VO3.BusinessObjects.Otthymo.Utility
 
             set
             {
-                ConnectGlyphChildViaProperty(OutletNode, value, "Outlet");
+                ConnectGlyphChildViaProperty<Glyph>(OutletNode, value, "Outlet");
             }
         }
 
@@ -141,13 +141,13 @@ namespace VO3.BusinessObjects.Otthymo.Utility
 
 
                 // Both file checks apply only when the active project type is OTTHYMO.
-                if (string.IsNullOrEmpty(_filePN) && Project.ActiveProject.Type == VO3.BusinessObjects.ProjectType.OTTHYMO)
+                if (string.IsNullOrEmpty(_filePN) && Project.ActiveProject.Type == VO3.BusinessObjects.ProjectType.Otthymo)
                 {
                     // An empty path is reported as a missing file, and the existence check is
                     // skipped for it.
                     message += Resources.READ_E_FILEREQUIRED + "\n";
                 }
-                else if (!File.Exists(_filePN) && Project.ActiveProject.Type == VO3.BusinessObjects.ProjectType.OTTHYMO)
+                else if (!File.Exists(_filePN) && Project.ActiveProject.Type == VO3.BusinessObjects.ProjectType.Otthymo)
                 {
                     message += Resources.READ_E_READFILE + "\n";
                 }

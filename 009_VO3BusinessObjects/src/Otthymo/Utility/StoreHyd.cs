@@ -68,7 +68,7 @@ namespace VO3.BusinessObjects.Otthymo.Utility
 
             set
             {
-                ConnectGlyphChildViaProperty(OutletNode, value, "Outlet");
+                ConnectGlyphChildViaProperty<Glyph>(OutletNode, value, "Outlet");
             }
         }
 

@@ -1541,7 +1541,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 // XN, DEPTH and AREAD belong to snow removal and are skipped when KFLAG is
                 // NoSnowRemovalSimulated. GetPropertiesAndBrowsables hides them in the grid under
                 // the same condition.
-                if (SnowremovalKFLAG != SnowRemovalKFLAG.NoSnowRemovalSimulated)
+                if (SnowremovalKFLAG != SnowRemovalKFLAG.NoSnowRemoval)
                 {
                     ProcessProperty(GetPropertyName(() => this.SnowremovalXN));
                     ProcessProperty(GetPropertyName(() => this.SnowremovalDEPTH));
@@ -1668,7 +1668,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                     if (index < parameters.Count)
                     {
                         SnowremovalKFLAG = (SnowRemovalKFLAG)Convert.ToInt32(parameters[index++]);
-                        if (SnowremovalKFLAG != SnowRemovalKFLAG.NoSnowRemovalSimulated)
+                        if (SnowremovalKFLAG != SnowRemovalKFLAG.NoSnowRemoval)
                         {
                             SnowremovalXN = parameters[index++];
                             SnowremovalDEPTH = parameters[index++];
@@ -1753,7 +1753,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
             dict.Add(GetPropertyName(() => PerviousAPI), !visible);
 
             // Snow removal values are shown only for a removal type other than none.
-            visible = SnowremovalKFLAG != SnowRemovalKFLAG.NoSnowRemovalSimulated;
+            visible = SnowremovalKFLAG != SnowRemovalKFLAG.NoSnowRemoval;
             dict.Add(GetPropertyName(() => SnowremovalXN), visible);
             dict.Add(GetPropertyName(() => SnowremovalDEPTH), visible);
             dict.Add(GetPropertyName(() => SnowremovalAREAD), visible);

@@ -821,7 +821,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
             ProcessProperty(GetPropertyName(() => QBAS));
             // CPAN is written only when ICASE is not SolidsOnly. PopulateProperties applies the
             // same test, so the two sides stay aligned.
-            if ((this.Scenario as ScenarioQualhymo).Start.ICASE != ProcessType.SolidsOnly)
+            if ((this.Scenario as ScenarioQualhymo).Start.ICASE != ICase.NotUsed)
                 ProcessProperty(GetPropertyName(() => CPAN));
             ProcessProperty(GetPropertyName(() => IFQBY));
             // The section labels mark off blocks in the written input. Reading back never consumes
@@ -932,7 +932,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 QBAS = parameters[index++];
                 // CPAN has a slot only when ICASE is not SolidsOnly. This is the same test
                 // GenerateParameters uses, so both sides skip the slot together.
-                if ((this.Scenario as ScenarioQualhymo).Start.ICASE != ProcessType.SolidsOnly)
+                if ((this.Scenario as ScenarioQualhymo).Start.ICASE != ICase.NotUsed)
                     CPAN = parameters[index++];
                 IFQBY = (PondDryWeatherFlow)Convert.ToInt32(parameters[index++]);
                 // The approach-curve row count comes before its rows. The collection is cleared

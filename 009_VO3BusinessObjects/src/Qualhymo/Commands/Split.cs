@@ -48,7 +48,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
         public virtual string MajorFlow
         {
             get { return MajorFlowGlyph == null ? null : MajorFlowGlyph.NHYD; }
-            set { this.ConnectGlyphChildViaProperty(MajorFlowGlyph, value, "MajorFlow"); }
+            set { this.ConnectGlyphChildViaProperty<Glyph>(MajorFlowGlyph, value, "MajorFlow"); }
         }
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 // from wherever the previous major child ended up, so the major outlet keeps its
                 // role.
                 var oldMajorFlow = MajorFlowGlyph;
-                this.ConnectGlyphChildViaProperty(MinorFlowGlyph, value, "MinorFlow");
+                this.ConnectGlyphChildViaProperty<Glyph>(MinorFlowGlyph, value, "MinorFlow");
                 MajorFirst = oldMajorFlow == ChildGlyphs.FirstOrDefault();
             }
         }

@@ -364,7 +364,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
             ProcessProperty(GetPropertyName(() => ICASE));
 
             // CPAN
-            if (ICASE != ICase.Not_Used)
+            if (ICASE != ICase.NotUsed)
             {
                 ProcessProperty(GetPropertyName(() => CPAN));
                 ProcessProperty(GetPropertyName(() => EVAP));
@@ -438,16 +438,16 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 IRAIN = Convert.ToInt32(parameters[idx++]);
                 // The IPFORM value is read here, but GenerateParameters writes RainFileFormat in
                 // this position.
-                IPFORM = Convert.ToInt32(parameters[idx++]) == 1 ? RainTempDataFormat.AES : RainTempDataFormat.IRIS;
+                IPFORM = Convert.ToInt32(parameters[idx++]) == 1 ? RainTempDataFormat.AES : RainTempDataFormat.HEC;
                 IFLOW = Convert.ToInt32(parameters[idx++]);
                 // hasTemperature has to match what was written, or every later index shifts by
                 // one.
                 if (hasTemperature)
                 {
-                    ITFORM = Convert.ToInt32(parameters[idx++]) == 1 ? RainTempDataFormat.AES : RainTempDataFormat.IRIS;
+                    ITFORM = Convert.ToInt32(parameters[idx++]) == 1 ? RainTempDataFormat.AES : RainTempDataFormat.HEC;
                 }
                 // Any value other than 1 counts as not used.
-                ICASE = Convert.ToInt32(parameters[idx++]) == 1 ? ICase.Used : ICase.Not_Used;
+                ICASE = Convert.ToInt32(parameters[idx++]) == 1 ? ICase.Used : ICase.NotUsed;
 
                 if (ICASE == ICase.Used)
                 {

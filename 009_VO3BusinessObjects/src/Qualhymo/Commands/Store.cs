@@ -95,7 +95,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
             get { return _dt; }
             set
             {
-                SetModified(this, this.GetPropertyName(() => this.DT), this._dt, value);
+                SetModified(this, GetPropertyName(() => this.DT), this._dt, value);
                 _dt = value;
                 OnPropertyChanged("DT");
             }
@@ -193,7 +193,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 DT = Convert.ToInt32(parameters[index++]);
 
                 // Any negative value imports as English, zero or positive as Metric.
-                IFENG = (parameters[index++] >= 0 ? Unit.Metric : Unit.English);
+                IFENG = (parameters[index++] >= 0 ? Unit.Metric : Unit.Imperial);
             }
             catch (Exception e)
             {

@@ -3,8 +3,6 @@ using VALRENO;
 using System.Runtime.Serialization;
 using VALRENO.Common.Metadata;
 using System.ComponentModel;
-using GIS.BusinessObjects.Hydraulics.Hydraulics.Flow;
-using GIS.BusinessObjects.Hydraulics.Network;
 using System.Windows.Controls.WpfPropertyGrid;
 using ThirdParty.Logger;
 

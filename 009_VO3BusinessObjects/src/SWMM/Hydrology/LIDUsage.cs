@@ -22,13 +22,13 @@ namespace VO3.BusinessObjects.SWMM.Hydrology
         [DisplayName("Send Outflow to Pervious Area"),
         Description("Whether the outflow from the LID is returned onto the subcatchment's pervious area rather " +
                     "than going to the outlet."),
-        WpfPropertyGrid.PropertyOrder(9)]
+        System.Windows.Controls.WpfPropertyGrid.PropertyOrder(9)]
         public bool SendOutflowToPerviousArea
         {
             get { return _sendOutflow; }
             set
             {
-                this.SetModified("SendOutflowToPerviousArea", this._sendOutflow, value);
+                this.SetModified(this, "SendOutflowToPerviousArea", this._sendOutflow, value);
                 _sendOutflow = value;
                 this.OnPropertyChanged("SendOutflowToPerviousArea");
             }
@@ -39,13 +39,13 @@ namespace VO3.BusinessObjects.SWMM.Hydrology
         Description("Optional name of a file to which detailed time series results for the LID will be written. " +
                     "Enclose the name in double quotes if it contains spaces and include the full path if it " +
                     "is different than the SWMM input file path."),
-        WpfPropertyGrid.PropertyOrder(10)]
+        System.Windows.Controls.WpfPropertyGrid.PropertyOrder(10)]
         public string DetailedReportFile
         {
             get { return _detailedReportFile; }
             set
             {
-                this.SetModified("DetailedReportFile", _detailedReportFile, value);
+                this.SetModified(this, "DetailedReportFile", _detailedReportFile, value);
                 this._detailedReportFile = value;
                 this.OnPropertyChanged("DetailedReportFile");
 

@@ -59,7 +59,7 @@ namespace VO3.BusinessObjects.SWMM.Hydrology
             get { return _tag; }
             set
             {
-                this.SetModified("Tag", this._tag, value);
+                this.SetModified(this, "Tag", this._tag, value);
                 this._tag = value;
                 this.OnPropertyChanged("Tag");
             }
@@ -71,7 +71,7 @@ namespace VO3.BusinessObjects.SWMM.Hydrology
             get { return _rainFormat; }
             set
             {
-                this.SetModified("RainFormat", this._rainFormat, value);
+                this.SetModified(this, "RainFormat", this._rainFormat, value);
                 this._rainFormat = value;
                 this.OnPropertyChanged("RainFormat");
             }
@@ -83,7 +83,7 @@ namespace VO3.BusinessObjects.SWMM.Hydrology
             get { return _timeInterval; }
             set
             {
-                this.SetModified("TimeInterval", this._timeInterval, value);
+                this.SetModified(this, "TimeInterval", this._timeInterval, value);
                 this._timeInterval = value;
                 this.OnPropertyChanged("TimeInterval");
             }
@@ -95,7 +95,7 @@ namespace VO3.BusinessObjects.SWMM.Hydrology
             get { return _snowCatchFactor; }
             set
             {
-                this.SetModified("SnowCatchFactor", this._snowCatchFactor, value);
+                this.SetModified(this, "SnowCatchFactor", this._snowCatchFactor, value);
                 this._snowCatchFactor = value;
                 this.OnPropertyChanged("SnowCatchFactor");
             }
@@ -107,7 +107,7 @@ namespace VO3.BusinessObjects.SWMM.Hydrology
             get { return _dataSource; }
             set
             {
-                this.SetModified("DataSource", this._dataSource, value);
+                this.SetModified(this, "DataSource", this._dataSource, value);
                 this._dataSource = value;
                 this.OnPropertyChanged("DataSource");
             }
@@ -115,14 +115,14 @@ namespace VO3.BusinessObjects.SWMM.Hydrology
 
         [DisplayName("Use external data file"),
 Category("TIME SERIES"),
-WpfPropertyGrid.PropertyOrder(1),
+System.Windows.Controls.WpfPropertyGrid.PropertyOrder(1),
 Browsable(false)]
         public bool UseExternalDataFile
         {
             get { return _useExternalDataFile; }
             set
             {
-                this.SetModified("UseExternalDataFile", this._useExternalDataFile, value);
+                this.SetModified(this, "UseExternalDataFile", this._useExternalDataFile, value);
                 this._useExternalDataFile = value;
                 this.OnPropertyChanged("UseExternalDataFile");
                 // DataValues is derived, so its listeners are also notified when the data source
@@ -134,7 +134,7 @@ Browsable(false)]
         [DisplayName("External data file"),
         Description("locate the file's name"),
         Category("Time Series"),
-        WpfPropertyGrid.PropertyOrder(2),
+        System.Windows.Controls.WpfPropertyGrid.PropertyOrder(2),
         FilePathEdit("Time Series Files (*.DAT)|*.DAT"),
         Browsable(false)]
         public string ExternalDataFile
@@ -142,7 +142,7 @@ Browsable(false)]
             get { return _externalDataFile; }
             set
             {
-                this.SetModified("ExternalDataFile", this._externalDataFile, value);
+                this.SetModified(this, "ExternalDataFile", this._externalDataFile, value);
                 this._externalDataFile = value;
                 this.OnPropertyChanged("ExternalDataFile");
             }
@@ -192,7 +192,7 @@ Browsable(false)]
             }
             set
             {
-                this.SetModified("TimeSeriesCollection", this._timeSeriesCollection, value);
+                this.SetModified(this, "TimeSeriesCollection", this._timeSeriesCollection, value);
                 this._timeSeriesCollection = value;
                 this.OnPropertyChanged("TimeSeriesCollection");
             }
@@ -247,7 +247,7 @@ Browsable(false)]
         {
             get { return this._stationID; }
             set
-            { this.SetModified("StationID", this._stationID, value);
+            { this.SetModified(this, "StationID", this._stationID, value);
             this._stationID = value;
             this.OnPropertyChanged("StationID");
             }
@@ -262,7 +262,7 @@ Browsable(false)]
             get { return this._rainUnits; }
             set
             {
-                this.SetModified("RainUnits", this._rainUnits, value);
+                this.SetModified(this, "RainUnits", this._rainUnits, value);
                 this._rainUnits = value;
                 this.OnPropertyChanged("RainUnits");
             }

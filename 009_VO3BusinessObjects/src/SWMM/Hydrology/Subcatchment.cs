@@ -1302,8 +1302,8 @@ namespace VO3.BusinessObjects.SWMM.Hydrology
                 {
                     for (int i = 0; i < poly.PointCount; i++)
                     {
-                        // Point[i] returns the collection's point at that index, starting from 0.
-                        yield return poly.Point[i];
+                        // get_Point(i) returns the collection's point at that index, starting from 0.
+                        yield return poly.get_Point(i);
                     }
                 }
             }

@@ -33,7 +33,7 @@ namespace VO3.BusinessObjects.SWMM.Infiltration
             get { return this._maxInfilRate; }
             set
             {
-                this.SetModified("MaxInfiltrationRate", this._maxInfilRate, value);
+                this.SetModified(this, "MaxInfiltrationRate", this._maxInfilRate, value);
                 this._maxInfilRate = value;
                 this.OnPropertyChanged("MaxInfiltrationRate");
             }
@@ -46,7 +46,7 @@ namespace VO3.BusinessObjects.SWMM.Infiltration
             get { return this._minInfilRate; }
             set
             {
-                this.SetModified("MinInfiltrationRate", this._minInfilRate, value);
+                this.SetModified(this, "MinInfiltrationRate", this._minInfilRate, value);
                 this._minInfilRate = value;
                 this.OnPropertyChanged("MinInfiltrationRate");
             }
@@ -61,7 +61,7 @@ namespace VO3.BusinessObjects.SWMM.Infiltration
             {
                 // The change is recorded under the field name "_decayConstant" rather than the
                 // property name that the other setters use.
-                this.SetModified("_decayConstant", this._decayConstant, value);
+                this.SetModified(this, "_decayConstant", this._decayConstant, value);
                 this._decayConstant = value;
                 this.OnPropertyChanged("DecayConstant");
             }
@@ -74,7 +74,7 @@ namespace VO3.BusinessObjects.SWMM.Infiltration
             get { return this._dryingTime; }
             set
             {
-                this.SetModified("DryingTime", this._dryingTime, value);
+                this.SetModified(this, "DryingTime", this._dryingTime, value);
                 this._dryingTime = value;
                 this.OnPropertyChanged("DryingTime");
             }
@@ -90,7 +90,7 @@ namespace VO3.BusinessObjects.SWMM.Infiltration
             get { return this._maxVolume; }
             set
             {
-                this.SetModified("MaxInfiltrationVolume", this._maxVolume, value);
+                this.SetModified(this, "MaxInfiltrationVolume", this._maxVolume, value);
                 this._maxVolume = value;
                 this.OnPropertyChanged("MaxInfiltrationVolume");
             }

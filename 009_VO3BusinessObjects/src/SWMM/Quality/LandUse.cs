@@ -121,7 +121,7 @@ namespace VO3.BusinessObjects.SWMM.Quality
         [Category("Buildup")]
         [DisplayName("Pollutant")]
         [Description("Pollutant whose buildup properties are being edited")]
-        [ComboBoxEdit("Pollutants")]
+        [ComboBoxEdit("Pollutants", false)]
         [PropertyOrder(0)]
         public Pollutant BuildupPollutant
         {
@@ -306,7 +306,7 @@ namespace VO3.BusinessObjects.SWMM.Quality
         [DisplayName("Time Series")]
         [Description("")]
         [PropertyOrder(7)]
-        [ComboBoxEdit("TimeSeries")]
+        [ComboBoxEdit("TimeSeries", false)]
         public TimeSeries TimeSeries
         {
             get
@@ -361,7 +361,7 @@ namespace VO3.BusinessObjects.SWMM.Quality
         [Category("Washoff")]
         [DisplayName("Pollutant")]
         [Description("Pollutant whose buildup properties are being edited")]
-        [ComboBoxEdit("Pollutants")]
+        [ComboBoxEdit("Pollutants", false)]
         [PropertyOrder(0)]
         public Pollutant WashoffPollutant
         {

@@ -14,7 +14,6 @@ using System.Windows.Markup;
 using ThirdParty.Logger;
 using VO3.BusinessObjects;
 using VO3.BusinessObjects.CustomEditors;
-using VO3.BusinessObjects.Dam;
 using VO3.BusinessObjects.Interfaces;
 using VO3.Properties;
 using VO3.Windows.PropertyEditor;

@@ -222,7 +222,7 @@ namespace VO3.BusinessObjects.Otthymo.LID.Chamber
             {
                 // The outflow glyph is reassigned only when the connection succeeds. The first
                 // child whose NHYD matches is taken, or null if none matches.
-                if (this.ConnectGlyphChildViaProperty(MajorFlowGlyph, value, "MajorFlow"))
+                if (this.ConnectGlyphChildViaProperty<Glyph>(MajorFlowGlyph, value, "MajorFlow"))
                     MajorFlowGlyph = ChildGlyphs.Where(item => item.NHYD == value).FirstOrDefault();
             }
            
@@ -261,7 +261,7 @@ namespace VO3.BusinessObjects.Otthymo.LID.Chamber
                 // it compares the current outflow glyph.
                 Glyph oldMajorFlowGlyph = MajorFlowGlyph;
 
-                if (this.ConnectGlyphChildViaProperty(MinorFlowGlyph, value, "MinorFlow"))
+                if (this.ConnectGlyphChildViaProperty<Glyph>(MinorFlowGlyph, value, "MinorFlow"))
                 {
                     oldMajorFlowGlyph = MinorFlowGlyph = ChildGlyphs.Where(item => item.NHYD == value).FirstOrDefault();
                 }
@@ -308,7 +308,7 @@ namespace VO3.BusinessObjects.Otthymo.LID.Chamber
             }
             set
             {
-                if (this.ConnectGlyphChildViaProperty(UnderdrainFlowGlyph, value, "UnderdrainFlow"))
+                if (this.ConnectGlyphChildViaProperty<Glyph>(UnderdrainFlowGlyph, value, "UnderdrainFlow"))
                     UnderdrainFlowGlyph = ChildGlyphs.Where(item => item.NHYD == value).FirstOrDefault();
             }
         }

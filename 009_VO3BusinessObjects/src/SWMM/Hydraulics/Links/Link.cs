@@ -8,12 +8,10 @@ using ESRI.ArcGIS.Geometry;
 using System.Diagnostics;
 using Excel;
 using ESRI.ArcGIS.Carto;
-using GIS.BusinessObjects.Editor;
 using VALRENO.Common;
 using VALRENO.Common.Metadata;
 using System.ComponentModel;
 using System.Windows.Controls.WpfPropertyGrid;
-using VALRENO.Common.Utility;
 using VO3.BusinessObjects.Properties;
 using System.Reflection;
 using VO3.BusinessObjects.SWMM.Hydraulics.Nodes;
@@ -355,7 +353,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
                 if (this.Scenario.HasGIS)
                 {
                     if (Geometry == null)
-                        Geometry = new Polyline();
+                        Geometry = new PolylineClass();
 
                     IPointCollection points = Geometry as IPointCollection;
 
@@ -375,7 +373,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
             }
             catch (Exception ex)
             {
-                Logger.Log.Debug(ex);
+                ThirdParty.Logger.Logger.Log.Debug(ex);
             }
         }
 

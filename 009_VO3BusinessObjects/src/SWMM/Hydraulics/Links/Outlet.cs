@@ -102,7 +102,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
                 double tempVal = InletOffset;
                 if (Se != null)
                 {
-                    if (Se.SwmmOptions.LinkOffsets == SWMM_Base.Offset.DEPTH)
+                    if (Se.SwmmOptions.LinkOffsets == LinkOffsets.Depth)
                     {
                         if (FromNode != null)
                         {
@@ -120,7 +120,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
                 ScenarioSWMM Se = ((this.Scenario ?? Scenario.ActiveScenario) as ScenarioSWMM);
                 if (Se != null)
                 {
-                    if (Se.SwmmOptions.LinkOffsets == SWMM_Base.Offset.DEPTH)
+                    if (Se.SwmmOptions.LinkOffsets == LinkOffsets.Depth)
                     {
                         if (FromNode != null)
                         {

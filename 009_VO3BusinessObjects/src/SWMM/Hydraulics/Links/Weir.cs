@@ -90,7 +90,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
         [Description("The name of the from node")]
         [Category("General")]
         [PropertyOrder(4)]
-        [ShowInAttributeTableAttribute]
+        [ShowInAttributeTable]
         [MergablePropertyAttribute(false)]
         public override string FromNodeId
         {
@@ -115,7 +115,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
         [DisplayName("Type")]
         [Description("Type of weir")]
         [PropertyOrder(21)]
-        [ShowInAttributeTableAttribute("", "WeirType")]
+        [ShowInAttributeTable("", "WeirType")]
         public WeirType Type
         {
             get { return _type; }
@@ -135,7 +135,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
         [Description("Vertical height of weir opening")]
         [PropertyUnitsAttribute("m", "ft", 3.28083990)]
         [PropertyOrder(22)]
-        [ShowInAttributeTableAttribute]
+        [ShowInAttributeTable]
         [VisibleInFormulaAttribute(true)]
         [RequiredImportLayerAttribute]
         public double Height
@@ -157,7 +157,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
         [Description("Horizontal length of weir crest (or crown for V-NOTCH weir)")]
         [PropertyUnitsAttribute("m", "ft", 3.28083990)]
         [PropertyOrder(23)]
-        [ShowInAttributeTableAttribute]
+        [ShowInAttributeTable]
         [VisibleInFormulaAttribute(true)]
         [RequiredImportLayerAttribute]
         public double Length
@@ -181,7 +181,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
         [DisplayName("Side Slope")]
         [Description("Slope (width-to-height) of TRAPEZOIDAL weir side walls")]
         [PropertyOrder(24)]
-        [ShowInAttributeTableAttribute]
+        [ShowInAttributeTable]
         [VisibleInFormulaAttribute(true)]
         public double SideSlope
         {
@@ -202,7 +202,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
         [Description("Depth of botton of weir opening from inlet node invert")]
         [PropertyUnitsAttribute("m", "ft", 3.28083990)]
         [PropertyOrder(25)]
-        [ShowInAttributeTableAttribute]
+        [ShowInAttributeTable]
         [VisibleInFormulaAttribute(true)]
         [RequiredImportLayerAttribute]
         public double InletOffset
@@ -229,8 +229,8 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
                 ScenarioSWMM scenario = (Scenario ?? Scenario.ActiveScenario) as ScenarioSWMM;
                 double upStreamInvert = InletOffset;
 
-                //if in absolute downstream invert is added
-                if (scenario != null && scenario.SwmmOptions.LinkOffsets == LinkOffsetTypes.ABSOLUTE)
+                //in depth-offset mode the from node invert is added
+                if (scenario != null && scenario.SwmmOptions.LinkOffsets == LinkOffsets.Depth)
                 {
                     if(FromNode != null) upStreamInvert += FromNode.InvertEl;
                 }
@@ -241,9 +241,9 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
             {
                 ScenarioSWMM scenario = (Scenario ?? Scenario.ActiveScenario) as ScenarioSWMM;
 
-                // This is the inverse of the getter. In ABSOLUTE mode the from node invert is
+                // This is the inverse of the getter. In Depth mode the from node invert is
                 // subtracted, so setting 100.5 on a node at 100.0 stores an InletOffset of 0.5.
-                if (scenario != null && scenario.SwmmOptions.LinkOffsets == LinkOffsetTypes.ABSOLUTE)
+                if (scenario != null && scenario.SwmmOptions.LinkOffsets == LinkOffsets.Depth)
                 {
                     if(FromNode != null) value -= FromNode.InvertEl;
                 }
@@ -260,7 +260,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
         [Description("Dsicharge coefficient for central portion of weir")]
         [PropertyUnitsAttribute("CMS", "CFS", 35.31466621266132)]
         [PropertyOrder(26)]
-        [ShowInAttributeTableAttribute]
+        [ShowInAttributeTable]
         [VisibleInFormulaAttribute(true)]
         public double DischargeCoeff
         {
@@ -280,7 +280,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
         [DisplayName("Flap Gate")]
         [Description("Select Yes if weir contains a flap fate to prevent backflow")]
         [PropertyOrder(27)]
-        [ShowInAttributeTableAttribute]
+        [ShowInAttributeTable]
         public YESNO FlapGate
         {
             get { return _flapGate; }
@@ -299,7 +299,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
         [DisplayName("End Contractions")]
         [Description("number of end contractions")]
         [PropertyOrder(28)]
-        [ShowInAttributeTableAttribute]
+        [ShowInAttributeTable]
         public EndContractions EndContractions
         {
             get { return _endContractions; }
@@ -319,7 +319,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
         [Description("Discharge coefficient for flow through the triangular ends of a TRAPEZOIDAL weir")]
         [PropertyUnitsAttribute("CMS", "CFS", 35.31466621266132)]
         [PropertyOrder(29)]
-        [ShowInAttributeTableAttribute]
+        [ShowInAttributeTable]
         [VisibleInFormulaAttribute(true)]
         public double EndCoeff
         {

@@ -63,7 +63,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
         [NumberRange(0, 1000000, 0)]
         [PropertyOrder(5)]
         [ShowInAttributeTable]
-        [VisibleInFormula]
+        [VisibleInFormula(true)]
         [RequiredImportLayer]
         public double MaxDepth
         {
@@ -83,7 +83,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
         [NumberRange(0, 1000000, 0)]
         [PropertyOrder(6)]
         [ShowInAttributeTable]
-        [VisibleInFormula]
+        [VisibleInFormula(true)]
         public double InitialDepth
         {
             get { return _initialDepth; }
@@ -102,7 +102,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
         [NumberRange(0, 1000000, 0)]
         [PropertyOrder(7)]
         [ShowInAttributeTable]
-        [VisibleInFormula]
+        [VisibleInFormula(true)]
         public double SurchargeDepth
         {
             get { return _surchargeDepth; }
@@ -121,7 +121,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
         [NumberRange(0, 1000000, 0)]
         [PropertyOrder(8)]
         [ShowInAttributeTable]
-        [VisibleInFormula]
+        [VisibleInFormula(true)]
         public double PondedArea
         {
             get { return _pondedArea; }
@@ -138,7 +138,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
         [Category("Parameter")]
         [PropertyOrder(9)]
         [ShowInAttributeTable]
-        [VisibleInFormula]
+        [VisibleInFormula(true)]
         public string DivertedLink
         {
             get { return _divertedLink; }
@@ -173,7 +173,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
         [NumberRange(0, 1000000, 0)]
         [PropertyOrder(11)]
         [ShowInAttributeTable]
-        [VisibleInFormula]
+        [VisibleInFormula(true)]
         public double CutoffFlow
         {
             get { return _cutoffFlow; }
@@ -190,7 +190,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
         [Category("Tabular Divider")]
         [ComboBoxEdit("DiversionCurves", true, true, "", "")]
         [PropertyOrder(12)]
-        [ShowInAttributeTableAttribute("ToStringProperty", "")]
+        [ShowInAttributeTable("ToStringProperty", "")]
         public DiversionCurve DiversionCurve
         {
             get { return _diversionCurve; }
@@ -209,7 +209,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
         [NumberRange(0, 1000000, 0)]
         [PropertyOrder(13)]
         [ShowInAttributeTable]
-        [VisibleInFormula]
+        [VisibleInFormula(true)]
         public double WeirMinFlow
         {
             get { return _weirMinFlow; }
@@ -228,7 +228,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
         [NumberRange(0, 1000000, 0)]
         [PropertyOrder(14)]
         [ShowInAttributeTable]
-        [VisibleInFormula]
+        [VisibleInFormula(true)]
         public double WeirMaxDepth
         {
             get { return _weirMaxDepth; }
@@ -246,7 +246,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
         [NumberRange(0, 10, 0)]
         [PropertyOrder(15)]
         [ShowInAttributeTable]
-        [VisibleInFormula]
+        [VisibleInFormula(true)]
         public double Coefficient
         {
             get { return _weirCoefficient; }
@@ -262,7 +262,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
         [PropertyOrder(57)]
         [Category("GIS Attributes")]
         [ShowInAttributeTable]
-        [VisibleInFormula]
+        [VisibleInFormula(true)]
         public int IsRoofNode
         {
             get { return _isRoofNode; }

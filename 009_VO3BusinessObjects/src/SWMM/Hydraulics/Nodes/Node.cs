@@ -786,7 +786,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
 
                 if (parameters.Length > 3)
                 {
-                    Inflows.InflowType = parameters[3].ToUpper() == "MASS" ? InflowType.MASS : InflowType.CONCEN;
+                    Inflows.InflowType = parameters[3].ToUpper() == "MASS" ? SWMM.InflowType.MASS : SWMM.InflowType.CONCEN;
                 }
 
                 if (parameters.Length > 4)

@@ -81,7 +81,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
         [Category("Fixed Outfall")]
         [PropertyOrder(31)]
         [ShowInAttributeTable]
-        [VisibleInFormula]
+        [VisibleInFormula(true)]
         public double FixedStage
         {
             get { return _fixedStage; }
@@ -98,7 +98,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
         [Category("Tidal Outfall")]
         [ComboBoxEdit("TidalCurves", true, true, "", "")]
         [PropertyOrder(41)]
-        [ShowInAttributeTableAttribute("ToStringProperty", "")]
+        [ShowInAttributeTable("ToStringProperty", "")]
         public TidalCurve TidalCurve
         {
             get { return _tidalCurve; }
@@ -147,7 +147,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
         [Category("Time Series Outfall")]
         [ComboBoxEdit("TimeSeries", true, true, "", "")]
         [PropertyOrder(53)]
-        [ShowInAttributeTableAttribute("ToStringProperty", "")]
+        [ShowInAttributeTable("ToStringProperty", "")]
         public TimeSeries TimeSeries
         {
             get

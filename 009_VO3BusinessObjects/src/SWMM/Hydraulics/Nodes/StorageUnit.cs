@@ -9,7 +9,6 @@ using VALRENO;
 using VALRENO.Common.Metadata;
 using VO3.BusinessObjects.Metadata;
 using GIS.BusinessObjects.Attributes;
-using GIS.Presentation;
 using ESRI.ArcGIS.Geometry;
 using System.Windows;
 using System.Windows.Controls;

@@ -61,7 +61,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Support
         [Description("The NHYD of the outlet node")]
         [Category("General")]
         [PropertyOrder(5)]
-        [ShowInAttributeTableAttribute]
+        [ShowInAttributeTable]
         [RequiredImportLayerAttribute]
         [System.Runtime.Serialization.IgnoreDataMember]
         public virtual string Outlet
@@ -101,7 +101,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Support
         [Category("GIS Attributes")]
         [Description("The number/multiplier of catchbasin.")]
         [PropertyOrder(11)]
-        [ShowInAttributeTableAttribute]
+        [ShowInAttributeTable]
         [RequiredImportLayerAttribute]
         public int Multiplier
         {
@@ -121,7 +121,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Support
         [DisplayName("Type")]
         [Description("Catchbasin grate type")]
         [PropertyOrder(12)]
-        [ShowInAttributeTableAttribute]
+        [ShowInAttributeTable]
         [RequiredImportLayerAttribute]
         public string GrateType
         {
@@ -143,7 +143,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Support
         [Description("Degree to which the catchbasin is blocked")]
         [NumberRange(0, 100.0, 0, 2)]
         [PropertyOrder(14)]
-        [ShowInAttributeTableAttribute]
+        [ShowInAttributeTable]
         public double Blockage
         {
             get { return _blockage; }
@@ -163,7 +163,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Support
         [Description("Enable Inlet Control Device flow limit (0/1 - Disabled/Enabled)")]
         [NumberRange(0, 1)]
         [PropertyOrder(15)]
-        [ShowInAttributeTableAttribute]
+        [ShowInAttributeTable]
         public int ICDEnabled
         {
             get { return _icdEnabled; }
@@ -187,7 +187,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Support
         [NumberRange(0, Double.MaxValue)]
         [PropertyOrder(16)]
         [PropertyUnitsAttribute("CMS", "CFS", 35.31466621266132)]
-        [ShowInAttributeTableAttribute]
+        [ShowInAttributeTable]
         public double ICDFlow
         {
             get { return _icdFlow; }

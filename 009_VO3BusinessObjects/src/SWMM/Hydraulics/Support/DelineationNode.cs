@@ -23,7 +23,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Support
         [Description("Node")]
         [Category("General")]
         [PropertyOrder(4)]
-        [ShowInAttributeTableAttribute]
+        [ShowInAttributeTable]
         [MergablePropertyAttribute(false)]
         [System.Runtime.Serialization.IgnoreDataMember]
         public virtual string AssociatedNodeId

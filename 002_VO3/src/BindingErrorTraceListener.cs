@@ -1,0 +1,60 @@
+using System.Diagnostics;
+using System.Text;
+using ThirdParty.Logger;
+
+namespace VALRENO.Common
+{
+    /// <summary>
+    /// Writes WPF data binding errors to the log. SetTrace attaches one listener to the binding
+    /// trace source; later calls leave it as it is.
+    /// </summary>
+    public class BindingErrorTraceListener : TraceListener
+    {
+        private static BindingErrorTraceListener _listener;
+        private readonly StringBuilder _message = new StringBuilder();
+
+        private BindingErrorTraceListener()
+        {
+        }
+
+        public static void SetTrace()
+        {
+            SetTrace(SourceLevels.Error, TraceOptions.None);
+        }
+
+        public static void SetTrace(SourceLevels level, TraceOptions options)
+        {
+            if (_listener == null)
+            {
+                _listener = new BindingErrorTraceListener();
+                PresentationTraceSources.DataBindingSource.Listeners.Add(_listener);
+            }
+
+            _listener.TraceOutputOptions = options;
+            PresentationTraceSources.DataBindingSource.Switch.Level = level;
+        }
+
+        public static void CloseTrace()
+        {
+            if (_listener != null)
+            {
+                PresentationTraceSources.DataBindingSource.Listeners.Remove(_listener);
+                _listener.Flush();
+                _listener.Close();
+                _listener = null;
+            }
+        }
+
+        public override void Write(string message)
+        {
+            _message.Append(message);
+        }
+
+        public override void WriteLine(string message)
+        {
+            _message.Append(message);
+            Logger.Log.Debug(_message.ToString());
+            _message.Clear();
+        }
+    }
+}

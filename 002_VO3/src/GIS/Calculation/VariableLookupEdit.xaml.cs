@@ -1,0 +1,32 @@
+using System.Windows;
+using VO3.BusinessObjects;
+using VO3.BusinessObjects.GIS.Calculation.VariableType;
+
+namespace VO3.Custom_Controls.GIS.Calculation
+{
+    /// <summary>
+    /// Edits a lookup variable in place: its name and its table of values (the "Field" key column
+    /// and one column per lookup). OK closes with true, Cancel with false.
+    /// </summary>
+    public partial class VariableLookupEdit : Window
+    {
+        public LookupVariable Variable { get; private set; }
+
+        public Scenario Scenario { get; private set; }
+
+        public VariableLookupEdit(LookupVariable variable, Scenario scenario)
+        {
+            InitializeComponent();
+            Variable = variable;
+            Scenario = scenario;
+            DataContext = variable;
+        }
+
+        private void bnOK_Click(object sender, RoutedEventArgs e)
+        {
+            // A row still being edited is written to the table before the dialog closes.
+            _dgValues.CommitEdit();
+            DialogResult = true;
+        }
+    }
+}
