@@ -415,7 +415,7 @@ namespace VO3
 
         /// <summary>
         /// Opens the project file and makes it the current project, if the licence allows its
-        /// type. An autosave file keeps the name and path of the project it was saved from.
+        /// type. A project file (not an autosave) opens as saved and goes to the recent list.
         /// </summary>
         public bool OpenProjectFile(string filePath, bool autosave)
         {

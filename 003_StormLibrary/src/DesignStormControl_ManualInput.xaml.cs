@@ -31,7 +31,7 @@ namespace StormLibrary
             {
                 StormLibrary.BusinessObjects.DesignStorm mydesignStorm = ( ( value as DesignStormControl_ManualInput ).DataContext as DesignStormManualInput );
 
-                if( mydesignStorm.Unit == VO3.BusinessObjects.Unit.USCustomary )
+                if( mydesignStorm.Unit == VO3.BusinessObjects.Unit.Imperial )
                     result += " (in/hr)";
                 else
                     result += " (mm/hr)";

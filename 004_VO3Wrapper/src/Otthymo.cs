@@ -126,6 +126,7 @@ namespace VO3.Wrapper
             int waterQuality = _currentRun.WaterQuality == null ? 0 : 1;
             var lid = glyph as BusinessObjects.Otthymo.LID.LID;
             int underdrain = lid != null && lid.SimulateUnderdrain ? 1 : 0;
+            bool hasCommand = true;
 
             if (glyph is BusinessObjects.Otthymo.Route.CompoundChannel && (glyph as BusinessObjects.Otthymo.Route.CompoundChannel).UseCompoundChannelAlgorithm)
             {
@@ -207,12 +208,17 @@ namespace VO3.Wrapper
                     ENHSWALE2(eMsg, underdrain);
                 else if (glyph is BusinessObjects.Otthymo.LID.Filter)
                     FILTER2(eMsg);
+                else
+                    hasCommand = false;
             }
 
             if (!string.IsNullOrEmpty(eMsg.Trim()))
                 throw new Exception(eMsg.Trim());
 
-            // One stored hydrograph for each child, read from the slot that feeds it.
+            // One stored hydrograph for each child, read from the slot that feeds it. A glyph
+            // with no engine command (a rain gauge) leaves none.
+            if (!hasCommand)
+                return;
             if (glyph.ChildGlyphs.Count == 0)
                 FillGlyphOutFlow(glyph, GetOutputIndex(glyph, null));
             for (int i = 0; i < glyph.ChildGlyphs.Count; i++)
@@ -595,15 +601,25 @@ namespace VO3.Wrapper
             if (glyph is DuHyd)
                 return child != null && child == (glyph as DuHyd).MajorFlowGlyph ? (int)DataIndex.OVERFLOW : (int)DataIndex.OUTFLOW;
 
-            switch (child == null ? FlowType.Default : child.GetInflowType(glyph))
+            // The outlets as Route.InflowType reads them: a chamber or bioretention sends outflow,
+            // overflow and underdrain to its major, minor and underdrain glyphs, another LID
+            // overflow and underdrain to its major and minor glyphs, a reservoir outflow and
+            // overflow to its major and minor glyphs.
+            var lid = glyph as BusinessObjects.Otthymo.LID.LID;
+            if (lid != null && child != null)
             {
-                case FlowType.Overflow:
-                    return (int)DataIndex.OVERFLOW;
-                case FlowType.Underdrain:
+                bool outflowPort = glyph is BusinessObjects.Otthymo.LID.Chamber.Chamber || glyph is BusinessObjects.Otthymo.LID.Bioretention;
+                if (child == lid.MajorFlowGlyph)
+                    return outflowPort ? (int)DataIndex.OUTFLOW : (int)DataIndex.OVERFLOW;
+                if (child == lid.MinorFlowGlyph)
+                    return outflowPort ? (int)DataIndex.OVERFLOW : (int)DataIndex.UNDERDRAIN;
+                if (child == lid.UnderdrainFlowGlyph)
                     return (int)DataIndex.UNDERDRAIN;
-                default:
-                    return (int)DataIndex.OUTHYD;
             }
+            if (glyph is RouteReservoir && child != null && child == (glyph as RouteReservoir).MinorFlowGlyph)
+                return (int)DataIndex.OVERFLOW;
+
+            return (int)DataIndex.OUTHYD;
         }
 
         private void CopyHydrograph(int fromIndex, int toIndex)

@@ -39,8 +39,8 @@ namespace StormLibrary.BusinessObjects
             {
                 Title += $" {storms.Count} hyetographs";
             }
-            // if it is a ABM project, disable this automatic option whenever there is a user defined storm
-            if (project.Type == ProjectType.ABM && storms != null && storms.OfType<DesignStorm>().Count() != storms.Count())
+            // if it is an event (Otthymo) project, disable this automatic option whenever there is a user defined storm
+            if (project.Type == ProjectType.Otthymo && storms != null && storms.OfType<DesignStorm>().Count() != storms.Count())
             {
                 rdbNewRainGroupAutomatic.IsEnabled = false;
                 rdbExistingRainGroup.IsChecked = project.RainGroups.Count > 0;

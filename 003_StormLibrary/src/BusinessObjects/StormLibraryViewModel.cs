@@ -2212,13 +2212,13 @@ namespace StormLibrary.BusinessObjects
                     else if (dropInfo.Data is VO3.BusinessObjects.Data.Storm)
                     {
                         // A storm dragged in from the model project is converted according to the
-                        // active project type. ILSAX creates a new rain gauge with a monitored
-                        // storm, and SWMHYMO creates a design storm of the matching type; other
+                        // active project type. A continuous project creates a new rain gauge with a monitored
+                        // storm, and an event project creates a design storm of the matching type; other
                         // project types add nothing.
                         List<IDateTimeValue> ts = (dropInfo.Data as VO3.BusinessObjects.Data.Storm).DesignStormTimeSeries;
                         Group targetGroup = dropInfo.TargetItem as Group;
 
-                        if (VO3.BusinessObjects.Project.ActiveProject.Type == ProjectType.ILSAX)
+                        if (VO3.BusinessObjects.Project.ActiveProject.Type == ProjectType.ContinuousOtthymo)
                         {
                             RainGauge rainGauge = null;
                             if (targetGroup != null)
@@ -2234,7 +2234,7 @@ namespace StormLibrary.BusinessObjects
                             rainGauge.IsExpanded = true;
                             NotifyNewItem(mm);
                         }
-                        else if (VO3.BusinessObjects.Project.ActiveProject.Type == ProjectType.SWMHYMO)
+                        else if (VO3.BusinessObjects.Project.ActiveProject.Type == ProjectType.Otthymo)
                         {
                             // Goes through the enum name, so every model storm type must have a
                             // DesignStormType member with the same name, or Parse throws and the
