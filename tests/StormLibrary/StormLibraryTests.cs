@@ -1,0 +1,118 @@
+using System;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using StormLibrary.BusinessObjects;
+using Xunit;
+using Library = StormLibrary.BusinessObjects.StormLibrary;
+
+namespace VO3.Tests.StormLibraryBusinessObjects
+{
+    public class StormLibraryTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+
+        public void Dispose()
+        {
+            SQLiteConnection.ClearAllPools();
+            if (Directory.Exists(_folder))
+                Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void IDFCurveABC_IntensitiesAtTheStandardDurations_FollowAOverTPlusBToTheC()
+        {
+            var curve = new IDFCurveABC(647.361, 4.125, 0.799);
+
+            Assert.Equal(new[] { 5, 10, 15, 30, 60, 120, 360, 720, 1440 }, curve.IDFDurationIntensities.Select(i => i.Duration_Int));
+            foreach (var item in curve.IDFDurationIntensities)
+                Assert.Equal(647.361 / Math.Pow(item.Duration_Int + 4.125, 0.799), item.Intensity, 9);
+            Assert.Equal(647.361 / Math.Pow(34.125, 0.799) * 30 / 60, curve.getTotalVolumeForDuration(30), 9);
+        }
+
+        [Fact]
+        public void IDFCurveAB_ConvertedToABC_GivesTheSameIntensities()
+        {
+            var ab = new IDFCurveAB(21.8, -0.78) { ReturnPeriod = 2 };
+
+            IDFCurveABC abc = ab.toIDFCurveABC();
+
+            Assert.Equal(2, abc.ReturnPeriod);
+            Assert.Equal(0, abc.B);
+            Assert.Equal(0.78, abc.C, 9);
+            var expected = ab.IDFDurationIntensities.Select(i => i.Intensity).ToList();
+            var actual = abc.IDFDurationIntensities.Select(i => i.Intensity).ToList();
+            for (int i = 0; i < expected.Count; i++)
+                Assert.Equal(expected[i], actual[i], expected[i] * 1e-5);
+        }
+
+        [Fact]
+        public void IDFCurveDataPair_FitFromDurationIntensityPairs_ReproducesThePairs()
+        {
+            var source = new IDFCurveABC(950.647, 4.5, 0.816);
+            var pairs = new IDFCurveDataPair();
+            foreach (var item in source.IDFDurationIntensities)
+                pairs.IDFDurationIntensities.Add(new IDFDurationIntensity { Duration = item.Duration, Intensity = item.Intensity });
+
+            var fitted = new IDFCurveABC(pairs.A, pairs.B, pairs.C);
+
+            for (int i = 0; i < 9; i++)
+                Assert.Equal(source.IDFDurationIntensities[i].Intensity, fitted.IDFDurationIntensities[i].Intensity, source.IDFDurationIntensities[i].Intensity * 0.005);
+            Assert.True(pairs.Fitted_R2 > 0.9999);
+        }
+
+        [Fact]
+        public void MonitoredRainfall_ReadFromACsvWithAGap_FillsTheGapWithZeroAndListsTheDay()
+        {
+            Directory.CreateDirectory(_folder);
+            string file = Path.Combine(_folder, "rain.csv");
+            File.WriteAllLines(file, new[] { "Date,Rain", "2020-06-01 10:00,1.5", "2020-06-01 10:05,2", "2020-06-01 10:20,0.5", "2020-06-01 10:25,1" });
+            // The constructor asks the library's EF context for a new id and name, which cannot
+            // load under Mono (see below); reading the file does not use it.
+            var storm = (MonitoredStorm)FormatterServices.GetUninitializedObject(typeof(MonitoredStorm));
+
+            storm.ReadFile(file);
+
+            var series = storm.MonitoredStormTimeSeries.ToList();
+            var start = new DateTime(2020, 6, 1, 10, 0, 0);
+            Assert.Equal(new[] { 0.0, 5, 10, 15, 20, 25 }, series.Select(s => (s.DateTime_DateTime - start).TotalMinutes));
+            Assert.Equal(new[] { 1.5, 2, 0, 0, 0.5, 1 }, series.Select(s => s.Value1));
+            Assert.Equal(new[] { new DateTime(2020, 6, 1) }, storm.DaysWithMissingData);
+        }
+
+        [Fact]
+        public void NewLibrary_IsCreatedByTheSchemaScript_AndOpensAsValid()
+        {
+            string path = Path.Combine(_folder, "stormlibary.sqlite");
+
+            // The constructor Export, Import and SaveAs use: it creates the file from the
+            // STORM_LIBRARY_DB_V4 script and upgrades it. The shared library uses the same steps
+            // under the common application data folder. Its EF part cannot run under Mono: EF lists
+            // every type of the assembly, and three converters there implement WPF's IValueConverter.
+            var ctor = typeof(Library).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(string), typeof(bool) }, null);
+            using (var library = (Library)ctor.Invoke(new object[] { path, false }))
+            {
+                Assert.True(library.IsValid);
+                Assert.True(Library.CheckIfColumnExists(path));
+            }
+
+            using (var connection = new SQLiteConnection("Data Source=" + path))
+            {
+                connection.Open();
+                var command = connection.CreateCommand();
+                command.CommandText = "PRAGMA user_version";
+                Assert.Equal(10L, (long)command.ExecuteScalar());
+                foreach (var table in new[] { "Group", "DesignStormChicago", "DesignStormTimeSeries", "MonitoredStorm", "MonitoredStormTimeSeries",
+                    "MonitoredTemperatureTimeSeries", "MonitoredFlowTimeSeries", "MonitoredEvaporationTimeSeries", "MonitoredGroundwaterTimeSeries", "WaterQualityLandUse" })
+                {
+                    command.CommandText = "select count(*) from sqlite_master where type = 'table' and name = @name";
+                    command.Parameters.Clear();
+                    command.Parameters.AddWithValue("@name", table);
+                    Assert.Equal(1L, (long)command.ExecuteScalar());
+                }
+            }
+        }
+    }
+}
