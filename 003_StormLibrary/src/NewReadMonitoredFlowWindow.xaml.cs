@@ -43,9 +43,6 @@ namespace StormLibrary
             if (string.IsNullOrEmpty(MonitoredFlow.SourceFilePath) || 
                 MonitoredFlow.DataCollection.Count() == 0)
             {
-                MessageBox.Show(
-                    "Please assign a correct monitored flow file before you could continue.",
-                    BusinessObjects.StormLibrary.LibraryName, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 return;
             }
             DialogResult = true;
@@ -67,20 +64,12 @@ namespace StormLibrary
                 _monitoredFlow.ReadCSV(filePath);
                 // Redrawn after every read, including one that yields no data.
                 _graph.UpdateZedGraph();
-                if (_monitoredFlow.DataCollection.Count() == 0)
-                {
-                    MessageBox.Show(
-                        "No data is read. Please check the file.",
-                         BusinessObjects.StormLibrary.LibraryName, MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                }
-                else if (chbUseFileName.IsChecked == true)
+                if (_monitoredFlow.DataCollection.Count() > 0 && chbUseFileName.IsChecked == true)
                 {
                     // The name changes only when data was read.
                     _monitoredFlow.setNameAsFileName();
                 }
 
-                // Tested apart from the empty case, so this window can appear right after the
-                // no-data message.
                 if (_monitoredFlow.DaysWithMissingData != null &&
                     _monitoredFlow.DaysWithMissingData.Count > 0)
                 {

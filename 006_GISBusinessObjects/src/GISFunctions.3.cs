@@ -663,7 +663,7 @@ namespace GIS.BusinessObjects
         /// <param name="xMap">The map x coordinate.</param>
         /// <param name="yMap">The map y coordinate.</param>
         /// <returns>the pixel value for the row and column of the coordinates</returns>
-        public static double IdentifyPixelValue(IRaster raster, double xMap, double yMap)
+        public static double IdentifyPixelValue(this IRaster raster, double xMap, double yMap)
         {
             IRaster2 myRaster = raster as IRaster2;
             // The coordinates are used as given, so they must already be in the raster's spatial

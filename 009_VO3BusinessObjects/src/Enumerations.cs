@@ -88,7 +88,8 @@ namespace VO3.BusinessObjects
         RCS = 8,
         MicroDrainage = 9,
         MassDevelopment = 10,
-        Calibration_COtthymo = 11
+        Calibration_COtthymo = 11,
+        TheeD = 12
     }
 
     public enum GlyphGroupType

@@ -719,7 +719,7 @@ namespace VO3.BusinessObjects
                 // single source.
                 if (_scenario != null && _geometry == null && _points != null && _points.Count > 0 && _scenario.HasGIS)
                 {
-                    _geometry = GISFunctions.CreateGeometryFromPointCollection(_points, ShapeTypeAttribute.GetShapeType(GlyphType));
+                    _geometry = _points.CreateGeometryFromPointCollection(ShapeTypeAttribute.GetShapeType(GlyphType));
                     _points = null;
                 }
 

@@ -50,12 +50,6 @@ namespace AvalonDock
             "ActiveContent", typeof(object), typeof(DockingManager),
             new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, ActiveContentPropertyChanged));
 
-        public static readonly DependencyProperty LayoutItemTemplateProperty = DependencyProperty.Register(
-            "LayoutItemTemplate", typeof(DataTemplate), typeof(DockingManager), new PropertyMetadata(null, TemplateChanged));
-
-        public static readonly DependencyProperty LayoutItemTemplateSelectorProperty = DependencyProperty.Register(
-            "LayoutItemTemplateSelector", typeof(DataTemplateSelector), typeof(DockingManager), new PropertyMetadata(null, TemplateChanged));
-
         public static readonly DependencyProperty LayoutUpdateStrategyProperty = DependencyProperty.Register(
             "LayoutUpdateStrategy", typeof(ILayoutUpdateStrategy), typeof(DockingManager));
 
@@ -84,18 +78,6 @@ namespace AvalonDock
         {
             get { return GetValue(ActiveContentProperty); }
             set { SetValue(ActiveContentProperty, value); }
-        }
-
-        public DataTemplate LayoutItemTemplate
-        {
-            get { return (DataTemplate)GetValue(LayoutItemTemplateProperty); }
-            set { SetValue(LayoutItemTemplateProperty, value); }
-        }
-
-        public DataTemplateSelector LayoutItemTemplateSelector
-        {
-            get { return (DataTemplateSelector)GetValue(LayoutItemTemplateSelectorProperty); }
-            set { SetValue(LayoutItemTemplateSelectorProperty, value); }
         }
 
         public ILayoutUpdateStrategy LayoutUpdateStrategy
@@ -278,22 +260,10 @@ namespace AvalonDock
             {
                 Header = header,
                 Content = content.Content,
-                ContentTemplate = LayoutItemTemplate,
-                ContentTemplateSelector = LayoutItemTemplateSelector,
                 Tag = content
             };
             _tabs[content] = tab;
             return tab;
-        }
-
-        private static void TemplateChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            var manager = (DockingManager)d;
-            foreach (var tab in manager._tabs.Values)
-            {
-                tab.ContentTemplate = manager.LayoutItemTemplate;
-                tab.ContentTemplateSelector = manager.LayoutItemTemplateSelector;
-            }
         }
 
         /// <summary>Takes the document out of the layout and raises DocumentClosed.</summary>

@@ -47,12 +47,6 @@ namespace C5
             return true;
         }
 
-        public T FindMin()
-        {
-            if (_heap.Count == 0) throw new InvalidOperationException("Priority queue is empty");
-            return _heap[0].Item;
-        }
-
         /// <summary>Removes and returns the smallest item.</summary>
         public T DeleteMin()
         {

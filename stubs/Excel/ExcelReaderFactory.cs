@@ -11,11 +11,5 @@ namespace Excel
         {
             return new ExcelDataReaderAdapter(ExcelDataReader.ExcelReaderFactory.CreateBinaryReader(fileStream));
         }
-
-        /// <summary>Reader of an Open XML workbook (.xlsx).</summary>
-        public static IExcelDataReader CreateOpenXmlReader(Stream fileStream)
-        {
-            return new ExcelDataReaderAdapter(ExcelDataReader.ExcelReaderFactory.CreateOpenXmlReader(fileStream));
-        }
     }
 }

@@ -39,8 +39,7 @@ namespace System.Windows.Controls.DataVisualization
 
     public enum Unit
     {
-        Pixels,
-        Degrees
+        Pixels
     }
 
     public struct UnitValue : IComparable

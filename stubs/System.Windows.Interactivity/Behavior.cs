@@ -1,23 +1,11 @@
 // Stand-in for System.Windows.Interactivity (Blend's behaviors library), which is not served here.
-// Only Behavior<T>, as 011's behaviors derive from it: attached to an object, it keeps it and runs
-// OnAttached; detached, it runs OnDetaching and lets it go.
+// Only Behavior<T>, as 011's behaviors derive from it: the object it is attached to and the
+// OnAttached and OnDetaching hooks (no part attaches a behavior).
 namespace System.Windows.Interactivity
 {
     public abstract class Behavior<T> : DependencyObject where T : DependencyObject
     {
         protected T AssociatedObject { get; private set; }
-
-        public void Attach(DependencyObject dependencyObject)
-        {
-            AssociatedObject = (T)dependencyObject;
-            OnAttached();
-        }
-
-        public void Detach()
-        {
-            OnDetaching();
-            AssociatedObject = null;
-        }
 
         protected virtual void OnAttached()
         {

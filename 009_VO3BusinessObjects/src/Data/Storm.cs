@@ -24,7 +24,7 @@ namespace VO3.BusinessObjects.Data
     [DataContract(IsReference = true)]
     public class Storm : TimeSeriesData
     {
-        public enum DataSourceType { File, Imported };
+        public enum DataSourceType { File, Imported, Calculated, GIS, DesignStorm };
         #region fields
         private Guid _rainGroupId = default(Guid);
 

@@ -706,7 +706,7 @@ namespace VO3.BusinessObjects.GIS
             {
                 // "Overlaps" only matches partial overlap. A polygon that fully contains another
                 // is caught by IsGeometryCoverOtherGlyphs.
-                var cursor = GISFunctions.SelectByLocation(layer.ArcLayer, newPolygon, esriSpatialRelEnum.esriSpatialRelOverlaps, string.Empty);
+                var cursor = GISFunctions.SelectByLocation(layer.ArcLayer, newPolygon, esriSpatialRelEnum.esriSpatialRelOverlaps);
                 comReleaser.ManageLifetime(cursor);
                 IFeature feature = cursor.NextFeature();
                 while (feature != null)
@@ -755,7 +755,7 @@ namespace VO3.BusinessObjects.GIS
 
             using (ComReleaser comReleaser = new ComReleaser())
             {
-                var cursor = GISFunctions.SelectByLocation(layer.ArcLayer, newPolygon, esriSpatialRelEnum.esriSpatialRelContains, string.Empty);
+                var cursor = GISFunctions.SelectByLocation(layer.ArcLayer, newPolygon, esriSpatialRelEnum.esriSpatialRelContains);
                 comReleaser.ManageLifetime(cursor);
                 IFeature feature = cursor.NextFeature();
                 while (feature != null)
@@ -805,7 +805,7 @@ namespace VO3.BusinessObjects.GIS
 
             using (ComReleaser comReleaser = new ComReleaser())
             {
-                var cursor = GISFunctions.SelectByLocation(layer.ArcLayer, newPolygon, esriSpatialRelEnum.esriSpatialRelOverlaps, string.Empty);
+                var cursor = GISFunctions.SelectByLocation(layer.ArcLayer, newPolygon, esriSpatialRelEnum.esriSpatialRelOverlaps);
                 comReleaser.ManageLifetime(cursor);
                 IFeature feature = cursor.NextFeature();
                 while (feature != null)

@@ -13,36 +13,21 @@ namespace ESRI.ArcGIS.Carto
 {
     public enum esriViewDrawPhase
     {
-        esriViewNone = 0,
-        esriViewBackground = 1,
         esriViewGeography = 2,
         esriViewGeoSelection = 4,
         esriViewGraphics = 8,
-        esriViewGraphicSelection = 16,
-        esriViewForeground = 32,
-        esriViewAll = 255
     }
     public enum esriBasicNumLabelsOption
     {
-        esriNoLabelRestrictions,
-        esriOneLabelPerName,
         esriOneLabelPerPart,
-        esriOneLabelPerShape
     }
     public enum esriSelectionResultEnum
     {
         esriSelectionResultNew,
-        esriSelectionResultAdd,
-        esriSelectionResultSubtract,
-        esriSelectionResultAnd,
-        esriSelectionResultXOR
     }
     public enum esriLabelWhichFeatures
     {
         esriAllFeatures,
-        esriVisibleFeatures,
-        esriSelectedFeatures,
-        esriUnselectedFeatures
     }
 
     public interface ILayer
@@ -55,7 +40,6 @@ namespace ESRI.ArcGIS.Carto
         ISpatialReference SpatialReference { set; }
         double MinimumScale { get; set; }
         double MaximumScale { get; set; }
-        bool ShowTips { get; set; }
     }
     public interface ILayerEffects
     {
@@ -67,7 +51,6 @@ namespace ESRI.ArcGIS.Carto
         object get_Extension(int Index);
         Indexed<int, object> Extension { get; }
         void AddExtension(object ext);
-        void RemoveExtension(int Index);
     }
     public interface ILegendGroup
     {
@@ -83,9 +66,7 @@ namespace ESRI.ArcGIS.Carto
     public interface IFeatureLayer : ILayer
     {
         IFeatureClass FeatureClass { get; set; }
-        string DisplayField { get; set; }
         bool Selectable { get; set; }
-        bool ScaleSymbols { get; set; }
         IFeatureCursor Search(IQueryFilter QueryFilter, bool Recycling);
     }
     public interface IFeatureLayer2 : IFeatureLayer
@@ -120,10 +101,8 @@ namespace ESRI.ArcGIS.Carto
         bool get_FieldType(int Index);
         void set_FieldType(int Index, bool value);
         Indexed<int, bool> FieldType { get; }
-        string FieldDelimiter { get; set; }
         string ColorScheme { get; set; }
         ISymbol DefaultSymbol { get; set; }
-        string DefaultLabel { get; set; }
         bool UseDefaultSymbol { get; set; }
         int ValueCount { get; }
         string get_Value(int Index);
@@ -132,7 +111,6 @@ namespace ESRI.ArcGIS.Carto
         ISymbol get_Symbol(string Value);
         void set_Symbol(string Value, ISymbol Symbol);
         void AddValue(string Value, string Heading, ISymbol Symbol);
-        void RemoveAllValues();
     }
     public class SimpleRendererClass : ISimpleRenderer, IFeatureRenderer
     {
@@ -152,7 +130,6 @@ namespace ESRI.ArcGIS.Carto
         public ISymbol get_Symbol(string Value) { ISymbol s; return _symbols.TryGetValue(Value, out s) ? s : null; }
         public void set_Symbol(string Value, ISymbol Symbol) { if (!_values.Contains(Value)) _values.Add(Value); _symbols[Value] = Symbol; }
         public void AddValue(string Value, string Heading, ISymbol Symbol) { set_Symbol(Value, Symbol); }
-        public void RemoveAllValues() { _values.Clear(); _symbols.Clear(); _labels.Clear(); }
         public int FieldCount { get; set; }
         private readonly Dictionary<int, string> _Field = new Dictionary<int, string>();
         public string get_Field(int Index) { string v; return _Field.TryGetValue(Index, out v) ? v : default(string); }
@@ -162,10 +139,8 @@ namespace ESRI.ArcGIS.Carto
         public bool get_FieldType(int Index) { bool v; return _FieldType.TryGetValue(Index, out v) ? v : default(bool); }
         public void set_FieldType(int Index, bool value) { _FieldType[Index] = value; }
         public Indexed<int, bool> FieldType { get { return new Indexed<int, bool>(get_FieldType, set_FieldType); } }
-        public string FieldDelimiter { get; set; }
         public string ColorScheme { get; set; }
         public ISymbol DefaultSymbol { get; set; }
-        public string DefaultLabel { get; set; }
         public bool UseDefaultSymbol { get; set; }
     }
 
@@ -203,7 +178,6 @@ namespace ESRI.ArcGIS.Carto
         ITextSymbol Symbol { get; set; }
         IBasicOverposterLayerProperties BasicOverposterLayerProperties { get; set; }
         string Expression { get; set; }
-        bool IsExpressionSimple { get; set; }
     }
     public class LabelEngineLayerPropertiesClass : ILabelEngineLayerProperties, IAnnotateLayerProperties
     {
@@ -211,7 +185,6 @@ namespace ESRI.ArcGIS.Carto
         public ITextSymbol Symbol { get; set; }
         public IBasicOverposterLayerProperties BasicOverposterLayerProperties { get; set; }
         public string Expression { get; set; }
-        public bool IsExpressionSimple { get; set; }
         public IFeatureLayer FeatureLayer { get; set; }
         public esriLabelWhichFeatures LabelWhichFeatures { get; set; }
         public string Class { get; set; }
@@ -251,7 +224,6 @@ namespace ESRI.ArcGIS.Carto
         public object get_Extension(int Index) { return _extensions[Index]; }
         public Indexed<int, object> Extension { get { return new Indexed<int, object>(get_Extension, null); } }
         public void AddExtension(object ext) { _extensions.Add(ext); }
-        public void RemoveExtension(int Index) { _extensions.RemoveAt(Index); }
         public IWorkspace Workspace { get { var dataset = FeatureClass as IDataset; return dataset != null ? dataset.Workspace : null; } }
         public IEnvelope Extent { get { var geoDataset = FeatureClass as IGeoDataset; return geoDataset != null ? geoDataset.Extent : null; } }
         public IFields Fields { get { return FeatureClass != null ? FeatureClass.Fields : null; } }
@@ -264,9 +236,7 @@ namespace ESRI.ArcGIS.Carto
         public IAnnotateLayerPropertiesCollection AnnotationProperties { get; set; }
         public bool DisplayAnnotation { get; set; }
         public IFeatureClass FeatureClass { get; set; }
-        public string DisplayField { get; set; }
         public bool Selectable { get; set; }
-        public bool ScaleSymbols { get; set; }
         public string Name { get; set; }
         public bool Visible { get; set; }
         public bool Cached { get; set; }
@@ -275,18 +245,15 @@ namespace ESRI.ArcGIS.Carto
         public ISpatialReference SpatialReference { get; set; }
         public double MinimumScale { get; set; }
         public double MaximumScale { get; set; }
-        public bool ShowTips { get; set; }
         public ISelectionSet SelectionSet { get; set; }
         public void Clear() { }
         public void Add(IFeature Feature) { }
         public void SelectionChanged() { }
         public void SelectFeatures(IQueryFilter Filter, esriSelectionResultEnum Method, bool justOne) { }
-        public string BrowseName { get; set; }
         public IName FullName { get; set; }
         public esriDatasetType Type { get; set; }
         public bool CanDelete() { return default(bool); }
         public void Delete() { }
-        public bool CanCopy() { return default(bool); }
         public IDataset Copy(string copyName, IWorkspace copyWorkspace) { return default(IDataset); }
         public string DefinitionExpression { get; set; }
         public short Transparency { get; set; }
@@ -312,7 +279,6 @@ namespace ESRI.ArcGIS.Carto
         int ClassCount { get; set; }
         bool SortClassesAscending { get; set; }
         double get_Break(int Index);
-        void set_Break(int Index, double value);
         void set_Symbol(int Index, ISymbol Symbol);
         void set_Label(int Index, string Label);
     }
@@ -327,7 +293,6 @@ namespace ESRI.ArcGIS.Carto
         public int ClassCount { get; set; }
         public bool SortClassesAscending { get; set; }
         public double get_Break(int Index) { return default(double); }
-        public void set_Break(int Index, double value) { }
         public void set_Symbol(int Index, ISymbol Symbol) { }
         public void set_Label(int Index, string Label) { }
         public IRaster Raster { get; set; }
@@ -340,12 +305,10 @@ namespace ESRI.ArcGIS.Carto
         string FilePath { get; }
         void CreateFromDataset(IRasterDataset rasterDataset);
         void CreateFromRaster(IRaster raster);
-        void CreateFromFilePath(string FilePath);
     }
     public class RasterLayerClass : RasterLayer, IRasterLayer, ILayer, IGeoDataset, IDataset, ILayerEffects, ILegendInfo
     {
         public RasterLayerClass() { Valid = true; }
-        public void CreateFromFilePath(string FilePath) { this.FilePath = FilePath; }
         public IRaster Raster { get; set; }
         public IRasterRenderer Renderer { get; set; }
         public string FilePath { get; set; }
@@ -359,15 +322,12 @@ namespace ESRI.ArcGIS.Carto
         public ISpatialReference SpatialReference { get; set; }
         public double MinimumScale { get; set; }
         public double MaximumScale { get; set; }
-        public bool ShowTips { get; set; }
         public IEnvelope Extent { get; set; }
-        public string BrowseName { get; set; }
         public IWorkspace Workspace { get; set; }
         public IName FullName { get; set; }
         public esriDatasetType Type { get; set; }
         public bool CanDelete() { return default(bool); }
         public void Delete() { }
-        public bool CanCopy() { return default(bool); }
         public IDataset Copy(string copyName, IWorkspace copyWorkspace) { return default(IDataset); }
         public short Transparency { get; set; }
         public int LegendGroupCount { get; set; }
@@ -390,15 +350,12 @@ namespace ESRI.ArcGIS.Carto
         public ISpatialReference SpatialReference { get; set; }
         public double MinimumScale { get; set; }
         public double MaximumScale { get; set; }
-        public bool ShowTips { get; set; }
         public IEnvelope Extent { get; set; }
-        public string BrowseName { get; set; }
         public IWorkspace Workspace { get; set; }
         public IName FullName { get; set; }
         public esriDatasetType Type { get; set; }
         public bool CanDelete() { return default(bool); }
         public void Delete() { }
-        public bool CanCopy() { return default(bool); }
         public IDataset Copy(string copyName, IWorkspace copyWorkspace) { return default(IDataset); }
     }
 
@@ -412,7 +369,6 @@ namespace ESRI.ArcGIS.Carto
         void Add(ILayer Layer);
         void Clear();
         void Delete(ILayer Layer);
-        bool Expanded { get; set; }
     }
     public class GroupLayerClass : IGroupLayer, ICompositeLayer, ILayer
     {
@@ -424,7 +380,6 @@ namespace ESRI.ArcGIS.Carto
         public void Clear() { _layers.Clear(); }
         public void Delete(ILayer Layer) { _layers.Remove(Layer); }
         public void Insert(ILayer Layer, int toIndex) { _layers.Insert(Math.Max(0, Math.Min(toIndex, _layers.Count)), Layer); }
-        public bool Expanded { get; set; }
         public string Name { get; set; }
         public bool Visible { get; set; }
         public bool Cached { get; set; }
@@ -433,7 +388,6 @@ namespace ESRI.ArcGIS.Carto
         public ISpatialReference SpatialReference { get; set; }
         public double MinimumScale { get; set; }
         public double MaximumScale { get; set; }
-        public bool ShowTips { get; set; }
     }
 
     public interface IEnumLayer
@@ -485,7 +439,6 @@ namespace ESRI.ArcGIS.Carto
         void ClearLayers();
         void SelectFeature(ILayer Layer, IFeature Feature);
         void ClearSelection();
-        int SelectionCount { get; }
         double MapScale { get; set; }
     }
     public interface IPageLayout
@@ -493,7 +446,6 @@ namespace ESRI.ArcGIS.Carto
     }
     public interface IMapLayers
     {
-        void InsertLayer(ILayer Layer, bool autoArrange, int pos);
     }
     public interface IMapLayers2 : IMapLayers
     {
@@ -507,7 +459,6 @@ namespace ESRI.ArcGIS.Carto
     /// <summary>A map that keeps its layers in drawing order; it draws nothing.</summary>
     public class MapClass : IMap, IBasicMap, IActiveView, IMapLayers2, IMapLayers, IViewRefresh
     {
-        public void InsertLayer(ILayer Layer, bool autoArrange, int pos) { _layers.Insert(Math.Max(0, Math.Min(pos, _layers.Count)), Layer); }
         public void MoveLayerEx(IGroupLayer fromGroupLayer, IGroupLayer toGroupLayer, ILayer Layer, int toIndex)
         {
             if (fromGroupLayer != null) fromGroupLayer.Delete(Layer); else _layers.Remove(Layer);
@@ -540,7 +491,6 @@ namespace ESRI.ArcGIS.Carto
         public ISpatialReference SpatialReference { get; set; }
         public void SelectFeature(ILayer Layer, IFeature Feature) { }
         public void ClearSelection() { }
-        public int SelectionCount { get; set; }
         public double MapScale { get; set; }
         public string Name { get; set; }
         public IScreenDisplay ScreenDisplay { get; set; }

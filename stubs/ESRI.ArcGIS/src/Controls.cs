@@ -34,12 +34,9 @@ namespace ESRI.ArcGIS.SystemUI
         string Category { get; }
         string Name { get; }
         string Message { get; }
-        string Tooltip { get; }
         int Bitmap { get; }
         bool Enabled { get; }
         bool Checked { get; }
-        string HelpFile { get; }
-        int HelpContextID { get; }
         void OnCreate(object hook);
         void OnClick();
     }
@@ -54,10 +51,8 @@ namespace ESRI.ArcGIS.SystemUI
         void OnMouseDown(int button, int shift, int x, int y);
         void OnMouseMove(int button, int shift, int x, int y);
         void OnMouseUp(int button, int shift, int x, int y);
-        void OnDblClick();
         void OnKeyDown(int keyCode, int shift);
         void OnKeyUp(int keyCode, int shift);
-        bool OnContextMenu(int x, int y);
         void Refresh(int hdc);
         bool Deactivate();
     }
@@ -72,9 +67,6 @@ namespace ESRI.ArcGIS.ADF.BaseClasses
         protected string m_category;
         protected string m_name;
         protected string m_message;
-        protected string m_toolTip;
-        protected string m_helpFile;
-        protected int m_helpID;
         protected bool m_enabled = true;
         protected bool m_checked;
         protected System.Drawing.Bitmap m_bitmap;
@@ -83,12 +75,9 @@ namespace ESRI.ArcGIS.ADF.BaseClasses
         public virtual string Category { get { return m_category; } }
         public virtual string Name { get { return m_name; } }
         public virtual string Message { get { return m_message; } }
-        public virtual string Tooltip { get { return m_toolTip; } }
         public virtual int Bitmap { get { return m_bitmap != null ? m_bitmap.GetHbitmap().ToInt32() : 0; } }
         public virtual bool Enabled { get { return m_enabled; } }
         public virtual bool Checked { get { return m_checked; } }
-        public virtual string HelpFile { get { return m_helpFile; } }
-        public virtual int HelpContextID { get { return m_helpID; } }
         public abstract void OnCreate(object hook);
         public virtual void OnClick() { }
     }
@@ -102,10 +91,8 @@ namespace ESRI.ArcGIS.ADF.BaseClasses
         public virtual void OnMouseDown(int Button, int Shift, int X, int Y) { }
         public virtual void OnMouseMove(int Button, int Shift, int X, int Y) { }
         public virtual void OnMouseUp(int Button, int Shift, int X, int Y) { }
-        public virtual void OnDblClick() { }
         public virtual void OnKeyDown(int keyCode, int Shift) { }
         public virtual void OnKeyUp(int keyCode, int Shift) { }
-        public virtual bool OnContextMenu(int X, int Y) { return false; }
         public virtual void Refresh(int hDC) { }
         public virtual bool Deactivate() { return true; }
     }
@@ -116,21 +103,13 @@ namespace ESRI.ArcGIS.Controls
     public enum esriCommandStyles
     {
         esriCommandStyleTextOnly = 1,
-        esriCommandStyleIconOnly = 2,
-        esriCommandStyleIconAndText = 3,
-        esriCommandStyleMenuBar = 4
     }
     public enum esriControlsDropAction
     {
-        esriEnter,
-        esriOver,
-        esriLeave,
         esriDropped
     }
     public enum esriEngineSketchOperationType
     {
-        esriEngineSketchOperationGeneral,
-        esriEngineSketchOperationVertexAdded,
         esriEngineSketchOperationTypeVertexRemoved,
         esriEngineSketchOperationTypeMovedPoint,
         esriEngineSketchOperationTypeChangedGeometry
@@ -144,22 +123,17 @@ namespace ESRI.ArcGIS.Controls
         public string Category { get { return "Controls"; } }
         public string Name { get { return GetType().Name; } }
         public string Message { get { return null; } }
-        public string Tooltip { get { return null; } }
         public int Bitmap { get { return 0; } }
         public bool Enabled { get { return Hook != null; } }
         public bool Checked { get { return false; } }
-        public string HelpFile { get { return null; } }
-        public int HelpContextID { get { return 0; } }
         public int Cursor { get { return 0; } }
         public void OnCreate(object hook) { Hook = hook; }
         public void OnClick() { }
         public void OnMouseDown(int button, int shift, int x, int y) { }
         public void OnMouseMove(int button, int shift, int x, int y) { }
         public void OnMouseUp(int button, int shift, int x, int y) { }
-        public void OnDblClick() { }
         public void OnKeyDown(int keyCode, int shift) { }
         public void OnKeyUp(int keyCode, int shift) { }
-        public bool OnContextMenu(int x, int y) { return false; }
         public void Refresh(int hdc) { }
         public bool Deactivate() { return true; }
     }
@@ -245,7 +219,6 @@ namespace ESRI.ArcGIS.Controls
     {
         IGeometry Geometry { get; set; }
         esriGeometryType GeometryType { get; set; }
-        void RefreshSketch();
     }
     public delegate void IEngineEditEvents_OnSelectionChangedEventHandler();
     public delegate void IEngineEditEvents_OnVertexMovedEventHandler(IPoint point);
@@ -264,7 +237,6 @@ namespace ESRI.ArcGIS.Controls
         public IWorkspace EditWorkspace { get; set; }
         public IGeometry Geometry { get; set; }
         public esriGeometryType GeometryType { get; set; }
-        public void RefreshSketch() { }
         public event IEngineEditEvents_OnSelectionChangedEventHandler OnSelectionChanged;
         public event IEngineEditEvents_OnVertexMovedEventHandler OnVertexMoved;
         public event IEngineEditEvents_OnChangeFeatureEventHandler OnChangeFeature;
@@ -289,37 +261,25 @@ namespace ESRI.ArcGIS.Controls
 
     public enum esriControlsMousePointer
     {
-        esriPointerDefault,
         esriPointerArrow,
         esriPointerCrosshair,
-        esriPointerIBeam,
-        esriPointerHourglass,
-        esriPointerHand,
-        esriPointerPan,
-        esriPointerZoom,
         esriPointerPencil,
-        esriPointerCustom
     }
     public enum esriTOCControlItem
     {
         esriTOCControlItemNone,
         esriTOCControlItemMap,
         esriTOCControlItemLayer,
-        esriTOCControlItemHeading,
-        esriTOCControlItemLegendClass
     }
     public enum esriSymbologyStyleClass
     {
         esriStyleClassFillSymbols,
         esriStyleClassLineSymbols,
         esriStyleClassMarkerSymbols,
-        esriStyleClassTextSymbols,
         esriStyleClassColorRamps,
-        esriStyleClassColors
     }
     public enum esriSnappingType
     {
-        esriSnappingTypeNone = 0,
         esriSnappingTypePoint = 1,
         esriSnappingTypeEnd = 2,
         esriSnappingTypeVertex = 4,
@@ -630,7 +590,6 @@ namespace ESRI.ArcGIS.Controls
         public int hWnd { get { return Handle.ToInt32(); } }
 
         public void SetBuddyControl(object buddy) { _buddy = buddy; }
-        public object Buddy { get { return _buddy; } }
         public void SelectItem(object unk, object data = null) { _selectedLayer = unk as ILayer; }
         public new void Update() { Invalidate(); }
 

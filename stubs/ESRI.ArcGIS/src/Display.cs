@@ -20,67 +20,32 @@ namespace ESRI.ArcGIS.Display
     public enum esriSimpleLineStyle
     {
         esriSLSSolid,
-        esriSLSDash,
         esriSLSDot,
-        esriSLSDashDot,
-        esriSLSDashDotDot,
-        esriSLSNull,
-        esriSLSInsideFrame
     }
     public enum esriSimpleMarkerStyle
     {
         esriSMSCircle,
-        esriSMSSquare,
-        esriSMSCross,
-        esriSMSX,
-        esriSMSDiamond
     }
     public enum esriSimpleFillStyle
     {
         esriSFSSolid,
-        esriSFSNull,
-        esriSFSHollow,
-        esriSFSHorizontal,
-        esriSFSVertical,
-        esriSFSForwardDiagonal,
-        esriSFSBackwardDiagonal,
-        esriSFSCross,
-        esriSFSDiagonalCross
     }
     public enum esriRasterOpCode
     {
-        esriROPBlack = 1,
-        esriROPNotMergePen = 2,
-        esriROPMaskNotPen = 3,
-        esriROPNotCopyPen = 4,
-        esriROPMaskPenNot = 5,
-        esriROPNot = 6,
-        esriROPXOrPen = 7,
-        esriROPNotMaskPen = 8,
-        esriROPMaskPen = 9,
         esriROPNotXOrPen = 10,
-        esriROPNOP = 11,
-        esriROPMergeNotPen = 12,
-        esriROPCopyPen = 13,
-        esriROPMergePenNot = 14,
-        esriROPMergePen = 15,
-        esriROPWhite = 16
     }
     public enum esriScreenCache
     {
         esriNoScreenCache = -1,
-        esriAllScreenCaches = -2
     }
     public enum esriIPictureType
     {
-        esriIPictureEMF,
         esriIPictureBitmap
     }
 
     public interface IColor
     {
         int RGB { get; set; }
-        bool UseWindowsDithering { get; set; }
         byte Transparency { get; set; }
     }
     public interface IRgbColor : IColor
@@ -96,7 +61,6 @@ namespace ESRI.ArcGIS.Display
         public int Red { get; set; }
         public int Green { get; set; }
         public int Blue { get; set; }
-        public bool UseWindowsDithering { get; set; }
         public byte Transparency { get; set; }
     }
     [ComImport, Guid("7EE9C496-D123-11D0-8383-080009B996CC"), CoClass(typeof(RgbColorClass))]
@@ -119,9 +83,6 @@ namespace ESRI.ArcGIS.Display
     public interface ISimpleMarkerSymbol : IMarkerSymbol
     {
         esriSimpleMarkerStyle Style { get; set; }
-        bool Outline { get; set; }
-        IColor OutlineColor { get; set; }
-        double OutlineSize { get; set; }
     }
     public interface IMultiLayerMarkerSymbol : IMarkerSymbol
     {
@@ -163,30 +124,22 @@ namespace ESRI.ArcGIS.Display
     {
         IMarkerSymbol MarkerSymbol { get; set; }
         bool Rotate { get; set; }
-        bool FlipFirst { get; set; }
-        bool FlipAll { get; set; }
-        int PositionCount { get; }
         void AddPosition(double Position);
     }
     public class SimpleLineDecorationElementClass : ISimpleLineDecorationElement, ILineDecorationElement
     {
         private readonly List<double> _positions = new List<double>();
-        public int PositionCount { get { return _positions.Count; } }
         public void AddPosition(double Position) { _positions.Add(Position); }
         public IMarkerSymbol MarkerSymbol { get; set; }
         public bool Rotate { get; set; }
-        public bool FlipFirst { get; set; }
-        public bool FlipAll { get; set; }
     }
     public interface ILineDecoration
     {
-        int ElementCount { get; }
         void AddElement(ILineDecorationElement Element);
     }
     public class LineDecorationClass : ILineDecoration
     {
         private readonly List<ILineDecorationElement> _elements = new List<ILineDecorationElement>();
-        public int ElementCount { get { return _elements.Count; } }
         public void AddElement(ILineDecorationElement Element) { _elements.Add(Element); }
     }
     public interface IArrowMarkerSymbol : IMarkerSymbol
@@ -208,13 +161,11 @@ namespace ESRI.ArcGIS.Display
     }
     public interface ITemplate
     {
-        int PatternElementCount { get; }
         void AddPatternElement(double mark, double gap);
     }
     public class TemplateClass : ITemplate
     {
         private readonly List<double[]> _elements = new List<double[]>();
-        public int PatternElementCount { get { return _elements.Count; } }
         public void AddPatternElement(double mark, double gap) { _elements.Add(new[] { mark, gap }); }
     }
     public interface ILineProperties
@@ -225,7 +176,6 @@ namespace ESRI.ArcGIS.Display
     public interface IFillSymbol : ISymbol
     {
         IColor Color { get; set; }
-        ILineSymbol Outline { get; set; }
     }
     public interface ISimpleFillSymbol : IFillSymbol
     {
@@ -247,9 +197,6 @@ namespace ESRI.ArcGIS.Display
     {
         public IClone Clone() { return (IClone)MemberwiseClone(); }
         public esriSimpleMarkerStyle Style { get; set; }
-        public bool Outline { get; set; }
-        public IColor OutlineColor { get; set; }
-        public double OutlineSize { get; set; }
         public IColor Color { get; set; }
         public double Size { get; set; }
         public double Angle { get; set; }
@@ -333,7 +280,6 @@ namespace ESRI.ArcGIS.Display
         public IClone Clone() { return (IClone)MemberwiseClone(); }
         public esriSimpleFillStyle Style { get; set; }
         public IColor Color { get; set; }
-        public ILineSymbol Outline { get; set; }
         public esriRasterOpCode ROP2 { get; set; }
     }
     public class MultiLayerFillSymbolClass : IMultiLayerFillSymbol, IFillSymbol, ISymbol, IClone
@@ -341,7 +287,6 @@ namespace ESRI.ArcGIS.Display
         public IClone Clone() { return (IClone)MemberwiseClone(); }
         public int LayerCount { get; set; }
         public IColor Color { get; set; }
-        public ILineSymbol Outline { get; set; }
         public esriRasterOpCode ROP2 { get; set; }
     }
     public class TextSymbolClass : ITextSymbol, ISymbol, IClone
@@ -388,8 +333,6 @@ namespace ESRI.ArcGIS.Display
     }
     public interface IAlgorithmicColorRamp : IColorRamp
     {
-        IColor FromColor { get; set; }
-        IColor ToColor { get; set; }
     }
     public class PresetColorRampClass : IPresetColorRamp, IColorRamp
     {
@@ -422,8 +365,6 @@ namespace ESRI.ArcGIS.Display
     {
         public IEnumColors Colors { get { return new EnumColors(new IColor[0]); } }
         public void CreateRamp(out bool ok) { ok = true; }
-        public IColor FromColor { get; set; }
-        public IColor ToColor { get; set; }
         public int Size { get; set; }
         public string Name { get; set; }
         public IColor get_Color(int index) { return default(IColor); }

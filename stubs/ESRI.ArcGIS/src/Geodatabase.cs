@@ -14,27 +14,17 @@ namespace ESRI.ArcGIS.Geodatabase
         esriFieldTypeSingle,
         esriFieldTypeDouble,
         esriFieldTypeString,
-        esriFieldTypeDate,
         esriFieldTypeOID,
         esriFieldTypeGeometry,
         esriFieldTypeBlob,
         esriFieldTypeRaster,
-        esriFieldTypeGUID,
-        esriFieldTypeGlobalID,
-        esriFieldTypeXML
     }
     public enum esriSpatialRelEnum
     {
-        esriSpatialRelUndefined,
         esriSpatialRelIntersects,
-        esriSpatialRelEnvelopeIntersects,
-        esriSpatialRelIndexIntersects,
-        esriSpatialRelTouches,
         esriSpatialRelOverlaps,
-        esriSpatialRelCrosses,
         esriSpatialRelWithin,
         esriSpatialRelContains,
-        esriSpatialRelRelation
     }
     public enum esriFeatureType
     {
@@ -43,11 +33,7 @@ namespace ESRI.ArcGIS.Geodatabase
     public enum esriDatasetType
     {
         esriDTAny = 1,
-        esriDTFeatureDataset = 4,
         esriDTFeatureClass = 5,
-        esriDTTable = 10,
-        esriDTRasterDataset = 12,
-        esriDTTin = 16
     }
     public enum esriSchemaLock
     {
@@ -57,9 +43,6 @@ namespace ESRI.ArcGIS.Geodatabase
     public enum esriGPMessageType
     {
         esriGPMessageTypeEmpty = 0,
-        esriGPMessageTypeProcessDefinition = 1,
-        esriGPMessageTypeProcessStart = 2,
-        esriGPMessageTypeProcessStop = 3,
         esriGPMessageTypeInformative = 4,
         esriGPMessageTypeDefinition = 5,
         esriGPMessageTypeStart = 6,
@@ -82,9 +65,6 @@ namespace ESRI.ArcGIS.Geodatabase
         PT_LONG,
         PT_FLOAT,
         PT_DOUBLE,
-        PT_COMPLEX,
-        PT_DCOMPLEX,
-        PT_UNKNOWN
     }
 
     public interface IGeometryDef
@@ -186,7 +166,6 @@ namespace ESRI.ArcGIS.Geodatabase
 
     public interface IFieldError
     {
-        int FieldIndex { get; }
     }
     public interface IEnumFieldError
     {
@@ -216,17 +195,6 @@ namespace ESRI.ArcGIS.Geodatabase
     public interface IFeatureWorkspace
     {
         IFeatureClass CreateFeatureClass(string Name, IFields Fields, UID CLSID, UID EXTCLSID, esriFeatureType FeatureType, string ShapeFieldName, string ConfigKeyword);
-        IFeatureClass OpenFeatureClass(string Name);
-        ITable OpenTable(string Name);
-    }
-    public interface IWorkspaceEdit
-    {
-        void StartEditing(bool withUndoRedo);
-        void StopEditing(bool saveEdits);
-        void StartEditOperation();
-        void StopEditOperation();
-        void AbortEditOperation();
-        bool IsBeingEdited();
     }
     public interface IWorkspaceFactory
     {
@@ -263,13 +231,11 @@ namespace ESRI.ArcGIS.Geodatabase
     public interface IDataset
     {
         string Name { get; }
-        string BrowseName { get; set; }
         IWorkspace Workspace { get; }
         IName FullName { get; }
         esriDatasetType Type { get; }
         bool CanDelete();
         void Delete();
-        bool CanCopy();
         IDataset Copy(string copyName, IWorkspace copyWorkspace);
     }
     public interface IEnumDataset
@@ -333,7 +299,6 @@ namespace ESRI.ArcGIS.Geodatabase
     {
         IFields Fields { get; }
         int FindField(string Name);
-        bool HasOID { get; }
         string OIDFieldName { get; }
         UID CLSID { get; }
         void DeleteField(IField Field);
@@ -347,11 +312,9 @@ namespace ESRI.ArcGIS.Geodatabase
     public interface ITable : IClass
     {
         ICursor Search(IQueryFilter QueryFilter, bool Recycling);
-        IRow GetRow(int OID);
         IRow CreateRow();
         int RowCount(IQueryFilter QueryFilter);
         ICursor Insert(bool useBuffering);
-        IRowBuffer CreateRowBuffer();
     }
     public interface IFeatureClass : IObjectClass
     {
@@ -362,10 +325,8 @@ namespace ESRI.ArcGIS.Geodatabase
         IFeature GetFeature(int ID);
         IFeature CreateFeature();
         IFeatureBuffer CreateFeatureBuffer();
-        int FeatureCount(IQueryFilter QueryFilter);
         IFeatureCursor Insert(bool useBuffering);
         IFeatureCursor Update(IQueryFilter filter, bool Recycling);
-        IFeatureDataset FeatureDataset { get; }
     }
     public interface IFeatureDataset
     {
@@ -381,7 +342,6 @@ namespace ESRI.ArcGIS.Geodatabase
     public interface IRow : IRowBuffer
     {
         int OID { get; }
-        bool HasOID { get; }
         ITable Table { get; }
         void Store();
         void Delete();
@@ -409,9 +369,6 @@ namespace ESRI.ArcGIS.Geodatabase
     {
         IRow NextRow();
         void Flush();
-        object InsertRow(IRowBuffer buffer);
-        void UpdateRow(IRow Row);
-        void DeleteRow();
     }
     public interface IFeatureCursor
     {
@@ -419,7 +376,6 @@ namespace ESRI.ArcGIS.Geodatabase
         void Flush();
         object InsertFeature(IFeatureBuffer buffer);
         void UpdateFeature(IFeature Object);
-        void DeleteFeature();
     }
 
     public interface ISelectionSet
@@ -474,8 +430,6 @@ namespace ESRI.ArcGIS.Geodatabase
 
     public interface IInvalidObjectInfo
     {
-        int InvalidObjectID { get; }
-        string ErrorDescription { get; }
     }
     public interface IEnumInvalidObject
     {
@@ -513,7 +467,6 @@ namespace ESRI.ArcGIS.Geodatabase
         double Maximum { get; }
         double Minimum { get; }
         double Mean { get; }
-        double StandardDeviation { get; }
         void Recalculate();
     }
     public interface IRasterBand

@@ -17,9 +17,6 @@ namespace ESRI.ArcGIS.Geometry
         esriGeometryPolygon = 4,
         esriGeometryEnvelope = 5,
         esriGeometryPath = 6,
-        esriGeometryAny = 7,
-        esriGeometryMultiPatch = 9,
-        esriGeometryRing = 11,
         esriGeometryLine = 13,
         esriGeometryBag = 17
     }
@@ -30,17 +27,14 @@ namespace ESRI.ArcGIS.Geometry
         esriNoExtension = 0,
         esriExtendTangentAtFrom = 1,
         esriExtendEmbeddedAtFrom = 2,
-        esriExtendAtFrom = 4,
         esriExtendTangentAtTo = 8,
         esriExtendEmbeddedAtTo = 16,
-        esriExtendAtTo = 32,
         esriExtendTangents = esriExtendTangentAtFrom | esriExtendTangentAtTo,
         esriExtendEmbedded = esriExtendEmbeddedAtFrom | esriExtendEmbeddedAtTo
     }
 
     public enum esriSRProjCSType
     {
-        esriSRProjCS_NAD1983UTM_17N = 26917
     }
     public enum esriSRGeoCSType
     {
@@ -98,12 +92,8 @@ namespace ESRI.ArcGIS.Geometry
     }
     public enum esriGeometryHitPartType
     {
-        esriGeometryPartNone = 0,
         esriGeometryPartVertex = 1,
         esriGeometryPartBoundary = 4,
-        esriGeometryPartMidpoint = 8,
-        esriGeometryPartEndpoint = 16,
-        esriGeometryPartCentroid = 32
     }
 
     public interface ISpatialReferenceInfo
@@ -439,7 +429,6 @@ namespace ESRI.ArcGIS.Geometry
         bool IsEmpty { get; }
         IEnvelope Envelope { get; }
         void Project(ISpatialReference newReferenceSystem);
-        void SetEmpty();
         void QueryEnvelope(IEnvelope outEnvelope);
     }
     public interface IZAware
@@ -448,7 +437,6 @@ namespace ESRI.ArcGIS.Geometry
     }
     public interface IMAware
     {
-        bool MAware { get; set; }
     }
     public interface IPnt
     {
@@ -468,7 +456,6 @@ namespace ESRI.ArcGIS.Geometry
         double M { get; set; }
         int ID { get; set; }
         void PutCoords(double X, double Y);
-        void QueryCoords(out double X, out double Y);
         int Compare(IPoint otherPoint);
     }
     public interface IEnvelope : IGeometry
@@ -482,7 +469,6 @@ namespace ESRI.ArcGIS.Geometry
         void PutCoords(double XMin, double YMin, double XMax, double YMax);
         void Union(IEnvelope inEnvelope);
         void Expand(double dx, double dy, bool asRatio);
-        void CenterAt(IPoint p);
         IPoint UpperLeft { get; set; }
         IPoint UpperRight { get; set; }
         IPoint LowerLeft { get; set; }
@@ -497,7 +483,6 @@ namespace ESRI.ArcGIS.Geometry
         void GetSubcurve(double fromDistance, double toDistance, bool asRatio, out ICurve outSubcurve);
         void QueryPointAndDistance(esriSegmentExtension extension, IPoint inPoint, bool asRatio, IPoint outPoint, ref double distanceAlongCurve, ref double distanceFromCurve, ref bool bRightSide);
         void QueryPoint(esriSegmentExtension extension, double distanceAlongCurve, bool asRatio, IPoint outPoint);
-        void ReverseOrientation();
     }
     public interface ISegment : ICurve
     {
@@ -520,12 +505,10 @@ namespace ESRI.ArcGIS.Geometry
         public void GetSubcurve(double fromDistance, double toDistance, bool asRatio, out ICurve outSubcurve) { outSubcurve = default(ICurve); }
         public void QueryPointAndDistance(esriSegmentExtension extension, IPoint inPoint, bool asRatio, IPoint outPoint, ref double distanceAlongCurve, ref double distanceFromCurve, ref bool bRightSide) { }
         public void QueryPoint(esriSegmentExtension extension, double distanceAlongCurve, bool asRatio, IPoint outPoint) { }
-        public void ReverseOrientation() { }
         public ISpatialReference SpatialReference { get; set; }
         public bool IsEmpty { get; set; }
         public IEnvelope Envelope { get; set; }
         public void Project(ISpatialReference newReferenceSystem) { }
-        public void SetEmpty() { }
         public void QueryEnvelope(IEnvelope outEnvelope) { }
     }
     public interface IPath : ICurve
@@ -536,20 +519,16 @@ namespace ESRI.ArcGIS.Geometry
     }
     public interface IPolycurve : ICurve
     {
-        void Generalize(double maxAllowableOffset);
-        void Smooth(double maxAllowableOffset);
         void Densify(double maxSegmentLength, double maxDeviation);
         void SplitAtPoint(IPoint splitPoint, bool projectOnto, bool createPart, out bool SplitHappened, out int newPartIndex, out int newSegmentIndex);
     }
     public interface IPolyline : IPolycurve
     {
-        void SimplifyNetwork();
     }
     public interface IPolygon : IPolycurve
     {
         void Close();
         void SimplifyPreserveFromTo();
-        int ExteriorRingCount { get; }
     }
     public interface IMultipoint : IGeometry
     {
@@ -558,7 +537,6 @@ namespace ESRI.ArcGIS.Geometry
     {
         double Area { get; }
         IPoint Centroid { get; }
-        IPoint LabelPoint { get; }
     }
     public interface IPointCollection
     {
@@ -567,7 +545,6 @@ namespace ESRI.ArcGIS.Geometry
         void AddPoint(IPoint inPoint, ref object before, ref object after);
         void RemovePoints(int index, int count);
         void UpdatePoint(int i, IPoint p);
-        void InsertPoints(int index, int count, ref IPoint newPoints);
         void AddPointCollection(IPointCollection newPoints);
         void InsertPointCollection(int index, IPointCollection newPoints);
         IPoint get_Point(int i);
@@ -583,8 +560,6 @@ namespace ESRI.ArcGIS.Geometry
     }
     public interface ISegmentCollection
     {
-        int SegmentCount { get; }
-        ISegment get_Segment(int index);
         void AddSegment(ISegment inSegment, object before = null, object after = null);
         void AddSegment(ISegment inSegment, ref object before, ref object after);
         void AddSegmentCollection(ISegmentCollection segments);
@@ -597,13 +572,11 @@ namespace ESRI.ArcGIS.Geometry
     }
     public interface ITopologicalOperator
     {
-        bool IsSimple { get; }
         IGeometry Buffer(double distance);
         void Simplify();
         IGeometry Union(IGeometry other);
         IGeometry Intersect(IGeometry other, esriGeometryDimension resultDimension);
         IGeometry Difference(IGeometry other);
-        IGeometry Boundary { get; }
         void Cut(IPolyline cutter, out IGeometry leftGeom, out IGeometry rightGeom);
         void Clip(IEnvelope clipperEnvelope);
         void ConstructUnion(IEnumGeometry geometries);
@@ -621,25 +594,18 @@ namespace ESRI.ArcGIS.Geometry
     }
     public enum esriGeometryDimension
     {
-        esriGeometryNoDimension = -1,
-        esriGeometry0Dimension = 1,
         esriGeometry1Dimension = 2,
         esriGeometry2Dimension = 4,
-        esriGeometry25Dimension = 5,
-        esriGeometry3Dimension = 6
     }
     public interface IProximityOperator
     {
         IPoint ReturnNearestPoint(IPoint p, esriSegmentExtension extension);
-        double ReturnDistance(IGeometry other);
     }
     public interface IRelationalOperator
     {
         bool Within(IGeometry other);
         bool Contains(IGeometry other);
-        bool Disjoint(IGeometry other);
         bool Touches(IGeometry other);
-        bool Crosses(IGeometry other);
         bool Overlaps(IGeometry other);
         bool Equals(IGeometry other);
     }
@@ -666,7 +632,6 @@ namespace ESRI.ArcGIS.Geometry
         public PointClass() { Z = double.NaN; M = double.NaN; }
         public esriGeometryType GeometryType { get { return esriGeometryType.esriGeometryPoint; } }
         public void PutCoords(double X, double Y) { this.X = X; this.Y = Y; }
-        public void QueryCoords(out double X, out double Y) { X = this.X; Y = this.Y; }
         public IClone Clone() { return (IClone)MemberwiseClone(); }
         public int Compare(IPoint otherPoint) { int c = X.CompareTo(otherPoint.X); return c != 0 ? c : Y.CompareTo(otherPoint.Y); }
         public IEnvelope Envelope { get { var e = new EnvelopeClass(); e.PutCoords(X, Y, X, Y); return e; } }
@@ -678,26 +643,19 @@ namespace ESRI.ArcGIS.Geometry
         public int ID { get; set; }
         public ISpatialReference SpatialReference { get; set; }
         public void Project(ISpatialReference newReferenceSystem) { }
-        public void SetEmpty() { }
         public void QueryEnvelope(IEnvelope outEnvelope) { }
         public bool ZAware { get; set; }
-        public bool MAware { get; set; }
         public IPoint ReturnNearestPoint(IPoint p, esriSegmentExtension extension) { return default(IPoint); }
-        public double ReturnDistance(IGeometry other) { return default(double); }
         public bool Within(IGeometry other) { return default(bool); }
         public bool Contains(IGeometry other) { return default(bool); }
-        public bool Disjoint(IGeometry other) { return default(bool); }
         public bool Touches(IGeometry other) { return default(bool); }
-        public bool Crosses(IGeometry other) { return default(bool); }
         public bool Overlaps(IGeometry other) { return default(bool); }
         public bool Equals(IGeometry other) { return default(bool); }
-        public bool IsSimple { get; set; }
         public IGeometry Buffer(double distance) { return default(IGeometry); }
         public void Simplify() { }
         public IGeometry Union(IGeometry other) { return default(IGeometry); }
         public IGeometry Intersect(IGeometry other, esriGeometryDimension resultDimension) { return default(IGeometry); }
         public IGeometry Difference(IGeometry other) { return default(IGeometry); }
-        public IGeometry Boundary { get; set; }
         public void Cut(IPolyline cutter, out IGeometry leftGeom, out IGeometry rightGeom) { leftGeom = default(IGeometry); rightGeom = default(IGeometry); }
         public void Clip(IEnvelope clipperEnvelope) { }
         public void ConstructUnion(IEnumGeometry geometries) { }
@@ -723,15 +681,12 @@ namespace ESRI.ArcGIS.Geometry
         public double YMin { get; set; }
         public double XMax { get; set; }
         public double YMax { get; set; }
-        public void CenterAt(IPoint p) { }
         public ISpatialReference SpatialReference { get; set; }
         public bool IsEmpty { get; set; }
         public void Project(ISpatialReference newReferenceSystem) { }
-        public void SetEmpty() { }
         public void QueryEnvelope(IEnvelope outEnvelope) { }
         public bool ZAware { get; set; }
         public IPoint Centroid { get; set; }
-        public IPoint LabelPoint { get; set; }
     }
 
     /// <summary>Shared base of the point-holding geometries: the vertices are kept in order.</summary>
@@ -747,11 +702,9 @@ namespace ESRI.ArcGIS.Geometry
         public void AddPoint(IPoint inPoint, ref object before, ref object after) { Points.Add(inPoint); }
         public void RemovePoints(int index, int count) { Points.RemoveRange(index, count); }
         public void UpdatePoint(int i, IPoint p) { Points[i] = p; }
-        public void InsertPoints(int index, int count, ref IPoint newPoints) { Points.Insert(index, newPoints); }
         public IPoint FromPoint { get { return Points.Count > 0 ? Points[0] : null; } set { if (Points.Count > 0) Points[0] = value; else Points.Add(value); } }
         public IPoint ToPoint { get { return Points.Count > 0 ? Points[Points.Count - 1] : null; } set { if (Points.Count > 0) Points[Points.Count - 1] = value; else Points.Add(value); } }
         public bool IsEmpty { get { return Points.Count == 0; } }
-        public void SetEmpty() { Points.Clear(); }
         public double Length
         {
             get
@@ -783,9 +736,6 @@ namespace ESRI.ArcGIS.Geometry
     {
         public esriGeometryType GeometryType { get { return esriGeometryType.esriGeometryPolyline; } }
         public IClone Clone() { return (IClone)MemberwiseClone(); }
-        public void SimplifyNetwork() { }
-        public void Generalize(double maxAllowableOffset) { }
-        public void Smooth(double maxAllowableOffset) { }
         public void Densify(double maxSegmentLength, double maxDeviation) { }
         public void SplitAtPoint(IPoint splitPoint, bool projectOnto, bool createPart, out bool SplitHappened, out int newPartIndex, out int newSegmentIndex) { SplitHappened = default(bool); newPartIndex = default(int); newSegmentIndex = default(int); }
         public double Length { get; set; }
@@ -793,7 +743,6 @@ namespace ESRI.ArcGIS.Geometry
         public void GetSubcurve(double fromDistance, double toDistance, bool asRatio, out ICurve outSubcurve) { outSubcurve = default(ICurve); }
         public void QueryPointAndDistance(esriSegmentExtension extension, IPoint inPoint, bool asRatio, IPoint outPoint, ref double distanceAlongCurve, ref double distanceFromCurve, ref bool bRightSide) { }
         public void QueryPoint(esriSegmentExtension extension, double distanceAlongCurve, bool asRatio, IPoint outPoint) { }
-        public void ReverseOrientation() { }
         public ISpatialReference SpatialReference { get; set; }
         public IEnvelope Envelope { get; set; }
         public void Project(ISpatialReference newReferenceSystem) { }
@@ -801,21 +750,17 @@ namespace ESRI.ArcGIS.Geometry
         public bool HitTest(IPoint QueryPoint, double searchRadius, esriGeometryHitPartType geometryPart, IPoint hitPoint, ref double hitDistance, ref int hitPartIndex, ref int hitSegmentIndex, ref bool bRightSide) { return default(bool); }
         public IGeometryCollection Cut2(IPolyline cutter) { return default(IGeometryCollection); }
         public bool IsKnownSimple_2 { get; set; }
-        public bool IsSimple { get; set; }
         public IGeometry Buffer(double distance) { return default(IGeometry); }
         public void Simplify() { }
         public IGeometry Union(IGeometry other) { return default(IGeometry); }
         public IGeometry Intersect(IGeometry other, esriGeometryDimension resultDimension) { return default(IGeometry); }
         public IGeometry Difference(IGeometry other) { return default(IGeometry); }
-        public IGeometry Boundary { get; set; }
         public void Cut(IPolyline cutter, out IGeometry leftGeom, out IGeometry rightGeom) { leftGeom = default(IGeometry); rightGeom = default(IGeometry); }
         public void Clip(IEnvelope clipperEnvelope) { }
         public void ConstructUnion(IEnumGeometry geometries) { }
         public bool Within(IGeometry other) { return default(bool); }
         public bool Contains(IGeometry other) { return default(bool); }
-        public bool Disjoint(IGeometry other) { return default(bool); }
         public bool Touches(IGeometry other) { return default(bool); }
-        public bool Crosses(IGeometry other) { return default(bool); }
         public bool Overlaps(IGeometry other) { return default(bool); }
         public bool Equals(IGeometry other) { return default(bool); }
         public int GeometryCount { get; set; }
@@ -823,15 +768,11 @@ namespace ESRI.ArcGIS.Geometry
         public void AddGeometry(IGeometry inGeometry, object before = null, object after = null) { }
         public void AddGeometry(IGeometry inGeometry, ref object before, ref object after) { }
         public void RemoveGeometries(int index, int count) { }
-        public int SegmentCount { get; set; }
-        public ISegment get_Segment(int index) { return default(ISegment); }
         public void AddSegment(ISegment inSegment, object before = null, object after = null) { }
         public void AddSegment(ISegment inSegment, ref object before, ref object after) { }
         public void AddSegmentCollection(ISegmentCollection segments) { }
         public IPoint ReturnNearestPoint(IPoint p, esriSegmentExtension extension) { return default(IPoint); }
-        public double ReturnDistance(IGeometry other) { return default(double); }
         public bool ZAware { get; set; }
-        public bool MAware { get; set; }
     }
     public class PolygonClass : PointsGeometry, IHitTest, ITopologicalOperator4, ITopologicalOperator3, IRelationalOperator2, IPolygon, IArea, IPointCollection, IGeometryCollection, ISegmentCollection, ITopologicalOperator2, IProximityOperator, IRelationalOperator, IZAware, IMAware, IClone
     {
@@ -842,55 +783,42 @@ namespace ESRI.ArcGIS.Geometry
         public bool HitTest(IPoint QueryPoint, double searchRadius, esriGeometryHitPartType geometryPart, IPoint hitPoint, ref double hitDistance, ref int hitPartIndex, ref int hitSegmentIndex, ref bool bRightSide) { return default(bool); }
         public IGeometryCollection Cut2(IPolyline cutter) { return default(IGeometryCollection); }
         public bool IsKnownSimple_2 { get; set; }
-        public bool IsSimple { get; set; }
         public IGeometry Buffer(double distance) { return default(IGeometry); }
         public void Simplify() { }
         public IGeometry Union(IGeometry other) { return default(IGeometry); }
         public IGeometry Intersect(IGeometry other, esriGeometryDimension resultDimension) { return default(IGeometry); }
         public IGeometry Difference(IGeometry other) { return default(IGeometry); }
-        public IGeometry Boundary { get; set; }
         public void Cut(IPolyline cutter, out IGeometry leftGeom, out IGeometry rightGeom) { leftGeom = default(IGeometry); rightGeom = default(IGeometry); }
         public void Clip(IEnvelope clipperEnvelope) { }
         public void ConstructUnion(IEnumGeometry geometries) { }
         public bool Within(IGeometry other) { return default(bool); }
         public bool Contains(IGeometry other) { return default(bool); }
-        public bool Disjoint(IGeometry other) { return default(bool); }
         public bool Touches(IGeometry other) { return default(bool); }
-        public bool Crosses(IGeometry other) { return default(bool); }
         public bool Overlaps(IGeometry other) { return default(bool); }
         public bool Equals(IGeometry other) { return default(bool); }
         public void SimplifyPreserveFromTo() { }
-        public int ExteriorRingCount { get; set; }
-        public void Generalize(double maxAllowableOffset) { }
-        public void Smooth(double maxAllowableOffset) { }
         public void Densify(double maxSegmentLength, double maxDeviation) { }
         public void SplitAtPoint(IPoint splitPoint, bool projectOnto, bool createPart, out bool SplitHappened, out int newPartIndex, out int newSegmentIndex) { SplitHappened = default(bool); newPartIndex = default(int); newSegmentIndex = default(int); }
         public double Length { get; set; }
         public void GetSubcurve(double fromDistance, double toDistance, bool asRatio, out ICurve outSubcurve) { outSubcurve = default(ICurve); }
         public void QueryPointAndDistance(esriSegmentExtension extension, IPoint inPoint, bool asRatio, IPoint outPoint, ref double distanceAlongCurve, ref double distanceFromCurve, ref bool bRightSide) { }
         public void QueryPoint(esriSegmentExtension extension, double distanceAlongCurve, bool asRatio, IPoint outPoint) { }
-        public void ReverseOrientation() { }
         public ISpatialReference SpatialReference { get; set; }
         public IEnvelope Envelope { get; set; }
         public void Project(ISpatialReference newReferenceSystem) { }
         public void QueryEnvelope(IEnvelope outEnvelope) { }
         public double Area { get; set; }
         public IPoint Centroid { get; set; }
-        public IPoint LabelPoint { get; set; }
         public int GeometryCount { get; set; }
         public IGeometry get_Geometry(int index) { return default(IGeometry); }
         public void AddGeometry(IGeometry inGeometry, object before = null, object after = null) { }
         public void AddGeometry(IGeometry inGeometry, ref object before, ref object after) { }
         public void RemoveGeometries(int index, int count) { }
-        public int SegmentCount { get; set; }
-        public ISegment get_Segment(int index) { return default(ISegment); }
         public void AddSegment(ISegment inSegment, object before = null, object after = null) { }
         public void AddSegment(ISegment inSegment, ref object before, ref object after) { }
         public void AddSegmentCollection(ISegmentCollection segments) { }
         public IPoint ReturnNearestPoint(IPoint p, esriSegmentExtension extension) { return default(IPoint); }
-        public double ReturnDistance(IGeometry other) { return default(double); }
         public bool ZAware { get; set; }
-        public bool MAware { get; set; }
     }
     public class PathClass : PointsGeometry, IPath, IPointCollection, ISegmentCollection, IZAware, IClone
     {
@@ -901,13 +829,10 @@ namespace ESRI.ArcGIS.Geometry
         public void GetSubcurve(double fromDistance, double toDistance, bool asRatio, out ICurve outSubcurve) { outSubcurve = default(ICurve); }
         public void QueryPointAndDistance(esriSegmentExtension extension, IPoint inPoint, bool asRatio, IPoint outPoint, ref double distanceAlongCurve, ref double distanceFromCurve, ref bool bRightSide) { }
         public void QueryPoint(esriSegmentExtension extension, double distanceAlongCurve, bool asRatio, IPoint outPoint) { }
-        public void ReverseOrientation() { }
         public ISpatialReference SpatialReference { get; set; }
         public IEnvelope Envelope { get; set; }
         public void Project(ISpatialReference newReferenceSystem) { }
         public void QueryEnvelope(IEnvelope outEnvelope) { }
-        public int SegmentCount { get; set; }
-        public ISegment get_Segment(int index) { return default(ISegment); }
         public void AddSegment(ISegment inSegment, object before = null, object after = null) { }
         public void AddSegment(ISegment inSegment, ref object before, ref object after) { }
         public void AddSegmentCollection(ISegmentCollection segments) { }
@@ -921,13 +846,11 @@ namespace ESRI.ArcGIS.Geometry
         public IEnvelope Envelope { get; set; }
         public void Project(ISpatialReference newReferenceSystem) { }
         public void QueryEnvelope(IEnvelope outEnvelope) { }
-        public bool IsSimple { get; set; }
         public IGeometry Buffer(double distance) { return default(IGeometry); }
         public void Simplify() { }
         public IGeometry Union(IGeometry other) { return default(IGeometry); }
         public IGeometry Intersect(IGeometry other, esriGeometryDimension resultDimension) { return default(IGeometry); }
         public IGeometry Difference(IGeometry other) { return default(IGeometry); }
-        public IGeometry Boundary { get; set; }
         public void Cut(IPolyline cutter, out IGeometry leftGeom, out IGeometry rightGeom) { leftGeom = default(IGeometry); rightGeom = default(IGeometry); }
         public void Clip(IEnvelope clipperEnvelope) { }
         public void ConstructUnion(IEnumGeometry geometries) { }
@@ -947,7 +870,6 @@ namespace ESRI.ArcGIS.Geometry
         public IGeometry Next() { return _position < _geometries.Count ? _geometries[_position++] : null; }
         public void Reset() { _position = 0; }
         public bool IsEmpty { get { return _geometries.Count == 0; } }
-        public void SetEmpty() { _geometries.Clear(); }
         public IClone Clone() { return (IClone)MemberwiseClone(); }
         public ISpatialReference SpatialReference { get; set; }
         public IEnvelope Envelope { get; set; }

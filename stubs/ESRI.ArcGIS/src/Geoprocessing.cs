@@ -24,10 +24,8 @@ namespace ESRI.ArcGIS.Geoprocessing
     public interface IGeoProcessorResult
     {
         esriJobStatus Status { get; }
-        object ReturnValue { get; }
         int MessageCount { get; }
         string GetMessage(int Index);
-        object GetOutput(int Index);
     }
     public interface IGeoProcessorResult2 : IGeoProcessorResult
     {
@@ -37,9 +35,7 @@ namespace ESRI.ArcGIS.Geoprocessing
     {
         IFeatureClass OpenFeatureClassFromString(string catalogPath);
         IRasterDataset OpenRasterDatasetFromString(string catalogPath);
-        ITable OpenTableFromString(string catalogPath);
         IDataset OpenDatasetFromLocation(string catalogPath);
-        void ReleaseInternals();
     }
     public interface IGPUtilities2 : IGPUtilities
     {
@@ -51,9 +47,7 @@ namespace ESRI.ArcGIS.Geoprocessing
     {
         public IFeatureClass OpenFeatureClassFromString(string catalogPath) { return default(IFeatureClass); }
         public IRasterDataset OpenRasterDatasetFromString(string catalogPath) { return default(IRasterDataset); }
-        public ITable OpenTableFromString(string catalogPath) { return default(ITable); }
         public IDataset OpenDatasetFromLocation(string catalogPath) { return default(IDataset); }
-        public void ReleaseInternals() { }
     }
     public interface IGpValueTableObject
     {
@@ -83,9 +77,7 @@ namespace ESRI.ArcGIS.Geoprocessor
     public interface IGPProcess
     {
         string ToolName { get; }
-        string ToolboxName { get; }
         string Alias { get; }
-        object ParameterInfo { get; }
     }
 
     /// <summary>Base of the tool classes: each keeps the parameters set on it.</summary>
@@ -93,9 +85,7 @@ namespace ESRI.ArcGIS.Geoprocessor
     {
         protected GPTool(string toolName) { ToolName = toolName; }
         public string ToolName { get; private set; }
-        public string ToolboxName { get; set; }
         public string Alias { get; set; }
-        public object ParameterInfo { get { return null; } }
     }
 
     public enum ProgressChangedType
@@ -137,13 +127,10 @@ namespace ESRI.ArcGIS.Geoprocessor
         public event EventHandler<ToolExecutedEventArgs> ToolExecuted;
 
         public bool OverwriteOutput { get; set; }
-        public bool AddOutputsToMap { get; set; }
-        public bool TemporaryMapLayers { get; set; }
         public int MessageCount { get { return _messages.Count; } }
 
         public string GetMessage(int index) { return _messages[index]; }
         public string GetMessages(ref object severity) { return string.Join(Environment.NewLine, _messages); }
-        public void ClearMessages() { _messages.Clear(); }
         public void SetEnvironmentValue(string environmentName, object value) { _environment[environmentName] = value; }
         public object GetEnvironmentValue(string environmentName) { object v; return _environment.TryGetValue(environmentName, out v) ? v : null; }
         public void ResetEnvironments() { _environment.Clear(); }
@@ -161,11 +148,7 @@ namespace ESRI.ArcGIS.GeoAnalyst
     }
     public enum esriRasterEnvSettingEnum
     {
-        esriRasterEnvMinOf = 1,
-        esriRasterEnvMaxOf = 2,
         esriRasterEnvValue = 3,
-        esriRasterEnvIntersectionOf = 4,
-        esriRasterEnvUnionOf = 5
     }
     public interface IRasterAnalysisEnvironment
     {
@@ -176,7 +159,6 @@ namespace ESRI.ArcGIS.GeoAnalyst
         void SetExtent(esriRasterEnvSettingEnum envType, ref object extentProvider, ref object snapRasterData);
         void SetExtent(esriRasterEnvSettingEnum envType, object extentProvider = null, object snapRasterData = null);
         void SetAsNewDefaultEnvironment();
-        void RestoreToPreviousDefaultEnvironment();
     }
     public class RasterAnalysisClass : IRasterAnalysisEnvironment
     {
@@ -187,7 +169,6 @@ namespace ESRI.ArcGIS.GeoAnalyst
         public void SetExtent(esriRasterEnvSettingEnum envType, ref object extentProvider, ref object snapRasterData) { }
         public void SetExtent(esriRasterEnvSettingEnum envType, object extentProvider = null, object snapRasterData = null) { }
         public void SetAsNewDefaultEnvironment() { }
-        public void RestoreToPreviousDefaultEnvironment() { }
     }
     public interface IRasterMakerOp
     {
@@ -203,17 +184,14 @@ namespace ESRI.ArcGIS.GeoAnalyst
         public void SetExtent(esriRasterEnvSettingEnum envType, ref object extentProvider, ref object snapRasterData) { }
         public void SetExtent(esriRasterEnvSettingEnum envType, object extentProvider = null, object snapRasterData = null) { }
         public void SetAsNewDefaultEnvironment() { }
-        public void RestoreToPreviousDefaultEnvironment() { }
     }
     public interface IConversionOp
     {
         IRasterDataset ToRasterDataset(IGeoDataset geoDataset, string rasterFormat, IWorkspace outWorkspace, string outName);
-        IGeoDataset ToFeatureData(IGeoDataset geoDataset, esriGeometryType geometryType, IWorkspace outWorkspace, string outName);
     }
     public class RasterConversionOp : IConversionOp, IRasterAnalysisEnvironment
     {
         public IRasterDataset ToRasterDataset(IGeoDataset geoDataset, string rasterFormat, IWorkspace outWorkspace, string outName) { return default(IRasterDataset); }
-        public IGeoDataset ToFeatureData(IGeoDataset geoDataset, esriGeometryType geometryType, IWorkspace outWorkspace, string outName) { return default(IGeoDataset); }
         public IWorkspace OutWorkspace { get; set; }
         public ISpatialReference OutSpatialReference { get; set; }
         public void SetCellSize(esriRasterEnvSettingEnum envType, ref object cellSizeProvider) { }
@@ -221,7 +199,6 @@ namespace ESRI.ArcGIS.GeoAnalyst
         public void SetExtent(esriRasterEnvSettingEnum envType, ref object extentProvider, ref object snapRasterData) { }
         public void SetExtent(esriRasterEnvSettingEnum envType, object extentProvider = null, object snapRasterData = null) { }
         public void SetAsNewDefaultEnvironment() { }
-        public void RestoreToPreviousDefaultEnvironment() { }
     }
     public interface IFeatureClassDescriptor
     {
@@ -261,7 +238,6 @@ namespace ESRI.ArcGIS.SpatialAnalyst
         public void SetExtent(esriRasterEnvSettingEnum envType, ref object extentProvider, ref object snapRasterData) { }
         public void SetExtent(esriRasterEnvSettingEnum envType, object extentProvider = null, object snapRasterData = null) { }
         public void SetAsNewDefaultEnvironment() { }
-        public void RestoreToPreviousDefaultEnvironment() { }
     }
     public interface IConditionalOp
     {
@@ -279,7 +255,6 @@ namespace ESRI.ArcGIS.SpatialAnalyst
         public void SetExtent(esriRasterEnvSettingEnum envType, ref object extentProvider, ref object snapRasterData) { }
         public void SetExtent(esriRasterEnvSettingEnum envType, object extentProvider = null, object snapRasterData = null) { }
         public void SetAsNewDefaultEnvironment() { }
-        public void RestoreToPreviousDefaultEnvironment() { }
     }
     public interface IHydrologyOp
     {
@@ -301,7 +276,6 @@ namespace ESRI.ArcGIS.SpatialAnalyst
         public void SetExtent(esriRasterEnvSettingEnum envType, ref object extentProvider, ref object snapRasterData) { }
         public void SetExtent(esriRasterEnvSettingEnum envType, object extentProvider = null, object snapRasterData = null) { }
         public void SetAsNewDefaultEnvironment() { }
-        public void RestoreToPreviousDefaultEnvironment() { }
     }
     public interface IZonalOp
     {
@@ -317,7 +291,6 @@ namespace ESRI.ArcGIS.SpatialAnalyst
         public void SetExtent(esriRasterEnvSettingEnum envType, ref object extentProvider, ref object snapRasterData) { }
         public void SetExtent(esriRasterEnvSettingEnum envType, object extentProvider = null, object snapRasterData = null) { }
         public void SetAsNewDefaultEnvironment() { }
-        public void RestoreToPreviousDefaultEnvironment() { }
     }
 }
 

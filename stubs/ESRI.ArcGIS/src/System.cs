@@ -128,14 +128,12 @@ namespace ESRI.ArcGIS.esriSystem
     {
         int Count { get; }
         void Add(object Element);
-        object get_Element(int index);
     }
     public class VarArrayClass : IVariantArray
     {
         private readonly List<object> _items = new List<object>();
         public int Count { get { return _items.Count; } }
         public void Add(object Element) { _items.Add(Element); }
-        public object get_Element(int index) { return _items[index]; }
     }
 
     public interface ITrackCancel
@@ -173,12 +171,6 @@ namespace ESRI.ArcGIS.esriSystem
     {
         esriLicenseAvailable = 10,
         esriLicenseNotLicensed = 20,
-        esriLicenseUnavailable = 30,
-        esriLicenseFailure = 40,
-        esriLicenseAlreadyInitialized = 50,
-        esriLicenseNotInitialized = 60,
-        esriLicenseCheckedOut = 70,
-        esriLicenseCheckedIn = 80
     }
     public interface IAoInitialize
     {
@@ -203,17 +195,6 @@ namespace ESRI.ArcGIS.esriSystem
 
     public enum esriJobStatus
     {
-        esriJobNew,
-        esriJobSubmitted,
-        esriJobWaiting,
-        esriJobExecuting,
-        esriJobSucceeded,
-        esriJobFailed,
-        esriJobTimedOut,
-        esriJobCancelling,
-        esriJobCancelled,
-        esriJobDeleting,
-        esriJobDeleted
     }
 }
 

@@ -20,9 +20,7 @@ namespace ESRI.ArcGIS.AnalysisTools
         public Intersect(object in_features, object out_feature_class) : this() { this.in_features = in_features; this.out_feature_class = out_feature_class; }
         public object in_features { get; set; }
         public object out_feature_class { get; set; }
-        public object join_attributes { get; set; }
         public object cluster_tolerance { get; set; }
-        public object output_type { get; set; }
     }
 }
 
@@ -35,7 +33,6 @@ namespace ESRI.ArcGIS.Analyst3DTools
         public object out_tin { get; set; }
         public object spatial_reference { get; set; }
         public object in_features { get; set; }
-        public object constrained_delaunay { get; set; }
     }
     public class TinRaster : global::ESRI.ArcGIS.Geoprocessor.GPTool
     {
@@ -46,7 +43,6 @@ namespace ESRI.ArcGIS.Analyst3DTools
         public object data_type { get; set; }
         public object method { get; set; }
         public object sample_distance { get; set; }
-        public object z_factor { get; set; }
     }
     public class Int : global::ESRI.ArcGIS.Geoprocessor.GPTool
     {
@@ -63,7 +59,6 @@ namespace ESRI.ArcGIS.Analyst3DTools
         public object in_feature_class { get; set; }
         public object out_feature_class { get; set; }
         public object sample_distance { get; set; }
-        public object z_factor { get; set; }
         public object method { get; set; }
     }
     public class SplineWithBarriers : global::ESRI.ArcGIS.Geoprocessor.GPTool
@@ -157,7 +152,6 @@ namespace ESRI.ArcGIS.DataManagementTools
         public object input_rasters { get; set; }
         public object output_location { get; set; }
         public object raster_dataset_name_with_extension { get; set; }
-        public object coordinate_system_for_the_raster { get; set; }
         public object pixel_type { get; set; }
         public object cellsize { get; set; }
         public object number_of_bands { get; set; }
@@ -170,10 +164,7 @@ namespace ESRI.ArcGIS.DataManagementTools
         public Dissolve(object in_features, object out_feature_class) : this() { this.in_features = in_features; this.out_feature_class = out_feature_class; }
         public object in_features { get; set; }
         public object out_feature_class { get; set; }
-        public object dissolve_field { get; set; }
-        public object statistics_fields { get; set; }
         public object multi_part { get; set; }
-        public object unsplit_lines { get; set; }
     }
     public class Clip : global::ESRI.ArcGIS.Geoprocessor.GPTool
     {
@@ -208,7 +199,6 @@ namespace ESRI.ArcGIS.SpatialAnalystTools
         public Fill(object in_surface_raster, object out_surface_raster) : this() { this.in_surface_raster = in_surface_raster; this.out_surface_raster = out_surface_raster; }
         public object in_surface_raster { get; set; }
         public object out_surface_raster { get; set; }
-        public object z_limit { get; set; }
     }
     public class FlowDirection : global::ESRI.ArcGIS.Geoprocessor.GPTool
     {
@@ -217,7 +207,6 @@ namespace ESRI.ArcGIS.SpatialAnalystTools
         public object in_surface_raster { get; set; }
         public object out_flow_direction_raster { get; set; }
         public object force_flow { get; set; }
-        public object out_drop_raster { get; set; }
     }
     public class FlowAccumulation : global::ESRI.ArcGIS.Geoprocessor.GPTool
     {
@@ -225,7 +214,6 @@ namespace ESRI.ArcGIS.SpatialAnalystTools
         public FlowAccumulation(object in_flow_direction_raster, object out_accumulation_raster) : this() { this.in_flow_direction_raster = in_flow_direction_raster; this.out_accumulation_raster = out_accumulation_raster; }
         public object in_flow_direction_raster { get; set; }
         public object out_accumulation_raster { get; set; }
-        public object in_weight_raster { get; set; }
         public object data_type { get; set; }
     }
     public class Watershed : global::ESRI.ArcGIS.Geoprocessor.GPTool
@@ -319,7 +307,6 @@ namespace ESRI.ArcGIS.SpatialAnalystTools
         public object out_surface_raster { get; set; }
         public object semiVariogram_props { get; set; }
         public object cell_size { get; set; }
-        public object search_radius { get; set; }
     }
     public class Idw : global::ESRI.ArcGIS.Geoprocessor.GPTool
     {
@@ -330,7 +317,6 @@ namespace ESRI.ArcGIS.SpatialAnalystTools
         public object out_raster { get; set; }
         public object cell_size { get; set; }
         public object power { get; set; }
-        public object search_radius { get; set; }
     }
     public class Spline : global::ESRI.ArcGIS.Geoprocessor.GPTool
     {

@@ -136,7 +136,7 @@ namespace VO3.BusinessObjects.Otthymo.Route
                 {
                     //TheeD only accept inflow when chanining the HYG
                     //Channel, Pipe, MuskingumCunge
-                    if (VO3.BusinessObjects.Project.ActiveProject.Type == ProjectType.Otthymo)
+                    if (VO3.BusinessObjects.Project.ActiveProject.Type == ProjectType.TheeD)
                     {
                         // In a TheeD project, a non-channel route fed by a hydrograph, channel,
                         // pipe, MuskingumCunge or AddHyd is treated as inflow. Every other non-LID

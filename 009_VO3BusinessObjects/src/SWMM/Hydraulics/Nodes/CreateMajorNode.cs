@@ -165,7 +165,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
                 //Once the getting the geometry from the point of this node feature the ground level is obtained using the raster feature layer.
                 if (_demRasterLayer != null)
                 {
-                    groundLevel = GISFunctions.IdentifyPixelValue(_demRasterLayer.Raster, point.X, point.Y);
+                    groundLevel = _demRasterLayer.Raster.IdentifyPixelValue(point.X, point.Y);
                 }
 
                 //If the ground level returned is not the minimum the the ground level, invert elevation, and maximum depth is set for the node feature.
@@ -532,7 +532,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
 
                     (polyline as ITopologicalOperator).ConstructUnion(multiGeometry as IEnumGeometry);
                     polyline.Project(spatialReference);
-                    polyline = GISFunctions.GetSubCurve(polyline, fromFeature.Geometry as IPoint, toFeature.Geometry as IPoint);
+                    polyline = polyline.GetSubCurve(fromFeature.Geometry as IPoint, toFeature.Geometry as IPoint);
                 }
             }
             else
@@ -691,7 +691,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
                     }
                     // Ground level and invert are both taken from the DEM. This line reads
                     // LayerDEM directly, so it assumes a DEM is loaded.
-                    nodeFeature.GroundLevel = nodeFeature.InvertEl = GISFunctions.IdentifyPixelValue((_map.LayerDEM.ArcLayer as IRasterLayer).Raster, point.X, point.Y);
+                    nodeFeature.GroundLevel = nodeFeature.InvertEl = ((_map.LayerDEM.ArcLayer as IRasterLayer).Raster).IdentifyPixelValue(point.X, point.Y);
 
                     nodeFeature.SetPropertyValue("MaxDepth", _defaultCurbHeight);
                     nodeFeature.SetPropertyValue("Inlet", 0);
@@ -843,13 +843,13 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
                 int index;
                 // The distance is measured along this edge's own polyline. If the geometry passed
                 // in is not the feature behind this edge, the ordering does not hold.
-                double distance = GISFunctions.GetDistanceAlong(flowPathGeometry, feature.Geometry as IPoint);
+                double distance = flowPathGeometry.GetDistanceAlong(feature.Geometry as IPoint);
 
                 // This is a linear insertion. A node at the same distance as an existing entry
                 // goes after it, so equal distances keep the order in which they were added.
                 for (index = 0; index < InMajorNode.Count; index++)
                 {
-                    if (distance < GISFunctions.GetDistanceAlong(flowPathGeometry, InMajorNode[index].Geometry as IPoint))
+                    if (distance < flowPathGeometry.GetDistanceAlong(InMajorNode[index].Geometry as IPoint))
                         break;
                 }
                 InMajorNode.Insert(index, feature);
