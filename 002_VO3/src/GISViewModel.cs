@@ -1104,7 +1104,7 @@ namespace VO3
                 SetCurrentTool(GISViewModel.ToolType.None, null);
                 switch (ShapeTypeAttribute.GetShapeType(parameter as Type))
                 {
-                    case ShapeTypes.PointString:
+                    case ShapeTypes.Points:
                         GISGeometryCaptureEvent.CapturePoint(delegate(IGeometry geometry, IFeature from, IFeature to)
                         {
                             if (geometry.IsEmpty)
@@ -1143,7 +1143,7 @@ namespace VO3
                         }, false, false);
                         break;
 
-                    case ShapeTypes.Polygon:
+                    case ShapeTypes.Polygons:
                         _isDrawing = true;
                         GISGeometryCaptureEvent.CapturePolygon(delegate(IGeometry geometry, IFeature from, IFeature to)
                         {
@@ -1203,7 +1203,7 @@ namespace VO3
                         }, false);
                         break;
 
-                    case ShapeTypes.PolyLine:
+                    case ShapeTypes.Polylines:
                         _isDrawing = true;
 
                         GISGeometryCaptureEvent.CapturePolyLine(delegate(IGeometry geometry, IFeature from, IFeature to)
@@ -1298,9 +1298,9 @@ namespace VO3
         private esriGeometryType getOtthymoGeometryTypeFromGlypyType(Type glyphType)
         {
             ShapeTypes type = ShapeTypeAttribute.GetShapeType(glyphType);
-            if (type == ShapeTypes.PointString)
+            if (type == ShapeTypes.Points)
                 return esriGeometryType.esriGeometryPoint;
-            else if (type == ShapeTypes.Polygon)
+            else if (type == ShapeTypes.Polygons)
                 return esriGeometryType.esriGeometryPolygon;
             else
                 return esriGeometryType.esriGeometryPolyline;
@@ -2358,7 +2358,7 @@ namespace VO3
                     SetCurrentTool(GISViewModel.ToolType.None, null);
                     CreateMajorNode majorNode = new CreateMajorNode(_scenario.GISMap);
 
-                    List<Node> majorNodes = Scenario.SelectedGlyphs.OfType<Node>().Where(item => item.SystemType == SewageType.Major).ToList();
+                    List<Node> majorNodes = Scenario.SelectedGlyphs.OfType<Node>().Where(item => item.SystemType == SewageType.Overland).ToList();
                     List<Link> upstreamChannels = new List<Link>();
                     // Collects every link in the active scenario that ends at one of the selected
                     // major nodes.
@@ -2452,7 +2452,7 @@ namespace VO3
                             // A click near an existing node picks it as the target. Otherwise the
                             // click is snapped onto the flow path, where a new delineation node is
                             // made. Both use a tolerance of 0.002.
-                            if ((snappedFeature = GISFunctions.GetNearestFeatureCloseToPoint(point as IPoint, _scenario.GISMap.GetNodeArcLayer(), _scenario.GISMap.ArcMap, 0.002, "")) != null || (snappedPoint = GISFunctions.GetPointSnappedToLayer(point as IPoint, _scenario.GISMap.LayerFlowPath.ArcLayer as FeatureLayer, _scenario.GISMap.ArcMap, 0.002)) != null)
+                            if ((snappedFeature = GISFunctions.GetNearestFeatureCloseToPoint(point as IPoint, _scenario.GISMap.GetNodeArcLayer(), _scenario.GISMap.ArcMap, 0.002, "")) != null || (snappedPoint = GISFunctions.GetPointSnappedToLayer(point as IPoint, _scenario.GISMap.LayerFlowPath.ArcLayer as FeatureLayerClass, _scenario.GISMap.ArcMap, 0.002)) != null)
                             {
                                 Node selectedFeature = null;
                                 if (snappedFeature != null)
@@ -2618,7 +2618,7 @@ namespace VO3
                     }
                 }
                 _assignCatchBasinForm.SelectedCatchBasins = selectedCatchBasins;
-                List<Node> selectedNodes = _scenario.SelectedGlyphs.OfType<Node>().Where(item => item.SystemType == SewageType.Major).ToList();
+                List<Node> selectedNodes = _scenario.SelectedGlyphs.OfType<Node>().Where(item => item.SystemType == SewageType.Overland).ToList();
                 // More than one selected major node is an error. When there is none, the form
                 // keeps its node.
                 if (selectedNodes.Count > 1)
@@ -2843,7 +2843,7 @@ namespace VO3
                 }
                 else if (MessageBox.Show(Properties.Resources.MICRODRAINAGE_Q_ASSIGNSANITARYSTORMGROUNDELEVATION, Properties.Resources.MICRODRAINAGE_ASSIGNSANITARYSTORMGROUNDELEVATION, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) == MessageBoxResult.Yes)
                 {
-                    foreach (Node glyph in _scenario.Glyphs.OfType<Node>().Where(item => item.SystemType == SewageType.Stormwater || item.SystemType == SewageType.Sanitary))
+                    foreach (Node glyph in _scenario.Glyphs.OfType<Node>().Where(item => item.SystemType == SewageType.Storm || item.SystemType == SewageType.Sanitary))
                     {
                         // Only nodes with a ground level of 0 are filled, so values already
                         // entered are kept.
@@ -3041,7 +3041,7 @@ namespace VO3
             try
             {
                 SetCurrentTool(GISViewModel.ToolType.None, null);
-                if (Scenario.Glyphs.OfType<Conduit>().Where(item => item.SystemType == SewageType.Major).Count() < 1)
+                if (Scenario.Glyphs.OfType<Conduit>().Where(item => item.SystemType == SewageType.Overland).Count() < 1)
                 {
                     MessageBox.Show(Properties.Resources.GISCOMMAND_E_FLOODPLAINANALYSIS, Properties.Resources.GISCOMMAND_FLOODPLAINANALYSIS, MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
                 }
@@ -3682,7 +3682,7 @@ namespace VO3
                 Mouse.OverrideCursor = Cursors.Hand;
                 MapControl.ActiveView.ScreenDisplay.PanMoveTo(new PointClass { X = e.mapX, Y = e.mapY });
             }
-            else if ((MapControl.CurrentTool is ControlsEditingEditTool) && (EngineEditSketch.Geometry != null) && GISGeometryCaptureEvent.NotEditing && e.button == 1)
+            else if ((MapControl.CurrentTool is ControlsEditingEditToolClass) && (EngineEditSketch.Geometry != null) && GISGeometryCaptureEvent.NotEditing && e.button == 1)
             {
                 GISGeometryCaptureEvent.UpdateSnappedPoint(new PointClass { X = e.mapX, Y = e.mapY } as IPoint, true);
             }

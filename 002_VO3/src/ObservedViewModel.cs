@@ -197,7 +197,7 @@ namespace VO3
                 if (_calibrationConfig.Subcatchment != null)
                 {
                     _calibrationConfig.SimulationRun.GetDataResult(_calibrationConfig.Subcatchment, SubcatchmentFields.Rainfall, 0, _calibrationConfig.DateTimeOffset,
-                                                                    ref rainInXValues, ref rainInYValues);
+                                                                    out rainInXValues, out rainInYValues);
                     
                 }
                 else if (_calibrationConfig.Hyetograph != null)
@@ -214,7 +214,7 @@ namespace VO3
                         endTime = (_calibrationConfig.SimulationRun as RunGroupContinuousOtthymo).EndAnalysisOn;
                     }
                     
-                    _calibrationConfig.Hyetograph.GetDataValuesXY(startTime, endTime, ref rainInXValues, ref rainInYValues);
+                    _calibrationConfig.Hyetograph.GetDataValuesXY(startTime, endTime, out rainInXValues, out rainInYValues);
                 }
 
 
@@ -256,7 +256,7 @@ namespace VO3
                 _calibrationConfig.SimulationRun.GetDataResult(_calibrationConfig.Glyph, _calibrationConfig.Type,
                                                                _calibrationConfig.ChildIndex,
                                                                _calibrationConfig.DateTimeOffset,
-                                                               ref rainInXValues, ref rainInYValues);
+                                                               out rainInXValues, out rainInYValues);
                 if (rainInXValues != null && rainInYValues != null)
                 {
                     _modeledPoints = new FilteredPointList(rainInXValues, rainInYValues);

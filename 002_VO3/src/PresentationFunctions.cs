@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
+using ZedGraph;
 
 namespace VO3
 {
@@ -46,6 +47,16 @@ namespace VO3
                 UpdateSourceTrigger = updateSourceTrigger
             };
             return BindingOperations.SetBinding(target, property, binding);
+        }
+
+        /// <summary>
+        /// Tooltip of a point on a date axis graph: the curve's label, the point's date and its
+        /// value.
+        /// </summary>
+        public static string GetDatePointValueText(CurveItem curve, int iPt)
+        {
+            PointPair point = curve.Points[iPt];
+            return string.Format("{0}\n{1:yyyy-MM-dd HH:mm}\n{2:G6}", curve.Label.Text, XDate.XLDateToDateTime(point.X), point.Y);
         }
     }
 }

@@ -532,7 +532,7 @@ namespace VO3
             {
                 GISViewModel.SetCurrentTool(GISViewModel.ToolType.None);
             }
-            _scenario.UndoRedo.Undo();
+            _scenario.UndoRedo.Undo(1);
         }
 
         private bool OperationUndoCanExecute()
@@ -563,7 +563,7 @@ namespace VO3
             {
                 GISViewModel.SetCurrentTool(GISViewModel.ToolType.None);
             }
-            _scenario.UndoRedo.Redo();
+            _scenario.UndoRedo.Redo(1);
         }
 
         private bool OperationRedoCanExecute()

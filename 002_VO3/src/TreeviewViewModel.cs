@@ -227,7 +227,7 @@ namespace VO3
             try
             {
                 // Toggles pan mode: a second press leaves pan mode.
-                if (Canvas.CurrentMode == GraphCanvas.MouseMode.PanSelect)
+                if (Canvas.CurrentMode == GraphCanvas.MouseMode.Pan)
                     Canvas.StopPanning();
                 else
                     Canvas.StartPanning();

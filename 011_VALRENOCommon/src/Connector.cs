@@ -73,7 +73,7 @@ namespace VALRENO.Common
 
         #endregion
 
-        protected void OnPropertyChanged(string propertyName)
+        public void OnPropertyChanged(string propertyName)
         {
             if (PropertyChanged != null)
             {

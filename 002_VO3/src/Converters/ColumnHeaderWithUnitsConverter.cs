@@ -45,13 +45,13 @@ namespace VO3.Converters
 
                     if (value is Unit)
                     {
-                        result += string.Format(" [{0}]", (((Unit)value) == Unit.US ? attribute.Metric : attribute.Imperial));
+                        result += string.Format(" [{0}]", (((Unit)value) == Unit.Imperial ? attribute.Metric : attribute.Imperial));
                     }
                     else if (value is SWMMUnits)
                     {
-                        // Every SWMMUnits value ordered at or after Metric takes the metric label.
+                        // Every SWMMUnits value ordered at or after CMS (the first metric unit) takes the metric label.
                         // All the others take the imperial label.
-                        result += string.Format(" [{0}]", (((SWMMUnits)value) >= SWMMUnits.Metric ? attribute.Metric : attribute.Imperial));
+                        result += string.Format(" [{0}]", (((SWMMUnits)value) >= SWMMUnits.CMS ? attribute.Metric : attribute.Imperial));
                     }
                 }
             }

@@ -125,13 +125,13 @@ namespace VO3.GIS
 
 				switch (ShapeTypeAttribute.GetShapeType(this._selectedGlyph.GetType()))
 				{
-					case global::GIS.BusinessObjects.ShapeTypes.Point:
+					case global::GIS.BusinessObjects.ShapeTypes.Points:
 						geom = selectedFeatures.Select(item => item.ShapeCopy).OfType<ESRI.ArcGIS.Geometry.IPoint>().FirstOrDefault();
 						break;
-					case global::GIS.BusinessObjects.ShapeTypes.Polygon:
+					case global::GIS.BusinessObjects.ShapeTypes.Polygons:
 						geom = selectedFeatures.Select(item => item.ShapeCopy).OfType<ESRI.ArcGIS.Geometry.IPolygon>().FirstOrDefault();
 						break;
-					case global::GIS.BusinessObjects.ShapeTypes.Polyline:
+					case global::GIS.BusinessObjects.ShapeTypes.Polylines:
 						geom = selectedFeatures.Select(item => item.ShapeCopy).OfType<ESRI.ArcGIS.Geometry.IPolyline>().FirstOrDefault();
 						break;
 					default:
@@ -167,7 +167,7 @@ namespace VO3.GIS
 				gisViewModel.SetCurrentTool(GISViewModel.ToolType.None, null);
 				switch (ShapeTypeAttribute.GetShapeType(this._selectedGlyph.GetType()))
 				{
-					case global::GIS.BusinessObjects.ShapeTypes.Point:
+					case global::GIS.BusinessObjects.ShapeTypes.Points:
 						captureEvent.CapturePoint((geometry, from, to) =>
 						{
 							// An empty geometry assigns nothing and skips the refresh and zoom.
@@ -178,7 +178,7 @@ namespace VO3.GIS
 							gisViewModel.ScenarioMainViewModel.ZoomCanvasToMapExtent();							
 						}, true, false);
 						break;
-					case global::GIS.BusinessObjects.ShapeTypes.Polygon:
+					case global::GIS.BusinessObjects.ShapeTypes.Polygons:
 						captureEvent.CapturePolygon((geometry, from, to) =>
 						{
 							if (geometry.IsEmpty) return;
@@ -187,7 +187,7 @@ namespace VO3.GIS
 							gisViewModel.ScenarioMainViewModel.ZoomCanvasToMapExtent();
 							}, null, true);
 						break;
-					case global::GIS.BusinessObjects.ShapeTypes.Polyline:
+					case global::GIS.BusinessObjects.ShapeTypes.Polylines:
 						captureEvent.CapturePolyLine((geometry, from, to) =>
 						{
 							if (geometry.IsEmpty) return;

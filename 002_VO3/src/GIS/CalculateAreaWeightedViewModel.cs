@@ -110,7 +110,7 @@ namespace VO3.GIS
                     return;
                 IFeatureLayer layer = Layer.ArcLayer as IFeatureLayer;
 
-                List<string> values = GISFunctions.GetUniqueLayerFieldValues(layer, Field);
+                List<string> values = GISFunctions.GetUniqueLayerFieldValues(layer, Field).ToList();
 
                 foreach (string v in values)
                     Mapping.Add(new Mapping() { Field = v });

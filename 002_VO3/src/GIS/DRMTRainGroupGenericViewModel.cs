@@ -393,7 +393,7 @@ namespace VO3.GIS
                 if (!string.IsNullOrEmpty(bestRasterPath))
                 {
                     ImportedLayer layer = new ImportedLayer(bestRasterPath, Scenario.GISMap);
-                    layer.RendererType = GenericLayer.LayerRendererType.Raster;
+                    layer.RendererType = GenericLayer.LayerRendererType.Stretched;
                     Scenario.GISMap.AddImportedLayer(layer);
                 }
 
@@ -683,42 +683,42 @@ namespace VO3.GIS
                 // The series interval is mapped to the smallest available interval that is not
                 // shorter than it. For example, 10 minutes becomes Min15. Anything over 1440
                 // minutes keeps the Min05 default.
-                RainGaugeTimeInterval timeIntervalFromTimespanSelected = RainGaugeTimeInterval.Min05;
+                RainGaugeTimeInterval timeIntervalFromTimespanSelected = RainGaugeTimeInterval.FIVE_MINUTES;
                 if (TimeStep.TotalMinutes <= 1)
                 {
-                    timeIntervalFromTimespanSelected = RainGaugeTimeInterval.Min01;
+                    timeIntervalFromTimespanSelected = RainGaugeTimeInterval.ONE_MINUTE;
                 }
                 else if (TimeStep.TotalMinutes <= 5)
                 {
-                    timeIntervalFromTimespanSelected = RainGaugeTimeInterval.Min05;
+                    timeIntervalFromTimespanSelected = RainGaugeTimeInterval.FIVE_MINUTES;
                 }
                 else if (TimeStep.TotalMinutes <= 15)
                 {
-                    timeIntervalFromTimespanSelected = RainGaugeTimeInterval.Min15;
+                    timeIntervalFromTimespanSelected = RainGaugeTimeInterval.FIFTEEN_MINUTES;
                 }
                 else if (TimeStep.TotalMinutes <= 20)
                 {
-                    timeIntervalFromTimespanSelected = RainGaugeTimeInterval.Min20;
+                    timeIntervalFromTimespanSelected = RainGaugeTimeInterval.TWENTY_MINUTES;
                 }
                 else if (TimeStep.TotalMinutes <= 30)
                 {
-                    timeIntervalFromTimespanSelected = RainGaugeTimeInterval.Min30;
+                    timeIntervalFromTimespanSelected = RainGaugeTimeInterval.THIRTY_MINUTES;
                 }
                 else if (TimeStep.TotalMinutes <= 60)
                 {
-                    timeIntervalFromTimespanSelected = RainGaugeTimeInterval.Min60;
+                    timeIntervalFromTimespanSelected = RainGaugeTimeInterval.ONE_HOUR;
                 }
                 else if (TimeStep.TotalMinutes <= 360)
                 {
-                    timeIntervalFromTimespanSelected = RainGaugeTimeInterval.Hrs06;
+                    timeIntervalFromTimespanSelected = RainGaugeTimeInterval.SIX_HOURS;
                 }
                 else if (TimeStep.TotalMinutes <= 720)
                 {
-                    timeIntervalFromTimespanSelected = RainGaugeTimeInterval.Hrs12;
+                    timeIntervalFromTimespanSelected = RainGaugeTimeInterval.TWELVE_HOURS;
                 }
                 else if (TimeStep.TotalMinutes <= 1440)
                 {
-                    timeIntervalFromTimespanSelected = RainGaugeTimeInterval.Hrs24;
+                    timeIntervalFromTimespanSelected = RainGaugeTimeInterval.ONE_DAY;
                 }
                 int orderIter = 1;
 
@@ -732,9 +732,9 @@ namespace VO3.GIS
                     // The format is copied from the first SWMM storm in the selected group. Units
                     // are always set to mm/hr.
                     seriesToSave.RainFormat = Rain.Storms.OfType<StormSWMM>().FirstOrDefault().RainFormat;
-                    seriesToSave.RainUnits = RainUnits.MmPerHr;
+                    seriesToSave.RainUnits = RainUnits.MM;
                     seriesToSave.StationID = captureObject.NHYD;
-                    seriesToSave.DataSource = RainGaugeDataSource.Timeseries;
+                    seriesToSave.DataSource = RainGaugeDataSource.TIMESERIES;
                     seriesToSave.GlyphId = captureObject.Id;
                     _raingroup.Storms.Add(seriesToSave);
                     _subcatchmentStormMap.Add(captureObject, seriesToSave);

@@ -55,7 +55,7 @@ namespace VO3.GIS
                     // its catchment later.
                     var storm = new StormOtthymo(catchment.Name, string.Empty)
                     {
-                        Type = StormFileType.SEWPOINT,
+                        Type = StormFileType.Read,
                         DataSource = Storm.DataSourceType.Calculated,
                         Order = index++,
                         TimeStep = Convert.ToDecimal(TimeStep.TotalMinutes),

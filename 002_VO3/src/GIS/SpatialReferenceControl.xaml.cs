@@ -40,7 +40,7 @@ namespace VO3.GIS
 
             if (result == true)
             {
-                ISpatialReferenceInfo info = SpatialReferenceFactory.CreateESRISpatialReferenceInfoFromPRJFile(dlg.FileName);
+                ISpatialReferenceInfo info = GISFunctions.SpatialReferenceFactory.CreateESRISpatialReferenceInfoFromPRJFile(dlg.FileName);
                 // A .prj file that is neither projected nor geographic leaves the coordinate
                 // system unchanged, yet Edit is still enabled.
                 if (info is IProjectedCoordinateSystem)

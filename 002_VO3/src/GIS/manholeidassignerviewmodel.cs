@@ -87,7 +87,7 @@ namespace VO3.GIS
             // point is only logged.
             int mhLabelField = (PointLayer.ArcLayer as FeatureLayerClass).FindField(LabelField);
 
-            List<IFeature> lrSurveyFeaturesList = SurveyLayer.GetAllArcFeatures(true);
+            List<IFeature> lrSurveyFeaturesList = SurveyLayer.GetAllArcFeatures(true).ToList();
 
             foreach (IFeature fetSurvey in lrSurveyFeaturesList)
             {

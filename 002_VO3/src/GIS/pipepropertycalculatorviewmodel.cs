@@ -107,7 +107,7 @@ namespace VO3.GIS
             if ((PointLayer.ArcLayer as FeatureLayerClass).FindField(LabelField) == -1)
                 return;
 
-            List<IFeature> lrPipeFeaturesList = LineLayer.GetAllArcFeatures(true);
+            List<IFeature> lrPipeFeaturesList = LineLayer.GetAllArcFeatures(true).ToList();
 
             foreach (IFeature fetPipe in lrPipeFeaturesList)
             {

@@ -35,7 +35,7 @@ namespace VO3.Windows
             }
             catch (Exception ex)
             {
-                Logger.Log.Debug(ex);
+                ThirdParty.Logger.Logger.Log.Debug(ex);
             }
         }
 

@@ -10,6 +10,7 @@ using StormLibrary.BusinessObjects;
 using VO3.BusinessObjects;
 using VO3.BusinessObjects.Data;
 using ThirdParty.Logger;
+using WaterQuality = VO3.BusinessObjects.Data.WaterQuality;
 
 namespace VO3.Windows
 {

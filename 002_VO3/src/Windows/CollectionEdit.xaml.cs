@@ -338,7 +338,7 @@ namespace VO3.Windows
                     // only the items in this dialog's list.
                     foreach (var link in Scenario.ActiveScenario.Glyphs.OfType<Conduit>())
                     {
-                        if (link.Shape.PipeShape != PipeShape.Transects) continue;
+                        if (link.Shape.PipeShape != PipeShape.IRREGULAR) continue;
                         var transect = link.Shape.Transect;
                         if (transect == null) continue;
                         bool isFirstLine = true;

@@ -235,7 +235,7 @@ namespace VO3.Windows
                         standHyd.Timp = System.Math.Min(0.99M, System.Convert.ToDecimal(subcatchment.PercentImperv / 100));
                         standHyd.Ximp = System.Math.Min(0.99M, System.Convert.ToDecimal(subcatchment.PercentImperv / 100));
                         standHyd.Dwf = 0M;
-                        standHyd.LossMethod.Type = LossMethodType.SCS_CURVE_NUMBER;
+                        standHyd.LossMethod.Type = LossMethodType.SCS;
                         standHyd.LossMethod.Ia = System.Convert.ToDecimal(subcatchment.DstorePerv);
                         standHyd.Slpp = System.Convert.ToDecimal(subcatchment.PercentSlope);
                         standHyd.Slpi = System.Convert.ToDecimal(subcatchment.PercentSlope);
@@ -252,7 +252,7 @@ namespace VO3.Windows
                     glyph.Top = subcatchment.Top;
                     glyph.Left = subcatchment.Left;
                     glyph.Geometry = subcatchment.Geometry;
-                    scenarioOtthymo.GlyphAdd(glyph, Unit.METRIC, false);
+                    scenarioOtthymo.GlyphAdd(glyph, Unit.Metric, false);
                     // glyphDictionary maps source glyphs to converted glyphs. It is used later to
                     // copy links, and Add throws if a source glyph were converted twice.
                     glyphDictionary.Add(subcatchment, glyph);
@@ -265,12 +265,12 @@ namespace VO3.Windows
                     addHyd.Top = node.Top;
                     addHyd.Left = node.Left;
                     addHyd.Geometry = node.Geometry;
-                    scenarioOtthymo.GlyphAdd(addHyd, Unit.METRIC, false);
+                    scenarioOtthymo.GlyphAdd(addHyd, Unit.Metric, false);
                     glyphDictionary.Add(node, addHyd);
                 }
                 foreach (Conduit conduit in scenario.Glyphs.OfType<Conduit>())
                 {
-                    if (conduit.Shape.PipeShape == PipeShape.TABULATED_Channel)
+                    if (conduit.Shape.PipeShape == PipeShape.IRREGULAR)
                     {
                         RouteChannel routeChannel = new RouteChannel();
                         routeChannel.DT = 5;
@@ -340,7 +340,7 @@ namespace VO3.Windows
                         routeChannel.Top = conduit.Top;
                         routeChannel.Left = conduit.Left;
                         routeChannel.Geometry = conduit.Geometry;
-                        scenarioOtthymo.GlyphAdd(routeChannel, Unit.METRIC, false);
+                        scenarioOtthymo.GlyphAdd(routeChannel, Unit.Metric, false);
                         glyphDictionary.Add(conduit, routeChannel);
                     }
                     else
@@ -348,7 +348,7 @@ namespace VO3.Windows
                         RoutePipe routePipe = new RoutePipe();
                         switch (conduit.Shape.PipeShape)
                         {
-                            case PipeShape.TABULATED_IrregularPipe:
+                            case PipeShape.CUSTOM:
                                 var areaTrapezoid = 0.0;
                                 ShapeCurveEntry previous = null;
                                 foreach (ShapeCurveEntry current in conduit.Shape.ShapeCurve.Collection.OrderBy(item => item.DepthOverFullDepth))
@@ -365,42 +365,42 @@ namespace VO3.Windows
                                 // 2. For example, A = 1 gives about 0.798, which becomes a
                                 // Diameter of about 797.8 after the ×1000 below.
                                 var equivalentRadius = 2 * System.Math.Sqrt(areaTrapezoid / (System.Math.PI * 2));
-                                routePipe.Type = RoutePipeType.CIRCULAR;
+                                routePipe.Type = RoutePipeType.Circular;
                                 routePipe.Diameter = System.Math.Round(System.Convert.ToDecimal(equivalentRadius * 1000), RoundPrecision);
                                 break;
-                            case PipeShape.Circular_Pipe:
-                            case PipeShape.Arch_Pipe:
-                            case PipeShape.Parabolic_Pipe:
-                            case PipeShape.Triangular_Channel:
-                            case PipeShape.Rectangular_Round_Channel:
-                            case PipeShape.Parabolic_Channel:
-                            case PipeShape.Power_Function_Channel:
-                            case PipeShape.Varible_Width_Trapezoidal_Channel:
-                            case PipeShape.Varible_Width_Triangular_Channel:
-                            case PipeShape.Eight_Sided:
-                            case PipeShape.Semi_Elliptical:
-                            case PipeShape.Semi_Circular_Pipe:
-                            case PipeShape.Horseshoe_Pipe:
-                            case PipeShape.Modified_Basket_Handle_Pipe:
-                                routePipe.Type = RoutePipeType.CIRCULAR;
+                            case PipeShape.CIRCULAR:
+                            case PipeShape.ARCH:
+                            case PipeShape.FORCE_MAIN:
+                            case PipeShape.TRIANGULAR:
+                            case PipeShape.RECT_ROUND:
+                            case PipeShape.PARABOLIC:
+                            case PipeShape.POWER:
+                            case PipeShape.BASKETHANDLE:
+                            case PipeShape.RECT_TRIANGULAR:
+                            case PipeShape.FILLED_CIRCULAR:
+                            case PipeShape.SEMIELLIPTICAL:
+                            case PipeShape.SEMICIRCULAR:
+                            case PipeShape.HORSESHOE:
+                            case PipeShape.MODBASKETHANDLE:
+                                routePipe.Type = RoutePipeType.Circular;
                                 // Every shape in this group becomes a circular pipe whose diameter
                                 // is Geometry1 × 1000. Geometry2 is ignored.
                                 routePipe.Diameter = System.Math.Round(System.Convert.ToDecimal(conduit.Shape.Geometry1 * 1000), RoundPrecision);
                                 break;
-                            case PipeShape.Rectangular_Closed:
-                            case PipeShape.Rectangular_Open:
-                            case PipeShape.Trapezoidal_Channel:
-                            case PipeShape.IrregularX_Section:
-                            case PipeShape.Horizontal_Elliptical_Pipe:
-                            case PipeShape.Vertical_Elliptical_Pipe:
-                            case PipeShape.Egg_Pipe:
-                            case PipeShape.Gothic_Pipe:
-                                routePipe.Type = RoutePipeType.RECTANGULAR;
+                            case PipeShape.RECT_CLOSED:
+                            case PipeShape.RECT_OPEN:
+                            case PipeShape.TRAPEZOIDAL:
+                            case PipeShape.IRREGULAR:
+                            case PipeShape.HORIZ_ELLIPSE:
+                            case PipeShape.VERT_ELLIPSE:
+                            case PipeShape.EGG:
+                            case PipeShape.GOTHIC:
+                                routePipe.Type = RoutePipeType.Rectangular;
                                 routePipe.Height = System.Math.Round(System.Convert.ToDecimal(conduit.Shape.Geometry1 * 1000), RoundPrecision);
                                 routePipe.Width = System.Math.Round(System.Convert.ToDecimal(conduit.Shape.Geometry2 * 1000), RoundPrecision);
                                 break;
                             default:
-                                routePipe.Type = RoutePipeType.CIRCULAR;
+                                routePipe.Type = RoutePipeType.Circular;
                                 // Shapes not listed here become a circular pipe with zero
                                 // diameter.
                                 routePipe.Diameter = 0M;
@@ -417,7 +417,7 @@ namespace VO3.Windows
                         // Roughness is never below MinimumRoughnessPipe. Channels use
                         // MinimumRoughnessChannel in the same way.
                         routePipe.Rough = System.Math.Max(System.Convert.ToDecimal(conduit.Shape.Roughness), this.MinimumRoughnessPipe);
-                        scenarioOtthymo.GlyphAdd(routePipe, Unit.METRIC, false);
+                        scenarioOtthymo.GlyphAdd(routePipe, Unit.Metric, false);
                         glyphDictionary.Add(conduit, routePipe);
                     }
                 }
@@ -432,7 +432,7 @@ namespace VO3.Windows
                     // A discharge-storage table is built only for an outlet with a rating curve
                     // below a tabular storage unit. Every other reservoir is left with an empty
                     // table.
-                    if (storage != null && glyph is Outlet && storage.StorageCurveMethod == StorageCurveMethod.TABULAR && (glyph as Outlet).RatingCurve != null)
+                    if (storage != null && glyph is Outlet && storage.StorageCurveMethod == StorageCurveMethod.Tabular && (glyph as Outlet).RatingCurve != null)
                     {
                         simplifyLine.ClearPoints();
                         foreach (RatingCurveEntry ratingCurve in (glyph as Outlet).RatingCurve.Collection)
@@ -471,14 +471,14 @@ namespace VO3.Windows
                         routeReservoir.Name = storage.NHYD;
                     }
                     routeReservoir.DT = 5;
-                    scenarioOtthymo.GlyphAdd(routeReservoir, Unit.METRIC, false);
+                    scenarioOtthymo.GlyphAdd(routeReservoir, Unit.Metric, false);
                     glyphDictionary.Add(glyph, routeReservoir);
                 }
                 foreach (Glyph glyph1 in scenario.Glyphs)
                 {
                     // For each glyph, tabulated channel children are sorted first (false sorts
                     // before true), so links to channels are added before links to other children.
-                    foreach (Glyph glyph2 in glyph1.ChildGlyphs.OrderBy(item => !(item is Conduit && (item as Conduit).Shape.PipeShape == PipeShape.TABULATED_Channel)))
+                    foreach (Glyph glyph2 in glyph1.ChildGlyphs.OrderBy(item => !(item is Conduit && (item as Conduit).Shape.PipeShape == PipeShape.IRREGULAR)))
                     {
                         // Only glyphs that were converted above are linked. Source glyphs of any
                         // other kind are skipped.

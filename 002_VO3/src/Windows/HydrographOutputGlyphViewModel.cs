@@ -160,10 +160,10 @@ namespace VO3.Windows
                                 // value.
                                 if (Glyph is VO3.BusinessObjects.Otthymo.Operation.DuHyd)
                                 {
-                                    if (LegendType == FlowType._2_BASEFLOW)
-                                        LegendType = FlowType._8_BASEFLOW;
-                                    else if (LegendType == FlowType._3_TOTAL)
-                                        LegendType = FlowType._9_TOTAL;
+                                    if (LegendType == FlowType.Default)
+                                        LegendType = FlowType.Minor;
+                                    else if (LegendType == FlowType.Outflow)
+                                        LegendType = FlowType.Major;
                                 }
 
 

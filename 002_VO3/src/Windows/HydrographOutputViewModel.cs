@@ -215,7 +215,7 @@ namespace VO3.Windows
                             }
                             else
                             {
-                                Glyphs.Add(new HydrographOutputGlyphViewModel(glyph as LID, this, FlowType.FilteredInflow));
+                                Glyphs.Add(new HydrographOutputGlyphViewModel(glyph as LID, this, FlowType.Inflow));
                             }
 
                         }
@@ -247,9 +247,9 @@ namespace VO3.Windows
                     {
                         if ((glyph as DuHyd).MinorFlowGlyph != null)
                         {
-                            Glyphs.Add(new HydrographOutputGlyphViewModel(glyph, this, FlowType.MinorSystemFlow));
+                            Glyphs.Add(new HydrographOutputGlyphViewModel(glyph, this, FlowType.Minor));
                         }
-                        Glyphs.Add(new HydrographOutputGlyphViewModel(glyph, this, FlowType.MajorSystemFlow));
+                        Glyphs.Add(new HydrographOutputGlyphViewModel(glyph, this, FlowType.Major));
                     }
                     else if (glyph is AddHyd)
                     {

@@ -7,6 +7,7 @@ using VO3.BusinessObjects.SWMM;
 using VO3.BusinessObjects;
 using VO3.BusinessObjects.GIS.Layer;
 using VO3.BusinessObjects.SWMM.Hydrology;
+using VO3.BusinessObjects.Common;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
 using System.IO;
@@ -78,7 +79,7 @@ namespace VO3.Windows
 
         public RadarProcessingViewModel()
         {
-            TimeStep = RainGaugeTimeInterval.FiveMinutes;
+            TimeStep = RainGaugeTimeInterval.FIVE_MINUTES;
             ProcessECData = true;
             UseAverageIntensity = true;
         }
@@ -221,7 +222,7 @@ namespace VO3.Windows
                             newStorm.GlyphId = path.Id;
                             newStorm.Index = iCounter++;
                             newStorm.TimeSeriesCollection = correctedGlyphPaths[path];
-                            newStorm.RainUnits = RainUnits.RainUnitsMillimeterPerHour;
+                            newStorm.RainUnits = RainUnits.MM;
                             newRain.InputFiles.Add(newStorm);
                         }
                         Scenario.Project.Rains.Add(newRain);

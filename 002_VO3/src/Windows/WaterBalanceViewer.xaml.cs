@@ -27,9 +27,9 @@ namespace VO3.Windows
                 this.Title = "Water Balance - Watershed";
             }
             TabControl tabControl = new TabControl();
-            // One tab per summary type; relies on every value from Cumulative to AVGRain being
+            // One tab per summary type; relies on every value from Year to Season being
             // contiguous in the enum.
-            for (int iDataModelType = Convert.ToInt32(WaterBalanceSummaryType.Cumulative); iDataModelType <= Convert.ToInt32(WaterBalanceSummaryType.AVGRain); iDataModelType++)
+            for (int iDataModelType = Convert.ToInt32(WaterBalanceSummaryType.Year); iDataModelType <= Convert.ToInt32(WaterBalanceSummaryType.Season); iDataModelType++)
             {
                 WaterBalanceSummaryType type = (WaterBalanceSummaryType)iDataModelType;
                 TabItem item = new TabItem();

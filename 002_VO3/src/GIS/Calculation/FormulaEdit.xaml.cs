@@ -13,6 +13,7 @@ using System.Windows.Media;
 using VALRENO.Common;
 using ThirdParty.Controls;
 using ThirdParty.Logger;
+using VO3.BusinessObjects;
 using VO3.BusinessObjects.GIS.Calculation;
 using Binding = System.Windows.Data.Binding;
 using StackPanel = System.Windows.Controls.StackPanel;

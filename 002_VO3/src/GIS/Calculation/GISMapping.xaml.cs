@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using ThirdParty.Logger;
+using VALRENO.Common;
 using VO3.BusinessObjects;
 using VO3.BusinessObjects.GIS;
 using VO3.BusinessObjects.GIS.Layer;

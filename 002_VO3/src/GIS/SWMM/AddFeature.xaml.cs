@@ -135,7 +135,7 @@ namespace VO3.GIS.SWMM
         /// the next AddFeature window.
         /// </summary>
         private static HydraulicType _selectedHydraulicType;
-        private static SewageType _selectedSewageType = SewageType.Universal;
+        private static SewageType _selectedSewageType = SewageType.Blank;
         private Scenario _scenario;
         private CreateMajorNode _createMajorNode;
 
@@ -283,7 +283,7 @@ namespace VO3.GIS.SWMM
                     linkInstance.Geometry = GenerateLinkGeometry(toFeature);
                     linkInstance.UpdateGeometryData();
                     // Assign the link's node properties to eachother
-                    if (scenario != null && scenario.SwmmOptions.LinkOffsets == LinkOffsets.DepthOffset)
+                    if (scenario != null && scenario.SwmmOptions.LinkOffsets == LinkOffsets.Depth)
                     {
                         linkInstance.SetPropertyValue("UpStreamInvert", FromFeature.InvertEl);
                         linkInstance.SetPropertyValue("DownStreamInvert", toFeature.InvertEl);

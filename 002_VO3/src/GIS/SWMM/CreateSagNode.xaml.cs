@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.Linq;
+using VO3.BusinessObjects.SWMM;
 using VO3.BusinessObjects.SWMM.Curves;
 using VO3.BusinessObjects.SWMM.Hydraulics.Nodes;
 
@@ -14,7 +15,6 @@ namespace VO3.GIS.SWMM
     using VO3.BusinessObjects;
     using VO3.BusinessObjects.GIS;
     using VO3.BusinessObjects.Extention;
-    using ManageRestrictedAreaViewModel = VO3.BusinessObjects.SWMM.Network.ManageRestrictedAreaViewModel;
     using System.Windows.Interop;
     using ESRI.ArcGIS.Carto;
     using ESRI.ArcGIS.Geodatabase;

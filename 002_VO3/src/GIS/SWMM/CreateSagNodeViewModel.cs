@@ -160,7 +160,7 @@ namespace VO3.GIS.SWMM {
                 node.StorageCurve = curve;
                 node.MaxDepth = curve.Collection.Last().Depth;
                 node.Top = node.InvertEl + node.MaxDepth;
-                node.StorageCurveMethod = StorageCurveMethod.TabularStorage;
+                node.StorageCurveMethod = StorageCurveMethod.Tabular;
 
                 var undoRedo =  Map.Scenario.UndoRedo;
                 // Added and deleted features are recorded as one undo step; if it cannot be

@@ -529,7 +529,7 @@ namespace VO3.GIS.SWMM
                 {
                     // The colour ramp is taken from the symbol just assigned, so the assignment
                     // must come first.
-                    importedLayer.SymbolWrapper = new GenericSymbol(52, GenericSymbol.StyleClass.SeveralSimpleValues);
+                    importedLayer.SymbolWrapper = new GenericSymbol(52, GenericSymbol.StyleClass.ClassColorRamps);
                     ((importedLayer.ArcLayer as IRasterLayer).Renderer as IRasterStretchColorRampRenderer).ColorRamp = importedLayer.SymbolWrapper.LoadColorRamp();
                     results = true;
                 }

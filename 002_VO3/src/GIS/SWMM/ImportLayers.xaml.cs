@@ -10,7 +10,6 @@ using System.Windows.Controls.WpfPropertyGrid;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Collections.ObjectModel;
-using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.Commands;
 using ESRI.ArcGIS.Geometry;
 using ESRI.ArcGIS.Carto;
@@ -503,9 +502,9 @@ namespace VO3.GIS.SWMM
             LocalLayer selectedLayer = Map.GetLocalLayer(SelectedType);
 
             // Any other target shape type passes unchecked and keeps the input layer.
-            if ((selectedLayer.ShapeType == global::GIS.BusinessObjects.ShapeTypes.Point && inputFeatureLayer.ShapeType != esriGeometryType.esriGeometryPoint) ||
-                (selectedLayer.ShapeType == global::GIS.BusinessObjects.ShapeTypes.Polygon && inputFeatureLayer.ShapeType != esriGeometryType.esriGeometryPolygon) ||
-                (selectedLayer.ShapeType == global::GIS.BusinessObjects.ShapeTypes.Polyline && inputFeatureLayer.ShapeType != esriGeometryType.esriGeometryPolyline))
+            if ((selectedLayer.ShapeType == global::GIS.BusinessObjects.ShapeTypes.Points && inputFeatureLayer.ShapeType != esriGeometryType.esriGeometryPoint) ||
+                (selectedLayer.ShapeType == global::GIS.BusinessObjects.ShapeTypes.Polygons && inputFeatureLayer.ShapeType != esriGeometryType.esriGeometryPolygon) ||
+                (selectedLayer.ShapeType == global::GIS.BusinessObjects.ShapeTypes.Polylines && inputFeatureLayer.ShapeType != esriGeometryType.esriGeometryPolyline))
                 inputFeatureLayer = null;
 
             return inputFeatureLayer;

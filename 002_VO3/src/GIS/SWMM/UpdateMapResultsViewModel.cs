@@ -255,7 +255,7 @@ namespace VO3.GIS.SWMM
                     // Links are reset before the node loop because each node only ever raises a
                     // link's rating, through GetHighestEnumValue; stale values from an earlier
                     // update would otherwise survive.
-                    foreach (Link item in _scenario.Glyphs.OfType<Link>().Where(item => item.SystemType.Equals(SewageType.Stormwater)))
+                    foreach (Link item in _scenario.Glyphs.OfType<Link>().Where(item => item.SystemType.Equals(SewageType.Storm)))
                     {
                         item.FloodAnalysisResult = MajorNodeSurcharge.NoSurcharge.ToString();
                         item.FloodAnalysisPipeLevel = string.Empty;
@@ -264,7 +264,7 @@ namespace VO3.GIS.SWMM
                     // Each link's stored string must parse as the enum for its system type,
                     // stormwater as MajorNodeSurcharge and other types as MinorNodeSurcharge, or
                     // the Enum.Parse calls below throw.
-                    foreach (Link item in _scenario.Glyphs.OfType<Link>().Where(item => !item.SystemType.Equals(SewageType.Stormwater)))
+                    foreach (Link item in _scenario.Glyphs.OfType<Link>().Where(item => !item.SystemType.Equals(SewageType.Storm)))
                     {
                         item.FloodAnalysisResult = MinorNodeSurcharge.NoSurcharge.ToString();
                         item.FloodAnalysisPipeLevel = MinorNodePipeLevel.NotShallow.ToString();
@@ -312,7 +312,7 @@ namespace VO3.GIS.SWMM
                             }
                         }
 
-                        if (node.SystemType.Equals(SewageType.Stormwater))
+                        if (node.SystemType.Equals(SewageType.Storm))
                         {
                             MajorNodeSurcharge majorNodeSurcharge = MajorNodeSurcharge.NoSurcharge;
                             node.FloodAnalysisDepth = 0;
@@ -326,7 +326,7 @@ namespace VO3.GIS.SWMM
 
                             // Every stormwater link touching the node keeps the worse of its
                             // current rating and this node's rating.
-                            foreach (var item in node.ParentGlyphs.Union(node.ChildGlyphs).OfType<Link>().Where(item => item.SystemType.Equals(SewageType.Stormwater)))
+                            foreach (var item in node.ParentGlyphs.Union(node.ChildGlyphs).OfType<Link>().Where(item => item.SystemType.Equals(SewageType.Storm)))
                                 item.FloodAnalysisResult = GetHighestEnumValue((MajorNodeSurcharge)majorNodeSurcharge, ((MajorNodeSurcharge)Enum.Parse(typeof(MajorNodeSurcharge), item.FloodAnalysisResult))).ToString();
                         }
                         else
@@ -338,8 +338,8 @@ namespace VO3.GIS.SWMM
                                 // (MaxDepth minus water depth), not the water depth used at other
                                 // nodes.
                                 node.FloodAnalysisDepth = Convert.ToDouble((node as Junction).MaxDepth - depth);
-                                List<Conduit> conduits = node.ParentGlyphs.OfType<Conduit>().Where(item => !item.SystemType.Equals(SewageType.Stormwater)).ToList();
-                                conduits.AddRange(node.ChildGlyphs.OfType<Conduit>().Where(item => !item.SystemType.Equals(SewageType.Stormwater)));
+                                List<Conduit> conduits = node.ParentGlyphs.OfType<Conduit>().Where(item => !item.SystemType.Equals(SewageType.Storm)).ToList();
+                                conduits.AddRange(node.ChildGlyphs.OfType<Conduit>().Where(item => !item.SystemType.Equals(SewageType.Storm)));
                                 foreach (Conduit conduit in conduits)
                                 {
                                     double downStreamInvertConduit = 0;

@@ -88,11 +88,11 @@ namespace VO3.GIS.TableOfContents
                     // closes.
                     switch (layerPropertiesWindow.ViewModel.LayerRendererType)
                     {
-                        case global::GIS.BusinessObjects.LayerProperties.LayerRendererType.Unique:
+                        case global::GIS.BusinessObjects.LayerProperties.LayerRendererType.UniqueValue:
                             var uniqueRenderer = ((_layer.ArcLayer as IGeoFeatureLayer).Renderer as IUniqueValueRenderer);
                             // Only the first renderer field is used as the key.
                             string field = uniqueRenderer.get_Field(0);
-                            _layer.RendererType = GenericLayer.LayerRendererType.Unique;
+                            _layer.RendererType = GenericLayer.LayerRendererType.UniqueValue;
                             // A change of field drops every symbol stored for the previous field.
                             // If the field is the same, its entries are kept and updated.
                             if (!_layer.UniqueSymbolWrappers.ContainsKey(field))
@@ -121,8 +121,8 @@ namespace VO3.GIS.TableOfContents
                             }
                             break;
 
-                        case global::GIS.BusinessObjects.LayerProperties.LayerRendererType.SingleSymbol:
-                            _layer.RendererType = GenericLayer.LayerRendererType.SingleSymbol;
+                        case global::GIS.BusinessObjects.LayerProperties.LayerRendererType.Simple:
+                            _layer.RendererType = GenericLayer.LayerRendererType.Simple;
                             var symbol2 = ((_layer.ArcLayer as IGeoFeatureLayer).Renderer as ISimpleRenderer).Symbol;
                             // Without a gallery id, the previous SymbolWrapper and its label stay
                             // as they were.
@@ -134,9 +134,9 @@ namespace VO3.GIS.TableOfContents
                             break;
 
                         case global::GIS.BusinessObjects.LayerProperties.LayerRendererType.Stretched:
-                            _layer.RendererType = GenericLayer.LayerRendererType.ColorRamp;
+                            _layer.RendererType = GenericLayer.LayerRendererType.Stretched;
                             // Index -1 means no colour ramp is chosen, which clears the wrapper.
-                            _layer.SymbolWrapper = layerPropertiesWindow.ViewModel.SelectedColorRampIndex == -1 ? null : _layer.SymbolWrapper = new GenericSymbol(layerPropertiesWindow.ViewModel.SelectedColorRampIndex, GenericSymbol.StyleClass.Raster);
+                            _layer.SymbolWrapper = layerPropertiesWindow.ViewModel.SelectedColorRampIndex == -1 ? null : _layer.SymbolWrapper = new GenericSymbol(layerPropertiesWindow.ViewModel.SelectedColorRampIndex, GenericSymbol.StyleClass.ClassColorRamps);
                             break;
                     }
 
@@ -179,7 +179,7 @@ namespace VO3.GIS.TableOfContents
                         // Convert.ToByte throws for channel values outside 0..255. That ends in
                         // the catch, and null is returned.
                         GISFunctions.GetRGB((symbol as IMarkerSymbol).Color.RGB, out red, out green, out blue);
-                        gSymbol = new GenericSymbol(galleryId, size, angle, new Color { R = Convert.ToByte(red), G = Convert.ToByte(green), B = Convert.ToByte(blue) }, GenericSymbol.StyleClass.Point);
+                        gSymbol = new GenericSymbol(galleryId, size, angle, new Color { R = Convert.ToByte(red), G = Convert.ToByte(green), B = Convert.ToByte(blue) }, GenericSymbol.StyleClass.ClassMarkerSymbols);
                         break;
 
                     case esriGeometryType.esriGeometryPolyline:
@@ -194,12 +194,12 @@ namespace VO3.GIS.TableOfContents
                         }
 
                         GISFunctions.GetRGB((symbol as ILineSymbol).Color.RGB, out red, out green, out blue);
-                        gSymbol = new GenericSymbol(galleryId, size, new Color { R = Convert.ToByte(red), G = Convert.ToByte(green), B = Convert.ToByte(blue) }, GenericSymbol.StyleClass.Line);
+                        gSymbol = new GenericSymbol(galleryId, size, new Color { R = Convert.ToByte(red), G = Convert.ToByte(green), B = Convert.ToByte(blue) }, GenericSymbol.StyleClass.ClassLineSymbols);
                         break;
 
                     case esriGeometryType.esriGeometryPolygon:
                         GISFunctions.GetRGB((symbol as IFillSymbol).Color.RGB, out red, out green, out blue);
-                        gSymbol = new GenericSymbol(galleryId, GenericSymbol.StyleClass.Polygon, new Color { R = Convert.ToByte(red), G = Convert.ToByte(green), B = Convert.ToByte(blue) });
+                        gSymbol = new GenericSymbol(galleryId, GenericSymbol.StyleClass.ClassFillSymbols, new Color { R = Convert.ToByte(red), G = Convert.ToByte(green), B = Convert.ToByte(blue) });
                         break;
                 }
             }

@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace VO3.Resources.Templates
+namespace VO3.Templates
 {
     /// <summary>
     /// This class is event code behind the HydrographResultsTemplate

@@ -6,7 +6,7 @@ using VO3.BusinessObjects;
 using ZedGraph;
 using DataGrid = System.Windows.Controls.DataGrid;
 
-namespace VO3.Resources.Templates
+namespace VO3.Templates
 {
     /// <summary>
     /// This class is event code behind the ObservedTemplate

@@ -162,7 +162,7 @@ namespace VO3.Windows.COtthymo
       pane.Y2Axis.MinSpace = 5;
       pane.BarSettings.MinBarGap = 0;
       pane.BarSettings.MinClusterGap = 0;
-      pane.BarSettings.Type = BarType.ClusterHiLow;
+      pane.BarSettings.Type = BarType.Cluster;
       pane.YAxis.Scale.FontSpec.Size = 9;
       pane.XAxis.Scale.FontSpec.Size = 9;
       // AxisChange recalculates the scale ranges from the current settings, so it has to come

@@ -158,7 +158,7 @@ namespace VO3.Windows.COtthymo
 
             // Years is empty when no run is checked, and -1 then stands for "no year".
             SelectedYear = (Years.Count > 0) ? Years.First() : -1;
-            SelectedSeason = WaterBalanceSeasonType.Annually;
+            SelectedSeason = WaterBalanceSeasonType.Spring;
             SelectedMonth = Months.OfType<WaterBalanceMonthType>().FirstOrDefault();
             // This is set last because its setter triggers updateWaterBalance, which reads the
             // year, month and season set above.

@@ -42,17 +42,17 @@ namespace VO3.Windows.COtthymo
                     if (glyph is BusinessObjects.COtthymo.HydroGraph.StandHyd)
                     {
                         //Catchments used to have their own flow enum now use the hydrograph one
-                        if (resultIndex == System.Convert.ToInt32(BusinessObjects.COtthymo.ContinuousOtthymoNasHydResultType.NasBFlow))
+                        if (resultIndex == System.Convert.ToInt32(BusinessObjects.COtthymo.ContinuousOtthymoNasHydResultType.GroundwaterRecharge))
                         {
                             // Projects saved with the catchment flow enum keep NasHyd indexes; for
                             // StandHyd glyphs they are mapped onto the matching hydrograph result
                             // index.
-                            resultIndex = System.Convert.ToInt32(BusinessObjects.COtthymo.ContinuousOtthymoStandHydResultType.StandOutBFlow);
+                            resultIndex = System.Convert.ToInt32(BusinessObjects.COtthymo.ContinuousOtthymoStandHydResultType.GroundwaterRecharge);
                         }
 
-                        if (resultIndex == System.Convert.ToInt32(BusinessObjects.COtthymo.ContinuousOtthymoNasHydResultType.NasFlow))
+                        if (resultIndex == System.Convert.ToInt32(BusinessObjects.COtthymo.ContinuousOtthymoNasHydResultType.Flow))
                         {
-                            resultIndex = System.Convert.ToInt32(BusinessObjects.COtthymo.ContinuousOtthymoStandHydResultType.StandOutFlow);
+                            resultIndex = System.Convert.ToInt32(BusinessObjects.COtthymo.ContinuousOtthymoStandHydResultType.FlowTotal);
                         }
                     }
                     break;
@@ -61,33 +61,33 @@ namespace VO3.Windows.COtthymo
                     // leaves the index at -1.
                     if (glyph is BusinessObjects.COtthymo.HydroGraph.NasHyd)
                     {
-                        resultIndex = System.Convert.ToInt32(BusinessObjects.COtthymo.ContinuousOtthymoNasHydResultType.NasFlow);
+                        resultIndex = System.Convert.ToInt32(BusinessObjects.COtthymo.ContinuousOtthymoNasHydResultType.Flow);
                     }
                     else if (glyph is BusinessObjects.COtthymo.HydroGraph.StandHyd)
                     {
-                        resultIndex = System.Convert.ToInt32(BusinessObjects.COtthymo.ContinuousOtthymoStandHydResultType.StandOutFlow);
+                        resultIndex = System.Convert.ToInt32(BusinessObjects.COtthymo.ContinuousOtthymoStandHydResultType.FlowTotal);
                     }
                     else if (glyph is BusinessObjects.COtthymo.Operation.AddHyd)
                     {
-                        resultIndex = System.Convert.ToInt32(BusinessObjects.COtthymo.ContinuousOtthymoAddHydResultType.AddOutFlow);
+                        resultIndex = System.Convert.ToInt32(BusinessObjects.COtthymo.ContinuousOtthymoAddHydResultType.Flow);
                     }
                     else if (glyph is BusinessObjects.COtthymo.Route.RouteChannel)
                     {
-                        resultIndex = System.Convert.ToInt32(BusinessObjects.COtthymo.ContinuousOtthymoRouteChannelResultType.OutFlow);
+                        resultIndex = System.Convert.ToInt32(BusinessObjects.COtthymo.ContinuousOtthymoRouteChannelResultType.Outflow);
                     }
                     else if (glyph is BusinessObjects.COtthymo.Route.RouteReservoir)
                     {
-                        resultIndex = System.Convert.ToInt32(BusinessObjects.COtthymo.ContinuousOtthymoRouteReservoirResultType.OutFlow);
+                        resultIndex = System.Convert.ToInt32(BusinessObjects.COtthymo.ContinuousOtthymoRouteReservoirResultType.Outflow);
                     }
                     else if (glyph is BusinessObjects.COtthymo.Route.RouteWetland)
                     {
-                        resultIndex = System.Convert.ToInt32(BusinessObjects.COtthymo.ContinuousOtthymoRouteWetlandResultType.WetlandOutFlow);
+                        resultIndex = System.Convert.ToInt32(BusinessObjects.COtthymo.ContinuousOtthymoRouteWetlandResultType.Outflow);
                     }
                     break;
             }
 
             if (resultIndex > -1)
-                _timeseries = (scenarioRun.Run as BusinessObjects.Data.RunGroupContinuousOtthymo).GetDataResult(glyph, resultIndex, BusinessObjects.COtthymo.ContinuousOtthymoDataSummaryIntervalType.Daily);
+                _timeseries = (scenarioRun.Run as BusinessObjects.Data.RunGroupContinuousOtthymo).GetDataResult(glyph, resultIndex, BusinessObjects.COtthymo.ContinuousOtthymoDataSummaryIntervalType.Day);
 
             if (_timeseries != null)
             {

@@ -10,6 +10,7 @@ using VO3.BusinessObjects.COtthymo.LID;
 using VO3.BusinessObjects.COtthymo.Operation;
 using VO3.BusinessObjects.COtthymo.Route;
 using VO3.BusinessObjects.COtthymo.HydroGraph;
+using WaterQuality = VO3.BusinessObjects.COtthymo.WaterQuality;
 
 
 namespace VO3.Windows.COtthymo
@@ -168,7 +169,7 @@ namespace VO3.Windows.COtthymo
             // Summaries are matched on the month enum's integer value, so WaterQualityMonthType
             // values must equal the Month numbers stored in the summaries. A summary of any other
             // type fails the cast and throws a NullReferenceException.
-            var wqs = _run.GetWaterQualityFromSumulationSummary(glyph, WaterQualitySummaryType.Monthly).Where(sum => (sum as WaterQualityMonthly).Month == (Convert.ToInt32(month)));
+            var wqs = _run.GetWaterQualityFromSumulationSummary(glyph, WaterQualitySummaryType.Month).Where(sum => (sum as WaterQualityMonthly).Month == (Convert.ToInt32(month)));
             // Count followed by First enumerates the filter twice; the first match wins when there
             // are duplicates, and null is returned when there is none.
             if (wqs.Count() > 0)
@@ -181,7 +182,7 @@ namespace VO3.Windows.COtthymo
 
         public WaterQuality GetSeasonWaterQuality(VO3.BusinessObjects.Glyph glyph, WaterQualitySeasonType season)
         {
-            var wqs = _run.GetWaterQualityFromSumulationSummary(glyph, WaterQualitySummaryType.Seasonal).Where(sum => (sum as WaterQualitySeasonal).Season == season);
+            var wqs = _run.GetWaterQualityFromSumulationSummary(glyph, WaterQualitySummaryType.Season).Where(sum => (sum as WaterQualitySeasonal).Season == season);
             if (wqs.Count() > 0)
             {
                 return wqs.First();
@@ -191,7 +192,7 @@ namespace VO3.Windows.COtthymo
 
         public WaterQuality GetYearWaterQuality(VO3.BusinessObjects.Glyph glyph, int year)
         {
-            var wqs = _run.GetWaterQualityFromSumulationSummary(glyph, WaterQualitySummaryType.Yearly).Where(sum => (sum as WaterQualityYearly).Year == year);
+            var wqs = _run.GetWaterQualityFromSumulationSummary(glyph, WaterQualitySummaryType.Year).Where(sum => (sum as WaterQualityYearly).Year == year);
             if (wqs.Count() > 0)
             {
                 return wqs.First();
@@ -242,7 +243,7 @@ namespace VO3.Windows.COtthymo
 
             // The Month comparison relies on the same enum-to-integer correspondence, here for
             // WaterBalanceMonthType.
-            var wbs = _run.GetWaterBalanceFromSumulationSummary(glyph, WaterBalanceSummaryType.Monthly).Where(sum => (sum as WaterBalanceMonthly).Month == (Convert.ToInt32(month)));
+            var wbs = _run.GetWaterBalanceFromSumulationSummary(glyph, WaterBalanceSummaryType.Month).Where(sum => (sum as WaterBalanceMonthly).Month == (Convert.ToInt32(month)));
             if (wbs.Count() > 0)
             {
                 return wbs.First();
@@ -252,7 +253,7 @@ namespace VO3.Windows.COtthymo
 
         public WaterBalance GetSeasonWaterBalance(VO3.BusinessObjects.Glyph glyph, WaterBalanceSeasonType season)
         {
-            var wbs = _run.GetWaterBalanceFromSumulationSummary(glyph, WaterBalanceSummaryType.Seasonal).Where(sum => (sum as WaterBalanceSeasonal).Season == season);
+            var wbs = _run.GetWaterBalanceFromSumulationSummary(glyph, WaterBalanceSummaryType.Season).Where(sum => (sum as WaterBalanceSeasonal).Season == season);
             if (wbs.Count() > 0)
             {
                 return wbs.First();
@@ -264,7 +265,7 @@ namespace VO3.Windows.COtthymo
         {
             // Null is returned for a year with no yearly summary, for example a year outside the
             // run.
-            var wbs = _run.GetWaterBalanceFromSumulationSummary(glyph, WaterBalanceSummaryType.Yearly).Where(sum => (sum as WaterBalanceYearly).Year == (year));
+            var wbs = _run.GetWaterBalanceFromSumulationSummary(glyph, WaterBalanceSummaryType.Year).Where(sum => (sum as WaterBalanceYearly).Year == (year));
             if (wbs.Count() > 0)
             {
                 return wbs.First();

@@ -50,13 +50,13 @@ namespace VO3.Windows.COtthymo
                 // again and the caller sees no entry.
                 if (reader.HasResult)
                 {
-                    List<IDateTimeValue> PList = reader.GetResult(glyph, Convert.ToInt32(ContinuousOtthymoRouteWetlandResultType.PRECIPITATION_RATE));
-                    List<IDateTimeValue> InflowUpList = reader.GetResult(glyph, Convert.ToInt32(ContinuousOtthymoRouteWetlandResultType.INFLOW));
-                    List<IDateTimeValue> ETSList = reader.GetResult(glyph, Convert.ToInt32(ContinuousOtthymoRouteWetlandResultType.ET_STORAGE));
-                    List<IDateTimeValue> ETFList = reader.GetResult(glyph, Convert.ToInt32(ContinuousOtthymoRouteWetlandResultType.ET_FRINGE));
-                    List<IDateTimeValue> SeepageList = reader.GetResult(glyph, Convert.ToInt32(ContinuousOtthymoRouteWetlandResultType.SEEPAGE));
-                    List<IDateTimeValue> InfilList = reader.GetResult(glyph, Convert.ToInt32(ContinuousOtthymoRouteWetlandResultType.INFILTRATION));
-                    List<IDateTimeValue> OutflowList = reader.GetResult(glyph, Convert.ToInt32(ContinuousOtthymoRouteWetlandResultType.TOTAL_OUTFLOW));
+                    List<IDateTimeValue> PList = reader.GetResult(glyph, Convert.ToInt32(ContinuousOtthymoRouteWetlandResultType.P));
+                    List<IDateTimeValue> InflowUpList = reader.GetResult(glyph, Convert.ToInt32(ContinuousOtthymoRouteWetlandResultType.InflowUpstream));
+                    List<IDateTimeValue> ETSList = reader.GetResult(glyph, Convert.ToInt32(ContinuousOtthymoRouteWetlandResultType.StorageET));
+                    List<IDateTimeValue> ETFList = reader.GetResult(glyph, Convert.ToInt32(ContinuousOtthymoRouteWetlandResultType.FringeET));
+                    List<IDateTimeValue> SeepageList = reader.GetResult(glyph, Convert.ToInt32(ContinuousOtthymoRouteWetlandResultType.Seepage));
+                    List<IDateTimeValue> InfilList = reader.GetResult(glyph, Convert.ToInt32(ContinuousOtthymoRouteWetlandResultType.FringeInfil));
+                    List<IDateTimeValue> OutflowList = reader.GetResult(glyph, Convert.ToInt32(ContinuousOtthymoRouteWetlandResultType.Outflow));
 
                     _pList.Add(glyph, PList);
                     _inflowUpList.Add(glyph, InflowUpList);
@@ -79,19 +79,19 @@ namespace VO3.Windows.COtthymo
             endMonth = 1;
             switch (season)
             {
-                case WaterBalanceSeasonType.SPRING:
+                case WaterBalanceSeasonType.Spring:
                     startMonth = 3;
                     endMonth = 5;
                     break;
-                case WaterBalanceSeasonType.SUMMER:
+                case WaterBalanceSeasonType.Summer:
                     startMonth = 6;
                     endMonth = 8;
                     break;
-                case WaterBalanceSeasonType.AUTUMN:
+                case WaterBalanceSeasonType.Fall:
                     startMonth = 9;
                     endMonth = 11;
                     break;
-                case WaterBalanceSeasonType.WINTER:
+                case WaterBalanceSeasonType.Winter:
                     startMonth = 12;
                     endMonth = 2;
                     break;
@@ -105,7 +105,7 @@ namespace VO3.Windows.COtthymo
         {
             // The cast assumes every SEASON summary is a WaterBalanceSeasonal; any other type
             // yields null and throws in the filter.
-            IEnumerable<WaterBalance> wb = _run.GetWaterBalanceFromSumulationSummary(glyph, WaterBalanceSummaryType.SEASON).Where(sum => (sum as WaterBalanceSeasonal).Season == season);
+            IEnumerable<WaterBalance> wb = _run.GetWaterBalanceFromSumulationSummary(glyph, WaterBalanceSummaryType.Season).Where(sum => (sum as WaterBalanceSeasonal).Season == season);
             if (wb.Count() > 0)
             {
                 return wb.First();
@@ -163,7 +163,7 @@ namespace VO3.Windows.COtthymo
         /// </summary>
         public WaterBalance GetYearWaterBalance(Glyph glyph, int year)
         {
-            IEnumerable<WaterBalance> wb = _run.GetWaterBalanceFromSumulationSummary(glyph, WaterBalanceSummaryType.YEAR).Where(sum => (sum as WaterBalanceYearly).Year == year);
+            IEnumerable<WaterBalance> wb = _run.GetWaterBalanceFromSumulationSummary(glyph, WaterBalanceSummaryType.Year).Where(sum => (sum as WaterBalanceYearly).Year == year);
             if (wb.Count() > 0)
             {
                 return wb.First();
@@ -177,7 +177,7 @@ namespace VO3.Windows.COtthymo
         /// </summary>
         public WaterBalance GetMonthWaterBalance(Glyph glyph, WaterBalanceMonthType month)
         {
-            IEnumerable<WaterBalance> wb = _run.GetWaterBalanceFromSumulationSummary(glyph, WaterBalanceSummaryType.MONTH).Where(sum => (sum as WaterBalanceMonthly).Month == Convert.ToInt32(month));
+            IEnumerable<WaterBalance> wb = _run.GetWaterBalanceFromSumulationSummary(glyph, WaterBalanceSummaryType.Month).Where(sum => (sum as WaterBalanceMonthly).Month == Convert.ToInt32(month));
             if (wb.Count() > 0)
             {
                 return wb.First();

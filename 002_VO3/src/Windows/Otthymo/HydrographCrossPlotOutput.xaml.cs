@@ -320,7 +320,7 @@ namespace VO3.Windows.Otthymo
             pane.Y2Axis.MinSpace = 5;
             pane.BarSettings.MinBarGap = 0;
             pane.BarSettings.MinClusterGap = 0;
-            pane.BarSettings.Type = BarType.ClusterHiLow;
+            pane.BarSettings.Type = BarType.Cluster;
             pane.YAxis.Scale.FontSpec.Size = 8;
             pane.XAxis.Scale.FontSpec.Size = 8;
             pane.YAxis.Scale.MaxAuto = true;

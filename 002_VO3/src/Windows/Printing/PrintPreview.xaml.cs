@@ -79,7 +79,7 @@ namespace VO3.Windows.Printing
                 return null;
             }, null);
 
-            content.AddChild(fpage);            
+            ((System.Windows.Markup.IAddChild)content).AddChild(fpage);            
             doc.Pages.Add(content);
 
             _viewer.Document = doc;

@@ -37,7 +37,7 @@ namespace VO3.Windows.PropertyEditor
                 {
                     if (oParent != null)
                     {
-                        oResult.Add((BitmapImage)oParent.GetImage().Source);
+                        oResult.Add((BitmapImage)GlyphFactory.GetImage(oParent).Source);
                     }
                 }
                 return oResult;

@@ -58,7 +58,7 @@ namespace VO3.Windows.RainGaugeManagement
                         {
                             // The layout needs a Graphics object from the control, disposed right
                             // after.
-                            masterPane.SetLayout(g, ZedGraph.PaneLayout.ExplicitCol);
+                            masterPane.SetLayout(g, ZedGraph.PaneLayout.SingleColumn);
                         }
 
                         _zedGraph.AxisChange();

@@ -66,9 +66,9 @@ namespace VO3.Windows.RainGaugeManagement
                     string ext = System.IO.Path.GetExtension(fn);
                     // Files default to Stm type; only a .mst extension, compared
                     // case-insensitively, marks them Mst.
-                    storm.Type = BusinessObjects.StormFileType.Stm;
+                    storm.Type = BusinessObjects.StormFileType.Read;
                     if (ext.Equals(".mst", System.StringComparison.CurrentCultureIgnoreCase))
-                        storm.Type = BusinessObjects.StormFileType.Mst;
+                        storm.Type = BusinessObjects.StormFileType.Mass;
                     storm.FileName = fn;
                     hsd.Collection.Add(storm);
                 }

@@ -102,9 +102,9 @@ namespace VO3.Windows.SWMM
 					}
 					break;
 				case "_bnEvaporationMonthly":
-					// A Pan evaporation source edits PanCoefficients, and any other source edits
+					// A File evaporation source (pan data) edits PanCoefficients, and any other source edits
 					// MonthlyEvaporation. The strings must match Climatology property names.
-					if (this.Climatology.EvaporationRateSource == EvaporationRateSource.Pan) win = new CollectionEditor(targ, "PanCoefficients", new CollectionEditorAttribute(this.Climatology.MonthlyEvaporationHeader));
+					if (this.Climatology.EvaporationRateSource == EvaporationRateSource.File) win = new CollectionEditor(targ, "PanCoefficients", new CollectionEditorAttribute(this.Climatology.MonthlyEvaporationHeader));
 					else win = new CollectionEditor(targ, "MonthlyEvaporation", new CollectionEditorAttribute(this.Climatology.MonthlyEvaporationHeader));
 					break;
 				case "_bnWindMonthly":

@@ -145,7 +145,7 @@ namespace VO3.Windows.SWMM
             {
               // Annual and monthly summaries are drawn as bars; every other interval falls through
               // to a line below.
-              if (Run.CrossPlotResultsViewModel.SelectedInterval == VO3.BusinessObjects.COtthymo.ContinuousOtthymoDataSummaryIntervalType.Annual || Run.CrossPlotResultsViewModel.SelectedInterval == VO3.BusinessObjects.COtthymo.ContinuousOtthymoDataSummaryIntervalType.Monthly)
+              if (Run.CrossPlotResultsViewModel.SelectedInterval == VO3.BusinessObjects.COtthymo.ContinuousOtthymoDataSummaryIntervalType.Year || Run.CrossPlotResultsViewModel.SelectedInterval == VO3.BusinessObjects.COtthymo.ContinuousOtthymoDataSummaryIntervalType.Month)
               {
                 curve = new ZedGraph.BarItem(Glyph.ToString(), filteredList, System.Drawing.Color.FromArgb(LineColor.A, LineColor.R, LineColor.G, LineColor.B))
                 { IsVisible = true };

@@ -11,7 +11,7 @@ namespace VO3.Windows.SWMM
         private bool _isSelected;
         private bool _isExpanded;
 
-        public object CrossPlotResultsViewModel { get; set; }
+        public dynamic CrossPlotResultsViewModel { get; set; }
         public List<CrossPlotResultsGlyphWrapper> Glyphs { get; set; }
         public IRun Run { get; set; }
 

@@ -92,7 +92,7 @@ namespace VO3.Windows.SWMM
                     // can handle the concrete curve classes.
                     Type[] additionalTypes = new Type[] { scenarioObj.GetType(), collectionType };
 
-                    if (Functions.SaveObject(file, scenarioObj, additionalTypes))
+                    if (Functions.SaveObject<object>(file, scenarioObj, additionalTypes))
                     {
                         MessageBox.Show(Properties.Resources.VO3_EXPORTSUCCESSFUL, Title, MessageBoxButton.OK, MessageBoxImage.None, MessageBoxResult.OK);
                     }

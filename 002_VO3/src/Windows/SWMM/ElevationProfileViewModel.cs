@@ -376,9 +376,9 @@ namespace VO3.Windows.SWMM
             _linkDatatable.Columns.Add(new DataColumn());
             _linkDatatable.Rows[1][_linkDatatable.Columns.Count - 1] = link.NHYD.ToString();
             _linkDatatable.Rows[2][_linkDatatable.Columns.Count - 1] = conduitWidth.ToString("F2");
-            // Artificial shapes get no Max Depth entry and, below, no crown line. Only the invert
+            // Dummy shapes get no Max Depth entry and, below, no crown line. Only the invert
             // line is drawn.
-            if (conduit == null || conduit.Shape.PipeShape != PipeShape.ARTIFICIAL_SHAPE)
+            if (conduit == null || conduit.Shape.PipeShape != PipeShape.DUMMY)
                 _linkDatatable.Rows[3][_linkDatatable.Columns.Count - 1] = conduitHeight.ToString("F2");
 
             if (!invertView)
@@ -399,7 +399,7 @@ namespace VO3.Windows.SWMM
             double xMin = currentLength, xMax = currentLength + conduitWidth;
 
             _linkElevation.Add(xMin, upHeight);
-            if (conduit == null || conduit.Shape.PipeShape != PipeShape.ARTIFICIAL_SHAPE)
+            if (conduit == null || conduit.Shape.PipeShape != PipeShape.DUMMY)
             {
                 _linkElevation.Add(xMin, upHeight + conduitHeight);
                 _linkElevation.Add(xMax, downHeight + conduitHeight);
@@ -428,7 +428,7 @@ namespace VO3.Windows.SWMM
                 // These values carry into the next DrawNode as the previous outlet level. For
                 // RainWater links the water depth is not added, so the minimum is the outlet
                 // invert. The maximum is always the outlet crown.
-                _lastOutletHeightMin = downHeight + (link.SystemType == SewageType.RainWater ? 0 : waterDepth);
+                _lastOutletHeightMin = downHeight + (link.SystemType == SewageType.Storm ? 0 : waterDepth);
                 _lastOutletHeightMax = downHeight + conduitHeight;
             }
         }

@@ -41,7 +41,7 @@ namespace VO3.Windows.SWMM
       // Assumes every tab hosts a ListView bound to an IList; the new row is appended, so
       // selecting the last index selects it.
       ListView view = _tabControl.SelectedContent as ListView;
-      (view.ItemsSource as IList).AddCollectionData(false);
+      VALRENO.Functions.AddCollectionData(view.ItemsSource as IList, false);
 
       view.SelectedIndex = view.Items.Count - 1;
       view.ScrollIntoView(view.SelectedItem);
@@ -56,7 +56,7 @@ namespace VO3.Windows.SWMM
         // Selected items are copied to an array first, because removing them from the source
         // changes SelectedItems while it is read.
         object[] itemToBeRemoved = CollectionEdit.CreateArray(view.SelectedItems);
-        itemSource.RemoveCollectionData(itemToBeRemoved);
+        VALRENO.Functions.RemoveCollectionData(itemSource, itemToBeRemoved);
       }
     }
 
@@ -170,7 +170,7 @@ namespace VO3.Windows.SWMM
               {
                 Scenario.AddCurves(curve);
                 outlet.RatingCurve = curve;
-                outlet.RatingCurveMethod = RatingCurveMethod.Tabular;
+                outlet.RatingCurveMethod = RatingCurveMethod.TABULAR_DEPTH;
                 numberOfCurves++;
               }
             }

@@ -286,7 +286,7 @@ namespace VO3.Windows.SWMM
             pane.BarSettings.MinClusterGap = 0;
             // Zero bar and cluster gaps let consecutive rainfall bars touch and read as a
             // continuous hyetograph.
-            pane.BarSettings.Type = BarType.ClusterHiLow;
+            pane.BarSettings.Type = BarType.Cluster;
 
             pane.YAxis.Scale.FontSpec.Size = 8;
             pane.XAxis.Scale.FontSpec.Size = 8;
@@ -408,7 +408,7 @@ namespace VO3.Windows.SWMM
                 {
                     _calibrationConfig.SimulationRun.GetDataResult(
                         _calibrationConfig.Subcatchment,
-                        VO3.BusinessObjects.SWMM.SubcatchmentFields.Rainfall_Rate,
+                        VO3.BusinessObjects.SWMM.SubcatchmentFields.Rainfall,
                         0,
                         this._calibrationConfig.DateTimeOffset,
                         out x,
@@ -504,7 +504,7 @@ namespace VO3.Windows.SWMM
                     double BottomElevation = Convert.ToDouble((_calibrationConfig.Glyph as RouteWetland).BottomElevation);
                     if (run.GroundwaterGroup != null)
                     {
-                        TimeSeriesData DataGroundwater = run.GetClimateData(_calibrationConfig.Glyph, TimeSeriesType.GROUNDWATER);
+                        TimeSeriesData DataGroundwater = run.GetClimateData(_calibrationConfig.Glyph, TimeSeriesType.GroundwaterElevation);
                         if (DataGroundwater != null)
                         {
                             var DataValueGroundwater = DataGroundwater.GetDataValues();

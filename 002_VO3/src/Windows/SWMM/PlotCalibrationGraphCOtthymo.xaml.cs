@@ -91,7 +91,7 @@ namespace VO3.Windows.SWMM
 						endingTime = (_calibrationConfig.SimulationRun as RunGroupContinuousOtthymo).EndAnalysisOn;
 					}
 
-					_rainfall = new SummaryData(_calibrationConfig.Hyetograph.GetDataValues().Where(d => d.DateTime >= startingTime && d.DateTime <= endingTime), ContinouOtthymoDataSummaryType.TotalValue);
+					_rainfall = new SummaryData(_calibrationConfig.Hyetograph.GetDataValues().Where(d => d.DateTime >= startingTime && d.DateTime <= endingTime), ContinouOtthymoDataSummaryType.Summation);
 				}
 
 				return _rainfall;
@@ -104,7 +104,7 @@ namespace VO3.Windows.SWMM
 			{
 				if (_measured == null)
 				{
-					_measured = new SummaryData(_calibrationConfig.CalibrationData.Collection, ContinouOtthymoDataSummaryType.AverageValue);
+					_measured = new SummaryData(_calibrationConfig.CalibrationData.Collection, ContinouOtthymoDataSummaryType.Average);
 				}
 				return _measured;
 			}
@@ -116,7 +116,7 @@ namespace VO3.Windows.SWMM
 			{
 				if (_modeled == null && _calibrationConfig.SimulationRun is RunGroupContinuousOtthymo)
 				{
-					_modeled = new SummaryData((_calibrationConfig.SimulationRun as RunGroupContinuousOtthymo).GetDataResult(_calibrationConfig.Glyph, _calibrationConfig.Type), ContinouOtthymoDataSummaryType.AverageValue);
+					_modeled = new SummaryData((_calibrationConfig.SimulationRun as RunGroupContinuousOtthymo).GetDataResult(_calibrationConfig.Glyph, _calibrationConfig.Type), ContinouOtthymoDataSummaryType.Average);
 				}
 
 				return _modeled;
@@ -139,7 +139,7 @@ namespace VO3.Windows.SWMM
 
 					if (sim.GroundwaterGroup != null)
 					{
-						var groundwater = sim.GetClimateData(_calibrationConfig.Glyph, TimeSeriesType.GW_Level);
+						var groundwater = sim.GetClimateData(_calibrationConfig.Glyph, TimeSeriesType.GroundwaterElevation);
 						if (groundwater != null)
 						{
 							var data = groundwater.GetDataValues();
@@ -151,7 +151,7 @@ namespace VO3.Windows.SWMM
 								d.Value -= bottomElevation;
 							}
 
-							_groundwater = new SummaryData(data, ContinouOtthymoDataSummaryType.AverageValue);
+							_groundwater = new SummaryData(data, ContinouOtthymoDataSummaryType.Average);
 						}
 					}
 				}
@@ -278,7 +278,7 @@ namespace VO3.Windows.SWMM
 								dateFormat = "{0:yyyy-MM-dd HH:mm:ss},{1:F2},{2:F3},{3:F3}";
 							}
 
-							if (this.SelectedInterval == ContinuousOtthymoDataSummaryIntervalType.Monthly)
+							if (this.SelectedInterval == ContinuousOtthymoDataSummaryIntervalType.Month)
 							{
 								dateFormat = "{0:yyyy-MM},{1:F2},{2:F3},{3:F3}";
 							}
@@ -539,7 +539,7 @@ namespace VO3.Windows.SWMM
 
             pane.BarSettings.MinBarGap = 0f;
             pane.BarSettings.MinClusterGap = 0;
-            pane.BarSettings.Type = BarType.ClusterHiLow;
+            pane.BarSettings.Type = BarType.Cluster;
 
             pane.YAxis.Scale.FontSpec.Size = 9;
             pane.XAxis.Scale.FontSpec.Size = 9;
@@ -781,13 +781,13 @@ namespace VO3.Windows.SWMM
                     // the 8th. The Original interval has no case here, so it never yields a pair.
                     switch (sumType)
                     {
-                        case ContinuousOtthymoDataSummaryIntervalType.Daily:
+                        case ContinuousOtthymoDataSummaryIntervalType.Day:
                             isValid = startingDate <= d && endingDate >= d.AddDays(1);
                             break;
-                        case ContinuousOtthymoDataSummaryIntervalType.Weekly:
+                        case ContinuousOtthymoDataSummaryIntervalType.Week:
                             isValid = startingDate <= d && endingDate >= d.AddDays(7);
                             break;
-                        case ContinuousOtthymoDataSummaryIntervalType.Monthly:
+                        case ContinuousOtthymoDataSummaryIntervalType.Month:
                             isValid = startingDate <= d && endingDate >= d.AddDays(DateTime.DaysInMonth(d.Year, d.Month));
                             break;
                     }
@@ -818,7 +818,7 @@ namespace VO3.Windows.SWMM
                         // With ignoreNegativeLevel set and a config type whose integer value is 1,
                         // a negative measured value keeps its pair unfilled so it drops out of the
                         // statistics.
-                        if (!(((Int32)CalibrationConfig.Type == 1 && ignoreNegativeLevel)
+                        if (!((Convert.ToInt32(CalibrationConfig.Type) == 1 && ignoreNegativeLevel)
                             && (hashTable[modeledX] as PointPair).X < 0))
                         {
                             (hashTable[modeledX] as PointPair).Y = modeledValue;
@@ -966,9 +966,9 @@ namespace VO3.Windows.SWMM
 				_summaryTable.Columns.Add("R2");
 				_summaryTable.Columns.Add("NSE");
 
-				CalculateStatistics(this.Measured.getPointList(ContinuousOtthymoDataSummaryIntervalType.Daily),
-					this.Modeled.getPointList(ContinuousOtthymoDataSummaryIntervalType.Daily),
-					ContinuousOtthymoDataSummaryIntervalType.Daily, out perdiff,
+				CalculateStatistics(this.Measured.getPointList(ContinuousOtthymoDataSummaryIntervalType.Day),
+					this.Modeled.getPointList(ContinuousOtthymoDataSummaryIntervalType.Day),
+					ContinuousOtthymoDataSummaryIntervalType.Day, out perdiff,
 					out r2, out nse, false, minX, maxX);
 
 				var dataCalibration = _summaryTable.NewRow();
@@ -978,9 +978,9 @@ namespace VO3.Windows.SWMM
 				dataCalibration["NSE"] = double.IsNaN(nse) || double.IsInfinity(nse) ? "" : nse.ToString(format);
 				_summaryTable.Rows.Add(dataCalibration);
 
-				CalculateStatistics(this.Measured.getPointList(ContinuousOtthymoDataSummaryIntervalType.Weekly),
-					this.Modeled.getPointList(ContinuousOtthymoDataSummaryIntervalType.Weekly),
-					ContinuousOtthymoDataSummaryIntervalType.Weekly, out perdiff,
+				CalculateStatistics(this.Measured.getPointList(ContinuousOtthymoDataSummaryIntervalType.Week),
+					this.Modeled.getPointList(ContinuousOtthymoDataSummaryIntervalType.Week),
+					ContinuousOtthymoDataSummaryIntervalType.Week, out perdiff,
 					out r2, out nse, false, minX, maxX);
 
 				dataCalibration = _summaryTable.NewRow();
@@ -990,9 +990,9 @@ namespace VO3.Windows.SWMM
 				dataCalibration["NSE"] = double.IsNaN(nse) || double.IsInfinity(nse) ? "" : nse.ToString(format);
 				_summaryTable.Rows.Add(dataCalibration);
 
-				CalculateStatistics(this.Measured.getPointList(ContinuousOtthymoDataSummaryIntervalType.Monthly),
-					this.Modeled.getPointList(ContinuousOtthymoDataSummaryIntervalType.Monthly),
-					ContinuousOtthymoDataSummaryIntervalType.Monthly, out perdiff,
+				CalculateStatistics(this.Measured.getPointList(ContinuousOtthymoDataSummaryIntervalType.Month),
+					this.Modeled.getPointList(ContinuousOtthymoDataSummaryIntervalType.Month),
+					ContinuousOtthymoDataSummaryIntervalType.Month, out perdiff,
 					out r2, out nse, false, minX, maxX);
 
 				dataCalibration = _summaryTable.NewRow();
@@ -1168,7 +1168,7 @@ namespace VO3.Windows.SWMM
 			private FilteredPointList _dailyList;
 			private FilteredPointList _weeklyList;
 			private FilteredPointList _monthlyList;
-			private ContinouOtthymoDataSummaryType _summaryType = ContinouOtthymoDataSummaryType.AverageValue;
+			private ContinouOtthymoDataSummaryType _summaryType = ContinouOtthymoDataSummaryType.Average;
 
 			/// <summary>
 			/// An interval value not handled here returns null, and callers treat that as having no
@@ -1180,11 +1180,11 @@ namespace VO3.Windows.SWMM
 				{
 					case ContinuousOtthymoDataSummaryIntervalType.Original:
 						return this.OriginalList;
-					case ContinuousOtthymoDataSummaryIntervalType.Daily:
+					case ContinuousOtthymoDataSummaryIntervalType.Day:
 						return this.DailyList;
-					case ContinuousOtthymoDataSummaryIntervalType.Weekly:
+					case ContinuousOtthymoDataSummaryIntervalType.Week:
 						return this.WeeklyList;
-					case ContinuousOtthymoDataSummaryIntervalType.Monthly:
+					case ContinuousOtthymoDataSummaryIntervalType.Month:
 						return this.MonthlyList;
 				}
 
@@ -1197,11 +1197,11 @@ namespace VO3.Windows.SWMM
 				{
 					case ContinuousOtthymoDataSummaryIntervalType.Original:
 						return this.Original;
-					case ContinuousOtthymoDataSummaryIntervalType.Daily:
+					case ContinuousOtthymoDataSummaryIntervalType.Day:
 						return this.Daily;
-					case ContinuousOtthymoDataSummaryIntervalType.Weekly:
+					case ContinuousOtthymoDataSummaryIntervalType.Week:
 						return this.Weekly;
-					case ContinuousOtthymoDataSummaryIntervalType.Monthly:
+					case ContinuousOtthymoDataSummaryIntervalType.Month:
 						return this.Monthly;
 				}
 

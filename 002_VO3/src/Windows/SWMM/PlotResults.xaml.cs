@@ -327,7 +327,7 @@ namespace VO3.Windows.SWMM
 
             // Set before the run and type so that an interval is already in place when the first
             // series are drawn.
-            SelectedInterval = VO3.BusinessObjects.COtthymo.ContinuousOtthymoDataSummaryIntervalType.FIFTEENMINUTE;
+            SelectedInterval = VO3.BusinessObjects.COtthymo.ContinuousOtthymoDataSummaryIntervalType.Original;
 
             // Prefer the scenario's current run and fall back to the first listed run. This has to
             // be set before SelectedType, because Types and Fields both depend on SelectedRun.
@@ -480,7 +480,7 @@ namespace VO3.Windows.SWMM
 
                 if (SelectedType == typeof(Subcatchment))
                     return Enum.GetValues(typeof(SubcatchmentFields));
-                else if (typeof(Link).IsAssignableFrom(SelectedType))
+                else if (typeof(VO3.BusinessObjects.SWMM.Hydraulics.Links.Link).IsAssignableFrom(SelectedType))
                     return Enum.GetValues(typeof(LinkFields));
                 else if (typeof(Node).IsAssignableFrom(SelectedType))
                     return Enum.GetValues(typeof(NodeFields));

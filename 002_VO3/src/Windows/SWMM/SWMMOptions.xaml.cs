@@ -28,7 +28,7 @@ namespace VO3.Windows.SWMM
 
         #region Properties
 
-        public Options Options { get; set; }
+        public VO3.BusinessObjects.SWMM.Options Options { get; set; }
 
         public InterfaceFile SelectedInterfaceFile { get; set; }
 
@@ -36,7 +36,7 @@ namespace VO3.Windows.SWMM
 
         #region Constructors
 
-        public SWMMOptions(Options swmmOptions)
+        public SWMMOptions(VO3.BusinessObjects.SWMM.Options swmmOptions)
         {
             this.Options = swmmOptions;
 
@@ -127,7 +127,7 @@ namespace VO3.Windows.SWMM
                 if (SelectedInterfaceFile != null)
                 {
                     Microsoft.Win32.FileDialog fd;
-                    if (SelectedInterfaceFile.FileOption != InterfaceFileOption.Saving)
+                    if (SelectedInterfaceFile.FileOption != InterfaceFileOption.SAVE)
                     {
                         fd = new Microsoft.Win32.OpenFileDialog();
                     }

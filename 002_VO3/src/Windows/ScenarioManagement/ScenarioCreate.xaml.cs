@@ -4,7 +4,6 @@ using System.CodeDom.Compiler;
 using System.Text;
 using System.Windows;
 using VO3.BusinessObjects;
-using VO3.Resources;
 
 namespace VO3.Windows.ScenarioManagement
 {
