@@ -13,35 +13,13 @@ namespace VALRENO.Common
         private static BindingErrorTraceListener _listener;
         private readonly StringBuilder _message = new StringBuilder();
 
-        private BindingErrorTraceListener()
-        {
-        }
-
         public static void SetTrace()
-        {
-            SetTrace(SourceLevels.Error, TraceOptions.None);
-        }
-
-        public static void SetTrace(SourceLevels level, TraceOptions options)
         {
             if (_listener == null)
             {
                 _listener = new BindingErrorTraceListener();
                 PresentationTraceSources.DataBindingSource.Listeners.Add(_listener);
-            }
-
-            _listener.TraceOutputOptions = options;
-            PresentationTraceSources.DataBindingSource.Switch.Level = level;
-        }
-
-        public static void CloseTrace()
-        {
-            if (_listener != null)
-            {
-                PresentationTraceSources.DataBindingSource.Listeners.Remove(_listener);
-                _listener.Flush();
-                _listener.Close();
-                _listener = null;
+                PresentationTraceSources.DataBindingSource.Switch.Level = SourceLevels.Error;
             }
         }
 

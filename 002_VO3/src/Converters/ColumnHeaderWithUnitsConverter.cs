@@ -45,7 +45,7 @@ namespace VO3.Converters
 
                     if (value is Unit)
                     {
-                        result += string.Format(" [{0}]", (((Unit)value) == Unit.Imperial ? attribute.Metric : attribute.Imperial));
+                        result += string.Format(" [{0}]", (((Unit)value) == Unit.Imperial ? attribute.Imperial : attribute.Metric));
                     }
                     else if (value is SWMMUnits)
                     {

@@ -121,7 +121,7 @@ namespace VO3.GIS
                     MessageBox.Show(Properties.Resources.VO3_E_OUTPUTFOLDERREQUIRED, this.Title, MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
                     return;
                 }
-                else if ((GISFunctions.PolygonToRaster(this.SelectedLayer.ArcLayer, this.SelectedValueField, this.OutputFilePath, this.SelectedCellAssignment, this.SelectedPriorityField, this.CellSize.HasValue ? this.CellSize.Value.ToString() : string.Empty))) 
+                else if ((this.ConvertLayer(this.CellSize.HasValue ? this.CellSize.Value.ToString() : string.Empty))) 
                 
                 {
                     this.Map.AddImportedLayer(this.OutputFilePath);
@@ -131,6 +131,14 @@ namespace VO3.GIS
             {
                 ThirdParty.Logger.Logger.Log.Debug(Ex);
             }
+        }
+
+        /// <summary>
+        /// The conversion of the window; PointToRaster runs the point conversion instead.
+        /// </summary>
+        protected virtual bool ConvertLayer(string cellSize)
+        {
+            return GISFunctions.PolygonToRaster(this.SelectedLayer.ArcLayer, this.SelectedValueField, this.OutputFilePath, this.SelectedCellAssignment, this.SelectedPriorityField, cellSize);
         }
 
         /// <summary>

@@ -160,10 +160,10 @@ namespace VO3.Windows
                                 // value.
                                 if (Glyph is VO3.BusinessObjects.Otthymo.Operation.DuHyd)
                                 {
-                                    if (LegendType == FlowType.Default)
-                                        LegendType = FlowType.Minor;
-                                    else if (LegendType == FlowType.Outflow)
+                                    if (LegendType == FlowType.Inflow)
                                         LegendType = FlowType.Major;
+                                    else if (LegendType == FlowType.Overflow)
+                                        LegendType = FlowType.Minor;
                                 }
 
 

@@ -10,12 +10,9 @@ namespace VO3.Custom_Controls.GIS.Calculation
     /// </summary>
     public partial class ScriptEdit : Window
     {
-        public Formula Formula { get; private set; }
-
         public ScriptEdit(Formula formula)
         {
             InitializeComponent();
-            Formula = formula;
             DataContext = formula;
         }
 

@@ -9,12 +9,9 @@ namespace VO3.Custom_Controls.GIS.Calculation
     /// </summary>
     public partial class VariableEdit : Window
     {
-        public Variable Variable { get; private set; }
-
         public VariableEdit(Variable variable)
         {
             InitializeComponent();
-            Variable = variable;
             DataContext = variable;
         }
 

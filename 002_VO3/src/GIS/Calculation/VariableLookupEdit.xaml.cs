@@ -10,15 +10,9 @@ namespace VO3.Custom_Controls.GIS.Calculation
     /// </summary>
     public partial class VariableLookupEdit : Window
     {
-        public LookupVariable Variable { get; private set; }
-
-        public Scenario Scenario { get; private set; }
-
         public VariableLookupEdit(LookupVariable variable, Scenario scenario)
         {
             InitializeComponent();
-            Variable = variable;
-            Scenario = scenario;
             DataContext = variable;
         }
 

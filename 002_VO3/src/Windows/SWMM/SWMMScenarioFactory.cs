@@ -8,16 +8,12 @@ namespace VO3.Windows.SWMM
     public static class SWMMScenarioFactory
     {
         /// <summary>
-        /// The calibration view model reads SWMM calibration files and CSV files (see
-        /// CalibrationData.ReadFile); any other caller gets all files.
+        /// The files CalibrationData.ReadFile reads: SWMM calibration files and CSV files. The one
+        /// caller is the calibration view model.
         /// </summary>
         public static string GetFileDialogFilter(Type type)
         {
-            if (type == typeof(PlotCalibrationDataViewModel))
-            {
-                return "Calibration Files (*.dat)|*.dat|CSV Files (*.csv)|*.csv|All Files (*.*)|*.*";
-            }
-            return "All Files (*.*)|*.*";
+            return "Calibration Files (*.dat)|*.dat|CSV Files (*.csv)|*.csv|All Files (*.*)|*.*";
         }
     }
 }
