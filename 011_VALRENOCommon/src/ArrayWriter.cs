@@ -111,7 +111,7 @@ namespace VALRENO.Common
         /// <summary>
         /// Appends the held arrays to the data file and records their places.
         /// </summary>
-        public void Flush()
+        private void Flush()
         {
             if (_pending.Count == 0)
             {
@@ -150,8 +150,14 @@ namespace VALRENO.Common
             _pending.Clear();
             _pendingCount = 0;
             _index = new Dictionary<Guid, KeyValuePair<long, int>>();
-            File.Delete(_dataPath);
-            File.Delete(_indexPath);
+
+            foreach (string path in new[] { _dataPath, _indexPath })
+            {
+                if (File.Exists(path))
+                {
+                    File.Delete(path);
+                }
+            }
         }
     }
 }
