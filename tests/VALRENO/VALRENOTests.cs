@@ -75,6 +75,30 @@ namespace VO3.Tests.VALRENO
         }
 
         [Fact]
+        public void ProjectDataFileZippedOpensBackTheSame()
+        {
+            string database = Path.Combine(_folder, "project.db");
+            string saved = Path.Combine(_folder, "project.data");
+            string opened = Path.Combine(_folder, "opened.db");
+            byte[] bytes = new byte[5000];
+            new Random(7).NextBytes(bytes);
+            File.WriteAllBytes(database, bytes);
+
+            Functions.ZipFile(database, saved);
+            Functions.UnzipFile(saved, opened);
+
+            Assert.Equal(bytes, File.ReadAllBytes(opened));
+        }
+
+        [Fact]
+        public void UniqueFileNameSkipsTakenNumbers()
+        {
+            File.WriteAllText(Path.Combine(_folder, "scenariosum1.txt"), "");
+
+            Assert.Equal(Path.Combine(_folder, "scenariosum2.txt"), Functions.GenerateUniqueFileName(_folder + Path.DirectorySeparatorChar, "scenariosum.txt"));
+        }
+
+        [Fact]
         public void LicenceLineWithoutValidSignatureIsRefused()
         {
             string file = Path.Combine(_folder, "licence.lic");
