@@ -2184,7 +2184,7 @@ namespace VO3
                 dispatcher.Invoke(DispatcherPriority.Background, new EventHandler((sender2, args2) =>
                 {
                     VO3MainViewModel.Singleton.CurrentScenario.Run = VO3MainViewModel.Singleton.CurrentScenario.Run;
-                }), new[] { sender, e });
+                }), sender, e);
 
                 // Result panes are reset after every run, including a cancelled one. Hydrograph
                 // panes are reset with true and water quality panes with false, both for the main
@@ -2226,7 +2226,7 @@ namespace VO3
                                            Application.Current.MainWindow.Title, MessageBoxButton.OK,
                                            MessageBoxImage.Stop, MessageBoxResult.OK);
                         }
-                    }), new[] { sender, e });
+                    }), sender, e);
                 }
             }
             catch (Exception exception)
