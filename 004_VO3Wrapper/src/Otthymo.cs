@@ -501,11 +501,16 @@ namespace VO3.Wrapper
             summary.OutflowFactor = _scenario.Unit == Unit.Metric ? 1.0f / 35.31467f : 1f;
             summary.OutFlow = outFlow;
             // For DuHyd, the OVERFLOW and OUTFLOW engine indexes are mapped onto the summary flow
-            // types Overflow and Outflow. Otherwise index 7 becomes Underdrain and any other index
-            // is used as the flow type directly.
+            // types Major and Minor; the sum and divide slots of AddHyd, Junction and DivertHyd
+            // onto the type the hydrograph viewer asks of them. Otherwise index 7 becomes
+            // Underdrain and any other index is used as the flow type directly.
             if (parentGlyph is DuHyd && (dataIndex == (int)DataIndex.OVERFLOW || dataIndex == (int)DataIndex.OUTFLOW))
             {
-                summary.FlowType = (FlowType)(dataIndex == (int)DataIndex.OVERFLOW ? (int)FlowType.Overflow : (int)FlowType.Outflow);
+                summary.FlowType = (FlowType)(dataIndex == (int)DataIndex.OVERFLOW ? (int)FlowType.Major : (int)FlowType.Minor);
+            }
+            else if (parentGlyph is AddHyd || parentGlyph is Junction || parentGlyph is DivertHyd)
+            {
+                summary.FlowType = parentGlyph is AddHyd ? (FlowType)parentGlyph.InflowType : FlowType.Outflow;
             }
             else
             {

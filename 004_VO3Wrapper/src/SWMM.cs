@@ -669,7 +669,7 @@ namespace VO3.Wrapper
                     parameters.AppendLine(AddParameter("CONSTANT", climatology.ConstantValue.ToString(CultureInfo.InvariantCulture)));
                     break;
                 case EvaporationRateSource.TimeSeries:
-                    parameters.AppendLine(AddParameter("TIMESERIES", GetTableVariableName(climatology.TemperatureTimeSeries)));
+                    parameters.AppendLine(AddParameter("TIMESERIES", GetTableVariableName(climatology.EvaporationTimeSeries)));
                     break;
                 case EvaporationRateSource.File:
                     foreach (var item in climatology.PanCoefficients)
