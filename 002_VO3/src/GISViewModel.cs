@@ -3362,6 +3362,7 @@ namespace VO3
             _panTool = new ControlsMapPanToolClass();
             _selectionTool = new ControlsSelectFeaturesToolClass();
             _mapMeasureTool = new ControlsMapMeasureToolClass();
+            _addLinkGlyphTool = new GIS.MapTools.AddLinkGlyphToolClass(_scenario.GISMap);
 
             // Each command has to be hooked to the map control through OnCreate before OnClick or
             // activation works.
@@ -3380,6 +3381,7 @@ namespace VO3
             (_panTool as ESRI.ArcGIS.SystemUI.ICommand).OnCreate(MapControl.Object);
             (_mapMeasureTool as ESRI.ArcGIS.SystemUI.ICommand).OnCreate(MapControl.Object);
             (_selectionTool as ESRI.ArcGIS.SystemUI.ICommand).OnCreate(MapControl.Object);
+            _addLinkGlyphTool.OnCreate(MapControl.Object);
             GISGeometryCaptureEvent = new GeometryCaptureEvents(MapControl, _selectionTool);
 
             // The editing tool becomes active from the start.

@@ -216,8 +216,18 @@ namespace ESRI.ArcGIS.Carto
     public interface TinLayer : ITinLayer
     {
     }
-    public class FeatureLayerClass : FeatureLayer, IGeoFeatureLayer, IFeatureLayer2, IFeatureLayer, ILayer, ILayerFields, IGeoDataset, IDataset, IFeatureSelection, IFeatureLayerDefinition, ILayerEffects, ILayerExtensions, ILegendInfo
+    public class FeatureLayerClass : FeatureLayer, IGeoFeatureLayer, IFeatureLayer2, IFeatureLayer, ILayer, ILayerFields, IGeoDataset, IDataset, IFeatureSelection, IFeatureLayerDefinition, ILayerEffects, ILayerExtensions, ILegendInfo, ITable
     {
+        // As in the engine, the layer is the table of its feature class: each ITable call hands on to it.
+        private ITable Table { get { return FeatureClass as ITable; } }
+        string IClass.OIDFieldName { get { return FeatureClass != null ? FeatureClass.OIDFieldName : null; } }
+        UID IClass.CLSID { get { return FeatureClass != null ? FeatureClass.CLSID : null; } }
+        void IClass.DeleteField(IField Field) { FeatureClass.DeleteField(Field); }
+        void IClass.AddField(IField Field) { FeatureClass.AddField(Field); }
+        ICursor ITable.Search(IQueryFilter QueryFilter, bool Recycling) { return Table != null ? Table.Search(QueryFilter, Recycling) : null; }
+        IRow ITable.CreateRow() { return Table.CreateRow(); }
+        int ITable.RowCount(IQueryFilter QueryFilter) { return Table != null ? Table.RowCount(QueryFilter) : 0; }
+        ICursor ITable.Insert(bool useBuffering) { return Table.Insert(useBuffering); }
         private readonly List<object> _extensions = new List<object>();
         public FeatureLayerClass() { Valid = true; Renderer = new SimpleRendererClass(); AnnotationProperties = new AnnotateLayerPropertiesCollectionClass(); }
         public int ExtensionCount { get { return _extensions.Count; } }

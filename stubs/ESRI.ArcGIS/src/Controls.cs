@@ -512,7 +512,7 @@ namespace ESRI.ArcGIS.Controls
     /// The map control: keeps its map and tools, turns mouse and key input into its events with the position
     /// passed through as map coordinates (no display transformation is known), and draws nothing.
     /// </summary>
-    public class AxMapControl : Control, IMapControl3
+    public class AxMapControl : Control, IMapControl4
     {
         private IMap _map = new MapClass();
 
