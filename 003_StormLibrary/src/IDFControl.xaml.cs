@@ -127,7 +127,7 @@ namespace StormLibrary {
 
         /// <summary>
         /// Any return-period edit rebuilds every series, ordered by ascending return period, from
-        /// the list picked by UsingABC: 1 for ABC, 0 for AB, anything else for data pairs.
+        /// the list picked by UsingABC: 1 for ABC, 2 for AB, anything else for data pairs.
         /// </summary>
         private void RedrawCharts(object sender, PropertyChangedEventArgs e) {
             if (e.PropertyName.Equals("ReturnPeriod")) {
@@ -137,7 +137,7 @@ namespace StormLibrary {
                     ICollectionView list_view = null;
                     if (idf.UsingABC == 1) {
                         list_view = new ListCollectionView(idf.IDFCurveABCs);
-                    } else if (idf.UsingABC == 0) {
+                    } else if (idf.UsingABC == 2) {
                         list_view = new ListCollectionView(idf.IDFCurveABs);
                     } else {
                         list_view = new ListCollectionView(idf.IDFCurveDataPairs);

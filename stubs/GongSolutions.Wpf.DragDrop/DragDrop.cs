@@ -83,11 +83,12 @@ namespace GongSolutions.Wpf.DragDrop
             var itemsControl = sender as ItemsControl;
             if (itemsControl == null)
                 return;
-            var container = ItemsControl.ContainerFromElement(itemsControl, e.OriginalSource as DependencyObject);
+            ItemsControl owner;
+            var container = ItemContainerUnder(itemsControl, e.OriginalSource as DependencyObject, out owner);
             if (container == null)
                 return;
 
-            object item = itemsControl.ItemContainerGenerator.ItemFromContainer(container);
+            object item = owner.ItemContainerGenerator.ItemFromContainer(container);
             var selector = itemsControl as ListBox;
             if (selector != null && selector.SelectedItems.Count > 1 && selector.SelectedItems.Contains(item))
                 _dragData = CreateTypedList(selector.SelectedItems.Cast<object>().ToList());
@@ -109,6 +110,24 @@ namespace GongSolutions.Wpf.DragDrop
             object data = _dragData;
             _dragData = null;
             System.Windows.DragDrop.DoDragDrop(element, new DataObject(DataFormat, data), DragDropEffects.Copy | DragDropEffects.Move | DragDropEffects.Link);
+        }
+
+        /// <summary>
+        /// The item container under the element and the ItemsControl that holds it: in a tree, the
+        /// innermost TreeViewItem, held by its parent item.
+        /// </summary>
+        internal static DependencyObject ItemContainerUnder(ItemsControl itemsControl, DependencyObject element, out ItemsControl owner)
+        {
+            owner = itemsControl;
+            var container = ItemsControl.ContainerFromElement(itemsControl, element);
+            if (container is TreeViewItem)
+            {
+                while (!(element is TreeViewItem))
+                    element = element is System.Windows.Media.Visual ? System.Windows.Media.VisualTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element);
+                container = element;
+                owner = ItemsControl.ItemsControlFromItemContainer(container);
+            }
+            return container;
         }
 
         /// <summary>Several dragged items go as a List of their nearest common type.</summary>

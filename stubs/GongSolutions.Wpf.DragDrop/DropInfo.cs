@@ -42,11 +42,12 @@ namespace GongSolutions.Wpf.DragDrop
             TargetCollection = itemsControl.ItemsSource ?? itemsControl.Items;
             InsertIndex = itemsControl.Items.Count;
 
-            TargetContainer = ItemsControl.ContainerFromElement(itemsControl, e.OriginalSource as DependencyObject) as FrameworkElement;
+            ItemsControl owner;
+            TargetContainer = DragDrop.ItemContainerUnder(itemsControl, e.OriginalSource as DependencyObject, out owner) as FrameworkElement;
             if (TargetContainer != null)
             {
-                TargetItem = itemsControl.ItemContainerGenerator.ItemFromContainer(TargetContainer);
-                InsertIndex = itemsControl.ItemContainerGenerator.IndexFromContainer(TargetContainer);
+                TargetItem = owner.ItemContainerGenerator.ItemFromContainer(TargetContainer);
+                InsertIndex = owner.ItemContainerGenerator.IndexFromContainer(TargetContainer);
                 // The lower half of an item inserts after it.
                 if (e.GetPosition(TargetContainer).Y > TargetContainer.ActualHeight / 2)
                 {

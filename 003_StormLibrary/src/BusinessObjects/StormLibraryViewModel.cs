@@ -1624,7 +1624,7 @@ namespace StormLibrary.BusinessObjects
                 window.Owner = _libraryWindow;
                 window.ShowDialog();
                 if (window.DialogResult == false) return;
-                Group destiniationGroup = group.Group;
+                Group destiniationGroup = group.getParentGroup();
                 // The generated group name encodes the source IDF group and the dialog settings,
                 // e.g. "G - SCS Type II - 24hr - 5min". A matching sibling name means this set
                 // already exists and nothing is created.
@@ -1669,7 +1669,7 @@ namespace StormLibrary.BusinessObjects
                 window.Owner = _libraryWindow;
                 window.ShowDialog();
                 if (window.DialogResult == false) return;
-                Group destiniationGroup = group.Group;
+                Group destiniationGroup = group.getParentGroup();
                 string groupName = string.Format("{0} - AES - {1} - {2}hr", group.Name, window.Region, window.Duration);
                 if (destiniationGroup.Groups.Where((g) => g.Name.Equals(groupName)).Count() > 0)
                 {
@@ -1710,7 +1710,7 @@ namespace StormLibrary.BusinessObjects
                 window.Owner = _libraryWindow;
                 window.ShowDialog();
                 if (window.DialogResult == false) return;
-                Group destiniationGroup = group.Group;
+                Group destiniationGroup = group.getParentGroup();
                 string groupName = string.Format("{0} - Chicagos - {1}hr - {2}min", group.Name, window.TotalDurationHour, window.TimeStepMinute);
                 if (destiniationGroup.Groups.Where((g) => g.Name.Equals(groupName)).Count() > 0)
                 {

@@ -23,7 +23,6 @@ namespace System.Windows.Controls.DataVisualization.Charting
 
         public Chart()
         {
-            Series = new ObservableCollection<ISeries>();
             Series.CollectionChanged += Series_CollectionChanged;
             IndependentAxis = new LinearAxis();
             DependentAxis = new LinearAxis();
@@ -33,7 +32,12 @@ namespace System.Windows.Controls.DataVisualization.Charting
             ClipToBounds = true;
         }
 
-        public ObservableCollection<ISeries> Series { get; private set; }
+        private readonly ObservableCollection<ISeries> _series = new ObservableCollection<ISeries>();
+
+        public ObservableCollection<ISeries> Series
+        {
+            get { return _series; }
+        }
 
         /// <summary>The x axis of the series that name none of their own.</summary>
         public LinearAxis IndependentAxis { get; private set; }
