@@ -819,7 +819,7 @@ namespace VO3
         #region ImportScenariosCommand
         /// <summary>
         /// Imports the chosen scenarios of another project file. OTTHYMO scenarios are converted
-        /// when the current project is a continuous OTTHYMO project.
+        /// when the current project is a continuous OTTHYMO or a QUALHYMO project.
         /// </summary>
         public ICommand ImportScenariosCommand
         {
@@ -853,7 +853,9 @@ namespace VO3
                         if (scenario.Project.Type != CurrentProject.Type)
                         {
                             scenario = CurrentProject.Type == ProjectType.ContinuousOtthymo ?
-                                new ImportContinuousOTTHYMO().ImportFromOTTHYMO(scenario, CurrentProject) : null;
+                                new ImportContinuousOTTHYMO().ImportFromOTTHYMO(scenario, CurrentProject) :
+                                CurrentProject.Type == ProjectType.Qualhymo ?
+                                new ImportQualhymo().ImportFromOTTHYMO(scenario, CurrentProject) : null;
                         }
 
                         if (scenario == null)
@@ -995,7 +997,8 @@ namespace VO3
 
         #region ConvertSWMMToOtthymoCommand
         /// <summary>
-        /// The conversion window adds the converted scenario to the active project itself.
+        /// The conversion window adds the converted scenario to the active project itself; it is
+        /// shown once the window closes with OK.
         /// </summary>
         public ICommand ConvertSWMMToOtthymoCommand
         {
@@ -1003,13 +1006,21 @@ namespace VO3
             {
                 if (_convertSWMMToOtthymoCommand == null)
                 {
-                    _convertSWMMToOtthymoCommand = new RelayCommand(param => new ConvertSWMMToOtthymo { Owner = Application.Current.MainWindow }.ShowDialog(),
-                        param => IsOtthymoProject());
+                    _convertSWMMToOtthymoCommand = new RelayCommand(param => this.ConvertSWMMToOtthymoExecute(), param => IsOtthymoProject());
                 }
                 return _convertSWMMToOtthymoCommand;
             }
         }
         private RelayCommand _convertSWMMToOtthymoCommand;
+
+        private void ConvertSWMMToOtthymoExecute()
+        {
+            var window = new ConvertSWMMToOtthymo { Owner = Application.Current.MainWindow };
+            if (window.ShowDialog() == true)
+            {
+                DisplayImportedScenario(window.ConvertedScenario);
+            }
+        }
         #endregion
 
         private bool IsOtthymoProject()

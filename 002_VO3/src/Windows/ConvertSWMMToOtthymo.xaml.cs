@@ -2,6 +2,7 @@ using System.Windows;
 using VO3.Properties;
 using VO3.Windows;
 using System.Windows.Controls;
+using VO3.BusinessObjects.Otthymo;
 
 namespace VO3.Windows
 {
@@ -19,6 +20,11 @@ namespace VO3.Windows
             this.DataContext = _viewModel = new ConvertSWMMToOtthymoViewModel();
             this.InitializeComponent();
         }
+
+        /// <summary>
+        /// The converted scenario, once the window has closed with OK.
+        /// </summary>
+        public ScenarioOtthymo ConvertedScenario => _viewModel.ConvertedScenario;
 
         private void bnOK_Click(object sender, RoutedEventArgs e)
         {
@@ -38,9 +44,7 @@ namespace VO3.Windows
 
         private void bnCancel_Click(object sender, RoutedEventArgs e)
         {
-            // Cancel also sets DialogResult to true, so the caller cannot tell it from OK by the
-            // result.
-            this.DialogResult = true;
+            this.DialogResult = false;
             this.Close();
         }
     }

@@ -92,6 +92,11 @@ namespace VO3.Windows
             }
         }
 
+        /// <summary>
+        /// The scenario made by the last successful conversion.
+        /// </summary>
+        public ScenarioOtthymo ConvertedScenario { get; private set; }
+
         RelayCommand _browseCommand;
 
         /// <summary>
@@ -551,6 +556,7 @@ namespace VO3.Windows
                 // The new scenario is added to the project that was active before the import, not
                 // to the temporary one.
                 defaultScenario.Project.AddScenario(scenarioOtthymo);
+                ConvertedScenario = scenarioOtthymo;
                 retVal = true;
             }
             catch (Exception)

@@ -1438,8 +1438,8 @@ namespace VO3.BusinessObjects.Otthymo
         }
 
         /// <summary>
-        /// Imports a text command file. The first character of line 1 selects the units (1 gives
-        /// Metric, anything else Imperial). Line 2 is skipped, and commands start at line 3.
+        /// Imports a text command file. The first character of line 1 selects the units (2, the
+        /// number Export writes for Metric, gives Metric, anything else Imperial). Line 2 is skipped, and commands start at line 3.
         /// Everything goes into a single rain group and run.
         /// </summary>
         public static Scenario ReadOtthymo89(String path, Project project)
@@ -1463,7 +1463,7 @@ namespace VO3.BusinessObjects.Otthymo
                     _previousStorm = null;
                     fileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
                     StreamReader sr = new StreamReader(fileStream);
-                    (scenario as ScenarioOtthymo).Unit = (Convert.ToInt32(sr.ReadLine().Substring(0, 1)) == 1
+                    (scenario as ScenarioOtthymo).Unit = (Convert.ToInt32(sr.ReadLine().Substring(0, 1)) == (int)VO3.BusinessObjects.Unit.Metric
                                     ? VO3.BusinessObjects.Unit.Metric
                                     : VO3.BusinessObjects.Unit.Imperial);
                     sr.ReadLine();
