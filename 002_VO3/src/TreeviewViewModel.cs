@@ -88,6 +88,8 @@ namespace VO3
         {
             try
             {
+                // The glyph template draws each glyph with the image of its type from this folder.
+                TypeImageConverter.URIImagePath = "pack://application:,,,/VO;component/Images/VO/";
                 Canvas = new GraphCanvas();
                 Canvas.AllowDrop = true;
 
