@@ -261,9 +261,8 @@ namespace VO3.Windows
             // Autosave reads the stored settings, so it is reapplied only after saving.
             Autosave.Singleton.ApplySettings();
 
-            // Glyph labels are refreshed only when the precision changed, and this assumes a
-            // current scenario exists.
-            if (this._settings.Precision != this._previousPrecision)
+            // Glyph labels are refreshed only when the precision changed and a scenario is open.
+            if (this._settings.Precision != this._previousPrecision && VO3MainViewModel.Singleton.CurrentScenario != null)
             {
 
                 foreach (Glyph item in VO3MainViewModel.Singleton.CurrentScenario.Glyphs)
