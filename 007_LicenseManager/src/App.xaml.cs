@@ -1,5 +1,7 @@
 using System;
+using System.Reflection;
 using System.Windows;
+using VALRENO;
 
 namespace LicenseManager
 {
@@ -11,8 +13,11 @@ namespace LicenseManager
         protected override void OnStartup(StartupEventArgs e)
         {
             var service = LicenseService.Singleton;
+            // The same application folder and version as VO.exe, so that the licences listed and
+            // added here are the ones VO reads.
+            Functions.CurrentApplication = "VH" + Assembly.GetEntryAssembly().GetName().Version.Major;
             // Licences are read before base.OnStartup opens the startup dialog.
-            service.Initialize(LicenseService.ApplicationTypeEnum.VO, new Version(5,0));
+            service.Initialize(LicenseService.ApplicationTypeEnum.VO, Assembly.GetEntryAssembly().GetName().Version);
             base.OnStartup(e);
         }
     }

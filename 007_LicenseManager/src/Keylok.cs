@@ -214,15 +214,20 @@ namespace LicenseManager
 
         }
 
+        private void ValidateSecurity()
+        {
+            ValidateSecurity((KeyError)GETLASTKEYERROR());
+        }
+
         /// <summary>
         /// This throws KeyLokException for the listed errors and for any code not named here. That
         /// includes NOKEYLOK, LEASEOVER and SYSDATESETBK. NOERROR, NOKEYLOK_ALSO and the lease-date
-        /// codes pass without an exception.
+        /// codes pass without an exception. It throws whether or not the error has a text.
         /// </summary>
-        private void ValidateSecurity()
+        private static void ValidateSecurity(KeyError error)
         {
             string message = string.Empty;
-            switch ((KeyError)GETLASTKEYERROR())
+            switch (error)
             {
                 case KeyError.NO_SESSIONS:
                     message = Properties.Resources.KEYLOCK_E_NOSESSIONS;
@@ -256,14 +261,13 @@ namespace LicenseManager
                 case KeyError.NOLEASEDATE:
                 case KeyError.LEASEDATEBAD:
                 case KeyError.FSDATEBAD:
-                    break;
+                    return;
                 default:
                     message = Properties.Resources.KEYLOCK_E_UNRECOGNIZEDERROR;
                     break;
             }
 
-            if (!string.IsNullOrEmpty(message))
-                throw new KeyLokException(message);
+            throw new KeyLokException(message);
         }
         #region Chunks
         public enum Registerchunk

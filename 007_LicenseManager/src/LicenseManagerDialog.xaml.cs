@@ -3,6 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Threading;
 using System.Windows;
 using System.Windows.Input;
+using System.Windows.Interop;
 using System.Windows.Threading;
 using VALRENO.Common.Belletec;
 using VALRENO.Interface;
@@ -141,7 +142,8 @@ namespace LicenseManager
 
 		private void bnClose_Click(Object sender, RoutedEventArgs e)
 		{
-			DialogResult = false;
+			// Closed without a DialogResult, ShowDialog gives false; LicenseManager.exe does not show
+			// this window modally, where setting DialogResult throws.
 			Close();
 		}
 
@@ -175,10 +177,11 @@ namespace LicenseManager
 				return;
 			}
 			// SelectedLicense is only set once validation has passed; DialogResult true then
-			// reports success to the caller.
+			// reports success to the caller that shows this window modally (not LicenseManager.exe).
 			LicenseService.Singleton.SelectedLicense = selectedLicense;
 
-			DialogResult = true;
+			if (ComponentDispatcher.IsThreadModal)
+				DialogResult = true;
 			Close();
 		}
 

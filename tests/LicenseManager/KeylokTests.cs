@@ -1,0 +1,43 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using LicenseManager;
+using Xunit;
+
+namespace VO3.Tests.LicenseManager
+{
+    /// <summary>
+    /// The dongle's error check: the texts of the key errors are not here, and each error still
+    /// ends the read.
+    /// </summary>
+    public class KeylokTests
+    {
+        private static readonly Keylok.KeyError[] Passing =
+        {
+            Keylok.KeyError.NOERROR, Keylok.KeyError.NOKEYLOK_ALSO, Keylok.KeyError.NOLEASEDATE,
+            Keylok.KeyError.LEASEDATEBAD, Keylok.KeyError.FSDATEBAD
+        };
+
+        private static Exception Validate(Keylok.KeyError error)
+        {
+            var validate = typeof(Keylok).GetMethod("ValidateSecurity", BindingFlags.NonPublic | BindingFlags.Static);
+            var thrown = Record.Exception(() => validate.Invoke(null, new object[] { error }));
+            return (thrown as TargetInvocationException)?.InnerException ?? thrown;
+        }
+
+        [Fact]
+        public void EachDongleError_ThrowsWithoutItsText()
+        {
+            var errors = Enum.GetValues(typeof(Keylok.KeyError)).Cast<Keylok.KeyError>()
+                .Concat(new[] { (Keylok.KeyError)0x20000099 });
+            foreach (var error in errors)
+            {
+                var thrown = Validate(error);
+                if (Passing.Contains(error))
+                    Assert.Null(thrown);
+                else
+                    Assert.IsType<KeyLokException>(thrown);
+            }
+        }
+    }
+}
