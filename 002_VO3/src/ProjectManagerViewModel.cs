@@ -1543,7 +1543,7 @@ namespace VO3
         /// <summary>
         /// Rebuilds the tree for the current project. Which headers appear depends on the project
         /// type: scenarios, rain and water quality always; climate, flow and comparisons for
-        /// Otthymo only; runs for MicroDrainage only. A header that is left out keeps any
+        /// Otthymo only; runs for SWMM and MicroDrainage. A header that is left out keeps any
         /// collection from an earlier project.
         /// </summary>
         public void SetupTreeViewCollection()
@@ -1598,7 +1598,7 @@ namespace VO3
                 this.TreeviewCollection.Add(_scenarioComparison);
             }
 
-            if (Project.Type == ProjectType.MicroDrainage )
+            if (Project.Type == ProjectType.SWMM || Project.Type == ProjectType.MicroDrainage)
             {
                 ListCollectionView runView = new ListCollectionView(this.Project.RunGroups);
                 // Runs are grouped by their scenario's name first and then sorted by run name.
