@@ -2,6 +2,8 @@
 // controls, the documents in the middle, the anchorables of the left and right sides beside them and
 // those of the bottom side and anchorable panes below, with splitters between. DocumentsSource and
 // AnchorablesSource fill the layout from view model collections, placed through LayoutUpdateStrategy.
+// A pane's tab shows the title, visibility and selection of the LayoutItem that
+// LayoutItemContainerStyleSelector styles for it; each tab keeps its pane's view while it is hidden.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,6 +12,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using AvalonDock.Controls;
 using AvalonDock.Layout;
 
 namespace AvalonDock
@@ -53,6 +56,9 @@ namespace AvalonDock
         public static readonly DependencyProperty LayoutUpdateStrategyProperty = DependencyProperty.Register(
             "LayoutUpdateStrategy", typeof(ILayoutUpdateStrategy), typeof(DockingManager));
 
+        public static readonly DependencyProperty LayoutItemContainerStyleSelectorProperty = DependencyProperty.Register(
+            "LayoutItemContainerStyleSelector", typeof(StyleSelector), typeof(DockingManager), new PropertyMetadata(null, LayoutItemContainerStyleSelectorChanged));
+
         public LayoutRoot Layout
         {
             get { return (LayoutRoot)GetValue(LayoutProperty); }
@@ -84,6 +90,13 @@ namespace AvalonDock
         {
             get { return (ILayoutUpdateStrategy)GetValue(LayoutUpdateStrategyProperty); }
             set { SetValue(LayoutUpdateStrategyProperty, value); }
+        }
+
+        /// <summary>Chooses the style of each pane's LayoutItem from the pane's view model.</summary>
+        public StyleSelector LayoutItemContainerStyleSelector
+        {
+            get { return (StyleSelector)GetValue(LayoutItemContainerStyleSelectorProperty); }
+            set { SetValue(LayoutItemContainerStyleSelectorProperty, value); }
         }
 
         #endregion
@@ -232,7 +245,7 @@ namespace AvalonDock
         {
             foreach (var item in items)
                 tabControl.Items.Add(item);
-            tabControl.SelectedItem = items.Contains(selected) ? selected : items.LastOrDefault();
+            tabControl.SelectedItem = items.Contains(selected) ? selected : items.LastOrDefault(item => item.Visibility == Visibility.Visible);
             tabControl.Visibility = items.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
         }
 
@@ -256,14 +269,38 @@ namespace AvalonDock
                 panel.Children.Add(close);
                 header = panel;
             }
+            // The view built for the pane stays in the tab's content control when another tab is
+            // shown, so an element a view model holds (a property grid, a map) is never shown twice.
             tab = new TabItem
             {
                 Header = header,
-                Content = content.Content,
+                Content = new ContentControl { Content = content.Content, Focusable = false },
                 Tag = content
             };
+            StyleItem(tab);
             _tabs[content] = tab;
             return tab;
+        }
+
+        /// <summary>Binds the tab's title, visibility and selection to its styled LayoutItem.</summary>
+        private void StyleItem(TabItem tab)
+        {
+            var content = (LayoutContent)tab.Tag;
+            var item = new LayoutItem(content.Content);
+            item.Style = LayoutItemContainerStyleSelector == null ? null : LayoutItemContainerStyleSelector.SelectStyle(content.Content, item);
+            if (item.Style == null)
+                return;
+            var title = tab.Header as TextBlock ?? (TextBlock)((Panel)tab.Header).Children[0];
+            title.SetBinding(TextBlock.TextProperty, new Binding("Title") { Source = item });
+            tab.SetBinding(VisibilityProperty, new Binding("Visibility") { Source = item });
+            tab.SetBinding(TabItem.IsSelectedProperty, new Binding("IsSelected") { Source = item, Mode = BindingMode.TwoWay });
+        }
+
+        private static void LayoutItemContainerStyleSelectorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var manager = (DockingManager)d;
+            foreach (var tab in manager._tabs.Values)
+                manager.StyleItem(tab);
         }
 
         /// <summary>Takes the document out of the layout and raises DocumentClosed.</summary>
