@@ -509,12 +509,14 @@ namespace ESRI.ArcGIS.Controls
     public delegate void IMapControlEvents2_Ax_OnKeyDownEventHandler(object sender, IMapControlEvents2_OnKeyDownEvent e);
 
     /// <summary>
-    /// The map control: keeps its map and tools, turns mouse and key input into its events with the position
-    /// passed through as map coordinates (no display transformation is known), and draws nothing.
+    /// The map control: keeps its map and tools, hands mouse and key input to its current tool and turns it into
+    /// its events with the position passed through as map coordinates (no display transformation is known),
+    /// and draws nothing.
     /// </summary>
     public class AxMapControl : Control, IMapControl4
     {
         private IMap _map = new MapClass();
+        private ITool _currentTool;
 
         public new event IMapControlEvents2_Ax_OnMouseDownEventHandler OnMouseDown;
         public new event IMapControlEvents2_Ax_OnMouseUpEventHandler OnMouseUp;
@@ -542,7 +544,12 @@ namespace ESRI.ArcGIS.Controls
         public int LayerCount { get { return _map.LayerCount; } }
         public ILayer get_Layer(int Index) { return _map.get_Layer(Index); }
         public ISpatialReference SpatialReference { get { return _map.SpatialReference; } set { _map.SpatialReference = value; } }
-        public ITool CurrentTool { get; set; }
+        /// <summary>As in the engine, a replaced tool is deactivated first.</summary>
+        public ITool CurrentTool
+        {
+            get { return _currentTool; }
+            set { if (_currentTool != null && _currentTool != value) _currentTool.Deactivate(); _currentTool = value; }
+        }
         public esriControlsMousePointer MousePointer { get; set; }
         public object Object { get { return this; } }
         public void AddLayer(ILayer Layer, int toIndex = 0) { _map.AddLayer(Layer); _map.MoveLayer(Layer, toIndex); }
@@ -553,12 +560,12 @@ namespace ESRI.ArcGIS.Controls
 
         public AxMapControl()
         {
-            MouseDown += (s, e) => { if (OnMouseDown != null) OnMouseDown(this, new IMapControlEvents2_OnMouseDownEvent(Button(e), Shift(), e.X, e.Y, e.X, e.Y)); };
-            MouseUp += (s, e) => { if (OnMouseUp != null) OnMouseUp(this, new IMapControlEvents2_OnMouseUpEvent(Button(e), Shift(), e.X, e.Y, e.X, e.Y)); };
-            MouseMove += (s, e) => { if (OnMouseMove != null) OnMouseMove(this, new IMapControlEvents2_OnMouseMoveEvent(Button(e), Shift(), e.X, e.Y, e.X, e.Y)); };
+            MouseDown += (s, e) => { if (_currentTool != null) _currentTool.OnMouseDown(Button(e), Shift(), e.X, e.Y); if (OnMouseDown != null) OnMouseDown(this, new IMapControlEvents2_OnMouseDownEvent(Button(e), Shift(), e.X, e.Y, e.X, e.Y)); };
+            MouseUp += (s, e) => { if (_currentTool != null) _currentTool.OnMouseUp(Button(e), Shift(), e.X, e.Y); if (OnMouseUp != null) OnMouseUp(this, new IMapControlEvents2_OnMouseUpEvent(Button(e), Shift(), e.X, e.Y, e.X, e.Y)); };
+            MouseMove += (s, e) => { if (_currentTool != null) _currentTool.OnMouseMove(Button(e), Shift(), e.X, e.Y); if (OnMouseMove != null) OnMouseMove(this, new IMapControlEvents2_OnMouseMoveEvent(Button(e), Shift(), e.X, e.Y, e.X, e.Y)); };
             MouseDoubleClick += (s, e) => { if (OnDoubleClick != null) OnDoubleClick(this, new IMapControlEvents2_OnDoubleClickEvent(Button(e), Shift(), e.X, e.Y, e.X, e.Y)); };
-            KeyUp += (s, e) => { if (OnKeyUp != null) OnKeyUp(this, new IMapControlEvents2_OnKeyUpEvent((int)e.KeyCode, Shift())); };
-            KeyDown += (s, e) => { if (OnKeyDown != null) OnKeyDown(this, new IMapControlEvents2_OnKeyDownEvent((int)e.KeyCode, Shift())); };
+            KeyUp += (s, e) => { if (_currentTool != null) _currentTool.OnKeyUp((int)e.KeyCode, Shift()); if (OnKeyUp != null) OnKeyUp(this, new IMapControlEvents2_OnKeyUpEvent((int)e.KeyCode, Shift())); };
+            KeyDown += (s, e) => { if (_currentTool != null) _currentTool.OnKeyDown((int)e.KeyCode, Shift()); if (OnKeyDown != null) OnKeyDown(this, new IMapControlEvents2_OnKeyDownEvent((int)e.KeyCode, Shift())); };
         }
 
         private static int Button(MouseEventArgs e)
