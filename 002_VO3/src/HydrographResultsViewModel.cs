@@ -317,7 +317,7 @@ namespace VO3
 
             if (_scenario != null)
             {
-                if (_scenario.Project.Type == BusinessObjects.ProjectType.Otthymo)
+                if (_scenario.Project.Type == BusinessObjects.ProjectType.Otthymo || _scenario.Project.Type == BusinessObjects.ProjectType.Qualhymo)
                 {
                     // Determine the runs that have results
                     projectRuns = new List<RunGroup>(
@@ -509,7 +509,7 @@ namespace VO3
         {
             // Lazy iterator: the runs are read each time the result is enumerated, which happens
             // more than once in ResetSimulationSummaries. Other project types yield nothing.
-            if (scenario.Project.Type == VO3.BusinessObjects.ProjectType.Otthymo)
+            if (scenario.Project.Type == VO3.BusinessObjects.ProjectType.Otthymo || scenario.Project.Type == VO3.BusinessObjects.ProjectType.Qualhymo)
             {
                 foreach (RunGroupOtthymo run in scenario.ScenarioRuns.OfType<RunGroupOtthymo>())
                 {

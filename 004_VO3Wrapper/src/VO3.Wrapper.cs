@@ -782,6 +782,8 @@ namespace VO3.Wrapper
                 simulationSummaryOut.ChildGlyphId = null;
 
             simulationSummaryOut.OutflowFactor = 1.0;
+            // Stored under the flow type the hydrograph viewer asks of a water-quality glyph.
+            simulationSummaryOut.FlowType = FlowType.Outflow;
 
             // Reused summaries are already in the list; only new ones are appended.
             if (_currentRun.SimulationSummary.IndexOf(simulationSummaryOut) < 0)
