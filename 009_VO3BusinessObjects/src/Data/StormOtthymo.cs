@@ -975,7 +975,7 @@ namespace VO3.BusinessObjects.Data
                     {
                         // Setting TimeStep and IUnit here raises change events, so reading also
                         // changes the object.
-                        IUnit = Convert.ToInt32(sw.ReadLine().Trim()) == 1 ? Unit.Metric : Unit.Imperial;
+                        IUnit = Convert.ToInt32(sw.ReadLine().Trim()) == (int)Unit.Metric ? Unit.Metric : Unit.Imperial;
                     }
                     Description = sw.ReadLine().Trim();
                     TimeStep = Convert.ToDecimal(sw.ReadLine().Trim());
@@ -1213,9 +1213,9 @@ namespace VO3.BusinessObjects.Data
                 switch (Type)
                 {
                     case StormFileType.Chicago:
-                        // Unit code 1 maps to Metric and any other code maps to Imperic, the same
-                        // as the file reader.
-                        IUnit = base.ParseInt32(param[0].Value) == 1 ? Unit.Metric : Unit.Imperial;
+                        // The unit code is the number GenerateParameters writes (Unit as a number),
+                        // as the file reader reads it.
+                        IUnit = base.ParseInt32(param[0].Value) == (int)Unit.Metric ? Unit.Metric : Unit.Imperial;
                         TotalDuration = Convert.ToDecimal(param[1].Value);
                         Ratio = Convert.ToDecimal(param[2].Value);
                         TimeStep = Convert.ToDecimal(param[3].Value);
