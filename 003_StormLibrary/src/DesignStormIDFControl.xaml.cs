@@ -11,7 +11,7 @@ namespace StormLibrary
     {
         public DesignStormIDFControl()
         {
-            // Only loads its XAML, which defines an empty grid.
+            // Only loads its XAML.
             InitializeComponent();
         }
     }
