@@ -1527,6 +1527,10 @@ namespace VO3.BusinessObjects {
 			foreach(string error in this.GetErrors()) {
 				yield return new VALRENOErrorWarning(error, null, true);
 			}
+			// The licence's glyph limit stays an error when its text is absent (GetErrors drops an empty one).
+			if(!this.IsLicenseValid && string.IsNullOrWhiteSpace(Resources.SCENARIO_E_LICENSE)) {
+				yield return new VALRENOErrorWarning(string.Empty, null, true);
+			}
 
 			foreach(Glyph glyph in this.Glyphs.ToList()) {
 				string[] arrayErrors = glyph.GetErrors();

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Resources;
 using LicenseManager;
 using Xunit;
 
@@ -38,6 +39,17 @@ namespace VO3.Tests.LicenseManager
                 else
                     Assert.IsType<KeyLokException>(thrown);
             }
+        }
+
+        [Fact]
+        public void NoSessions_AloneCarriesTheTextTheDongleReadsAsSessionLimit()
+        {
+            // LicenseDongle.ReadLicense sets SessionLimit when the error's message is this text.
+            var sessionLimitText = new ResourceManager("LicenseManager.Properties.Resources", typeof(Keylok).Assembly)
+                .GetString("KEYLOCK_E_NOSESSIONS");
+
+            Assert.Equal(sessionLimitText, Validate(Keylok.KeyError.NO_SESSIONS).Message);
+            Assert.NotEqual(sessionLimitText, Validate(Keylok.KeyError.WRONGKEYLOK).Message);
         }
     }
 }
