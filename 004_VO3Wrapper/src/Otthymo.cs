@@ -462,7 +462,8 @@ namespace VO3.Wrapper
 
             if (summary == null)
             {
-                if (dataIndex == (int)DataIndex.UNDERDRAIN || dataIndex == (int)DataIndex.OUTFLOW_AFTER_SOAKAGE)
+                // DIVIDE HYD's fourth outlet is ID= 5 too, but a plain hydrograph.
+                if (!(parentGlyph is DivertHyd) && (dataIndex == (int)DataIndex.UNDERDRAIN || dataIndex == (int)DataIndex.OUTFLOW_AFTER_SOAKAGE))
                 {
                     summary = new WaterQualitySimulationSummaryOtthymo(_currentRun);
                 }
