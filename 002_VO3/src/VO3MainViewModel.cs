@@ -502,7 +502,8 @@ namespace VO3
                 Project.ActiveProject = CurrentProject;
                 return;
             }
-            scenario.Name = project.GetUniqueScenarioName(project.Name);
+            // A continuous project has no name of its own; its first scenario still gets a name.
+            scenario.Name = project.GetUniqueScenarioName(project.Name ?? string.Empty);
             project.AddScenario(scenario);
             project.DefaultScenario = scenario;
             CurrentProject = project;
