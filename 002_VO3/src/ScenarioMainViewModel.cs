@@ -199,6 +199,9 @@ namespace VO3
         {
             VALRENO.Common.BindingErrorTraceListener.SetTrace();
             _scenario = scenario;
+            // The pane's tab shows its scenario's name, renamed with it.
+            Title = _scenario.Name;
+            _scenario.PropertyChanged += (s, e) => { if (e.PropertyName == "Name") Title = _scenario.Name; };
             HydrographResultsViewModels = new List<HydrographResultsViewModel>();
             WaterQualityResultsViewModels = new List<HydrographResultsViewModel>();
 

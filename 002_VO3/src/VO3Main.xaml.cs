@@ -102,8 +102,8 @@ namespace VO3
                     if (this._viewModel.AvailableVersion != null)
                     {
                         // The upgrade dialog appears only when a newer version is known, it is
-                        // higher than the installed one, and the reminder check returns true.
-                        if (this._viewModel.ValidateReminder() 
+                        // higher than the installed one, and the reminder check returns false.
+                        if (!this._viewModel.ValidateReminder() 
                             && this._viewModel.ExistingVersion < this._viewModel.AvailableVersion)
                         {
 

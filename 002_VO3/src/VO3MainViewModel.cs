@@ -111,7 +111,8 @@ namespace VO3
         }
 
         /// <summary>
-        /// The scenario of the active scenario pane.
+        /// The scenario of the active scenario pane. Scenario.ActiveScenario keeps the last one once
+        /// no scenario pane is left, as the project tree's commands call it.
         /// </summary>
         public Scenario CurrentScenario
         {
@@ -120,7 +121,7 @@ namespace VO3
             {
                 if (_currentScenario == value) return;
                 _currentScenario = value;
-                Scenario.ActiveScenario = value;
+                Scenario.ActiveScenario = value ?? Scenario.ActiveScenario;
                 OnPropertyChanged("CurrentScenario");
                 OnPropertyChanged("ScenarioExists");
             }
@@ -200,6 +201,11 @@ namespace VO3
 
         private void DocumentPanes_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            // Each new scenario pane reloads the main window's property grid after its conversions.
+            foreach (ScenarioMainViewModel scenarioPane in (e.NewItems ?? new ArrayList()).OfType<ScenarioMainViewModel>())
+            {
+                scenarioPane.PropertyGridViewModel = PropertyGridViewModel;
+            }
             // A closed or removed scenario pane hands the current scenario on to the last scenario
             // pane left, or to none.
             if (_activeScenarioMainViewModel != null && !DocumentPanes.Contains(_activeScenarioMainViewModel))
@@ -314,8 +320,8 @@ namespace VO3
         }
 
         /// <summary>
-        /// True when a version newer than the installed one is available and the user has not
-        /// asked (reminder.xml, written by the upgrade window) not to be reminded of that version.
+        /// True while the user's reminder (reminder.xml, written by the upgrade window) holds for the
+        /// newer version that is available: the main window then does not offer the upgrade.
         /// </summary>
         public bool ValidateReminder()
         {
@@ -341,7 +347,7 @@ namespace VO3
                         minorNode != null && minorNode.InnerText == AvailableVersion.Minor.ToString() &&
                         buildNode != null && buildNode.InnerText == AvailableVersion.Build.ToString())
                     {
-                        return false;
+                        return true;
                     }
                 }
             }
@@ -349,7 +355,7 @@ namespace VO3
             {
                 Logger.Log.Debug(exc);
             }
-            return true;
+            return false;
         }
         #endregion
 
@@ -502,8 +508,9 @@ namespace VO3
                 Project.ActiveProject = CurrentProject;
                 return;
             }
-            // A continuous project has no name of its own; its first scenario still gets a name.
-            scenario.Name = project.GetUniqueScenarioName(project.Name ?? string.Empty);
+            // A new project's name may be blank (a continuous project has none): its first scenario
+            // is then named after the project type.
+            scenario.Name = project.GetUniqueScenarioName(string.IsNullOrWhiteSpace(project.Name) ? type.ToString() : project.Name);
             project.AddScenario(scenario);
             project.DefaultScenario = scenario;
             CurrentProject = project;
