@@ -202,20 +202,20 @@ namespace VO3.Windows
                 foreach (Glyph glyph in _selectedGlyphs)
                 {
                     // Each glyph can give several entries, one per flow type: LIDs always get an
-                    // overflow series plus optional outflow or filtered inflow series.
+                    // overflow series plus optional outflow or underdrain series.
                     if (glyph is LID)
                     {
                         if (((LID)glyph).SimulateUnderdrain)
                         {
                             // With underdrain on, a Filter charts its outflow and any other LID
-                            // its filtered inflow.
+                            // its underdrain flow.
                             if (glyph is Filter)
                             {
                                 Glyphs.Add(new HydrographOutputGlyphViewModel(glyph as LID, this, FlowType.Outflow));
                             }
                             else
                             {
-                                Glyphs.Add(new HydrographOutputGlyphViewModel(glyph as LID, this, FlowType.Inflow));
+                                Glyphs.Add(new HydrographOutputGlyphViewModel(glyph as LID, this, FlowType.Underdrain));
                             }
 
                         }
