@@ -1,3 +1,4 @@
+using System.Windows.Media;
 using VALRENO.Common;
 using VO3.BusinessObjects.Data;
 using VO3.BusinessObjects.GIS.Layer;
@@ -11,6 +12,13 @@ namespace VO3.BusinessObjects
 
         public Scenario Scenario { get { return _scenario; } }
         public ConnectorType ConnectorType { get { return _connectoryType; } }
+
+        /// <summary>
+        /// The brush the schematic draws the link with: the colour its parent glyph gives the link to
+        /// its child (a DuHyd's minor outlet red, a LID's underdrain orange...).
+        /// </summary>
+        public Brush ColorBrush { get { return StaticColorBrush.GetColorBrush(((Glyph)ParentGlyph).GetLinkColor(ChildGlyph)); } }
+
         public override bool IsSelected
         {
             get
