@@ -293,11 +293,6 @@ namespace StormLibrary.BusinessObjects
                     {
                         MonitoredStorms.Add(new MonitoredStorm(storm));
                     }
-
-                    foreach (IDFGroup idfGroup in ExistingRainGauge.IDFGroups)
-                    {
-                        IDFGroups.Add(new IDFGroup(idfGroup));
-                    }
                 }
             }
         }

@@ -572,6 +572,7 @@ namespace StormLibrary.BusinessObjects
 
                     addParents(library, existingDesignStorm.Group, newGroup);
                 }
+                return;
             }
 
             if (existingItem is RainGauge && newItem is RainGauge)
@@ -623,6 +624,7 @@ namespace StormLibrary.BusinessObjects
                     newRainGauge.MonitoredStorms.Add(newMonitoredStorm);
                     addParents(library, existingMonitoredStorm.RainGauge, newRainGauge);
                 }
+                return;
             }
 
             // The return after each match stops later checks on the same item. The parent is
@@ -799,6 +801,7 @@ namespace StormLibrary.BusinessObjects
             }
 
             newLibrary.DBContext.SaveChanges();
+            newLibrary.DBContext.SaveAllTimeSeries();
         }
 
         public void Dispose()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
@@ -16,6 +17,7 @@ namespace VO3.Tests.StormLibraryBusinessObjects
 
         public void Dispose()
         {
+            Library.ClearSingleton();
             SQLiteConnection.ClearAllPools();
             if (Directory.Exists(_folder))
                 Directory.Delete(_folder, true);
@@ -82,6 +84,41 @@ namespace VO3.Tests.StormLibraryBusinessObjects
             Assert.Equal(new[] { new DateTime(2020, 6, 1) }, storm.DaysWithMissingData);
         }
 
+        private static Library OpenLibrary(string path)
+        {
+            var ctor = typeof(Library).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(string), typeof(bool) }, null);
+            return (Library)ctor.Invoke(new object[] { path, false });
+        }
+
+        [Fact]
+        public void SaveAs_CopyOfARainGaugeWithAnIDFGroupAndAMonitoredStorm_HasOneIDFGroupAndTheStormsRows()
+        {
+            // Save As adds a copy of each top group to the new library and saves it with its time
+            // series; saving needs the EF model, which Mono cannot build (see below). The copy is
+            // made here as Save As makes it. The shared library is a new file here, and its tree,
+            // which EF would read, is the empty one of a new file (the items' constructors ask it
+            // for names and ids). tests/App.config names EF's default DbConfiguration, so that EF
+            // does not search the library's assembly for one while the context is created.
+            Directory.CreateDirectory(_folder);
+            var library = OpenLibrary(Path.Combine(_folder, "stormlibary.sqlite"));
+            typeof(Library).GetField("_singleton", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, library);
+            typeof(StormLibraryContext).GetField("_topGroups", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(library.DBContext, new ObservableCollection<Group>());
+            string file = Path.Combine(_folder, "rain.csv");
+            File.WriteAllLines(file, new[] { "Date,Rain", "2020-06-01 10:00,1.5", "2020-06-01 10:05,2", "2020-06-01 10:10,0.5" });
+            var group = new Group();
+            var gauge = new RainGauge { Group = group };
+            group.RainGauges.Add(gauge);
+            gauge.IDFGroups.Add(new IDFGroup { RainGauge = gauge });
+            var storm = new MonitoredStorm { RainGauge = gauge };
+            gauge.MonitoredStorms.Add(storm);
+            storm.ReadFile(file);
+
+            RainGauge copy = new Group(group, true).RainGauges.Single();
+
+            Assert.Single(copy.IDFGroups);
+            Assert.Equal(new[] { 1.5, 2, 0.5 }, copy.MonitoredStorms.Single().DataCollection.Select(s => s.Value1));
+        }
+
         [Fact]
         public void NewLibrary_IsCreatedByTheSchemaScript_AndOpensAsValid()
         {
@@ -89,10 +126,12 @@ namespace VO3.Tests.StormLibraryBusinessObjects
 
             // The constructor Export, Import and SaveAs use: it creates the file from the
             // STORM_LIBRARY_DB_V4 script and upgrades it. The shared library uses the same steps
-            // under the common application data folder. Its EF part cannot run under Mono: EF lists
-            // every type of the assembly, and three converters there implement WPF's IValueConverter.
-            var ctor = typeof(Library).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(string), typeof(bool) }, null);
-            using (var library = (Library)ctor.Invoke(new object[] { path, false }))
+            // under the common application data folder. Its EF model cannot be built under Mono:
+            // EF6's TypeMapper lists the types of the entities' assembly through Assembly.DefinedTypes
+            // and catches ReflectionTypeLoadException only around the call, but Mono's DefinedTypes
+            // is lazy, so the exception (three converters there implement WPF's IValueConverter)
+            // comes out of the enumeration, past the catch. Mono also refuses WPF's reference assembly.
+            using (var library = OpenLibrary(path))
             {
                 Assert.True(library.IsValid);
                 Assert.True(Library.CheckIfColumnExists(path));

@@ -1201,7 +1201,7 @@ namespace StormLibrary.BusinessObjects
                     DesignStormManualInput storm = new DesignStormManualInput();
                     // A manual storm starts with a single zero row at time 0, so the grid has a
                     // row to edit.
-                    storm.DesignStormTimeSeries.Add(new DesignStormTimeSeries(){ DateTime = 0, Amount = 0, DesignStormManualInput = storm });
+                    storm.MappedDesignStormTimeSeries.Add(new DesignStormTimeSeries(){ DateTime = 0, Amount = 0, DesignStormManualInput = storm });
                     storm.Group = group;
                     group.AddNewDesignStorm(storm);
                     group.IsExpanded = true;
