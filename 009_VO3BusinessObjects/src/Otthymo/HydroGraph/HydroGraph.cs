@@ -24,7 +24,7 @@ namespace VO3.BusinessObjects.Otthymo.HydroGraph
     /// </summary>
     [XmlRoot("VO3.BusinessObject.Glyph.Otthymo.HydroGraph.HydroGraph")]
     [DataContract, KnownType(typeof(RainGauge))]
-    [ShapeType(global::GIS.BusinessObjects.ShapeTypes.Points)]
+    [ShapeType(global::GIS.BusinessObjects.ShapeTypes.Polygons)]
     [GlyphGroup(GlyphGroupType.Hydrographs)]
     public class HydroGraph : Glyph, IRainGauge
     {
