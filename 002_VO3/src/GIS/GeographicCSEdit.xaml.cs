@@ -54,6 +54,9 @@ namespace VO3.GIS
         #region Events
         private void _btnOK_Click(object sender, RoutedEventArgs e)
         {
+            // The datum, prime meridian and unit boxes change the copy's parts; its engine object
+            // is built again from them before it is handed on.
+            _clone.Define();
             if (_component is GenericLayer)
             {
                 // A further copy is stored, so the layer does not share the instance bound to this
