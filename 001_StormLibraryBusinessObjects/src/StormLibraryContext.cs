@@ -1228,7 +1228,8 @@ namespace StormLibrary.BusinessObjects
             {
                 DesignStormManualInput read = timeSeries as DesignStormManualInput;
                 read.Id = count++;
-                read.SaveTimeSeries(read.DataCollection, this);
+                // A manual storm's rows are its mapped ones; DataCollection of a copy reads another library.
+                read.SaveTimeSeries(read.DesignStormTimeSeries, this);
             }
             count = 1;
 
