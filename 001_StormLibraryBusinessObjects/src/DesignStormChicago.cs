@@ -57,7 +57,7 @@ namespace StormLibrary.BusinessObjects
             {
                 return;
             }
-            _peakRatio = ExistingChicago.PeakRatio;
+            PeakRatio = ExistingChicago.PeakRatio;
         }
         #endregion
 
