@@ -321,7 +321,7 @@ namespace StormLibrary.BusinessObjects
             }
             foreach (WaterQuality wq in existingGroup.WaterQuality)
             {
-                existingChildGroup.AddWaterQuality(wq);
+                existingChildGroup.AddWaterQuality(wq, false);
             }
             // The gauge "Only" helpers do not refresh the view themselves, so this single refresh
             // covers everything added during the merge.

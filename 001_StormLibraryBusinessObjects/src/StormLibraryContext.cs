@@ -159,7 +159,7 @@ namespace StormLibrary.BusinessObjects
             }
             foreach (var waterQuality in existingGroup.WaterQuality)
             {
-                groupRoot.AddWaterQuality(waterQuality);
+                groupRoot.AddWaterQuality(waterQuality, false);
             }
         }
         #endregion
