@@ -571,9 +571,11 @@ namespace StormLibrary.BusinessObjects
                 }
                 else if (item is IDFGroup)
                 {
-                    // Only the ABC and data-pair curves are removed from an IDF group. AB curves
-                    // are not removed here before the group itself is removed.
                     IDFGroup IDFItem = item as IDFGroup;
+                    foreach (IDFCurveAB idd in IDFItem.IDFCurveABs.ToList())
+                    {
+                        this.RemoveItem(idd);
+                    }
                     foreach (IDFCurveABC idd in IDFItem.IDFCurveABCs.ToList())
                     {
                         this.RemoveItem(idd);
