@@ -863,14 +863,13 @@ namespace StormLibrary.BusinessObjects
                         break;
                     case DesignStormType.Read:
                         newDesignStorm = new DesignStormRead(existingDesignStorm as DesignStormRead);
-                        // Read and ManualInput storms carry their own time series, which is saved
-                        // for the new copy right after copying. The other types are not saved
-                        // here.
+                        // A Read storm's time series is not mapped, so it is saved for the new copy
+                        // right after copying. A ManualInput copy carries its mapped rows, which EF
+                        // inserts on Save. The other types are not saved here.
                         newDesignStorm.SaveTimeSeries(newDesignStorm.DesignStormTimeSeries);
                         break;
                     case DesignStormType.ManualInput:
                         newDesignStorm = new DesignStormManualInput(existingDesignStorm as DesignStormManualInput);
-                        newDesignStorm.SaveTimeSeries(newDesignStorm.DesignStormTimeSeries);
                         break;
                 }
                 // Registration in ImportedItems happens only for a newly created copy, after it

@@ -153,5 +153,32 @@ namespace VO3.Tests.StormLibraryBusinessObjects
                 }
             }
         }
+
+        [Fact]
+        public void Duplicate_OfAManualDesignStorm_WritesNoRowsOfItsOwn_ItsMappedRowsAreSavedOnce()
+        {
+            // OnDuplicate's call. The copy carries its source's mapped rows, which EF inserts on Save
+            // (EF's model cannot be built under Mono, see above), so the library's connection must
+            // hold no rows written for it. Under Mono the call then throws where it refreshes the
+            // group's view (ListCollectionView is WPF's), after the copy is in the group.
+            Directory.CreateDirectory(_folder);
+            var library = OpenLibrary(Path.Combine(_folder, "stormlibary.sqlite"));
+            typeof(Library).GetField("_singleton", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, library);
+            typeof(StormLibraryContext).GetField("_topGroups", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(library.DBContext, new ObservableCollection<Group>());
+            var group = new Group();
+            var storm = new DesignStormManualInput { Group = group };
+            double[] amounts = { 0, 3.5, 1.25 };
+            for (int i = 0; i < 3; i++)
+                storm.MappedDesignStormTimeSeries.Add(new DesignStormTimeSeries { DateTime = 10 * i, Amount = amounts[i], DesignStormManualInput = storm });
+
+            Record.Exception(() => group.AddDesignStorm(storm, true));
+
+            var rows = group.DesignStormManualInputs.Single().DesignStormTimeSeries.Cast<DesignStormTimeSeries>().ToList();
+            Assert.Equal(new[] { 0, 10, 20 }, rows.Select(r => r.DateTime));
+            Assert.Equal(amounts, rows.Select(r => r.Amount));
+            var command = library.DBContext.GetSQLiteConnection().CreateCommand();
+            command.CommandText = "select count(*) from DesignStormTimeSeries";
+            Assert.Equal(0L, (long)command.ExecuteScalar());
+        }
     }
 }
