@@ -609,6 +609,10 @@ namespace StormLibrary.BusinessObjects
                     {
                         newGroup.FlowGauges.Add(newGauge as FlowGauge);
                     }
+                    else if (newGauge is GroundwaterGauge)
+                    {
+                        newGroup.GroundwaterGauges.Add(newGauge as GroundwaterGauge);
+                    }
 
                     addParents(library, existingGauge.Group, newGroup);
                 }
@@ -656,6 +660,14 @@ namespace StormLibrary.BusinessObjects
                         FlowGauge newGauge = new FlowGauge(existingGaugeData.Gauge as FlowGauge, false);
                         newGauge.MonitoredFlows.Add(newGaugeData as MonitoredFlow);
                         addParents(library, (existingGaugeData as MonitoredFlow).FlowGauge, newGauge);
+                        return;
+                    }
+
+                    if (existingGaugeData.Gauge is GroundwaterGauge)
+                    {
+                        GroundwaterGauge newGauge = new GroundwaterGauge(existingGaugeData.Gauge as GroundwaterGauge, false);
+                        newGauge.MonitoredGroundwaters.Add(newGaugeData as MonitoredGroundwater);
+                        addParents(library, (existingGaugeData as MonitoredGroundwater).GroundwaterGauge, newGauge);
                     }
                 }
             }
@@ -728,6 +740,16 @@ namespace StormLibrary.BusinessObjects
                     addParents(library, item, new EvaporationGauge(item as EvaporationGauge, true));
                 }
 
+                if (item is FlowGauge)
+                {
+                    addParents(library, item, new FlowGauge(item as FlowGauge, true));
+                }
+
+                if (item is GroundwaterGauge)
+                {
+                    addParents(library, item, new GroundwaterGauge(item as GroundwaterGauge, true));
+                }
+
                 if (item is MonitoredStorm)
                 {
                     addParents(library, item, new MonitoredStorm(item as MonitoredStorm));
@@ -745,6 +767,11 @@ namespace StormLibrary.BusinessObjects
                 if (item is MonitoredFlow)
                 {
                     addParents(library, item, new MonitoredFlow(item as MonitoredFlow));
+                }
+
+                if (item is MonitoredGroundwater)
+                {
+                    addParents(library, item, new MonitoredGroundwater(item as MonitoredGroundwater));
                 }
 
                 library.DBContext.SaveChanges();

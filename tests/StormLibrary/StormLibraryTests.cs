@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Data.Entity;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
@@ -152,6 +153,39 @@ namespace VO3.Tests.StormLibraryBusinessObjects
                     Assert.Equal(1L, (long)command.ExecuteScalar());
                 }
             }
+        }
+
+        private class AddedGroups : DbSet<Group>
+        {
+            public Group Added;
+            public override Group Add(Group entity) { Added = entity; return entity; }
+        }
+
+        [Fact]
+        public void Export_OfAMonitoredGroundwaterSet_AddsItWithCopiesOfItsGaugeAndGroup()
+        {
+            // Export copies the item, builds copies of its parents (addParents), adds the top group
+            // copy to the new library's context and saves it; saving needs the EF model, which Mono
+            // cannot build (see above). The top copy is taken here where addParents adds it.
+            Directory.CreateDirectory(_folder);
+            var library = OpenLibrary(Path.Combine(_folder, "stormlibary.sqlite"));
+            typeof(Library).GetField("_singleton", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, library);
+            typeof(StormLibraryContext).GetField("_topGroups", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(library.DBContext, new ObservableCollection<Group>());
+            var groups = new AddedGroups();
+            library.DBContext.Groups = groups;
+            string file = Path.Combine(_folder, "gw.csv");
+            File.WriteAllLines(file, new[] { "Date,Level", "2020-04-01,101.5", "2020-04-02,101.25", "2020-04-03,100.75" });
+            var group = new Group();
+            var gauge = new GroundwaterGauge { Group = group };
+            group.GroundwaterGauges.Add(gauge);
+            var gw = new MonitoredGroundwater { GroundwaterGauge = gauge };
+            gauge.MonitoredGroundwaters.Add(gw);
+            gw.ReadCSV(file);
+
+            typeof(Library).GetMethod("addParents", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { library, gw, new MonitoredGroundwater(gw) });
+
+            var copy = groups.Added.GroundwaterGauges.Single().MonitoredGroundwaters.Single();
+            Assert.Equal(new[] { 101.5, 101.25, 100.75 }, copy.DataCollection.Select(s => s.Value1));
         }
     }
 }
