@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Data.Entity;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
@@ -90,19 +91,25 @@ namespace VO3.Tests.StormLibraryBusinessObjects
             return (Library)ctor.Invoke(new object[] { path, false });
         }
 
+        // The shared library, on a new file here. Its tree, which EF would read, is the empty one of
+        // a new file (the items' constructors ask it for names and ids).
+        private Library OpenSharedLibrary()
+        {
+            Directory.CreateDirectory(_folder);
+            var library = OpenLibrary(Path.Combine(_folder, "stormlibary.sqlite"));
+            typeof(Library).GetField("_singleton", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, library);
+            typeof(StormLibraryContext).GetField("_topGroups", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(library.DBContext, new ObservableCollection<Group>());
+            return library;
+        }
+
         [Fact]
         public void SaveAs_CopyOfARainGaugeWithAnIDFGroupAndAMonitoredStorm_HasOneIDFGroupAndTheStormsRows()
         {
             // Save As adds a copy of each top group to the new library and saves it with its time
             // series; saving needs the EF model, which Mono cannot build (see below). The copy is
-            // made here as Save As makes it. The shared library is a new file here, and its tree,
-            // which EF would read, is the empty one of a new file (the items' constructors ask it
-            // for names and ids). tests/App.config names EF's default DbConfiguration, so that EF
-            // does not search the library's assembly for one while the context is created.
-            Directory.CreateDirectory(_folder);
-            var library = OpenLibrary(Path.Combine(_folder, "stormlibary.sqlite"));
-            typeof(Library).GetField("_singleton", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, library);
-            typeof(StormLibraryContext).GetField("_topGroups", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(library.DBContext, new ObservableCollection<Group>());
+            // made here as Save As makes it. tests/App.config names EF's default DbConfiguration,
+            // so that EF does not search the library's assembly for one while the context is created.
+            OpenSharedLibrary();
             string file = Path.Combine(_folder, "rain.csv");
             File.WriteAllLines(file, new[] { "Date,Rain", "2020-06-01 10:00,1.5", "2020-06-01 10:05,2", "2020-06-01 10:10,0.5" });
             var group = new Group();
@@ -161,10 +168,7 @@ namespace VO3.Tests.StormLibraryBusinessObjects
             // (EF's model cannot be built under Mono, see above), so the library's connection must
             // hold no rows written for it. Under Mono the call then throws where it refreshes the
             // group's view (ListCollectionView is WPF's), after the copy is in the group.
-            Directory.CreateDirectory(_folder);
-            var library = OpenLibrary(Path.Combine(_folder, "stormlibary.sqlite"));
-            typeof(Library).GetField("_singleton", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, library);
-            typeof(StormLibraryContext).GetField("_topGroups", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(library.DBContext, new ObservableCollection<Group>());
+            var library = OpenSharedLibrary();
             var group = new Group();
             var storm = new DesignStormManualInput { Group = group };
             double[] amounts = { 0, 3.5, 1.25 };
@@ -179,6 +183,36 @@ namespace VO3.Tests.StormLibraryBusinessObjects
             var command = library.DBContext.GetSQLiteConnection().CreateCommand();
             command.CommandText = "select count(*) from DesignStormTimeSeries";
             Assert.Equal(0L, (long)command.ExecuteScalar());
+        }
+
+        private class AddedGroups : DbSet<Group>
+        {
+            public Group Added;
+            public override Group Add(Group entity) { Added = entity; return entity; }
+        }
+
+        [Fact]
+        public void Export_OfAMonitoredGroundwaterSet_AddsItWithCopiesOfItsGaugeAndGroup()
+        {
+            // Export copies the item, builds copies of its parents (addParents), adds the top group
+            // copy to the new library's context and saves it; saving needs the EF model, which Mono
+            // cannot build (see above). The top copy is taken here where addParents adds it.
+            var library = OpenSharedLibrary();
+            var groups = new AddedGroups();
+            library.DBContext.Groups = groups;
+            string file = Path.Combine(_folder, "gw.csv");
+            File.WriteAllLines(file, new[] { "Date,Level", "2020-04-01,101.5", "2020-04-02,101.25", "2020-04-03,100.75" });
+            var group = new Group();
+            var gauge = new GroundwaterGauge { Group = group };
+            group.GroundwaterGauges.Add(gauge);
+            var gw = new MonitoredGroundwater { GroundwaterGauge = gauge };
+            gauge.MonitoredGroundwaters.Add(gw);
+            gw.ReadCSV(file);
+
+            typeof(Library).GetMethod("addParents", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { library, gw, new MonitoredGroundwater(gw) });
+
+            var copy = groups.Added.GroundwaterGauges.Single().MonitoredGroundwaters.Single();
+            Assert.Equal(new[] { 101.5, 101.25, 100.75 }, copy.DataCollection.Select(s => s.Value1));
         }
     }
 }
