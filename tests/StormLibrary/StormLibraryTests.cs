@@ -185,6 +185,27 @@ namespace VO3.Tests.StormLibraryBusinessObjects
             Assert.Equal(0L, (long)command.ExecuteScalar());
         }
 
+        [Fact]
+        public void Import_OfAGroupHoldingAWaterQualityItem_AddsACopyOwnedByTheLibrarysGroup()
+        {
+            // OnImport's call for each top group read from the other library. Under Mono it throws
+            // where the group's view is refreshed (ListCollectionView is WPF's), after the item is added.
+            var library = OpenSharedLibrary();
+            var target = new Group { Name = "Region" };
+            library.DBContext.TopGroups.Add(target);
+            var source = new Group { Name = "Region" };
+            var wq = new WaterQuality { Group = source };
+            wq.WaterQualityLandUse.Add(new WaterQualityLandUse { Name = "Roof", TSS = 8.5, TP = 0.09 });
+            source.WaterQuality.Add(wq);
+
+            Record.Exception(() => library.DBContext.AddGroup(source));
+
+            var copy = target.WaterQuality.Single();
+            Assert.NotSame(wq, copy);
+            Assert.Same(target, copy.Group);
+            Assert.Equal(new[] { "Roof" }, copy.WaterQualityLandUse.Select(l => l.Name));
+        }
+
         private class AddedGroups : DbSet<Group>
         {
             public Group Added;
