@@ -70,6 +70,7 @@ namespace StormLibrary.BusinessObjects
             }
             _totalDurationHour = ExistingDesignStorm.TotalDurationHour;
             _timeStepMinute = ExistingDesignStorm.TimeStepMinute;
+            _unit = ExistingDesignStorm.Unit;
         }
        #endregion
 
