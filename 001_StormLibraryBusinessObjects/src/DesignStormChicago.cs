@@ -146,7 +146,7 @@ namespace StormLibrary.BusinessObjects
             var _intTotalMins = Convert.ToInt32(Math.Floor(TotalDurationHour * 60 + 0.5));
             // Index of the peak step counted from 1, for example 120 minutes, ratio 0.333 and
             // 10-minute steps give floor(3.996 + 0.5) = 4.
-            var _intTt = Convert.ToInt32(Math.Floor(_intTotalMins * PeakRatio / TimeStepMinute + 0.5));
+            var _intTt = Math.Max(1, Convert.ToInt32(Math.Floor(_intTotalMins * PeakRatio / TimeStepMinute + 0.5)));
             // Integer division happens before the 0.5 is added, so 125 minutes at 10-minute steps
             // gives 12, not 13.
             var _intDegTimes = Convert.ToInt32(Math.Floor(_intTotalMins / TimeStepMinute + 0.5m));
