@@ -188,8 +188,12 @@ namespace StormLibrary.BusinessObjects
             if (dropInfo.Data is IIDFABC)
             {
                 var idfABC = dropInfo.Data as IIDFABC;
-                // As with IDFCurve, the fields are set together and the series is rebuilt once,
-                // but an IDFCurveAB is not converted here.
+                if (idfABC is IDFCurveAB)
+                {
+                    idfABC = ((IDFCurveAB)idfABC).toIDFCurveABC();
+                }
+                // As with IDFCurve, an IDFCurveAB is converted first, the fields are set together
+                // and the series is rebuilt once.
                 _A = idfABC.A;
                 _B = idfABC.B;
                 _C = idfABC.C;
