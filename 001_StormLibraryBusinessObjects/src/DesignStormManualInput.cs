@@ -56,6 +56,8 @@ namespace StormLibrary.BusinessObjects
                         (item as StormTimeSeries).PropertyChanged += updateTimeStepTotalDuration;
                 OnPropertyChanged("MaxTime");
             };
+            foreach (var item in MappedDesignStormTimeSeries)
+                (item as StormTimeSeries).PropertyChanged += updateTimeStepTotalDuration;
         }
         #endregion
         public override bool DeleteTimeSeries()
@@ -98,7 +100,8 @@ namespace StormLibrary.BusinessObjects
                         previousTimeSeries = currentTimeSeries;
                     }
                 }
-                TimeStepMinute = timeStep;
+                if (timeStep != int.MaxValue)
+                    TimeStepMinute = timeStep;
                 // Duration is the last row's minute plus one step, in whole hours; a last row at
                 // 115 with step 5 gives 120 / 60 = 2.
                 TotalDurationHour = DesignStormTimeSeries.Max(item => (item as DesignStormTimeSeries).DateTime + TimeStepMinute) / 60;
