@@ -207,6 +207,7 @@ namespace StormLibrary.BusinessObjects
             // Any duration other than 6 or 12 uses the 24-hour table.
             Dictionary<double, double> IncreamentalSCSus = TotalDurationHour == 6 ? IncreamentalSCSTypeII6hr : TotalDurationHour == 12 ? IncreamentalSCSTypeII12hr : IncreamentalSCSTypeII24hr;
             double previousHour = 0.0;
+            double pendingAmount = 0.0;
             // Relies on the dictionary keeping insertion order so that hours rise.
             foreach (double loopHour in IncreamentalSCSus.Keys)
             {
@@ -216,19 +217,26 @@ namespace StormLibrary.BusinessObjects
                     continue;
                 }
                 double amount = TotalPrecipitation * IncreamentalSCSus[loopHour] / 100;
-                double minute = (loopHour - previousHour) * 60;
                 // The amount per step becomes an intensity per hour. Example: 65 mm × 39% = 25.35
                 // mm over 15 min; with a 5 min step that is 8.45 mm per step, or 101.4 mm/h.
-                amount /= minute / TimeStepMinute;
+                int startIndex = Convert.ToInt32(previousHour * 60 / TimeStepMinute);
+                int tempIndex = Convert.ToInt32(loopHour * 60 / TimeStepMinute) - startIndex;
+                pendingAmount += amount;
+                if (tempIndex <= 0)
+                {
+                    previousHour = loopHour;
+                    continue;
+                }
+                amount = pendingAmount / tempIndex;
+                pendingAmount = 0;
                 
                 amount *= 60.0 / TimeStepMinute;
                 {
-                    // Intervals shorter than the step round to 0 or 1 points, so part of the depth
-                    // can be lost or stretched.
-                    int tempIndex = Convert.ToInt32(minute / TimeStepMinute);
+                    // Interval ends are rounded to whole steps; an interval with no step carries its
+                    // depth into the next one.
                     for (int i = 1; i <= tempIndex; i++)
                     {
-                        DesignStormTimeSeries.Add(new DesignStormTimeSeries { DateTime = Convert.ToInt32( previousHour * 60 + TimeStepMinute * i), Amount =amount});
+                        DesignStormTimeSeries.Add(new DesignStormTimeSeries { DateTime = Convert.ToInt32( TimeStepMinute * (startIndex + i)), Amount =amount});
                     }
 
                 }
