@@ -56,7 +56,7 @@ namespace StormLibrary.BusinessObjects
                     if (index > -1)
                     {
                         // The first point is bounded below by 0 and the last above by 1. The
-                        // bounds are strict, so the curve must rise at every step; with neighbours
+                        // bounds are strict except that the last point may reach 1, so the curve must rise at every step; with neighbours
                         // 0.2 and 0.5, only values above 0.2 and below 0.5 are accepted.
                         int preIndex = index - 1;
                         double preValue = 0;
@@ -68,7 +68,7 @@ namespace StormLibrary.BusinessObjects
                         if (nextIndex >= 0 && nextIndex < this.DesignStormMass.MassCurveSeries.Count)
                             nextValue = this.DesignStormMass.MassCurveSeries[nextIndex].Value;
 
-                        if (value >= nextValue || value <= preValue)
+                        if ((nextIndex < this.DesignStormMass.MassCurveSeries.Count ? value >= nextValue : value > nextValue) || value <= preValue)
                         {
                             _errors["Value"] = string.Format("The given mass curve should be between {0} and {1}.", preValue, nextValue);
                             return;
