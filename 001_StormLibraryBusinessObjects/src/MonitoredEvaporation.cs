@@ -189,7 +189,7 @@ namespace StormLibrary.BusinessObjects
                 Logger.Log.Debug(ex); 
             }
 
-            OnPropertyChanged("MonitoredEvaporationTimeseries");
+            OnPropertyChanged("MonitoredEvaporationTimeSeries");
         }
 
         public void Add2EvaporationGroup(ProjectType projectType, EvaporationGroup eg)
