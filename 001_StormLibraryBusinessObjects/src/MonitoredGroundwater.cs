@@ -222,7 +222,7 @@ namespace StormLibrary.BusinessObjects
                 Logger.Log.Debug(ex); 
             }
 
-            OnPropertyChanged("MonitoredGroundwaterTimeseries");
+            OnPropertyChanged("MonitoredGroundwaterTimeSeries");
         }
 
         public void Add2GroundwaterGroup(ProjectType projectType, GroundwaterGroup gg)
