@@ -233,6 +233,7 @@ namespace StormLibrary.BusinessObjects
         }
         public void Add2RainGroup(ProjectType projectType, RainGroup rg)
         {
+            Storm aStorm = null;
             if (projectType == ProjectType.Otthymo)
             {
                 if (MonitoredStormTimeSeries.Count() > 2000)
@@ -240,14 +241,15 @@ namespace StormLibrary.BusinessObjects
                     throw new Exception("Otthymo model doesn't support storm data with more than 2000 records.");
                 }
 
+                aStorm = toRainGroupStorm();
                 if (rg != null && rg.Storms.Count > 0)
                 {
                     Storm storm = rg.Storms[0];
                     if (storm != null)
                     {
-                        double duration = storm.TimeStepMinute, totalDuration = storm.TotalDurationHour;
-                        // Duration and total duration are read from this same storm just above, so
-                        // these checks compare a value with itself.
+                        double duration = aStorm.TimeStepMinute, totalDuration = aStorm.TotalDurationHour;
+                        // Duration and total duration are read from the storm this data adds, and
+                        // compared with the first storm already in the group.
                         if (storm.TimeStepMinute != duration)
                         {
                             throw new Exception(string.Format("The time step of the storm ({2} minute) is not consistent with storms in rain group {0} ({1:F2} minutes).", rg.Name, storm.TimeStepMinute, duration));
@@ -261,12 +263,7 @@ namespace StormLibrary.BusinessObjects
                 }
             }
 
-            Storm aStorm = null;
-            if (projectType == ProjectType.Otthymo)
-            {
-                aStorm = toRainGroupStorm();
-            }
-            else if (projectType == ProjectType.ContinuousOtthymo)
+            if (projectType == ProjectType.ContinuousOtthymo)
             {
                 aStorm = this.toRainGroupStormContinuous();
             }
@@ -285,9 +282,8 @@ namespace StormLibrary.BusinessObjects
 
         public Storm toRainGroupStorm()
         {
-            // RainGauge must be set here; the continuous version below falls back to Name when it
-            // is null.
-            StormOtthymo storm = new StormOtthymo(this.RainGauge.Name, this.Description);
+            // Like the continuous version below, this falls back to Name when RainGauge is null.
+            StormOtthymo storm = new StormOtthymo(this.RainGauge != null ? this.RainGauge.Name : this.Name, this.Description);
             storm.Type = StormFileType.Read;
             DateTime previousDate, initialDate;
             previousDate = initialDate = StartingTime;
