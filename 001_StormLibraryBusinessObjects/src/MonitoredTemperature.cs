@@ -192,7 +192,7 @@ namespace StormLibrary.BusinessObjects
                 Logger.Log.Debug(ex);
             }
 
-            OnPropertyChanged("MonitoredTemperatureTimeseries");
+            OnPropertyChanged("MonitoredTemperatureTimeSeries");
         }
 
         /// <summary>
