@@ -33,6 +33,7 @@ namespace StormLibrary.BusinessObjects
                 if (this._dateTime.Equals(value))
                     return;
                 this._dateTime = value;
+                _datetime_datetime = System.DateTime.MinValue;
                 OnPropertyChanged("DateTime");
             }
             get
