@@ -184,15 +184,16 @@ namespace StormLibrary.BusinessObjects
         }
 
         /// <summary>
-        /// Uses _items directly, so Items must have been read first; otherwise _items is still
-        /// null.
+        /// Adds to _items only when it has been built; otherwise the next read of Items picks
+        /// the storm up from MonitoredStorms.
         /// </summary>
         public MonitoredStorm AddNewMoniteredStorm(MonitoredStorm storm)
         {
             
             storm.RainGauge = this;
             this.MonitoredStorms.Add(storm);
-            this._items.Add(storm);
+            if (this._items != null)
+                this._items.Add(storm);
             OnPropertyChanged("Items");
             this.ItemCollectionView.Refresh();
 
@@ -204,7 +205,8 @@ namespace StormLibrary.BusinessObjects
             MonitoredStorm storm = new MonitoredStorm();
             storm.RainGauge = this;
             this.MonitoredStorms.Add(storm);
-            this._items.Add(storm);
+            if (this._items != null)
+                this._items.Add(storm);
             OnPropertyChanged("Items");
             this.ItemCollectionView.Refresh();
 
@@ -223,7 +225,8 @@ namespace StormLibrary.BusinessObjects
             // collections.
             StormLibrary.Singleton.DBContext.RemoveItem(storm);
             this.MonitoredStorms.Remove(storm);
-            this._items.Remove(storm);
+            if (this._items != null)
+                this._items.Remove(storm);
             OnPropertyChanged("Items");
             this.ItemCollectionView.Refresh();
         }
