@@ -1180,6 +1180,8 @@ namespace StormLibrary.BusinessObjects
                             break;
                         case EntityState.Added:
                             entry.State = EntityState.Detached;
+                            if (_topGroups != null && entry.Entity is Group)
+                                _topGroups.Remove(entry.Entity as Group);
                             break;
                         case EntityState.Modified:
                             // The property-changed handler is unhooked before the original values
