@@ -58,7 +58,7 @@ namespace StormLibrary.BusinessObjects
                 // Equals on the backing field is called before assignment; the field starts as an
                 // empty string, and a null value leaves it unchanged and raises no change
                 // notification.
-                if (_name.Equals(value))
+                if (value == null || _name.Equals(value))
                 {
                     return;
                 }
@@ -74,7 +74,7 @@ namespace StormLibrary.BusinessObjects
             get { return _description; }
             set
             {
-                if (_description.Equals(value))
+                if (value == null || _description.Equals(value))
                 {
                     return;
                 }
@@ -167,7 +167,7 @@ namespace StormLibrary.BusinessObjects
             }
             FileInfo fi = new FileInfo(filePath);
             int si = fi.Name.IndexOf(fi.Extension);
-            if (si > -1)
+            if (si > -1 && fi.Extension.Length > 0)
             {
                 return fi.Name.Remove(si);
             }
