@@ -121,6 +121,7 @@ namespace VO3
 
 
 				Logger.Log.Debug(exc);
+				Shutdown();
 
 			}
 		}
