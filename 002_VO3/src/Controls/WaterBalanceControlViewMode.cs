@@ -39,11 +39,11 @@ namespace VO3.Controls
             {
                 if (_glyph != null)
                 {
-                    // A Junction counts only when its first parent is a catchment, and that
-                    // indexing throws if it has no parents. An AddHyd counts when any catchment
+                    // A Junction counts only when it has parents and its first parent is a
+                    // catchment. An AddHyd counts when any catchment
                     // lies upstream of it.
                     if (((_glyph is VO3.BusinessObjects.COtthymo.HydroGraph.NasHyd) || (_glyph is VO3.BusinessObjects.COtthymo.HydroGraph.StandHyd)
-                        || ((_glyph is VO3.BusinessObjects.COtthymo.Operation.Junction) && ((_glyph.ParentGlyphs[0] is VO3.BusinessObjects.COtthymo.HydroGraph.NasHyd) || (_glyph.ParentGlyphs[0] is VO3.BusinessObjects.COtthymo.HydroGraph.StandHyd))))
+                        || ((_glyph is VO3.BusinessObjects.COtthymo.Operation.Junction) && (_glyph.ParentGlyphs.Count() > 0) && ((_glyph.ParentGlyphs[0] is VO3.BusinessObjects.COtthymo.HydroGraph.NasHyd) || (_glyph.ParentGlyphs[0] is VO3.BusinessObjects.COtthymo.HydroGraph.StandHyd))))
                         || ((_glyph is VO3.BusinessObjects.COtthymo.Operation.AddHyd) && GetAllUpstreamCatchments(_glyph).Count() > 0))
                         return true;
                 }
