@@ -12,8 +12,8 @@ namespace VO3.Converters
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Shows only root scenarios, those with no parent; null items are kept. A value that
-            // is not an IList gives a view over null.
-            return new ListCollectionView(value as IList) { Filter = item => item == null || (item as Scenario).ParentScenario == null };
+            // is not an IList gives an empty view.
+            return new ListCollectionView(value as IList ?? new List<object>()) { Filter = item => item == null || (item as Scenario).ParentScenario == null };
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
