@@ -82,7 +82,7 @@ namespace VO3.Converters
             }
 
             // RCS projects format the raw bound value and ignore the converted val.
-            if (Scenario.ActiveScenario.Project.Type == ProjectType.RCS)
+            if (Scenario.ActiveScenario != null && Scenario.ActiveScenario.Project.Type == ProjectType.RCS)
             {
                 if (value is DateTime)
                 {
