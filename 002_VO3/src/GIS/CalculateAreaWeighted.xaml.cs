@@ -76,6 +76,7 @@ namespace VO3.GIS
 			catch (Exception ex)
 			{
 				Logger.Log.Debug(ex);
+				MessageBox.Show(ex.Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Hand);
 			}
 		}
 
@@ -111,6 +112,7 @@ namespace VO3.GIS
 			catch (Exception ex)
 			{
 				Logger.Log.Debug(ex);
+				MessageBox.Show(ex.Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Hand);
 			}
 		}
 	}
