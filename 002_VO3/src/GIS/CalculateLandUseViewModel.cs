@@ -132,9 +132,14 @@ namespace VO3.GIS
                             {
                                 foreach (var item in waterQualityLandUses)
                                 {
-                                    item.WaterQualityId = wq.Id;
-                                    item.WaterQuality = wq;
-                                    wq.WaterQualityLandUse.Add(item);
+                                    wq.WaterQualityLandUse.Add(new WaterQualityLandUse()
+                                    {
+                                        Name = item.Name,
+                                        TSS = item.TSS,
+                                        TP = item.TP,
+                                        WaterQualityId = wq.Id,
+                                        WaterQuality = wq
+                                    });
                                 }
                             }
                         }
@@ -165,8 +170,8 @@ namespace VO3.GIS
                     // below adds to it for each land-use change.
                     added = Project.ActiveProject.DBContext.SaveChanges();
                     var i = new ObservableCollection<LandUseGroup>();
-                    // The group list is built from the first water-quality set, and this one list
-                    // instance is assigned to every selected catchment.
+                    // The group list is built from the first water-quality set, and each selected
+                    // catchment receives its own copy of it.
                     foreach (var item in Project.ActiveProject.WaterQualitys.FirstOrDefault().WaterQualityLandUse)
                         i.Add(new LandUseGroup()
                         {
@@ -179,7 +184,7 @@ namespace VO3.GIS
                     {
                         if (item is HydroGraph && Project.ActiveProject.WaterQualitys.Count > 0)
                         {
-                            (item as HydroGraph).LandUseGroup = i;
+                            (item as HydroGraph).LandUseGroup = new ObservableCollection<LandUseGroup>(i.Select(g => new LandUseGroup() { LandCover = g.LandCover, Area = 0, Percentage = 0 }));
                            
                             string landUseC = "";
                             foreach (IFeature feature in combined.FeatureClass.GetFeatures(String.Format("GlyphId = '{0}'", item.Id), false))
