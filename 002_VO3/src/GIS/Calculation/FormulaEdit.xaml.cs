@@ -77,16 +77,22 @@ namespace VO3.GIS.Calculation
                     formula.TargetGlyphType = new ObservableCollection<string>(formula.TargetGlyphType.Distinct());
                     formula.TargetGlyphType.ToList().ForEach(item =>
                     {
-                        // Type.GetType returns null for a name that no longer resolves; a null
-                        // entry then makes the GetProperty call below throw, which the catch only
-                        // logs, leaving the dialog partly filled.
-                        TargetGlyphType.Add(Type.GetType(item));
+                        // Type.GetType returns null for a name that no longer resolves; such a
+                        // name is skipped so the rest of the dialog is still filled.
+                        var glyphType = Type.GetType(item);
+                        if (glyphType != null)
+                        {
+                            TargetGlyphType.Add(glyphType);
+                        }
                     });
-                    // The property is looked up on the first target type only; an empty
-                    // TargetGlyphType throws here and the exception is logged, so TargetProperty
-                    // stays null and OK later reports the form incomplete.
-                    TargetProperty = TargetGlyphType[0].GetProperty(formula.TargetProperty);
-                    if (formula.TargetSubProperty != null)
+                    // The property is looked up on the first target type only; with an empty
+                    // TargetGlyphType, TargetProperty stays null and OK later reports the form
+                    // incomplete.
+                    if (TargetGlyphType.Count > 0)
+                    {
+                        TargetProperty = TargetGlyphType[0].GetProperty(formula.TargetProperty);
+                    }
+                    if (formula.TargetSubProperty != null && TargetProperty != null)
                     {
                         TargetSubProperty = TargetProperty.PropertyType.GetProperty(formula.TargetSubProperty);
                     }
@@ -323,7 +329,11 @@ namespace VO3.GIS.Calculation
         {
             // The dragged Variable is read from the first data format, the one DoDragDrop in
             // MouseDrag supplied.
-            UpdateListBox(_lbAvailable, _lbRequired, (Variable)e.Data.GetData(e.Data.GetFormats()[0]), e);
+            Variable oItem = e.Data.GetData(e.Data.GetFormats()[0]) as Variable;
+            if (oItem != null)
+            {
+                UpdateListBox(_lbAvailable, _lbRequired, oItem, e);
+            }
         }
 
         /// <summary>
@@ -333,7 +343,11 @@ namespace VO3.GIS.Calculation
         /// <param name="e">The <see cref="DragEventArgs"/> instance containing the event data.</param>
         private void lbAvailable_Drop(object sender, DragEventArgs e)
         {
-            UpdateListBox(_lbRequired, _lbAvailable, (Variable)e.Data.GetData(e.Data.GetFormats()[0]), e);
+            Variable oItem = e.Data.GetData(e.Data.GetFormats()[0]) as Variable;
+            if (oItem != null)
+            {
+                UpdateListBox(_lbRequired, _lbAvailable, oItem, e);
+            }
         }
 
         /// <summary>
@@ -386,7 +400,7 @@ namespace VO3.GIS.Calculation
                 {
                     // The edit path continues only when a formula was passed in; otherwise the
                     // duplicate warning is shown.
-                    if (Formula != null && (Scenario.ActiveScenario.DuplicatesFormulaExists(Formula.Name) || Formula.Name.Equals(OriginalName)))
+                    if (Formula != null && (!Scenario.ActiveScenario.DuplicatesFormulaExists(FormulaName) || FormulaName.Equals(OriginalName)))
                     {
                         if (ValidateAllRequiredInformation())
                         {
