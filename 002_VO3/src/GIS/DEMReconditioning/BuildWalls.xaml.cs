@@ -87,6 +87,7 @@ namespace VO3.GIS.DEMReconditioning
 			catch (Exception ex)
 			{
 				Logger.Log.Debug(ex);
+				MessageBox.Show(VO3.Properties.Resources.BUILDWALLS_E_BUILDWALLS, this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
 			}
 			finally
 			{
