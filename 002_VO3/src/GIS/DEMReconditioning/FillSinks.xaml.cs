@@ -66,8 +66,9 @@ namespace VO3.GIS.DEMReconditioning
 			}
 			catch (Exception ex)
 			{
-				// Failures are only logged, so the dialog stays open with no message shown.
+				// Failures are logged and shown to the user; the dialog stays open.
 				Logger.Log.Debug(ex);
+				MessageBox.Show(ex.Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
 			}
 		}
 		public void OnPropertyChanged(string name)
