@@ -72,7 +72,11 @@ namespace VO3.GIS.DEMReconditioning
         #region Bindings
         private void bnAddLayer_Click(object sender, RoutedEventArgs e)
         {
-            // Moves the combo's choice into the mosaic list; with nothing chosen, a null is added.
+            // Moves the combo's choice into the mosaic list; with nothing chosen, nothing is added.
+            if (this.SelectedLayer == null)
+            {
+                return;
+            }
             MosaicParameters.SelectedLayers.Add(this.SelectedLayer);
             this.AvailableLayers.Remove(this.SelectedLayer);
         }
