@@ -222,15 +222,16 @@ namespace VO3.GIS
                 List<GenericPoint> raingaugeSettings = new List<GenericPoint>();
                 foreach (var item in SelectedRaingauges)
                 {
+                    if (!Rain.Storms.Any(x => x.Order == item.StormIndex))
+                        continue;
                     raingaugeSettings.Add(item.Points[0]);
                     raingaugeID.Add(item.StormIndex);
                 }
 
                 List<List<IDateTimeValue>> rainInTD = new List<List<IDateTimeValue>>();
-                // Only storms whose Order matches a selected gauge's StormIndex are kept, sorted
-                // by Order, so rainInTD is aligned by storm order, not by the order of
-                // SelectedRaingauges.
-                foreach(var x in Rain.Storms.Where(x => raingaugeID.Contains(x.Order)).OrderBy(x => x.Order))
+                // One storm is taken per kept gauge, the one whose Order matches its StormIndex,
+                // so rainInTD is aligned with raingaugeSettings.
+                foreach(var x in raingaugeID.Select(id => Rain.Storms.First(s => s.Order == id)))
                 {
                     rainInTD.Add(x.MonitoredStormTimeSeries);
                 }
