@@ -675,6 +675,7 @@ namespace VO3.GIS
             {
                 _rainValues.Clear();
                 _subcatchmentStormMap.Clear();
+                _raingroup.Storms.Clear();
                 this.ValidateRain();
                 if (!outputLocation.Exists)
                 {
@@ -743,8 +744,9 @@ namespace VO3.GIS
             catch (Exception e)
             {
                 Log.Debug(e);
+                throw;
             }
-            // This runs even when setup failed, so the time loop always starts at StartDateTime.
+            // This runs only when setup completed.
             this.CurrentTimeStep = this.StartDateTime;
         }
 
