@@ -128,6 +128,7 @@ namespace VO3.GIS.MapTools
                 if (_firstGlyph == null)
                 {
                     _firstGlyph = _snapGlyph;
+                    _snapGlyph = null;
                     // The feedback is created per link as a red dotted line 2 wide. It is set to
                     // null after each link or reset.
                     if (_lineFeedback == null)
@@ -172,6 +173,7 @@ namespace VO3.GIS.MapTools
                     // feedback stopped. The next click therefore starts a new link.
                     _firstGlyph.AddLink(_snapGlyph, false, null);
                     _firstGlyph = null;
+                    _snapGlyph = null;
                     _lineFeedback.Stop();
                     _lineFeedback = null;
                 }
