@@ -21,8 +21,8 @@ namespace VO3.GIS
     public class OtthymoDRMTRainGroupGenericViewModel : DRMTRainGroupGenericViewModel
     {
         /// <summary>
-        /// Rebuilds the per-catchment storms for this run. Any exception is logged and swallowed,
-        /// so the run clock below is still reset even when validation or folder creation fails.
+        /// Rebuilds the per-catchment storms for this run. Any exception is logged and rethrown
+        /// to the caller, so the run clock below is only reset when setup succeeds.
         /// </summary>
         public override void InitializeRunParameters(bool isValidating)
         {
@@ -36,6 +36,7 @@ namespace VO3.GIS
                 // The map is rebuilt from scratch on every call, so it only holds catchments from
                 // this pass.
                 _subcatchmentStormMap.Clear();
+                _raingroup.Storms.Clear();
 
                 ValidateRain();
 
@@ -70,9 +71,10 @@ namespace VO3.GIS
             catch (Exception ex)
             {
                 Logger.Log.Debug(ex);
+                throw;
             }
 
-            // Runs after the try block, so it happens even when setup threw.
+            // Runs after the try block, only when setup completed.
             CurrentTimeStep = StartDateTime;
         }
     }
