@@ -91,7 +91,7 @@ namespace VO3.GIS
 				// is ordinal and case-sensitive.
 				foreach (string layerName in this.namePathPair.Keys)
 				{
-					expr = expr.Replace(layerName, this.namePathPair[layerName]);
+					expr = expr.Replace("\"" + layerName + "\"", "\"" + this.namePathPair[layerName] + "\"");
 				}
 				// The result is added to the map only when creation reports success, using the
 				// map's current spatial reference.
