@@ -156,7 +156,7 @@ namespace VO3.GIS
                 GISFunctions.SetRasterAnalysisEnvironment(rasterLayer.Raster, environmentPath);
 
                 //nullraster
-                if (GISFunctions.SetNullRaster(rasterLayer, "0", "Value < " + this.Threshold, environmentPath + "NullRaster"))
+                if (GISFunctions.SetNullRaster(rasterLayer, "0", "Value < " + this.Threshold.ToString(System.Globalization.CultureInfo.InvariantCulture), environmentPath + "NullRaster"))
                 {
                     //rastertopolygon with simplify
                     if (GISFunctions.RasterToPolygon(environmentPath + "NullRaster", null, environmentPath + "Polygon.shp", this.IsSimplify ? "1" : "0"))
