@@ -405,6 +405,7 @@ namespace VO3.GIS.SWMM
                 // Each new subcatchment takes the scenario's next hydrograph number.
                 directImperv = GlyphFactory.CreateGlyphInstance(typeof(Subcatchment), Map.Scenario.NextHydrographNumber(), null, null) as Subcatchment;
 
+                directImperv.Geometry = dcPolygon;
                 directImperv.Area = Math.Round(imperviousArea, 5);
                 // This flag is what makes the imperviousness update leave these subcatchments
                 // untouched.
