@@ -227,9 +227,11 @@ using ThirdParty.Controls;
             if (itemCollection.CurrentItem != null) {
                 do {
 
-                    var x1 = Convert.ToDouble(stationPropertyInfo.GetValue(itemCollection.CurrentItem, null));
-                    var y1 = Convert.ToDouble(levelPropertyInfo.GetValue(itemCollection.CurrentItem, null));
-                    pointPairList.Add(x1, y1);
+                    if (itemCollection.CurrentItem != CollectionView.NewItemPlaceholder) {
+                        var x1 = Convert.ToDouble(stationPropertyInfo.GetValue(itemCollection.CurrentItem, null));
+                        var y1 = Convert.ToDouble(levelPropertyInfo.GetValue(itemCollection.CurrentItem, null));
+                        pointPairList.Add(x1, y1);
+                    }
 
                 } while (itemCollection.MoveCurrentToNext());
             }
