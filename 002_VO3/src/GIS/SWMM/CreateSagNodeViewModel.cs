@@ -154,7 +154,7 @@ namespace VO3.GIS.SWMM {
                         point, false, true, null, typeof(StorageUnit), SewageType.Combined)
                         as StorageUnit;
                 var curve = new StorageCurve();
-                curve.Collection = Storage;
+                curve.Collection = new ObservableCollection<StorageCurveEntry>(Storage);
                 curve.Name = curve.Name+"-"+node.NHYD;
                 (Map.Scenario as VO3.BusinessObjects.SWMM.ScenarioSWMM).AddCurves(curve);
                 node.StorageCurve = curve;
@@ -216,8 +216,8 @@ namespace VO3.GIS.SWMM {
                 foreach (var tuple in elemList) {
 	                // The highest level goes to row 1 and the lowest to row Level, so lower
 	                // polygons add to deeper rows. If all levels are equal the step is zero and
-	                // the division fails, which is caught and logged.
-	                Storage[Level - Convert.ToInt32(((tuple.Item1 - min)/rangeDepth))].Area += tuple.Item2;
+	                // every polygon goes to row Level.
+	                Storage[rangeDepth > 0 ? Level - Convert.ToInt32(((tuple.Item1 - min)/rangeDepth)) : Level].Area += tuple.Item2;
                 }
 
                 // Each row's area becomes the total of all rows above it, so area grows with
