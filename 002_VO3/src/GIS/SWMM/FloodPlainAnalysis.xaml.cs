@@ -147,7 +147,7 @@ namespace VO3.GIS.SWMM
                     if (this.GeneratePointsAndClipBoundry(tempWorkspace.PathName + "\\Points", tempWorkspace.PathName + "\\Clip") &&
                         GISFunctions.CreateInterpolatedNaturalNeighborRaster(tempWorkspace.PathName + "\\Points", "Shape.Z", Convert.ToDecimal(GISFunctions.GetRasterCellSize(this.RasterLayer.ArcLayer as IRasterLayer)), RasterLayer.ArcLayer.AreaOfInterest, tempWorkspace.PathName + "\\Raster", true)
                         && GISFunctions.RasterSubtract(tempWorkspace.PathName + "\\Raster", sourceLayer, tempWorkspace.PathName + "\\Subtracted")
-                        && GISFunctions.SetNullRaster(tempWorkspace.PathName + "\\Subtracted", tempWorkspace.PathName + "\\Subtracted", string.Format("Value < {0}", this.MinimumFoodDepth), tempWorkspace.PathName + "\\NullRaster")
+                        && GISFunctions.SetNullRaster(tempWorkspace.PathName + "\\Subtracted", tempWorkspace.PathName + "\\Subtracted", string.Format(System.Globalization.CultureInfo.InvariantCulture, "Value < {0}", this.MinimumFoodDepth), tempWorkspace.PathName + "\\NullRaster")
                         && GISFunctions.ClipRaster(tempWorkspace.PathName + "\\NullRaster", tempWorkspace.PathName + "\\Clip", "#", "#", "ClippingGeometry", tempWorkspace.PathName + "\\CutRaster")
                         && GISFunctions.RasterToIntegerRaster(tempWorkspace.PathName + "\\CutRaster", tempWorkspace.PathName + "\\IntRaster")
                         && GISFunctions.RasterSubtract(tempWorkspace.PathName + "\\IntRaster", tempWorkspace.PathName + "\\IntRaster", tempWorkspace.PathName + "\\ZeroRaster")
