@@ -217,6 +217,12 @@ namespace VO3.GIS.SWMM
             return line.Angle;
         }
 
+        private static double AngleDifference(double angle1, double angle2)
+        {
+            var difference = Math.Abs(angle1 - angle2) % (2 * Math.PI);
+            return difference > Math.PI ? 2 * Math.PI - difference : difference;
+        }
+
         public void InterpolateCrossSectionPoints()
         {
             IFeatureLayer layer = Layer == null ? null : (Layer.ArcLayer as IFeatureLayer);
@@ -242,12 +248,17 @@ namespace VO3.GIS.SWMM
             // step below needs each section to hold at least two points at different locations.
             var polyline1 = GeneratePolyline(CrossSection1);
             var polyline2 = GeneratePolyline(CrossSection2);
+            if (polyline1 == null || polyline2 == null)
+            {
+                MessageBox.Show(Resources.INTERPOLATECROSSSECTION_E_SELECTPOINTSCROSSECTION, Resources.VO3_TITLE_WARNING, MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK);
+                return;
+            }
             var invertedPolyline = InvertPolyline(polyline1);
 
             // Both lines are ordered independently, so section 1 may run the opposite way. It is
             // reversed if that brings its direction closer to section 2. Without this, generated
             // lines would connect the left bank of one section to the right bank of the other.
-            if (Math.Abs(GetPolylineAngle(polyline1) - GetPolylineAngle(polyline2)) > Math.Abs(GetPolylineAngle(invertedPolyline) - GetPolylineAngle(polyline2)))
+            if (AngleDifference(GetPolylineAngle(polyline1), GetPolylineAngle(polyline2)) > AngleDifference(GetPolylineAngle(invertedPolyline), GetPolylineAngle(polyline2)))
             {
                 polyline1 = invertedPolyline;
             }
@@ -376,9 +387,14 @@ namespace VO3.GIS.SWMM
             
             var polyline1 = GeneratePolyline(CrossSection1);
             var polyline2 = GeneratePolyline(CrossSection2);
+            if (polyline1 == null || polyline2 == null)
+            {
+                MessageBox.Show(Resources.INTERPOLATECROSSSECTION_E_SELECTCROSSECTION, Resources.VO3_TITLE_WARNING, MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK);
+                return;
+            }
             var invertedPolyline = InvertPolyline(polyline1);
 
-            if (Math.Abs(GetPolylineAngle(polyline1) - GetPolylineAngle(polyline2)) > Math.Abs(GetPolylineAngle(invertedPolyline) - GetPolylineAngle(polyline2)))
+            if (AngleDifference(GetPolylineAngle(polyline1), GetPolylineAngle(polyline2)) > AngleDifference(GetPolylineAngle(invertedPolyline), GetPolylineAngle(polyline2)))
             {
                 polyline1 = invertedPolyline;
             }
