@@ -25,9 +25,8 @@ namespace VO3.GIS.SWMM
             // The view model is static, so it is shared by every instance of this dialog and keeps
             // its state between openings.
             _viewModel = _viewModel ?? new UpdateMapResultsViewModel();
-            // Takes the active scenario instead of the scenario passed in. It is null when the
-            // active scenario is not a SWMM scenario.
-            _viewModel.Scenario = Scenario.ActiveScenario as ScenarioSWMM;
+            // Takes the scenario passed in. It is null when that scenario is not a SWMM scenario.
+            _viewModel.Scenario = scenario as ScenarioSWMM;
             _viewModel.SelectedRun = run;
             DataContext = _viewModel;
         }
