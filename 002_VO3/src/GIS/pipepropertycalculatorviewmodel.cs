@@ -69,7 +69,8 @@ namespace VO3.GIS
         /// </summary>
         void SetIfEmpty(int fieldID, double value, IFeature feature)
         {
-            if (Convert.ToDouble(feature.get_Value(fieldID)) == 0)
+            object current = feature.get_Value(fieldID);
+            if (current is DBNull || Convert.ToDouble(current) == 0)
             {
                 feature.set_Value(fieldID, value);
             }
