@@ -201,7 +201,7 @@ namespace VO3
                     // and only rebuilds its columns.
                     Close();
                 }
-                else
+                else if (VO3MainViewModel.Singleton.CurrentProject != null)
                 {
                     //repopulate the data grid
                     this.PopulateDataGrid();
