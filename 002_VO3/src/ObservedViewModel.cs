@@ -155,7 +155,7 @@ namespace VO3
         /// </summary>
         public void RefreshGraph()
         {
-            if (Scenario.ActiveScenario == null || Scenario.ActiveScenario.CalibrationConfig.Count == 0) return;
+            if (Scenario.ActiveScenario == null) return;
             // Sets the field directly instead of the property, because the setter would call
             // RefreshGraph again.
             if (_calibrationConfig == null && Scenario.ActiveScenario.CalibrationConfig.Count > 0)
@@ -173,6 +173,8 @@ namespace VO3
             
             //Clear statistics
             StatisticsTable = null;
+            _measuredPoints = null;
+            _modeledPoints = null;
 
             // Curves and statistics are cleared before this check, so a point with no simulation
             // run shows an empty graph.
@@ -514,9 +516,9 @@ namespace VO3
                         }
                     }
 
-                    // With no kept points this builds a rect from MaxValue/MinValue corners
-                    // instead of staying empty, so "~" is not shown.
-                    rect = new Rect(new Point(minTime, minValue), new Point(maxTime, maxValue));
+                    // With no kept points the rect stays empty, so "~" is shown.
+                    if (minTime <= maxTime)
+                        rect = new Rect(new Point(minTime, minValue), new Point(maxTime, maxValue));
                 }
             }
             catch (Exception ex)
