@@ -745,7 +745,7 @@ namespace VO3
                 {
                     TimeSeriesGroup tsg = new BusinessObjects.TimeSeriesGroup();
                     // The inflow editor works on an empty TimeSeriesGroup. The group joins
-                    // Project.Inflows only on OK, and this branch does not save.
+                    // Project.Inflows only on OK, and is saved right away.
                     CollectionEdit inflowDialog = new CollectionEdit(tsg, "TimeSeriesCollection", null, true, true, true)
                     {
                         Title = "Inflow Editor",
@@ -754,6 +754,7 @@ namespace VO3
                     if (inflowDialog.ShowDialog().Value == true)
                     {
                         Project.Inflows.Add(tsg);
+                        Project.DBContext.SaveChanges();
                     }
                 }
 
