@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms.Integration;
+using System.Runtime.CompilerServices;
 using VO3.BusinessObjects;
 using ZedGraph;
 using DataGrid = System.Windows.Controls.DataGrid;
@@ -15,6 +16,15 @@ namespace VO3.Templates
     {
         private ZedGraphControl _zedGraph;
         private ObservedViewModel _viewModel;
+        private readonly ConditionalWeakTable<ZedGraphControl, ObservedViewModel> _graphViewModels = new ConditionalWeakTable<ZedGraphControl, ObservedViewModel>();
+
+        private ObservedViewModel ViewModelFor(ZedGraphControl graph)
+        {
+            ObservedViewModel viewModel;
+            if (graph != null && _graphViewModels.TryGetValue(graph, out viewModel))
+                return viewModel;
+            return _viewModel;
+        }
 
         public ObservedTemplate()
         {
@@ -35,6 +45,8 @@ namespace VO3.Templates
                     // The view model configures the graph; both are stored so zoom and scroll can
                     // refresh statistics.
                     viewModel.InitializeZedGraph(zedGraph);
+                    _graphViewModels.Remove(zedGraph);
+                    _graphViewModels.Add(zedGraph, viewModel);
                     _zedGraph = zedGraph;
                     _viewModel = viewModel;
                 }
@@ -62,20 +74,24 @@ namespace VO3.Templates
 
         private void zedGraph_ZoomEvent(ZedGraphControl sender, ZoomState oldState, ZoomState newState)
         {
-            if (_viewModel != null)
+            ZedGraphControl graph = sender ?? _zedGraph;
+            ObservedViewModel viewModel = ViewModelFor(graph);
+            if (viewModel != null)
             {
                 // Statistics follow the visible X range, so they cover only the zoomed span.
-                _viewModel.UpdateStatistics(_zedGraph.GraphPane.XAxis.Scale.Min, _zedGraph.GraphPane.XAxis.Scale.Max);
+                viewModel.UpdateStatistics(graph.GraphPane.XAxis.Scale.Min, graph.GraphPane.XAxis.Scale.Max);
             }
         }
 
         private void _zedGraph_ScrollEvent(object sender, System.Windows.Forms.ScrollEventArgs e)
         {
-            if (_viewModel != null)
+            ZedGraphControl graph = (sender as ZedGraphControl) ?? _zedGraph;
+            ObservedViewModel viewModel = ViewModelFor(graph);
+            if (viewModel != null)
             {
                 // Scrolling moves the visible range the same way zoom does, so statistics are
                 // recomputed too.
-                _viewModel.UpdateStatistics(_zedGraph.GraphPane.XAxis.Scale.Min, _zedGraph.GraphPane.XAxis.Scale.Max);
+                viewModel.UpdateStatistics(graph.GraphPane.XAxis.Scale.Min, graph.GraphPane.XAxis.Scale.Max);
             }
         }
 
