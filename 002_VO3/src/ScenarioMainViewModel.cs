@@ -2521,8 +2521,10 @@ namespace VO3
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception exception)
             {
+                Logger.Log.Debug(exception);
+                MessageBox.Show(exception.Message, VO3Main.MainForm.Title, MessageBoxButton.OK, MessageBoxImage.Stop);
             }
         }
         #endregion
@@ -2595,8 +2597,10 @@ namespace VO3
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception exception)
             {
+                Logger.Log.Debug(exception);
+                MessageBox.Show(exception.Message, VO3Main.MainForm.Title, MessageBoxButton.OK, MessageBoxImage.Stop);
             }
         }
         #endregion
@@ -2701,8 +2705,10 @@ namespace VO3
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception exception)
             {
+                Logger.Log.Debug(exception);
+                MessageBox.Show(exception.Message, VO3Main.MainForm.Title, MessageBoxButton.OK, MessageBoxImage.Stop);
             }
         }
         #endregion
@@ -2774,8 +2780,10 @@ namespace VO3
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception exception)
             {
+                Logger.Log.Debug(exception);
+                MessageBox.Show(exception.Message, VO3Main.MainForm.Title, MessageBoxButton.OK, MessageBoxImage.Stop);
             }
         }
         #endregion
