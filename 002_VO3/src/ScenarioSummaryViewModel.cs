@@ -297,7 +297,6 @@ namespace VO3
                         grid.ContextMenu.Items.Add(new MenuItem { Header = "Export Rating Curve (All)", Command = VO3MainViewModel.Singleton.ExportAllRatingCurvesCommand });
                     }
 
-                    BindingOperations.SetBinding(this, Autosave.TimerIntervalProperty, binding);
                     grid.AutoGenerateColumns = false;
                     grid.SelectionChanged += DataGrid_OnSelectionChanged;
                     grid.PreviewMouseDoubleClick += DataGrid_PreviewMouseDoubleClick;
