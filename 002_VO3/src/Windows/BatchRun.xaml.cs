@@ -52,7 +52,7 @@ namespace VO3.Windows
                 {
                     var pb = new ProgressDialog { Owner = VO3Main.MainForm, IsCancellingEnabled = true };
                     // The simulation runs through the progress dialog before the graph refresh and
-                    // save. Exceptions are only logged and the window stays open.
+                    // save. Exceptions are logged and shown to the user, and the window stays open.
                     pb.RunWorkerThread(10, VO3MainViewModel.Singleton.ActiveScenarioMainViewModel.RunSimulation);
                     VO3MainViewModel.Singleton.ObservedViewModel.RefreshGraph();
                     // Saved here because Window_Closed rejects all pending changes after the
@@ -64,6 +64,7 @@ namespace VO3.Windows
             catch (Exception ex)
             {
                 Logger.Log.Debug(ex);
+                MessageBox.Show(ex.Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -84,6 +85,7 @@ namespace VO3.Windows
             catch (Exception ex)
             {
                 Logger.Log.Debug(ex);
+                MessageBox.Show(ex.Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
