@@ -53,7 +53,7 @@ namespace VO3.Windows
                 {
                     var pb = new ProgressDialog { Owner = VO3Main.MainForm, IsCancellingEnabled = true };
                     // The simulation runs through the progress dialog before the graph refresh and
-                    // save. An exception anywhere is only logged and leaves the window open.
+                    // save. An exception anywhere is logged, shown to the user and leaves the window open.
                     pb.RunWorkerThread(10, VO3MainViewModel.Singleton.ActiveScenarioMainViewModel.RunSimulation);
                     VO3MainViewModel.Singleton.ObservedViewModel.RefreshGraph();
                     // Runs are saved here, because Window_Closed rejects every pending change once
@@ -65,6 +65,7 @@ namespace VO3.Windows
             catch (Exception ex)
             {
                 Logger.Log.Debug(ex);
+                MessageBox.Show(ex.Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -85,6 +86,7 @@ namespace VO3.Windows
             catch (Exception ex)
             {
                 Logger.Log.Debug(ex);
+                MessageBox.Show(ex.Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
