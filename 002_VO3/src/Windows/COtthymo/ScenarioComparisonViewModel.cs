@@ -151,7 +151,7 @@ namespace VO3.Windows.COtthymo
 
             // The saved variable is restored only if the current element still offers it.
             // Otherwise the first variable chosen by the Variables getter stays.
-            if (existingComparison != null && Variables.OfType<Enum>().Where(v => v.Equals(existingComparison.SelectVariable)).Count() > 0)
+            if (existingComparison != null && SelectedGlyph != null && Variables.OfType<Enum>().Where(v => v.Equals(existingComparison.SelectVariable)).Count() > 0)
             {
                 SelectVariable = existingComparison.SelectVariable;
             }
@@ -738,8 +738,9 @@ namespace VO3.Windows.COtthymo
 
         /// <summary>
         /// Month numbers from the smallest start month to the largest end month of the checked
-        /// runs, ignoring years, cast to WaterBalanceMonthType. For example, a March start and an
-        /// October end give months 3 to 10. With nothing checked, every enum value is listed.
+        /// runs, when each lies in one calendar year, cast to WaterBalanceMonthType. For example, a
+        /// March start and an October end give months 3 to 10. With nothing checked, or when a
+        /// checked run spans more than one calendar year, every enum value is listed.
         /// </summary>
         public Array Months
         {
@@ -752,6 +753,11 @@ namespace VO3.Windows.COtthymo
                     {
                         var minMonth = checkedRuns.Min(scen => (scen.Run as RunGroupContinuousOtthymo).StartAnalysisOn.Month);
                         var maxMonth = checkedRuns.Max(scen => (scen.Run as RunGroupContinuousOtthymo).EndAnalysisOn.Month);
+                        if (checkedRuns.Any(scen => (scen.Run as RunGroupContinuousOtthymo).StartAnalysisOn.Year < (scen.Run as RunGroupContinuousOtthymo).EndAnalysisOn.Year))
+                        {
+                            _months = Enum.GetValues(typeof(WaterBalanceMonthType));
+                            return _months;
+                        }
                         var months = new Enum[maxMonth - minMonth + 1];
                         int i = 0;
 
