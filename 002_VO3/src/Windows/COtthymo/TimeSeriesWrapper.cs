@@ -106,7 +106,7 @@ namespace VO3.Windows.COtthymo
         /// </summary>
         public void updateStatistics(System.DateTime startingTime, System.DateTime endingTime)
         {
-            if (_timeseries.Where(t => t.DateTime >= startingTime && t.DateTime <= endingTime).Count() > 0)
+            if (_timeseries != null && _timeseries.Where(t => t.DateTime >= startingTime && t.DateTime <= endingTime).Count() > 0)
             {
                 Min = System.Convert.ToDouble(_timeseries.Where(t => t.DateTime >= startingTime && t.DateTime <= endingTime).Min(ts => ts.Value).ToString(VO3MainViewModel.Singleton.PrecisionStringFormat));
                 Max = System.Convert.ToDouble(_timeseries.Where(t => t.DateTime >= startingTime && t.DateTime <= endingTime).Max(ts => ts.Value).ToString(VO3MainViewModel.Singleton.PrecisionStringFormat));
