@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -374,9 +375,9 @@ namespace VO3.Windows
                             // station, Z = depth above the transect's lowest point, roughness_CW
                             // (always 0), roughness_Manning, new_panel. For example, elevations
                             // 10.2 and 9.5 give Z values 0.7 and 0.
-                            line = "," + upNodeId + ",1," + entry.Station + ","
-                                + Math.Round(entry.Elevation - minDepth, 3) + ",0,"
-                                + rough
+                            line = "," + upNodeId + ",1," + Convert.ToString(entry.Station, CultureInfo.InvariantCulture) + ","
+                                + Convert.ToString(Math.Round(entry.Elevation - minDepth, 3), CultureInfo.InvariantCulture) + ",0,"
+                                + Convert.ToString(rough, CultureInfo.InvariantCulture)
                                 + ","
                                 + ((oldStation.HasValue && oldStation.Value == rough.Value) ? 0 : 1);
                             // Only the first row of each transect carries the hw_river_profile
@@ -433,11 +434,20 @@ namespace VO3.Windows
                     var _dataType = data.GetType();
                     Functions.GetElementTypeByPropertyName(_dataType);
                     MethodInfo methodAdd = _dataType.GetMethod("Add");
+                    int firstImported = data.Count;
                     foreach (var obj in objs)
                     {
                         // Each imported item is cloned before it is added. Add is found by
                         // reflection on the collection's runtime type.
                         methodAdd.Invoke(data, new object[] { (obj as VALRENOObject).Clone() });
+                    }
+                    ReindexItems();
+                    for (int i = firstImported; i < data.Count; i++)
+                    {
+                        var pattern = data[i] as TimePattern;
+                        if (pattern != null) pattern.PreviousOrder = pattern.Order;
+                        var unitHydrograph = data[i] as UnitHydrograph;
+                        if (unitHydrograph != null) unitHydrograph.PreviousOrder = unitHydrograph.Order;
                     }
                 }
 
