@@ -359,11 +359,10 @@ namespace VO3.Windows
                                 foreach (ShapeCurveEntry current in conduit.Shape.ShapeCurve.Collection.OrderBy(item => item.DepthOverFullDepth))
                                 {
                                     previous = previous ?? current;
-                                    // Only the change in DepthOverFullDepth is summed: the width
-                                    // sum is multiplied by 0.0, so after sorting the total equals
-                                    // the last depth ratio minus the first, and an empty curve
+                                    // Each pair of neighbouring entries adds a trapezoid: the mean
+                                    // width times the change in DepthOverFullDepth. An empty curve
                                     // gives 0.
-                                    areaTrapezoid += 0.0 * (previous.WidthOverFullDepth + current.WidthOverFullDepth) + (current.DepthOverFullDepth - previous.DepthOverFullDepth);
+                                    areaTrapezoid += 0.5 * (previous.WidthOverFullDepth + current.WidthOverFullDepth) * (current.DepthOverFullDepth - previous.DepthOverFullDepth);
                                     previous = current;
                                 }
                                 // 2 * sqrt(A / (2π)) is the diameter of a circle whose area is A /
