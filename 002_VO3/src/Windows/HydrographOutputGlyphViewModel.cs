@@ -226,10 +226,10 @@ namespace VO3.Windows
                 points.Add(new System.Windows.Point(new XDate(Convert.ToDateTime(item.DateTime).ToOADate()), Convert.ToDouble(item.Value)));
             }
 
-            // Unlike the other branch, minX and maxX are overwritten here rather than widened.
+            // As in the other branch, minX and maxX only widen the range the caller passed in.
             // Empty flow throws and is caught by the caller's handler.
-            minX = flow.Min(f => new XDate(Convert.ToDateTime(f.DateTime).ToOADate()));
-            maxX = flow.Max(f => new XDate(Convert.ToDateTime(f.DateTime).ToOADate()));
+            minX = Math.Min(minX, flow.Min(f => new XDate(Convert.ToDateTime(f.DateTime).ToOADate())));
+            maxX = Math.Max(maxX, flow.Max(f => new XDate(Convert.ToDateTime(f.DateTime).ToOADate())));
 
             //calculating the statistics
             Min = Convert.ToDouble(
