@@ -83,7 +83,7 @@ namespace VO3.Windows
                 { g.Label.BeginEdit(); }
 
                 //Get only the first glyph label properties...
-                if (this._glyphs.Length == 1)
+                if (this._glyphs.Length > 0)
                 {
                     foreach (string propName in this._glyphs[0].Label.Properties)
                     {
@@ -267,12 +267,20 @@ namespace VO3.Windows
 
         private void lbSelected_Drop(object sender, DragEventArgs e)
         {
-            UpdateListBox(this._lbAvailable, this._lbSelected, (PropertyInfo)e.Data.GetData(e.Data.GetFormats()[0]), e);
+            PropertyInfo oItem = e.Data.GetData(e.Data.GetFormats()[0]) as PropertyInfo;
+            if (oItem != null)
+            {
+                UpdateListBox(this._lbAvailable, this._lbSelected, oItem, e);
+            }
         }
 
         private void lbAvailable_Drop(object sender, DragEventArgs e)
         {
-            this.UpdateListBox(this._lbSelected, this._lbAvailable, (PropertyInfo)e.Data.GetData(e.Data.GetFormats()[0]), e);
+            PropertyInfo oItem = e.Data.GetData(e.Data.GetFormats()[0]) as PropertyInfo;
+            if (oItem != null)
+            {
+                this.UpdateListBox(this._lbSelected, this._lbAvailable, oItem, e);
+            }
         }
 
         /// <summary>
