@@ -115,10 +115,10 @@ namespace VO3.Windows.Otthymo
             set {
                 _selectedHydrograph = value;
                 OnPropertyChanged("SelectedHydroGraph");
-                // These names differ in case from the CN and IA properties, so those bindings may
-                // not refresh through this notice.
-                OnPropertyChanged("Cn");
-                OnPropertyChanged("Ia");
+                // These names match the CN and IA properties, so those bindings refresh through
+                // this notice.
+                OnPropertyChanged("CN");
+                OnPropertyChanged("IA");
 
                 UpdateCalculations(Convert.ToDouble(CN), Convert.ToDouble(IA));
 
@@ -238,6 +238,25 @@ namespace VO3.Windows.Otthymo
             calculationDescriptions.Add("_tbCN3Star", "CN₃* =     25400" + Environment.NewLine + "          -------------" + Environment.NewLine +"            (S* + 254)");
             calculationDescriptions.Add("_tbCN2Star", "CN₂* =     10 CN₃*" + Environment.NewLine + "          -------------" + Environment.NewLine + "            23-0.13CN₃*");
         }
+
+        /// <summary>
+        /// Checks that every element gives a finite CN2*, then restores the shown values.
+        /// </summary>
+        private bool AllElementsConvertible() {
+            bool allValid = true;
+            foreach (HydroGraph element in _hydrographs) {
+                decimal cnValue = element is StandHyd ? ((StandHyd) element).LossMethod.Cn : Convert.ToDecimal(element.GetPropertyValue("Cn"));
+                decimal iaValue = element is StandHyd ? ((StandHyd) element).LossMethod.Ia : Convert.ToDecimal(element.GetPropertyValue("Ia"));
+                UpdateCalculations(Convert.ToDouble(cnValue), Convert.ToDouble(iaValue));
+                if (double.IsNaN(CN2Star) || double.IsInfinity(CN2Star)) {
+                    allValid = false;
+                }
+            }
+            if (_selectedHydrograph != null) {
+                UpdateCalculations(Convert.ToDouble(CN), Convert.ToDouble(IA));
+            }
+            return allValid;
+        }
         #endregion
 
         #region Publick Method.
@@ -274,9 +293,9 @@ namespace VO3.Windows.Otthymo
         /// </summary>
         private void bnOK_Click(object sender, RoutedEventArgs e) {
             try {
-                // This check only covers the currently shown result, not each element computed in
-                // the loop below.
-                if (double.IsNaN(CN2Star) || double.IsInfinity(CN2Star)) {
+                // This check covers the currently shown result and each element computed in the
+                // loop below.
+                if (double.IsNaN(CN2Star) || double.IsInfinity(CN2Star) || !AllElementsConvertible()) {
                     MessageBox.Show(VO3.Properties.Resources.CNSTAREDITOR_E_CN2STARNOTANUMBER, Title, MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK);
                 }
                 else {
