@@ -196,10 +196,14 @@ namespace VO3.Windows.Otthymo
                 maxFlow = Math.Max((wrapper.Package as CrossPlotGlyphPackage).PeakFlow, maxFlow);
             }
             
-            this._flowPane.XAxis.Scale.Min = minTime;
-            this._flowPane.XAxis.Scale.Max = maxTime;
+            if (!Double.IsInfinity(minTime) && !Double.IsInfinity(maxTime))
+            {
+                this._flowPane.XAxis.Scale.Min = minTime;
+                this._flowPane.XAxis.Scale.Max = maxTime;
+            }
 
-            this._flowPane.YAxis.Scale.Max = maxFlow;
+            if (!Double.IsInfinity(maxFlow))
+                this._flowPane.YAxis.Scale.Max = maxFlow;
             // MaxAuto is set after the explicit max, so autoscaling overrides the peak-flow value
             // when axes are recalculated.
             this._flowPane.YAxis.Scale.MaxAuto = true;
