@@ -62,7 +62,7 @@ namespace VO3.Windows.Printing
                 {
                     // Bounds are truncated to whole pixels; zero width or height makes the
                     // constructor throw, so null is returned.
-                    bitmap = new RenderTargetBitmap((int)(bounds.Width), (int)(bounds.Height), graph.DpiX, graph.DpiY, PixelFormats.Pbgra32);
+                    bitmap = new RenderTargetBitmap((int)(bounds.Width * graph.DpiX / 96.0), (int)(bounds.Height * graph.DpiY / 96.0), graph.DpiX, graph.DpiY, PixelFormats.Pbgra32);
                 }
                 
 
