@@ -196,7 +196,7 @@ namespace VO3.Windows.PropertyEditor
 
             // A fresh collection of the same runtime type is filled from the sorted view, so the
             // saved order matches what the user sees.
-            object tmpcollection = Activator.CreateInstance(tmptype);
+            object tmpcollection = _datagrid.DataContext is DataTable ? (object)((DataTable)_datagrid.DataContext).Clone() : Activator.CreateInstance(tmptype);
             var tmp=CollectionViewSource.GetDefaultView(_datagrid.ItemsSource);
 
             var mi=tmptype.GetMethod("Add");
@@ -208,7 +208,12 @@ namespace VO3.Windows.PropertyEditor
                     // The new-row placeholder is a marker for the grid's blank input row, not a
                     // data item, so it must not be added.
                     if (tmp.CurrentItem != CollectionView.NewItemPlaceholder)
-                       mi.Invoke(tmpcollection,new []{tmp.CurrentItem});
+                    {
+                        if (tmpcollection is DataTable)
+                            ((DataTable)tmpcollection).ImportRow(((DataRowView)tmp.CurrentItem).Row);
+                        else
+                            mi.Invoke(tmpcollection,new []{tmp.CurrentItem});
+                    }
                 } while (tmp.MoveCurrentToNext());
             }
 
@@ -308,6 +313,8 @@ namespace VO3.Windows.PropertyEditor
             {
                 do
                 {
+                    if (cview.CurrentItem == CollectionView.NewItemPlaceholder)
+                        continue;
                     //if the property is a date then convert it to double
                     double xx;
                     double yy;
