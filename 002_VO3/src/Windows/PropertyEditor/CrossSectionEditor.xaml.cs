@@ -355,6 +355,8 @@ namespace VO3.Windows.PropertyEditor
             {
                 do
                 {
+                    if (view.CurrentItem == CollectionView.NewItemPlaceholder)
+                        continue;
                     double x = Convert.ToDouble(propertyX.GetValue(view.CurrentItem, null));
                     double y = Convert.ToDouble(propertyY.GetValue(view.CurrentItem, null));
                     pts1.Add(x, y);
