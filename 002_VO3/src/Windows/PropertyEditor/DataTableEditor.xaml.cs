@@ -278,6 +278,8 @@ namespace VO3.Windows.PropertyEditor
             //use the current view of the datatable
             for (int i = 0; i < _datatable.DefaultView.Count; i++)
             {
+                if (Convert.IsDBNull(_datatable.DefaultView[i][xindex]) || Convert.IsDBNull(_datatable.DefaultView[i][yindex]))
+                    continue;
                 double xx = Convert.ToDouble(_datatable.DefaultView[i][xindex]);
                 double yy = Convert.ToDouble(_datatable.DefaultView[i][yindex]);
                 ptList.Add(xx, yy);
