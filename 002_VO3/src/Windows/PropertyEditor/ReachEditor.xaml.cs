@@ -84,12 +84,20 @@ namespace VO3.Windows.PropertyEditor
 
         private void lbHeadWater_Drop (object sender, DragEventArgs e)
         {
-            UpdateListBox(_lbDistributed, _lbHeadWater, (Glyph)e.Data.GetData(e.Data.GetFormats()[0]), e);
+            Glyph oItem = e.Data.GetData(e.Data.GetFormats()[0]) as Glyph;
+            if (oItem != null)
+            {
+                UpdateListBox(_lbDistributed, _lbHeadWater, oItem, e);
+            }
         }
 
         private void lbDistributed_Drop(object sender, DragEventArgs e)
         {
-            UpdateListBox(_lbHeadWater, _lbDistributed, (Glyph)e.Data.GetData(e.Data.GetFormats()[0]), e);
+            Glyph oItem = e.Data.GetData(e.Data.GetFormats()[0]) as Glyph;
+            if (oItem != null)
+            {
+                UpdateListBox(_lbHeadWater, _lbDistributed, oItem, e);
+            }
         }
 
         private void MouseDrag(object sender, MouseEventArgs e)
