@@ -102,8 +102,8 @@ namespace VO3.Windows.PropertyEditor.Templates
         }
 
         /// <summary>
-        /// The finalizer detaches handlers from the last loaded combo box; it runs on the finalizer
-        /// thread, not the UI thread.
+        /// The finalizer runs on the finalizer thread, not the UI thread, so Dispose leaves the
+        /// combo box handlers alone there.
         /// </summary>
         ~ComboBoxTemplate()
         {
@@ -187,7 +187,7 @@ namespace VO3.Windows.PropertyEditor.Templates
         /// </summary>
         public void Dispose()
         {
-            if (_comboBox != null)
+            if (_comboBox != null && _comboBox.CheckAccess())
             {
                 _comboBox.SelectionChanged -= _selectionChangedDelagate;
                 _comboBox.MouseDoubleClick -= _mouseButtonDelegate;
