@@ -295,7 +295,7 @@ namespace VO3.Windows.Qualhymo
                             ClimateData.ParseRainfallAsHEC(rainfallData, filePath, false))
                         {
                             // Only the first rain gauge is fed; it must exist, or the index throws
-                            // and the status stays Parsing because the catch only logs.
+                            // and the catch marks the status Invalid.
                             if(QualhymoScenario.RainGauges[0].InputFiles.Count == 0)
                                 QualhymoScenario.RainGauges[0].AddInputFile((ClimateData)rainfallData.Clone(), QualhymoScenario, 1);
                             else
@@ -330,9 +330,12 @@ namespace VO3.Windows.Qualhymo
             }
             catch (Exception e)
             {
-                // Any failure is only logged and the status is not changed, so the icon keeps
-                // showing Parsing.
+                // Any failure is logged and the file's status is marked Invalid.
                 Logger.Log.Debug(e);
+                if (importFileType == ImportFileType.Rainfall)
+                    RainfallStatus = ImportFileStatus.Invalid;
+                else if (importFileType == ImportFileType.Temperature)
+                    TemperatureStatus = ImportFileStatus.Invalid;
             }
         }
         #endregion
