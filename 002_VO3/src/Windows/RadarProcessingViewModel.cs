@@ -269,10 +269,10 @@ namespace VO3.Windows
                                 string[] splitString = line.Substring(5, line.Length - 5).Split(',');
                                 for (int i = 0; i < splitString.Length; i += 3)
                                 {
-                                    var X = Convert.ToDouble(splitString[i + 1]);
-                                    var Y = Convert.ToDouble(splitString[i]);
+                                    var X = Convert.ToDouble(splitString[i + 1], System.Globalization.CultureInfo.InvariantCulture);
+                                    var Y = Convert.ToDouble(splitString[i], System.Globalization.CultureInfo.InvariantCulture);
                                     // Negative radar values are clamped to 0.
-                                    var data = Math.Max(0, Convert.ToDouble(splitString[i + 2]));
+                                    var data = Math.Max(0, Convert.ToDouble(splitString[i + 2], System.Globalization.CultureInfo.InvariantCulture));
                                     if (X >= envelop.XMin && X <= envelop.XMax && Y >= envelop.YMin && Y <= envelop.YMax)
                                     {
                                         intensityFrame.Add(new PointStruct(X, Y), data);
