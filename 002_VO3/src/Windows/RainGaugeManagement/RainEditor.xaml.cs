@@ -465,6 +465,7 @@ namespace VO3.Windows.RainGaugeManagement
             catch (Exception ex)
             {
                 Logger.Log.Debug(ex);
+                MessageBox.Show(ex.Message, Resources.RAINGROUPEDITOR_TITLE, MessageBoxButton.OK, MessageBoxImage.Error);
             }
             finally
             {
@@ -533,7 +534,10 @@ namespace VO3.Windows.RainGaugeManagement
         {
             // The insert index can equal Count when dropping below the last item, so it is clamped
             // to the last valid index for Move.
-            Rain.Storms.Move(Rain.Storms.IndexOf(dropInfo.Data as Storm), Math.Min(dropInfo.InsertIndex, Rain.Storms.Count - 1));
+            var oldIndex = Rain.Storms.IndexOf(dropInfo.Data as Storm);
+            if (oldIndex < 0) return;
+            var newIndex = dropInfo.InsertIndex > oldIndex ? dropInfo.InsertIndex - 1 : dropInfo.InsertIndex;
+            Rain.Storms.Move(oldIndex, Math.Min(newIndex, Rain.Storms.Count - 1));
             ReindexStorms();
 
         }
