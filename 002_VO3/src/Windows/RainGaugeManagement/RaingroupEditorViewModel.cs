@@ -262,6 +262,7 @@ namespace VO3.Windows.RainGaugeManagement
             catch (Exception ex)
             {
                 Logger.Log.Debug(ex);
+                MessageBox.Show(ex.Message, Resources.RAINGROUPEDITOR_TITLE, MessageBoxButton.OK, MessageBoxImage.Error);
             }
 
         }
@@ -336,7 +337,12 @@ namespace VO3.Windows.RainGaugeManagement
         {
             // InsertIndex can equal Count when dropping after the last item; clamping to Count - 1
             // keeps Move within range.
-            this.Rain.InputFiles.Move(this.Rain.InputFiles.IndexOf(dropInfo.Data as InputFile), Math.Min(dropInfo.InsertIndex, this.Rain.InputFiles.Count - 1));
+            int oldIndex = this.Rain.InputFiles.IndexOf(dropInfo.Data as InputFile);
+            if (oldIndex < 0) return;
+            int newIndex = dropInfo.InsertIndex;
+            if (oldIndex < newIndex)
+                newIndex--;
+            this.Rain.InputFiles.Move(oldIndex, Math.Min(newIndex, this.Rain.InputFiles.Count - 1));
             ReindexInputFiles();
         }
                 #endregion
