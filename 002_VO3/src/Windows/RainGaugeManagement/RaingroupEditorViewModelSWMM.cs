@@ -75,7 +75,9 @@ namespace VO3.Windows.RainGaugeManagement
             if (idx > -1)
             {
                 Rain.InputFiles.RemoveAt(idx);
-                Rain.InputFiles.Insert(idx, SWMMStorm.Create() as InputFile);
+                var storm = SWMMStorm.Create() as InputFile;
+                storm.Index = inputfile.Index;
+                Rain.InputFiles.Insert(idx, storm);
             }
         }
     }
