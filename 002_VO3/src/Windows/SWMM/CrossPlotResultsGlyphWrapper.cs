@@ -253,11 +253,14 @@ namespace VO3.Windows.SWMM
     
     public void updateStatistics (System.DateTime startingTime, System.DateTime endingTime)
     {
-      if (TimeSeries.Where(t => t.DateTime >= startingTime && t.DateTime <= endingTime).Count() > 0)
+      if (!(Run.Run is VO3.BusinessObjects.Data.RunGroupContinuousOtthymo)) return;
+      var timeSeries = TimeSeries;
+      if (timeSeries == null) return;
+      if (timeSeries.Where(t => t.DateTime >= startingTime && t.DateTime <= endingTime).Count() > 0)
       {
-        Min = Convert.ToDouble(TimeSeries.Where(t => t.DateTime >= startingTime && t.DateTime <= endingTime).Min(ts => ts.Value).ToString(VO3MainViewModel.Singleton.PrecisionStringFormat));
-        Max = Convert.ToDouble(TimeSeries.Where(t => t.DateTime >= startingTime && t.DateTime <= endingTime).Max(ts => ts.Value).ToString(VO3MainViewModel.Singleton.PrecisionStringFormat));
-        Mean = Convert.ToDouble(TimeSeries.Where(t => t.DateTime >= startingTime && t.DateTime <= endingTime).Average(ts => ts.Value).ToString(VO3MainViewModel.Singleton.PrecisionStringFormat));
+        Min = Convert.ToDouble(timeSeries.Where(t => t.DateTime >= startingTime && t.DateTime <= endingTime).Min(ts => ts.Value).ToString(VO3MainViewModel.Singleton.PrecisionStringFormat));
+        Max = Convert.ToDouble(timeSeries.Where(t => t.DateTime >= startingTime && t.DateTime <= endingTime).Max(ts => ts.Value).ToString(VO3MainViewModel.Singleton.PrecisionStringFormat));
+        Mean = Convert.ToDouble(timeSeries.Where(t => t.DateTime >= startingTime && t.DateTime <= endingTime).Average(ts => ts.Value).ToString(VO3MainViewModel.Singleton.PrecisionStringFormat));
         OnPropertyChanged("Mean");
         OnPropertyChanged("Min");
         OnPropertyChanged("Max");
