@@ -521,8 +521,9 @@ namespace VO3.Windows.SWMM
             finally
             {
                 // In finally, so the axis range is set even when generation throws. In the example
-                // above this gives 66.
-                _maxXValue = currentLength;
+                // above this gives 66. An empty path keeps the previous range with the kept series.
+                if (_linkPath != null && _linkPath.Count() > 0)
+                    _maxXValue = currentLength;
             }
         }
 
