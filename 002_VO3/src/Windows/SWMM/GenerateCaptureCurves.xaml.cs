@@ -189,6 +189,7 @@ namespace VO3.Windows.SWMM
       catch (Exception ex)
       {
         Logger.Log.Debug(ex);
+        MessageBox.Show(ex.Message, Properties.Resources.GENERATECAPTURECURVES_TITLE, MessageBoxButton.OK, MessageBoxImage.Error);
       }
     }
 
