@@ -133,8 +133,9 @@ namespace VO3.Windows.SWMM
       {
         _includeErrors = value;
         // Setting Filter again makes the view refresh with the new flag; before the first
-        // validation VALRENOErrorsWarnings is null, so these setters expect Validate to have run.
-        this.VALRENOErrorsWarnings.Filter = new Predicate<object>(VALRENOErrorsFilter);
+        // validation VALRENOErrorsWarnings is null, so only the flag is stored until Validate runs.
+        if (this.VALRENOErrorsWarnings != null)
+          this.VALRENOErrorsWarnings.Filter = new Predicate<object>(VALRENOErrorsFilter);
       }
     }
 
@@ -148,7 +149,8 @@ namespace VO3.Windows.SWMM
       set
       {
         _includeWarnings = value;
-        this.VALRENOErrorsWarnings.Filter = new Predicate<object>(VALRENOErrorsFilter);
+        if (this.VALRENOErrorsWarnings != null)
+          this.VALRENOErrorsWarnings.Filter = new Predicate<object>(VALRENOErrorsFilter);
       }
     }
     #endregion // Filter
