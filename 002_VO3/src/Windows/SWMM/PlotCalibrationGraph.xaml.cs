@@ -399,9 +399,11 @@ namespace VO3.Windows.SWMM
             // not stack old series.
             _rainFallPane.CurveList.Clear();
             _flowPane.CurveList.Clear();
+            this._measuredPoints = null;
+            this._modeledPoints = null;
 
-            // Without a simulation run nothing is plotted, but the summary table is still rebuilt
-            // from the points the fields already hold.
+            // Without a simulation run nothing is plotted, and the summary table is rebuilt
+            // without points.
             if (_calibrationConfig.SimulationRun != null)
             {
                 if (_calibrationConfig.Subcatchment != null)
@@ -602,6 +604,11 @@ namespace VO3.Windows.SWMM
         private void CalculateStatistics(IPointList measured, IPointList modeled, out double perdiff, out double r2, out double nse, bool ignoreNegativeLevel = false,
             double xMinLimit = double.MinValue, double xMaxLimit = double.MaxValue)
         {
+            if (measured == null || modeled == null)
+            {
+                perdiff = r2 = nse = double.NaN;
+                return;
+            }
 
             // Pairs are keyed by the exact OA date, so a modeled value counts only when its time
             // matches a measured time exactly. Hashtable.Add throws on a repeated key, so measured
