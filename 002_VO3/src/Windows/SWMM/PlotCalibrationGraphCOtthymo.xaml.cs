@@ -202,7 +202,7 @@ namespace VO3.Windows.SWMM
 				_selectedInterval = value;
 				OnPropertyChanged("SelectedInterval");
 
-				RefreshGraph(false);
+				RefreshGraph(true);
 			}
 		}
 
@@ -312,8 +312,8 @@ namespace VO3.Windows.SWMM
 							}
 
 							// Rainfall drives the rows, and modeled and groundwater are read by
-							// the same index, so those lists must be at least as long as the
-							// rainfall list.
+							// the same index, so the modeled list must be at least as long as the
+							// rainfall list. Groundwater is written only where a value exists.
 							var count = dataR.Count();
 							for (var i = 0; i < count; i++)
 							{
@@ -329,7 +329,7 @@ namespace VO3.Windows.SWMM
 								sw.Write(dateFormat, dataR[i].DateTime, dataR[i].Value, measured == double.MaxValue ? -99.0 : measured, dataM[i].Value);
 
 
-								if (F1)
+								if (F1 && i < dataGW.Count)
 								{
 									sw.Write(dateFormat2, dataGW[i].Value);
 								}
@@ -606,8 +606,7 @@ namespace VO3.Windows.SWMM
 
         /// <summary>
         /// Rebuilds every curve from the cached SummaryData for the selected interval. Statistics
-        /// are recomputed only when asked, because an interval change keeps the tables of the
-        /// current config.
+        /// are recomputed only when asked.
         /// </summary>
         private void RefreshGraph(bool updateStatistics)
         {
