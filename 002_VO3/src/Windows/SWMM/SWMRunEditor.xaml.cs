@@ -71,6 +71,12 @@ namespace VO3.Windows.SWMM
                         }).ContinueWith((value) =>
                             {
                                 _viewModel.IsBusy = false;
+                                if (value.IsFaulted)
+                                {
+                                    Logger.Log.Debug(value.Exception);
+                                    MessageBox.Show(value.Exception.GetBaseException().Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                                    return;
+                                }
                                 // DialogResult is set only after the run has finished, so the
                                 // dialog stays open while the simulation runs.
                                 DialogResult = true;
