@@ -55,9 +55,9 @@ namespace VO3.Windows.ScenarioManagement
             }
             catch (System.Exception ex)
             {
-                // If SaveChanges throws, the clone object is still returned even though it was not
-                // persisted.
+                // If SaveChanges throws, null is returned because the clone was not persisted.
                 Logger.Log.Debug(ex);
+                cloned = null;
             }
             return cloned;
         }
