@@ -29,8 +29,9 @@ namespace VO3.Windows.ScenarioManagement
             catch (System.Exception ex)
             {
                 // Exceptions from opening the project or building the window are logged at debug
-                // level and not rethrown.
+                // level and rethrown.
                 Logger.Log.Debug(ex);
+                throw;
             }
         }
         private void bnImport_Click(object sender, RoutedEventArgs e)
