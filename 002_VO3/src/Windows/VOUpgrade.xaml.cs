@@ -33,11 +33,18 @@ namespace VO3.Windows
         private void _btnNow_Click(object sender, RoutedEventArgs e)
         {
             RegistryKey myKey = Registry.ClassesRoot.OpenSubKey("htmlfile\\shell\\open\\command", false);
-            string Value = (string)myKey.GetValue(null, null);
-            // Assumes the registered command starts with a quoted executable path; path[1] is the
+            string Value = myKey == null ? null : myKey.GetValue(null, null) as string;
+            // When the registered command starts with a quoted executable path, path[1] is the
             // text between the first two quotes.
-            string[] path = Value.Split('"');
-            Process.Start(path[1], VO3.Properties.Resources.VO3_DOWNLOADLINK);
+            string[] path = Value == null ? new string[0] : Value.Split('"');
+            if (path.Length > 1)
+            {
+                Process.Start(path[1], VO3.Properties.Resources.VO3_DOWNLOADLINK);
+            }
+            else
+            {
+                Process.Start(VO3.Properties.Resources.VO3_DOWNLOADLINK);
+            }
             this.Close();
         }
 
