@@ -51,10 +51,21 @@ namespace VO3.Windows
         private void btnUpgrade_Click(object sender, RoutedEventArgs e)
         {
             // reference http://stackoverflow.com/questions/2424899/launch-a-shell-s-default-browser-programmatically
-            string executableFilePath = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(@"htmlfile\shell\open\command", false).GetValue(null, null).ToString().Split('"')[1];
+            RegistryKey commandKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(@"htmlfile\shell\open\command", false);
+            object command = commandKey == null ? null : commandKey.GetValue(null, null);
+            string[] commandParts = command == null ? new string[0] : command.ToString().Split('"');
+            string executableFilePath = commandParts.Length > 1 ? commandParts[1] : null;
             // The download link is passed as the argument to the browser executable read from the
             // htmlfile open command, taking the text between the first pair of quotes.
-            System.Diagnostics.Process.Start(executableFilePath, VO3.Properties.Resources.VO3_DOWNLOADLINK);
+            // When no quoted path is available, the link is opened through the shell instead.
+            if (string.IsNullOrEmpty(executableFilePath))
+            {
+                System.Diagnostics.Process.Start(VO3.Properties.Resources.VO3_DOWNLOADLINK);
+            }
+            else
+            {
+                System.Diagnostics.Process.Start(executableFilePath, VO3.Properties.Resources.VO3_DOWNLOADLINK);
+            }
             // The About box closes once the browser has been launched.
             this.Close();
         }
