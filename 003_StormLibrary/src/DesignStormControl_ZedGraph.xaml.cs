@@ -19,6 +19,9 @@ namespace StormLibrary
     /// </summary>
     public partial class DesignStormControl_ZedGraph : UserControl
     {
+        private Storm _boundStorm;
+        private System.ComponentModel.PropertyChangedEventHandler _stormChangedHandler;
+
         public DesignStormControl_ZedGraph()
         {
             InitializeComponent();
@@ -26,6 +29,10 @@ namespace StormLibrary
             DataContextChanged += ( s, e ) =>
             {
                 PointPairList pointList = new PointPairList();
+
+                if( _boundStorm != null )
+                    _boundStorm.PropertyChanged -= _stormChangedHandler;
+                _boundStorm = null;
 
                 if( e.NewValue is Storm )
                 {
@@ -37,7 +44,7 @@ namespace StormLibrary
                     } );
 
                     // if data changed
-                    myStorm.PropertyChanged += (sss,eee)=>
+                    _stormChangedHandler = (sss,eee)=>
                     {
                         if(eee.PropertyName == "DesignStormTimeSeries")
                         {
@@ -50,6 +57,8 @@ namespace StormLibrary
                             UpdateZedGraph( dplist );
                         }
                     };
+                    myStorm.PropertyChanged += _stormChangedHandler;
+                    _boundStorm = myStorm;
                 }
                 else if( e.NewValue is DesignStorm )
                 {
@@ -66,7 +75,12 @@ namespace StormLibrary
         private void UpdateZedGraph( IPointList pointlist )
         {
             if( pointlist.Count == 0 )
+            {
+                if( _zedGraph.GraphPane != null )
+                    _zedGraph.GraphPane.CurveList.Clear();
+                _zedGraph.Invalidate();
                 return;
+            }
 
             Fill RainfallFill = new Fill(System.Drawing.Color.Blue);
 
