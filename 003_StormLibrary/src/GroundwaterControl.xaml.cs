@@ -48,7 +48,14 @@ namespace StormLibrary
             }
 
             if( pointlist.Count == 0 )
+            {
+                if( _zedGraph.GraphPane != null )
+                {
+                    _zedGraph.GraphPane.CurveList.Clear();
+                    _zedGraph.Invalidate();
+                }
                 return;
+            }
 
             Fill myFill = new Fill( System.Drawing.Color.Blue );
             try
