@@ -86,7 +86,7 @@ namespace StormLibrary
             if (sortedDataPoints.IndexOf(dataPoint) == sortedDataPoints.Count() - 1)
             {
                 coordinateStart = this.ActualIndependentAxis.GetPlotAreaCoordinate(dataPoint.ActualIndependentValue);
-                coordinateEnd = this.ActualIndependentAxis.GetPlotAreaCoordinate(dataPoint.ActualIndependentValue.ToDouble() + getDataPointLength());
+                coordinateEnd = new UnitValue(coordinateStart.Value + getDataPointLength(), coordinateStart.Unit);
                 return new Range<UnitValue>(new UnitValue(coordinateStart.Value, coordinateStart.Unit), new UnitValue(coordinateEnd.Value, coordinateEnd.Unit));
             }
             // An empty range makes UpdateDataPoint skip the point, leaving it where the base
