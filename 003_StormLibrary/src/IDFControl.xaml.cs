@@ -157,7 +157,11 @@ namespace StormLibrary {
         private void updateChart(object sender, NotifyCollectionChangedEventArgs e) {
             if (e.Action == NotifyCollectionChangedAction.Add) {
                 foreach (var new_item in e.NewItems) {
-                    AddCurve(new_item as IDFCurve);
+                    var new_curve = new_item as IDFCurve;
+                    if (new_curve != null) {
+                        new_curve.PropertyChanged += RedrawCharts;
+                    }
+                    AddCurve(new_curve);
                 }
             } else if (e.Action == NotifyCollectionChangedAction.Remove) {
                 foreach (var old_itme in e.OldItems) {
