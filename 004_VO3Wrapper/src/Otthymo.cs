@@ -101,14 +101,16 @@ namespace VO3.Wrapper
         /// </summary>
         protected override void CleanUp()
         {
-            // The readers are closed before the temp folder is deleted. CleanUp assumes
-            // InitializeRun opened them; otherwise Close is called on null.
+            // The readers are closed before the temp folder is deleted. A reader that
+            // InitializeRun did not open is skipped.
             FINISH();
 
-            _readDetail.Close();
+            if (_readDetail != null)
+                _readDetail.Close();
             _readDetail = null;
 
-            _readSummary.Close();
+            if (_readSummary != null)
+                _readSummary.Close();
             _readSummary = null;
 
             Directory.Delete(_tempPath, true);
@@ -562,7 +564,8 @@ namespace VO3.Wrapper
                     }
                 }
 
-                _currentRun.SimulationSummary.Add(summary);
+                if (_currentRun.SimulationSummary.IndexOf(summary) < 0)
+                    _currentRun.SimulationSummary.Add(summary);
             }
 
         }
