@@ -26,6 +26,7 @@ using VO3.BusinessObjects.SWMM.Hydrology;
 using VO3.BusinessObjects.SWMM.Infiltration;
 using VO3.BusinessObjects.SWMM.Quality;
 using System.Runtime.InteropServices;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace VO3.Wrapper
@@ -88,6 +89,7 @@ namespace VO3.Wrapper
                         // finally block restores the previous active scenario even after failures.
                         Scenario.ActiveScenario = run.Scenario;
                         GenerateInputFile(run, false);
+                        var currentRun = _currentRun;
 
                         // Forces a collection between runs, because large input builders are
                         // discarded here.
@@ -96,12 +98,12 @@ namespace VO3.Wrapper
                         {
                             // Status changes are posted to the UI scheduler, because the run
                             // itself executes on a pool thread.
-                            Task.Factory.StartNew(value => run.Status = " [Running]", uiThreadContext);
+                            Task.Factory.StartNew(() => run.Status = " [Running]", CancellationToken.None, TaskCreationOptions.None, uiThreadContext);
 
                             // Execute SWMM
-                            var arguments = "\"" + _currentRun.TempFolderPath + "input.in\"" + " " + 
-                                "\"" + _currentRun.TempFolderPath + "report.out\"" + " " +
-                                "\"" + _currentRun.TempFolderPath + "report.bin\"";
+                            var arguments = "\"" + currentRun.TempFolderPath + "input.in\"" + " " + 
+                                "\"" + currentRun.TempFolderPath + "report.out\"" + " " +
+                                "\"" + currentRun.TempFolderPath + "report.bin\"";
                             // The engine executable is expected beside the application. The input,
                             // report and binary output paths are quoted, so folders with spaces
                             // work.
@@ -110,7 +112,7 @@ namespace VO3.Wrapper
 
                             // An exit code of 0 is reported as completed, and anything else as
                             // failed.
-                            Task.Factory.StartNew(value => run.Status = swmmFile.ExitCode == 0 ? " [Completed]" : " [Failed]", uiThreadContext);
+                            Task.Factory.StartNew(() => run.Status = swmmFile.ExitCode == 0 ? " [Completed]" : " [Failed]", CancellationToken.None, TaskCreationOptions.None, uiThreadContext);
                         });
                         // The continuation runs on the UI scheduler once the engine process has
                         // exited.
@@ -120,7 +122,7 @@ namespace VO3.Wrapper
                     {
                         // If the input file cannot be built, that run is marked and logged, and
                         // the loop moves on to the next run.
-                        Task.Factory.StartNew(value => run.Status = " [Failed - Input File]", uiThreadContext);
+                        Task.Factory.StartNew(() => run.Status = " [Failed - Input File]", CancellationToken.None, TaskCreationOptions.None, uiThreadContext);
                         Logger.Log.Debug(ex);
                     }
                 }
@@ -326,24 +328,24 @@ namespace VO3.Wrapper
             parameters.AppendLine(AddParameter("ALLOW_PONDING", ConvertBoolToString(options.AllowPonding), padding));
             parameters.AppendLine(AddParameter("SKIP_STEADY_STATE", ConvertBoolToString(options.SkipSteadyPeriods), padding));
             // Dates use MM/dd/yyyy and times use HH:mm:ss. Sweep dates keep only month and day.
-            parameters.AppendLine(AddParameter("START_DATE", _currentRun.StartAnalysisOn.ToString(DATEFORMAT), padding));
-            parameters.AppendLine(AddParameter("START_TIME", _currentRun.StartAnalysisOn.ToString(TIMEFORMAT), padding));
-            parameters.AppendLine(AddParameter("END_DATE", _currentRun.EndAnalysisOn.ToString(DATEFORMAT), padding));
-            parameters.AppendLine(AddParameter("END_TIME", _currentRun.EndAnalysisOn.ToString(TIMEFORMAT), padding));
-            parameters.AppendLine(AddParameter("REPORT_START_DATE", _currentRun.StartReportingOn.ToString(DATEFORMAT), padding));
-            parameters.AppendLine(AddParameter("REPORT_START_TIME", _currentRun.StartReportingOn.ToString(TIMEFORMAT), padding));
-            parameters.AppendLine(AddParameter("SWEEP_START", _currentRun.StartSweepingOn.ToString(MONTHDAYFORMAT), padding));
-            parameters.AppendLine(AddParameter("SWEEP_END", _currentRun.EndSweepingOn.ToString(MONTHDAYFORMAT), padding));
+            parameters.AppendLine(AddParameter("START_DATE", _currentRun.StartAnalysisOn.ToString(DATEFORMAT, CultureInfo.InvariantCulture), padding));
+            parameters.AppendLine(AddParameter("START_TIME", _currentRun.StartAnalysisOn.ToString(TIMEFORMAT, CultureInfo.InvariantCulture), padding));
+            parameters.AppendLine(AddParameter("END_DATE", _currentRun.EndAnalysisOn.ToString(DATEFORMAT, CultureInfo.InvariantCulture), padding));
+            parameters.AppendLine(AddParameter("END_TIME", _currentRun.EndAnalysisOn.ToString(TIMEFORMAT, CultureInfo.InvariantCulture), padding));
+            parameters.AppendLine(AddParameter("REPORT_START_DATE", _currentRun.StartReportingOn.ToString(DATEFORMAT, CultureInfo.InvariantCulture), padding));
+            parameters.AppendLine(AddParameter("REPORT_START_TIME", _currentRun.StartReportingOn.ToString(TIMEFORMAT, CultureInfo.InvariantCulture), padding));
+            parameters.AppendLine(AddParameter("SWEEP_START", _currentRun.StartSweepingOn.ToString(MONTHDAYFORMAT, CultureInfo.InvariantCulture), padding));
+            parameters.AppendLine(AddParameter("SWEEP_END", _currentRun.EndSweepingOn.ToString(MONTHDAYFORMAT, CultureInfo.InvariantCulture), padding));
             parameters.AppendLine(AddParameter("DRY_DAYS", _currentRun.AntecedentDryDays.ToString(CultureInfo.InvariantCulture), padding));
 
             // Time Steps
-            parameters.AppendLine(AddParameter("REPORT_STEP", options.ReportingTime.ToString(TIMEFORMAT), padding));
-            parameters.AppendLine(AddParameter("WET_STEP", options.RunoffWetWeatherTime.ToString(TIMEFORMAT), padding));
-            parameters.AppendLine(AddParameter("DRY_STEP", options.RunoffDryWeatherTime.ToString(TIMEFORMAT), padding));
+            parameters.AppendLine(AddParameter("REPORT_STEP", options.ReportingTime.ToString(TIMEFORMAT, CultureInfo.InvariantCulture), padding));
+            parameters.AppendLine(AddParameter("WET_STEP", options.RunoffWetWeatherTime.ToString(TIMEFORMAT, CultureInfo.InvariantCulture), padding));
+            parameters.AppendLine(AddParameter("DRY_STEP", options.RunoffDryWeatherTime.ToString(TIMEFORMAT, CultureInfo.InvariantCulture), padding));
             // Routing seconds are formatted through a DateTime so that the value comes out as
             // HH:mm:ss. For example, 30 becomes 00:00:30. Only the time of day is printed, so
             // 86400 seconds or more would wrap around to 00:00:00 and up.
-            parameters.AppendLine(AddParameter("ROUTING_STEP", (new DateTime()).Add(TimeSpan.FromSeconds(options.RoutingSeconds)).ToString(TIMEFORMAT), padding));
+            parameters.AppendLine(AddParameter("ROUTING_STEP", (new DateTime()).Add(TimeSpan.FromSeconds(options.RoutingSeconds)).ToString(TIMEFORMAT, CultureInfo.InvariantCulture), padding));
             parameters.AppendLine(AddParameter("LENGTHENING_STEP", options.ConduitLengtheningTimeStep.ToString(CultureInfo.InvariantCulture), padding));
             // The adjustment factor is stored as a percent but written as a fraction, so 75
             // becomes 0.75. When variable stepping is off, 0 is written.
@@ -590,7 +592,7 @@ namespace VO3.Wrapper
             foreach (Subcatchment item in subcatchments)
                 parameters.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0,-16} {1,-16} {2,-16} {3,-8} {4,-8} {5,-8} {6,-8} {7,-8} {8,-8}", 
                     item.NHYD, GetStormName(GetStorm(item)), item.OutletNode != null ? item.OutletNode.NHYD.ToString(CultureInfo.InvariantCulture) : "*", 
-                    item.Area, item.PercentImperv, item.Width, item.PercentSlope, item.CurbLength, item.SnowPack == null ? string.Empty : item.SnowPack.Name));
+                    item.Area, item.PercentImperv, item.Width, item.PercentSlope, item.CurbLength, GetTableVariableName(item.SnowPack, string.Empty)));
         }
 
         private void ExportSubAreas(StringBuilder parameters)
@@ -622,8 +624,8 @@ namespace VO3.Wrapper
                         break;
                     case TemperatureDataSource.ExternalClimateFile:
                         if (climatology.StartReadingFileAt)
-                            parameterValue = " " + climatology.StartReadingFileAtDate.ToString(DATEFORMAT);
-                        parameters.AppendLine(AddParameter("FILE", climatology.TemperatureExternalFile + parameterValue));
+                            parameterValue = " " + climatology.StartReadingFileAtDate.ToString(DATEFORMAT, CultureInfo.InvariantCulture);
+                        parameters.AppendLine(AddParameter("FILE", "\"" + climatology.TemperatureExternalFile + "\"" + parameterValue));
                         break;
                 }
 
@@ -637,7 +639,7 @@ namespace VO3.Wrapper
                         foreach (var item in climatology.MonthlyWindSpeed)
                             temp += " " + item.WindSpeed;
 
-                        parameters.AppendLine(AddParameter("WINDSPEED", temp));
+                        parameters.AppendLine(AddParameter("WINDSPEED", "MONTHLY" + temp));
                         break;
                 }
 
@@ -1093,6 +1095,7 @@ namespace VO3.Wrapper
                 }
 
                 parameters.AppendLine(param.ToString());
+                param.Clear();
             }
         }
 
@@ -1117,7 +1120,7 @@ namespace VO3.Wrapper
                         // rather than a calendar date. Those entries are written as hours since
                         // MinValue. For example, 1 day 6 hours becomes 30.
                         if (timeSeries.DateTime.Date.Year != DateTime.MinValue.Year)
-                            parameters.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0,-16} {1,-10} {2,-10} {3,-10}", name, timeSeries.DateTime.ToString(DATEFORMAT).ToString(CultureInfo.InvariantCulture), timeSeries.DateTime.ToString("HH:mm").ToString(CultureInfo.InvariantCulture), timeSeries.Value.ToString(CultureInfo.InvariantCulture)));
+                            parameters.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0,-16} {1,-10} {2,-10} {3,-10}", name, timeSeries.DateTime.ToString(DATEFORMAT, CultureInfo.InvariantCulture), timeSeries.DateTime.ToString("HH:mm", CultureInfo.InvariantCulture), timeSeries.Value.ToString(CultureInfo.InvariantCulture)));
                         else
                             parameters.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0,-16} {1,-10} {2,-10}", name, timeSeries.DateTime.Subtract(DateTime.MinValue).TotalHours.ToString(CultureInfo.InvariantCulture), timeSeries.Value.ToString(CultureInfo.InvariantCulture)));
                     }
@@ -1140,7 +1143,7 @@ namespace VO3.Wrapper
                     // Storm series follow the same rule: calendar entries get date and time
                     // columns, and elapsed entries get hours only.
                     if (timeSeries.DateTime.Date.Year != DateTime.MinValue.Year)
-                        parameters.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0,-16} {1,-10} {2,-10} {3,-10}", name, timeSeries.DateTime.ToString(DATEFORMAT).ToString(CultureInfo.InvariantCulture), timeSeries.DateTime.ToString("HH:mm").ToString(CultureInfo.InvariantCulture), timeSeries.Value.ToString(CultureInfo.InvariantCulture)));
+                        parameters.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0,-16} {1,-10} {2,-10} {3,-10}", name, timeSeries.DateTime.ToString(DATEFORMAT, CultureInfo.InvariantCulture), timeSeries.DateTime.ToString("HH:mm", CultureInfo.InvariantCulture), timeSeries.Value.ToString(CultureInfo.InvariantCulture)));
                     else
                         parameters.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0,-16} {1,-10} {2,-10}", name, timeSeries.DateTime.Subtract(DateTime.MinValue).TotalHours.ToString(CultureInfo.InvariantCulture), timeSeries.Value.ToString(CultureInfo.InvariantCulture)));
                 }
