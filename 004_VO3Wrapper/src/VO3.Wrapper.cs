@@ -616,9 +616,17 @@ namespace VO3.Wrapper
                 }
                 // Steps the counter back onto the last sum, so AddDataIndex registers that sum as
                 // this glyph's output instead of an unused slot. With a single parent no ADD runs,
-                // and the index registered is one below the counter at entry.
-                _currentDataIndex--;
-                FillGlyphOutFlow(glyph, AddDataIndex(glyph, 0));
+                // and the parent's index is registered as this glyph's output.
+                if (orderedGlyphs.Count > 1)
+                {
+                    _currentDataIndex--;
+                    FillGlyphOutFlow(glyph, AddDataIndex(glyph, 0));
+                }
+                else
+                {
+                    DuplicateDataIndex(orderedGlyphs[0], glyph, 0);
+                    FillGlyphOutFlow(glyph, GetDataIndex(glyph, 0));
+                }
             }
             else if (glyph is VO3.BusinessObjects.Qualhymo.Commands.Split)
             {
