@@ -146,9 +146,11 @@ namespace GIS.BusinessObjects.Analysis
         /// <returns></returns>
         public override int GetHashCode()
         {
-            // The hash uses object identity, so two Coordinates that are equal by value usually
-            // have different hashes. Hash-based collections will not match them.
-            return base.GetHashCode();
+            // The hash is computed from X and Y, so Coordinates that are equal by value share a hash.
+            // Zero is normalised so that 0.0 and -0.0, which compare equal, hash alike.
+            double x = X == 0 ? 0.0 : X;
+            double y = Y == 0 ? 0.0 : Y;
+            return x.GetHashCode() ^ (y.GetHashCode() * 397);
         }
         #endregion
     }
