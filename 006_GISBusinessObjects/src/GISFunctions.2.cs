@@ -886,7 +886,7 @@ namespace GIS.BusinessObjects
                 try
                 {
                     // Do the search
-                    featureCursor = featureLayer.FeatureClass.Search(sfilter, true);
+                    featureCursor = featureLayer.FeatureClass.Search(sfilter, false);
                     comReleaser.ManageLifetime(featureCursor);
                 }
                 catch (COMException comex)
