@@ -548,7 +548,7 @@ namespace GIS.BusinessObjects
                                 double tempDistanceAlongCurve = 0;
                                 double tempDistanceFromCurve = 0;
                                 bool rightside = false;
-                                IPoint locationPoint = null;
+                                IPoint locationPoint = new PointClass();
                                 // Get the Distance Along and Offset measure of a Point
                                 if (distanceAlongOriginalLine)
                                 {
