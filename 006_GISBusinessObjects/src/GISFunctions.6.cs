@@ -276,10 +276,9 @@ namespace GIS.BusinessObjects
                         {
                             if (!excludedFields.Contains(i))
                             {
-                                // Values are joined with bare commas and no quoting. A value that
-                                // itself contains a comma or a line break adds extra columns or
-                                // rows to the output.
-                                line = line + row.get_Value(i) + ",";
+                                // Values are joined with commas. A value that itself contains a
+                                // comma, a quote or a line break is wrapped in quotes.
+                                line = line + EscapeCsvValue(row.get_Value(i)) + ",";
                             }
                         }
 
@@ -295,6 +294,16 @@ namespace GIS.BusinessObjects
                 Logger.Log.Debug(exception);
             }
             return false;
+        }
+
+        private static string EscapeCsvValue(object value)
+        {
+            string text = Convert.ToString(value);
+            if (text.IndexOfAny(new[] { ',', '"', '\r', '\n' }) >= 0)
+            {
+                return "\"" + text.Replace("\"", "\"\"") + "\"";
+            }
+            return text;
         }
 
         public static bool ClipShapeFile(IFeatureLayer sourceFile, IFeatureLayer clipFile, string tolerance,
@@ -575,10 +584,9 @@ namespace GIS.BusinessObjects
                            // direction. For example, XMin 100 and XMax 200 become 70 and 230.
                            extent.Expand(30, 30, false);
                         }
-                        // This extent string is built in the order XMin YMax XMax YMin, which is
-                        // different from the XMin YMin XMax YMax order used in IsNullRaster and
-                        // RasterToPoint.
-                        gp.SetEnvironmentValue("extent", extent.XMin + " " + extent.YMax + " " + extent.XMax + " " + extent.YMin);
+                        // This extent string is built in the order XMin YMin XMax YMax, the same
+                        // order used in IsNullRaster and RasterToPoint.
+                        gp.SetEnvironmentValue("extent", extent.XMin + " " + extent.YMin + " " + extent.XMax + " " + extent.YMax);
                     }
 
                     gp.OverwriteOutput = true;
@@ -624,7 +632,7 @@ namespace GIS.BusinessObjects
                         // The IDW extent is taken from the caller's envelope as given.
                         // expandExtent is never applied here, and the point layer is not merged
                         // in.
-                        gp.SetEnvironmentValue("extent", extent.XMin + " " + extent.YMax + " " + extent.XMax + " " + extent.YMin);
+                        gp.SetEnvironmentValue("extent", extent.XMin + " " + extent.YMin + " " + extent.XMax + " " + extent.YMax);
                     }
 
                     gp.OverwriteOutput = true;
@@ -696,7 +704,7 @@ namespace GIS.BusinessObjects
                         {
                             extent.Expand(30, 30, false);
                         }
-                        gp.SetEnvironmentValue("extent", extent.XMin + " " + extent.YMax + " " + extent.XMax + " " + extent.YMin);
+                        gp.SetEnvironmentValue("extent", extent.XMin + " " + extent.YMin + " " + extent.XMax + " " + extent.YMax);
                     }
 
                     gp.OverwriteOutput = true;
