@@ -971,7 +971,7 @@ namespace GIS.BusinessObjects
             }
             catch (Exception)
             {
-                
+                throw;
             }
 
             return featureClass;
