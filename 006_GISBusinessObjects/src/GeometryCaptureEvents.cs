@@ -443,6 +443,7 @@ namespace GIS.BusinessObjects
             _mapControl.OnKeyUp += mapControl_OnKeyUp;
 
             _lambdaExpression = executeCommad;
+            _cancelCommand = null;
             _cancelOnRightClick = cancelOnRightClick;
 
             _resetCapture = resetCapture;
@@ -461,6 +462,7 @@ namespace GIS.BusinessObjects
             _mapControl.MousePointer = esriControlsMousePointer.esriPointerPencil;
 
             _captureType = CaptureGeometryType.Polygon;
+            _cancelOnRightClick = false;
             _mapControl.OnMouseDown += mapControl_OnMouseDown;
             _mapControl.OnDoubleClick += _mouseDoubleClickEvent;
             _mapControl.OnMouseMove += _mouseMoveEvent;
@@ -490,6 +492,7 @@ namespace GIS.BusinessObjects
 
             _lambdaExpression = executeCommand;
             _featureLayerClass = featureLayerClass;
+            _cancelCommand = null;
             _cancelOnRightClick = cancelOnRightClick;
 
             _resetCapture = resetCapture;
@@ -504,6 +507,7 @@ namespace GIS.BusinessObjects
             _mapControl.MousePointer = esriControlsMousePointer.esriPointerPencil;
 
             _captureType = CaptureGeometryType.Polyline;
+            _cancelOnRightClick = false;
            
             _mapControl.OnMouseDown += mapControl_OnMouseDown;
             _mapControl.OnDoubleClick += _mouseDoubleClickEvent;
@@ -525,12 +529,14 @@ namespace GIS.BusinessObjects
             _mapControl.MousePointer = esriControlsMousePointer.esriPointerCrosshair;
 
             _captureType = CaptureGeometryType.Rubberband;
+            _cancelOnRightClick = false;
             
             _mapControl.OnMouseDown += mapControl_OnMouseDown;
             _mapControl.OnMouseMove += _mouseMoveEvent;
             _mapControl.OnKeyUp += mapControl_OnKeyUp;
 
             _lambdaExpression = executeCommand;
+            _cancelCommand = null;
 
             _resetCapture = resetCapture;
 
