@@ -656,9 +656,10 @@ namespace GIS.BusinessObjects.LayerProperties
                 // into a new GDI+ bitmap.
                 Bitmap tempBitmap = System.Drawing.Bitmap.FromHbitmap(new System.IntPtr(_symbologyStyleClass.PreviewItem(styleGalleryItem, width, height).Handle));
                 MemoryStream ms = new MemoryStream();
-                // BMP keeps the pixels lossless. The stream stays at its end position, and
-                // BitmapImage reads from the stream it is given.
+                // BMP keeps the pixels lossless. The stream is rewound after saving, because
+                // BitmapImage reads from the stream's current position.
                 tempBitmap.Save(ms, ImageFormat.Bmp);                
+                ms.Position = 0;
                 previewBitmapImage = new BitmapImage();
                 previewBitmapImage.BeginInit();
                 // The stream is left open, because BitmapImage may decode it lazily when no
