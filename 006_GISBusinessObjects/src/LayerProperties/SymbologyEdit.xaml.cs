@@ -334,6 +334,7 @@ namespace GIS.BusinessObjects.LayerProperties
             // EndInit.
             SymbologlyPreview = new BitmapImage();
             SymbologlyPreview.BeginInit();
+            bitmapStream.Position = 0;
             SymbologlyPreview.StreamSource = bitmapStream;
             SymbologlyPreview.EndInit();
 
@@ -356,14 +357,16 @@ namespace GIS.BusinessObjects.LayerProperties
             if (_styleGalleryItem.Item is IMultiLayerMarkerSymbol)
             {
                 GISFunctions.GetRGB((_styleGalleryItem.Item as IMultiLayerMarkerSymbol).Color.RGB, out red, out green, out blue);
+                double angle = (_styleGalleryItem.Item as IMultiLayerMarkerSymbol).Angle;
                 SymbolSize = (_styleGalleryItem.Item as IMultiLayerMarkerSymbol).Size;
-                SymbolAngle = (_styleGalleryItem.Item as IMultiLayerMarkerSymbol).Angle;
+                SymbolAngle = angle;
             }
             else if (_styleGalleryItem.Item is ISimpleMarkerSymbol)
             {
                 GISFunctions.GetRGB((_styleGalleryItem.Item as ISimpleMarkerSymbol).Color.RGB, out red, out green, out blue);
+                double angle = (_styleGalleryItem.Item as ISimpleMarkerSymbol).Angle;
                 SymbolSize = (_styleGalleryItem.Item as ISimpleMarkerSymbol).Size;
-                SymbolAngle = (_styleGalleryItem.Item as ISimpleMarkerSymbol).Angle;
+                SymbolAngle = angle;
             }
             else if (_styleGalleryItem.Item is ISimpleLineSymbol)
             {
