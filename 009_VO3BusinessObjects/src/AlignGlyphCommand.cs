@@ -55,9 +55,11 @@ namespace VO3.BusinessObjects {
         _selectedGlyphsOriginalPosition.Add(new PointPosition() { x = glyph.Left, y = glyph.Top });
       }
       // Shrinks the box by 35 so Right and Bottom act as the last valid left or top edge; an empty
-      // selection leaves Rect.Empty, and changing its size throws.
-      _boundingBox.Height -= 35;
-      _boundingBox.Width -= 35;
+      // selection leaves Rect.Empty as it is.
+      if (!_boundingBox.IsEmpty) {
+        _boundingBox.Height -= 35;
+        _boundingBox.Width -= 35;
+      }
     }
     #endregion
 
