@@ -165,7 +165,7 @@ namespace VO3.BusinessObjects
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Id.GetHashCode();
         }
 
         public override string ToString()
