@@ -57,6 +57,11 @@ namespace VO3.BusinessObjects.COtthymo
                 {
                     // The file starts and ends with the same 4-byte mark. The trailing copy is
                     // written last, so a mismatch means the run has not finished writing.
+                    if (_reader.BaseStream.Length < 2 * (int)4)
+                    {
+                        //incomplete write, do not compute
+                        return;
+                    }
                     int _fileRunSequenceBeginMark = _reader.ReadInt32();
                     _reader.BaseStream.Seek(-1 * (int)4, SeekOrigin.End);
                     int _fileRunSequenceEndMark = _reader.ReadInt32();
@@ -285,7 +290,7 @@ namespace VO3.BusinessObjects.COtthymo
         /// </summary>
         public int getLIDFlowResultIndex(Glyph glyph, FlowType _type)
         {
-            int _index = 0;
+            int _index = -1;
             if (glyph is SoakawayPit)
             {
                 if (_type == FlowType.Overflow)
@@ -522,8 +527,9 @@ namespace VO3.BusinessObjects.COtthymo
             }
             else if (glyph is RouteWetland)
             {
-                // Every RouteWetland column is averaged, including precipitation.
-                _type = ContinouOtthymoDataSummaryType.Average;
+                // Every RouteWetland column is averaged except precipitation, which is summed.
+                if ((ContinuousOtthymoRouteWetlandResultType)resultIndex != ContinuousOtthymoRouteWetlandResultType.PrecipitationMM)
+                    _type = ContinouOtthymoDataSummaryType.Average;
             }
             else if (glyph is SoakawayPit)
             {
