@@ -563,9 +563,9 @@ namespace VO3.BusinessObjects.COtthymo.LID
                 result.Add(Convert.ToSingle(dischargeStorage.Storage));
             }
 
-            // The full count is written, but at most 100 pairs follow. With 120 points the header
-            // says 120 and only 100 pairs are emitted.
-            result.Add(DepthCurve.Count);
+            // At most 100 pairs are written, and the count matches the pairs emitted. With 120
+            // points the header says 100 and 100 pairs are emitted.
+            result.Add(Math.Min(100, DepthCurve.Count));
             for (Int32 i = 0; i < Math.Min(100, DepthCurve.Count); i++)
             {
                 DepthDischarge depthDischargeData = DepthCurve[i];
