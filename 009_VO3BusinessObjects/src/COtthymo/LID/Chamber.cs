@@ -474,9 +474,8 @@ namespace VO3.BusinessObjects.COtthymo.LID
                 parameters.Add(Convert.ToSingle(depthStorage.Storage));
             }
 
-            // The full count is written, but at most 100 pairs follow. With 120 rows the count
-            // says 120 while only 100 pairs are emitted.
-            parameters.Add(DepthCurve.Count);
+            // At most 100 pairs are written, and the count gives the number of pairs that follow.
+            parameters.Add(Math.Min(100, DepthCurve.Count));
             for (var i = 0; i < Math.Min(100, DepthCurve.Count); i++)
             {
                 var pair = DepthCurve[i];
