@@ -190,12 +190,11 @@ namespace VO3.BusinessObjects.COtthymo.LID
             get { return _soil_depth; }
             set
             {
-                // The change is recorded and announced as "Depth", the same name used for the
-                // channel depth parameter, not as "SoilDepth". Listeners cannot tell the two
-                // apart.
-                SetModified(this, "Depth", _soil_depth, value);
+                // The change is recorded and announced as "SoilDepth", separate from the
+                // channel depth parameter.
+                SetModified(this, "SoilDepth", _soil_depth, value);
                 _soil_depth = value;
-                OnPropertyChanged("Depth");
+                OnPropertyChanged("SoilDepth");
             }
         }
 
@@ -299,9 +298,8 @@ namespace VO3.BusinessObjects.COtthymo.LID
                 result.Add(Convert.ToSingle(depthLengthData.Length));
             }
 
-            // The full count is written, but at most 100 pairs follow. With 120 points the header
-            // says 120 and only 100 pairs are emitted.
-            result.Add(DepthCurve.Count);
+            // At most 100 pairs are written, and the count matches the pairs that follow.
+            result.Add(Math.Min(100, DepthCurve.Count));
             for (Int32 i = 0; i < Math.Min(100, DepthCurve.Count); i++)
             {
                 DepthDischarge depthDischargeData = DepthCurve[i];
