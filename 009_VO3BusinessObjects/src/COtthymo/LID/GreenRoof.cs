@@ -480,14 +480,14 @@ namespace VO3.BusinessObjects.COtthymo.LID
             array.Add((float)InflowType);
             // Each curve is written as its count followed by (x, y) pairs, with at most 100 pairs.
             // For example, a 2-point storage curve adds 1 + 4 = 5 floats.
-            array.Add(StorageCurve.Count);
+            array.Add(Math.Min(100, StorageCurve.Count));
             for (int i = 0; i < Math.Min(100, StorageCurve.Count); i++)
             {
                 StageArea sa = StorageCurve[i];
                 array.Add(Convert.ToSingle(sa.Stage));
                 array.Add(Convert.ToSingle(sa.Area));
             }
-            array.Add(DepthCurve.Count);
+            array.Add(Math.Min(100, DepthCurve.Count));
             for (int i = 0; i < Math.Min(100, DepthCurve.Count); i++)
             {
                 DepthDischarge dd = DepthCurve[i];
