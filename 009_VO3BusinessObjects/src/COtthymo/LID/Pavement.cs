@@ -349,7 +349,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
                 array.Add(Convert.ToSingle(sa.Stage));
                 array.Add(Convert.ToSingle(sa.Area));
             }
-            array.Add(DepthCurve.Count);
+            array.Add(Math.Min(100, DepthCurve.Count));
             for (int i = 0; i < Math.Min(100,DepthCurve.Count); i++)
             {
                 DepthDischarge dd = DepthCurve[i];
