@@ -356,8 +356,8 @@ namespace VO3.BusinessObjects.COtthymo.LID
             // With a stage-discharge outlet the invert is written as 0.
             parameters.Add(OutletType == LIDOutletType.StageDischarge ? 0.0f : (float)Invert);
 
-            // This count is not capped, but the loop below writes at most 100 pairs.
-            parameters.Add(DepthCurve.Count());
+            // This count is capped at 100, matching the pairs the loop below writes.
+            parameters.Add(Math.Min(100, DepthCurve.Count()));
 
             for (var i = 0; i < Math.Min(100, DepthCurve.Count); i++)
             {
