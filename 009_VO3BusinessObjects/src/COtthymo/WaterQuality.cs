@@ -197,8 +197,9 @@ namespace VO3.BusinessObjects.COtthymo
         #endregion
 
         /// <summary>
-        /// Folds several periods into this instance: loads, average concentrations and inflow
-        /// values are summed, Area comes from the first item, and the peak is the largest single
+        /// Folds several periods into this instance: loads and the other values are summed,
+        /// average concentrations (TSSAvg, TPAvg and their inflow values) are averaged, Area comes
+        /// from the first item, and the peak is the largest single
         /// peak. A null or empty sequence returns early and leaves every value unchanged.
         /// </summary>
         protected virtual void summarizeWaterQuality(IEnumerable<WaterQuality> data)
@@ -213,10 +214,10 @@ namespace VO3.BusinessObjects.COtthymo
             Area = data.First().Area;
             TP = data.Sum(d => d.TP);
             TSS = data.Sum(d => d.TSS);
-            // Average concentrations are added, not averaged, so two periods at 10 mg/l each give
-            // 20 mg/l here.
-            TSSAvg = data.Sum(d => d.TSSAvg);
-            TPAvg = data.Sum(d => d.TPAvg);
+            // Average concentrations are averaged, so two periods at 10 mg/l each give
+            // 10 mg/l here.
+            TSSAvg = data.Average(d => d.TSSAvg);
+            TPAvg = data.Average(d => d.TPAvg);
             TSSOutflow = data.Sum(d => d.TSSOutflow);
             TPOutflow = data.Sum(d => d.TPOutflow);
             TSSOverflow = data.Sum(d => d.TSSOverflow);
@@ -224,12 +225,12 @@ namespace VO3.BusinessObjects.COtthymo
             TSSUnderdrainflow = data.Sum(d => d.TSSUnderdrainflow);
             TPUnderdrainflow = data.Sum(d => d.TPUnderdrainflow);
 
-            // Inflow values are summed alongside the outflow values, so the reduction rates below
-            // compare the combined totals.
+            // Inflow values are folded as the outflow values are, so the reduction rates below
+            // compare like with like.
             TSSIN = data.Sum(d => d.TSSIN);
             TPIN = data.Sum(d => d.TPIN);
-            TPAvgIN = data.Sum(d => d.TPAvgIN);
-            TSSAvgIN = data.Sum(d => d.TSSAvgIN);
+            TPAvgIN = data.Average(d => d.TPAvgIN);
+            TSSAvgIN = data.Average(d => d.TSSAvgIN);
 
             PeakFlow = data.Max(d => d.PeakFlow);
             // Takes the time that belongs to the largest peak. With equal peaks, the stable sort
