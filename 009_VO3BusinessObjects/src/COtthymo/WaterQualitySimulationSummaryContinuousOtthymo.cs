@@ -24,6 +24,7 @@ namespace VO3.BusinessObjects.COtthymo {
         #region Volume units converted to cubed meters from cubed feet
         [DataMember]
         [DisplayName("LID Inflow")]
+        [PropertyUnits("m³", "ft³", 35.3146667, 3)]
         public double LIDInflow { get; set; }
 
         /// <summary>
@@ -62,6 +63,7 @@ namespace VO3.BusinessObjects.COtthymo {
             // infiltration 30, ET 10, outflow 20, overflow 5 and underdrain 15 give a change of
             // 20. Any new LID flow term must be subtracted here too.
             get { return this.LIDInflow - this.LIDInfiltration - this.LIDET - this.LIDOutflow - this.LIDOverflow - this.LIDUnderdrainflow; }
+            private set { }
         }
 
         #endregion
@@ -357,23 +359,23 @@ namespace VO3.BusinessObjects.COtthymo {
             // yearly data
             this.WaterQualityYearly = new List<WaterQuality>();
             if (yearMonthWaterQuality.Count() > 0) {
-                // Concentration fields such as TPAvg and TSSAvg are summed per year here, the same
-                // way as the loads.
+                // Loads are summed per year; average concentrations such as TPAvg and TSSAvg are
+                // averaged.
                 foreach (WaterQualityYearly item in yearMonthWaterQuality.GroupBy(item1 => item1.PeakFlowTime.Year, (year, data) => new WaterQualityYearly {
                     Year = year,
                     Area = data.First().Area,
                     TP = data.Sum(d => d.TP),
                     TSS = data.Sum(d => d.TSS),
-                    TPAvg = data.Sum(d => d.TPAvg),
-                    TSSAvg = data.Sum(d => d.TSSAvg),
+                    TPAvg = data.Average(d => d.TPAvg),
+                    TSSAvg = data.Average(d => d.TSSAvg),
                     TPOutflow = data.Sum(d => d.TPOutflow),
                     TSSOutflow = data.Sum(d => d.TSSOutflow),
                     TPOverflow = data.Sum(d => d.TPOverflow),
                     TSSOverflow = data.Sum(d => d.TSSOverflow),
                     TPUnderdrainflow = data.Sum(d => d.TPUnderdrainflow),
                     TSSUnderdrainflow = data.Sum(d => d.TSSUnderdrainflow),
-                    TPIN = data.Sum(d => d.TPIN), TPAvgIN = data.Sum(d => d.TPAvgIN),
-                    TSSIN = data.Sum(d => d.TSSIN), TSSAvgIN = data.Sum(d => d.TSSAvgIN),
+                    TPIN = data.Sum(d => d.TPIN), TPAvgIN = data.Average(d => d.TPAvgIN),
+                    TSSIN = data.Sum(d => d.TSSIN), TSSAvgIN = data.Average(d => d.TSSAvgIN),
                     PeakFlow = data.Max(d => d.PeakFlow),
                     PeakFlowTime = data.OrderByDescending(d => d.PeakFlow).Select(d => d.PeakFlowTime).First()
                 })) {
