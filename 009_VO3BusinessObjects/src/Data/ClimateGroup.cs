@@ -80,9 +80,8 @@ namespace VO3.BusinessObjects.Data
                     return null;
                 }
 
-                // The first series decides the step for the whole group, so the order of the
-                // collection matters.
-                var largestTS = TimeSeriesDataCollection.First();
+                // The series with the largest step decides the step for the whole group.
+                var largestTS = TimeSeriesDataCollection.OrderByDescending(ts => ts.TimeStepMinute).First();
                 return largestTS.TimeStepMinute;
             }
         }
@@ -102,9 +101,10 @@ namespace VO3.BusinessObjects.Data
                     }
 
                     // The latest start among the series, so the group begins only when every
-                    // series has data. Series with no start are skipped; if none has one, Max
-                    // throws.
-                    _startingTime = new DateTime(TimeSeriesDataCollection.Where(ts => ts.StartingTime != null).Max(ts => ts.StartingTime.Value.Ticks));
+                    // series has data. Series with no start are skipped; if none has one, the
+                    // result is null.
+                    var startTicks = TimeSeriesDataCollection.Where(ts => ts.StartingTime != null).Max(ts => (long?)ts.StartingTime.Value.Ticks);
+                    _startingTime = startTicks.HasValue ? new DateTime(startTicks.Value) : (DateTime?)null;
                 }
                 return _startingTime;
             }
@@ -124,7 +124,8 @@ namespace VO3.BusinessObjects.Data
 
                     // The earliest end among the series, so the group window is the span they all
                     // cover.
-                    _endingTime = new DateTime(TimeSeriesDataCollection.Where(ts => ts.EndingTime != null).Min(ts => ts.EndingTime.Value.Ticks));
+                    var endTicks = TimeSeriesDataCollection.Where(ts => ts.EndingTime != null).Min(ts => (long?)ts.EndingTime.Value.Ticks);
+                    _endingTime = endTicks.HasValue ? new DateTime(endTicks.Value) : (DateTime?)null;
                 }
                 return _endingTime;
             }
