@@ -202,8 +202,9 @@ namespace VO3.BusinessObjects.Data
         /// </summary>
         public virtual void ClearSimulationResults()
         {
-            // If TempFolderPath is empty, this DirectoryInfo raises ArgumentException, which is
-            // not caught here.
+            // If TempFolderPath is empty, there is no folder to delete.
+            if (string.IsNullOrEmpty(TempFolderPath))
+                return;
             DirectoryInfo runDirectory = new DirectoryInfo(TempFolderPath);
             if (runDirectory.Exists)
             {
@@ -245,8 +246,7 @@ namespace VO3.BusinessObjects.Data
 
         /// <summary>
         /// index is 1-based. Out-of-range indexes fall back to the first storm, and a group with no
-        /// storms gives null. An index of 0 or below makes stormindex negative, which the indexer
-        /// rejects.
+        /// storms gives null. An index of 0 or below also falls back to the first storm.
         /// </summary>
         public virtual Storm GetStorm(int index)
         {
@@ -256,7 +256,7 @@ namespace VO3.BusinessObjects.Data
             var rainGroup = RainGroup;
             if (rainGroup != null)
             {
-                storm = rainGroup.Storms.Count > stormindex ? rainGroup.Storms[stormindex] : rainGroup.Storms.FirstOrDefault();
+                storm = stormindex >= 0 && rainGroup.Storms.Count > stormindex ? rainGroup.Storms[stormindex] : rainGroup.Storms.FirstOrDefault();
             }
             return storm;
         }
