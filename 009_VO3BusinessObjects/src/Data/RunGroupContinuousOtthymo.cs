@@ -65,6 +65,7 @@ namespace VO3.BusinessObjects.Data
                 if (_flowGroup == value)
                     return;
                 _flowGroup = value;
+                FlowGroupId = value != null ? value.Id : Guid.Empty;
                 OnPropertyChanged("FlowGroup");
                 SetStartEndDateFromStorm();
             }
@@ -697,10 +698,10 @@ namespace VO3.BusinessObjects.Data
                     storm.ExportAESFile(Path.Combine(desFolder, storm.Id.ToString()), StartAnalysisOn, EndAnalysisOn);
 
                 if (temp != null)
-                    storm.ExportAESFile(Path.Combine(desFolder, temp.Id.ToString()), StartAnalysisOn, EndAnalysisOn);
+                    temp.ExportAESFile(Path.Combine(desFolder, temp.Id.ToString()), StartAnalysisOn, EndAnalysisOn);
 
                 if (evap != null)
-                    storm.ExportAESFile(Path.Combine(desFolder, evap.Id.ToString()), StartAnalysisOn, EndAnalysisOn);
+                    evap.ExportAESFile(Path.Combine(desFolder, evap.Id.ToString()), StartAnalysisOn, EndAnalysisOn);
 
             }
             if (glyph is ReadHyd)
