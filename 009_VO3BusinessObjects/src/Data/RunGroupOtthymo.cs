@@ -144,6 +144,7 @@ namespace VO3.BusinessObjects.Data
                                 y[i] = item.Value;
                                 i++;
                             }
+                            retVal = true;
                         }
                     }
                 }
