@@ -386,7 +386,7 @@ namespace VO3.BusinessObjects.Data
                 if (_timeStepMinute_extra == default(Double))
                 {
                     // Smallest gap between consecutive points, in list order; points at 00:00,
-                    // 00:10, 00:15 give 5. With a single point the cache keeps Double.MaxValue.
+                    // 00:10, 00:15 give 5. With a single point there is no gap and the step is 0.
                     _timeStepMinute_extra = Double.MaxValue;
                     DateTime laset_ctime = DateTime.MinValue;
                     foreach (var item in list)
@@ -401,6 +401,8 @@ namespace VO3.BusinessObjects.Data
                         }
                         laset_ctime = item.DateTime;
                     }
+                    if (_timeStepMinute_extra == Double.MaxValue)
+                        _timeStepMinute_extra = default(Double);
                 }
                 return _timeStepMinute_extra;
 
