@@ -1096,7 +1096,7 @@ namespace VO3.BusinessObjects.Data
         public virtual float[] ModifyStormGenerateParameters()
         {
             var stormParam = new List<float>();
-            stormParam.Add(Convert.ToInt32(Type));
+            stormParam.Add(Convert.ToInt32(ModifyStormType));
             if (ModifyStormType == ModifyStormType.Factor)
             {
                 stormParam.Add(Convert.ToSingle(NShift));
@@ -1202,12 +1202,12 @@ namespace VO3.BusinessObjects.Data
         {
             try
             {
-                // TrimEnd with an empty array trims whitespace. Trimming "-1" as characters
-                // removes any trailing '-' or '1' characters, not just the "-1" suffix.
-                parameter = parameter.TrimEnd(new char[] { }).TrimEnd("-1".ToCharArray());
+                // TrimEnd with an empty array trims whitespace. Only a Chicago storm's pair list
+                // ends in the "-1" marker, so only that suffix is removed.
+                parameter = parameter.TrimEnd(new char[] { });
+                if (Type == StormFileType.Chicago && parameter.EndsWith("-1")) parameter = parameter.Substring(0, parameter.Length - 2);
 
-                // Takes unsigned numbers only. Minus signs are dropped, so a negative XM imports
-                // as positive.
+                // Takes unsigned numbers only; no Chicago or mass storm value is negative.
                 var regex = new System.Text.RegularExpressions.Regex(@"[0-9]+\.?[0-9]+|\.?[0-9]+");
                 var param = regex.Matches(parameter);
                 switch (Type)
@@ -1292,8 +1292,8 @@ namespace VO3.BusinessObjects.Data
         {
             try
             {
-                parameter = parameter.TrimEnd(new char[] { }).TrimEnd("-1".ToCharArray());
-                var regex = new System.Text.RegularExpressions.Regex(@"[0-9]+\.?[0-9]+|\.?[0-9]+");
+                parameter = parameter.TrimEnd(new char[] { });
+                var regex = new System.Text.RegularExpressions.Regex(@"-?[0-9]+\.?[0-9]+|-?\.?[0-9]+");
                 var param = regex.Matches(parameter);
                 ModifyStormType = base.ParseInt32(param[0].Value) == 1 ? ModifyStormType.Factor : ModifyStormType.Equation;
                 NShift = base.ParseInt32(param[1].Value);
@@ -1335,7 +1335,7 @@ namespace VO3.BusinessObjects.Data
         public InputFile ToVO3InputFile(RainGauge gauge)
         {
             var readStorm = new ReadStorm(Name, Description, gauge);
-            readStorm.Units = Unit.Metric;
+            readStorm.Units = IUnit;
             readStorm.TimeStep = TimeStep;
             // The increment count is duration over step, with no check that the generated series
             // has that length.
