@@ -204,6 +204,7 @@ namespace VO3.BusinessObjects.Data
             catch (Exception ex)
             {
                 Logger.Log.Debug(ex);
+                throw;
             }
             #endregion
         }
@@ -263,6 +264,24 @@ namespace VO3.BusinessObjects.Data
         }
         private DbTransaction _currentTransaction = null;
         private SQLiteConnection _connection = null;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                if (_currentTransaction != null)
+                {
+                    _currentTransaction.Dispose();
+                    _currentTransaction = null;
+                }
+                if (_connection != null)
+                {
+                    _connection.Dispose();
+                    _connection = null;
+                }
+            }
+            base.Dispose(disposing);
+        }
         /// <summary>
         /// Returns -1 when anything throws; the exception is logged and never rethrown, so callers
         /// must check the result.
