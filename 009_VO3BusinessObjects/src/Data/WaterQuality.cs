@@ -117,6 +117,8 @@ namespace VO3.BusinessObjects.Data
 			// Each land use in the copy is pointed at the copy's new Id and object, so saving it
 			// does not link rows to the source case.
 			WaterQuality _WaterQuality = (base.Clone() as WaterQuality);
+			// Load the land uses under the source Id before the copy gets its own Id.
+			var _landUses = _WaterQuality.WaterQualityLandUse;
 			_WaterQuality.Id = Guid.NewGuid();
 			foreach(var _waterqualityLandUse in _WaterQuality.WaterQualityLandUse)
 			{
