@@ -29,6 +29,11 @@ namespace VO3.BusinessObjects {
     /// </summary>
     private int _datetime_minute = -1;
 
+    [OnDeserializing]
+    private void OnDeserializing(StreamingContext context) {
+      _datetime_minute = -1;
+    }
+
     /// <summary>
     /// export datetimeInt for easier LINQ query
     /// </summary>
