@@ -206,7 +206,7 @@ namespace VO3.BusinessObjects.Extention
                         column = new DataGridComboBoxColumn()
                         {
                             SelectedItemBinding = cellBind,
-                            ItemsSource = Scenario.ActiveScenario.GetPropertyValue((att as ComboBoxEditAttribute).DatasourceProperty) as IEnumerable
+                            ItemsSource = Scenario.ActiveScenario == null ? null : Scenario.ActiveScenario.GetPropertyValue((att as ComboBoxEditAttribute).DatasourceProperty) as IEnumerable
                         };
                     }
                     else
