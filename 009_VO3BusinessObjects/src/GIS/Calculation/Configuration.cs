@@ -52,6 +52,7 @@ namespace VO3.BusinessObjects.GIS.Calculation
             catch (Exception exce)
             {
                 Logger.Log.Debug(exce);
+                result = null;
             }
 
             return result;
