@@ -107,9 +107,9 @@ namespace VO3.BusinessObjects.GIS.Calculation.VariableType
                 cursor = ((ESRI.ArcGIS.Carto.IFeatureLayer)this.Layer.ArcLayer).Search(query, false);
                 oComReleaser.ManageLifetime(cursor);
                 // The first feature is read before the loop and used for its spatial reference, so
-                // a layer with no features makes qFeat null and the call below throws.
+                // a layer with no features yields an empty result.
                 qFeat = cursor.NextFeature();
-                if (glyph.Geometry is ESRI.ArcGIS.Geometry.IPolygon)
+                if (qFeat != null && glyph.Geometry is ESRI.ArcGIS.Geometry.IPolygon)
                 {
                     // A clone is projected so the glyph's own geometry keeps its spatial
                     // reference.
