@@ -602,7 +602,7 @@ namespace VO3.BusinessObjects.GIS
                 switch (_style)
                 {
                     case StyleClass.ClassMarkerSymbols:
-                        symbol = GISFunctions.SymbologyControl.GetStyleClass(esriSymbologyStyleClass.esriStyleClassMarkerSymbols).GetItem(Math.Max(0, this._index)).Item as ISymbol;
+                        symbol = (GISFunctions.SymbologyControl.GetStyleClass(esriSymbologyStyleClass.esriStyleClassMarkerSymbols).GetItem(Math.Max(0, this._index)).Item as ESRI.ArcGIS.esriSystem.IClone).Clone() as ISymbol;
                         // Size and angle are applied only when given; colour is always applied,
                         // using only the R, G and B channels.
                         if (this._size != null)
@@ -617,7 +617,7 @@ namespace VO3.BusinessObjects.GIS
                         break;
 
                     case StyleClass.ClassLineSymbols:
-                        symbol = GISFunctions.SymbologyControl.GetStyleClass(esriSymbologyStyleClass.esriStyleClassLineSymbols).GetItem(Math.Max(0, this._index)).Item as ISymbol;
+                        symbol = (GISFunctions.SymbologyControl.GetStyleClass(esriSymbologyStyleClass.esriStyleClassLineSymbols).GetItem(Math.Max(0, this._index)).Item as ESRI.ArcGIS.esriSystem.IClone).Clone() as ISymbol;
                         if (this._size != null)
                         {
                             (symbol as IMultiLayerLineSymbol).Width = (double)this._size;
@@ -626,7 +626,7 @@ namespace VO3.BusinessObjects.GIS
                         break;
 
                     case StyleClass.ClassFillSymbols:
-                        symbol = GISFunctions.SymbologyControl.GetStyleClass(esriSymbologyStyleClass.esriStyleClassFillSymbols).GetItem(Math.Max(0, this._index)).Item as ISymbol;
+                        symbol = (GISFunctions.SymbologyControl.GetStyleClass(esriSymbologyStyleClass.esriStyleClassFillSymbols).GetItem(Math.Max(0, this._index)).Item as ESRI.ArcGIS.esriSystem.IClone).Clone() as ISymbol;
                         (symbol as IMultiLayerFillSymbol).Color = new RgbColorClass { Red = this._color.R, Green = this._color.G, Blue = this._color.B };
                         break;
                 }
