@@ -1141,9 +1141,9 @@ namespace VO3.BusinessObjects.GIS
                                 //remove from lookup lists
                                 this.FeatureOIDConnectorLookup[(ConnectorType)key].Remove(feature.OID);
 
-                                // This removes the parent's whole entry, together with any other
-                                // child connectors recorded under it.
-                                this.ConnectorFeatureMap.Remove(glyph);
+                                // This removes only this child's entry under the parent, so the
+                                // parent's other child connectors stay recorded.
+                                this.ConnectorFeatureMap[glyph].Remove(childGlyph);
 
                                 if (refresh
                                     && this.ActiveView != null)
