@@ -31,7 +31,7 @@ namespace VO3.BusinessObjects.GIS.Geometry
                         {
                             String name = Enum.GetName(typeof(esriSRUnitType), type);
                             // The list holds names with everything up to the first underscore
-                            // removed; the setter compares against the full enum name.
+                            // removed; the setter accepts these names as well as the full enum name.
                             list.Add(name.Substring(name.IndexOf('_') + 1));
                         }
                     }
@@ -46,7 +46,8 @@ namespace VO3.BusinessObjects.GIS.Geometry
             get
             {
                 // Returns null when FactoryCode is not in esriSRUnitType.
-                return Enum.GetName(typeof(esriSRUnitType), FactoryCode);
+                String name = Enum.GetName(typeof(esriSRUnitType), FactoryCode);
+                return name == null ? null : name.Substring(name.IndexOf('_') + 1);
             }
 
             set
@@ -54,7 +55,8 @@ namespace VO3.BusinessObjects.GIS.Geometry
                 int code = -1;
                 foreach (esriSRUnitType type in Enum.GetValues(typeof(esriSRUnitType)))
                 {
-                    if (type.ToString() == value) 
+                    String name = type.ToString();
+                    if (name == value || name.Substring(name.IndexOf('_') + 1) == value) 
                     { 
                         code = (int)type;
                         break;
