@@ -149,9 +149,9 @@ namespace VO3.BusinessObjects.GIS.Geometry.CoordinateSystem
                 arcInterface.Abbreviation,
                 arcInterface.Remarks,
                 arcInterface.Usage,
-                Datum.ArcObject as IDatum,
-                PrimeMeridian.ArcObject as IPrimeMeridian,
-                CoordinateUnit.ArcObject as IAngularUnit);
+                _datum != null ? Datum.ArcObject as IDatum : arcInterface.Datum,
+                _primeMeridian != null ? PrimeMeridian.ArcObject as IPrimeMeridian : arcInterface.PrimeMeridian,
+                _coordinateUnit != null ? CoordinateUnit.ArcObject as IAngularUnit : arcInterface.CoordinateUnit);
             // Assigned to the field, bypassing the property setter and any notification it would
             // raise.
             this._arcObject = gcs;
