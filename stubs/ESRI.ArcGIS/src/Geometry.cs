@@ -192,6 +192,7 @@ namespace ESRI.ArcGIS.Geometry
         double FalseEasting { get; set; }
         double FalseNorthing { get; set; }
         double Height { get; set; }
+        double LatitudeOf1st { get; set; }
         double LatitudeOf2nd { get; set; }
         double LatitudeOfCenter { get; set; }
         double LatitudeOfOrigin { get; set; }
@@ -349,6 +350,7 @@ namespace ESRI.ArcGIS.Geometry
         public double FalseEasting { get; set; }
         public double FalseNorthing { get; set; }
         public double Height { get; set; }
+        public double LatitudeOf1st { get; set; }
         public double LatitudeOf2nd { get; set; }
         public double LatitudeOfCenter { get; set; }
         public double LatitudeOfOrigin { get; set; }

@@ -151,6 +151,8 @@ namespace VO3.BusinessObjects.GIS.Geometry.CoordinateSystem
             {
                 SetModified(this, "LatitudeOf1st", _latitudeOf1st, value);
                 _latitudeOf1st = value;
+                ArcInterface.LatitudeOf1st = _latitudeOf1st;
+                OnPropertyChanged("LatitudeOf1st");
             }
         }
 
