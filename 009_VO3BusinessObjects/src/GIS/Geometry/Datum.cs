@@ -60,7 +60,7 @@ namespace VO3.BusinessObjects.GIS.Geometry
                 {
                     name = Enum.GetName(typeof(esriSRDatum3Type), FactoryCode);
                 }
-                return name;
+                return name == null ? null : name.Substring(name.IndexOf('_') + 1);
             }
 
             set
@@ -68,7 +68,7 @@ namespace VO3.BusinessObjects.GIS.Geometry
                 int code = -1;
                 foreach (esriSRDatumType type in Enum.GetValues(typeof(esriSRDatumType)))
                 {
-                    if (type.ToString() == value)
+                    if (type.ToString() == value || type.ToString().Substring(type.ToString().IndexOf('_') + 1) == value)
                     {
                         code = (int)type;
                         break;
@@ -80,7 +80,7 @@ namespace VO3.BusinessObjects.GIS.Geometry
                 {
                     foreach (esriSRDatum2Type type in Enum.GetValues(typeof(esriSRDatum2Type)))
                     {
-                        if (type.ToString() == value)
+                        if (type.ToString() == value || type.ToString().Substring(type.ToString().IndexOf('_') + 1) == value)
                         {
                             code = (int)type;
                             break;
@@ -92,7 +92,7 @@ namespace VO3.BusinessObjects.GIS.Geometry
                 {
                     foreach (esriSRDatum3Type type in Enum.GetValues(typeof(esriSRDatum3Type)))
                     {
-                        if (type.ToString() == value)
+                        if (type.ToString() == value || type.ToString().Substring(type.ToString().IndexOf('_') + 1) == value)
                         {
                             code = (int)type;
                             break;
@@ -165,7 +165,7 @@ namespace VO3.BusinessObjects.GIS.Geometry
         {
             // The spheroid is refreshed from the datum object every time properties are updated.
             Spheroid.ArcObject = ArcInterface.Spheroid;
-            Spheroid.FactoryCode = ArcInterface.FactoryCode;
+            Spheroid.FactoryCode = ArcInterface.Spheroid.FactoryCode;
         }
 
         public override void Define()
