@@ -29,8 +29,8 @@ namespace VO3.BusinessObjects.GIS.Geometry
                         if ((Int32)type < 9101 || (Int32)type > 9114)
                         {
                             String name = Enum.GetName(typeof(esriSRUnitType), type);
-                            // The prefix up to the first underscore is removed, but FactoryName
-                            // matches only full enum names.
+                            // The prefix up to the first underscore is removed; FactoryName
+                            // accepts both the short and the full enum names.
                             list.Add(name.Substring(name.IndexOf('_') + 1));
                         }
                     }
@@ -54,7 +54,7 @@ namespace VO3.BusinessObjects.GIS.Geometry
                     name = Enum.GetName(typeof(esriSRUnit2Type), FactoryCode);
                 }
                 // Returns null when the code is in neither enum.
-                return name;
+                return name == null ? null : name.Substring(name.IndexOf('_') + 1);
             }
 
             set
@@ -62,7 +62,7 @@ namespace VO3.BusinessObjects.GIS.Geometry
                 int code = -1;
                 foreach (esriSRUnitType type in Enum.GetValues(typeof(esriSRUnitType)))
                 {
-                    if (type.ToString() == value)
+                    if (type.ToString() == value || type.ToString().Substring(type.ToString().IndexOf('_') + 1) == value)
                     {
                         code = (int)type;
                         break;
@@ -72,7 +72,7 @@ namespace VO3.BusinessObjects.GIS.Geometry
                 {
                     foreach (esriSRUnit2Type type in Enum.GetValues(typeof(esriSRUnit2Type)))
                     {
-                        if (type.ToString() == value)
+                        if (type.ToString() == value || type.ToString().Substring(type.ToString().IndexOf('_') + 1) == value)
                         {
                             code = (int)type;
                             break;
