@@ -57,14 +57,14 @@ namespace VO3.BusinessObjects.GIS.Geometry
         {
             get
             {
-                // Returns the full enum member name, prefix included, or null when neither enum
-                // defines the code.
+                // Returns the short name shown in FactoryCodes, or null when neither enum defines
+                // the code.
                 var name = Enum.GetName(typeof(esriSRPrimeMType), FactoryCode);
                 if (string.IsNullOrEmpty(name))
                 {
                     name = Enum.GetName(typeof(esriSRPrimeM2Type), FactoryCode);
                 }
-                return name;
+                return name == null ? null : name.Substring(name.IndexOf('_') + 1);
             }
             set
             {
@@ -73,9 +73,10 @@ namespace VO3.BusinessObjects.GIS.Geometry
                 int factoryCode = -1;
                 foreach (esriSRPrimeMType ptype in Enum.GetValues(typeof(esriSRPrimeMType)))
                 {
-                    // Compares against the full enum name, so the short names from FactoryCodes do
-                    // not match here.
-                    if (ptype.ToString() == value)
+                    // Compares against the full enum name and against the short name shown in
+                    // FactoryCodes.
+                    var n = ptype.ToString();
+                    if (n == value || n.Substring(n.IndexOf('_') + 1) == value)
                     {
                         factoryCode = (int)ptype;
                         break;
@@ -85,7 +86,8 @@ namespace VO3.BusinessObjects.GIS.Geometry
                 {
                     foreach (esriSRPrimeM2Type ptype in Enum.GetValues(typeof(esriSRPrimeM2Type)))
                     {
-                        if (ptype.ToString() == value)
+                        var n = ptype.ToString();
+                        if (n == value || n.Substring(n.IndexOf('_') + 1) == value)
                         {
                             factoryCode = (int)ptype; break;
                         }
