@@ -80,7 +80,7 @@ namespace VO3.BusinessObjects.GIS.Geometry
                     {
                         name = Enum.GetName(typeof(esriSRProjection4Type), FactoryCode);
                     }
-                    return name;
+                    return name == null ? null : name.Substring(name.IndexOf('_') + 1);
                 }
                 else
                 {
@@ -94,7 +94,7 @@ namespace VO3.BusinessObjects.GIS.Geometry
                 int factoryCode = -1;
                 foreach (esriSRProjectionType ptype in Enum.GetValues(typeof(esriSRProjectionType)))
                 {
-                    if (ptype.ToString() == value)
+                    if (MatchesName(ptype.ToString(), value))
                     {
                         factoryCode = (int)ptype; break;
                     }
@@ -103,7 +103,7 @@ namespace VO3.BusinessObjects.GIS.Geometry
                 {
                     foreach (esriSRProjection2Type ptype in Enum.GetValues(typeof(esriSRProjection2Type)))
                     {
-                        if (ptype.ToString() == value)
+                        if (MatchesName(ptype.ToString(), value))
                         {
                             factoryCode = (int)ptype; break;
                         }
@@ -113,7 +113,7 @@ namespace VO3.BusinessObjects.GIS.Geometry
                 {
                     foreach (esriSRProjection3Type ptype in Enum.GetValues(typeof(esriSRProjection3Type)))
                     {
-                        if (ptype.ToString() == value)
+                        if (MatchesName(ptype.ToString(), value))
                         {
                             factoryCode = (int)ptype; break;
                         }
@@ -123,7 +123,7 @@ namespace VO3.BusinessObjects.GIS.Geometry
                 {
                     foreach (esriSRProjection4Type ptype in Enum.GetValues(typeof(esriSRProjection4Type)))
                     {
-                        if (ptype.ToString() == value)
+                        if (MatchesName(ptype.ToString(), value))
                         {
                             factoryCode = (int)ptype; break;
                         }
@@ -139,6 +139,10 @@ namespace VO3.BusinessObjects.GIS.Geometry
                     CoordinatedSystem.Define();
                 }
             }
+        }
+        private static bool MatchesName(string enumName, string value)
+        {
+            return enumName == value || enumName.Substring(enumName.IndexOf('_') + 1) == value;
         }
         #endregion
 
