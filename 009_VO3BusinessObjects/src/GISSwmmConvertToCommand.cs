@@ -67,6 +67,12 @@ namespace VO3.BusinessObjects
             _scenario = scenario;
         }
 
+        private Glyph ConvertedOf(Glyph glyph)
+        {
+            Tuple<Glyph, Glyph> pair = _featureNewGlyphs.FirstOrDefault(item => item.Item1 == glyph);
+            return pair != null ? pair.Item2 : glyph;
+        }
+
         public override bool Execute()
         {
             bool result = false;
@@ -87,11 +93,16 @@ namespace VO3.BusinessObjects
                         // glyph can be wired to exactly the same neighbours.
                         foreach (Glyph parentGlyph in srcGlyph.Item1.ParentGlyphs)
                         {
+                            // A parent that is converted too adds this link from its own child loop.
+                            if (_featureNewGlyphs.Any(item => item.Item1 == parentGlyph))
+                            {
+                                continue;
+                            }
                             _linkGlyphCommands.Add(new LinkGlyphCommand(_scenario, parentGlyph, srcGlyph.Item2));
                         }
                         foreach (Glyph childGlyph in srcGlyph.Item1.ChildGlyphs)
                         {
-                            _linkGlyphCommands.Add(new LinkGlyphCommand(_scenario, srcGlyph.Item2, childGlyph));
+                            _linkGlyphCommands.Add(new LinkGlyphCommand(_scenario, srcGlyph.Item2, ConvertedOf(childGlyph)));
                         }
                     }
                     _deleteGlyphCommand = new DeleteGlyphCommand(_scenario, delGlyphs, null);
