@@ -921,6 +921,7 @@ namespace VO3.BusinessObjects
 
             foreach (var parentGlyphs in ParentGlyphs)
             {
+                var found = false;
                 foreach (var g in parentGlyphs.FindParentGlyphPath(glyph))
                 {
                     if (g == null)
@@ -929,7 +930,13 @@ namespace VO3.BusinessObjects
                         break;
                     }
 
+                    found = true;
                     yield return g;
+                }
+
+                if (found)
+                {
+                    yield return this;
                 }
             }
         }
