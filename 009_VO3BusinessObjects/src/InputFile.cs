@@ -221,9 +221,8 @@ namespace VO3.BusinessObjects {
     /// GetHashCode
     /// </summary>
     public override int GetHashCode() {
-      // The hash is not based on Id, so two InputFiles that are equal by Id can still give
-      // different hash codes in hashed collections.
-      return base.GetHashCode();
+      // The hash is based on Id, matching Equals.
+      return Id.GetHashCode();
     }
 
 
