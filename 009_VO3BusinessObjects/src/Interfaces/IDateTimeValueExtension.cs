@@ -58,6 +58,7 @@ namespace VO3.BusinessObjects.Interfaces
             if (timeseries.Count() == 0) return null;
             var list = timeseries
                 .YearMonthSummary(summaryType)
+                .Where(item => item.Value != double.MaxValue)
                 .GroupBy(item => item.DateTime.Month, (month,data) => new ContinuousOtthymoTimeSeries()
                 {
                     DateTime = new DateTime(2000,month,1),
@@ -91,7 +92,7 @@ namespace VO3.BusinessObjects.Interfaces
                     // days in month valid values. For hourly data in a 30-day month that is 23 *
                     // 30 = 690; with fewer, the month is emitted as double.MaxValue, the
                     // missing-value marker.
-                    if (tsSumCount < tsSumCountMax * DateTime.DaysInMonth(tsSum.DateTime.Year,tsSum.DateTime.Month))
+                    if (tsSumCount == 0 || tsSumCount < tsSumCountMax * DateTime.DaysInMonth(tsSum.DateTime.Year,tsSum.DateTime.Month))
                         yield return new ContinuousOtthymoTimeSeries() { DateTime = tsSum.DateTime, Value = double.MaxValue };
                     else
                         yield return new ContinuousOtthymoTimeSeries() { DateTime = tsSum.DateTime, Value = summaryType == ContinouOtthymoDataSummaryType.Summation ? tsSumValue : tsSumValue / tsSumCount };
@@ -138,7 +139,7 @@ namespace VO3.BusinessObjects.Interfaces
                 {
                     // A day needs at least steps-per-day - 1 valid values, for example 287 for
                     // 5-minute data, or it is emitted as double.MaxValue.
-                    if (tsSumCount < tsSumCountMax)
+                    if (tsSumCount == 0 || tsSumCount < tsSumCountMax)
                         yield return new ContinuousOtthymoTimeSeries() { DateTime = tsSum.DateTime, Value = double.MaxValue };
                     else
                         yield return new ContinuousOtthymoTimeSeries() { DateTime = tsSum.DateTime, Value = summaryType == ContinouOtthymoDataSummaryType.Summation ? tsSumValue : tsSumValue / tsSumCount };
@@ -174,15 +175,16 @@ namespace VO3.BusinessObjects.Interfaces
             // valid values.
             int tsSumCountMax = Convert.ToInt32(1440 / (double)timeseries.TimeStepMinute()) - 1;
             DayOfWeek dayOfWeek = timeseries.First().DateTime.DayOfWeek;
+            DateTime lastDateTime = timeseries.First().DateTime;
             foreach (var item in timeseries )
             {
 
                 // A week closes on the first item that falls on a Monday after a change of day.
                 // Its date is that Monday minus seven days. The week still open when the loop ends
-                // is never emitted.
+                // is emitted after the loop, dated on its Monday.
                 if (item.DateTime.DayOfWeek != dayOfWeek && item.DateTime.DayOfWeek == DayOfWeek.Monday)
                 {
-                    if (tsSumCount < tsSumCountMax * 7)
+                    if (tsSumCount == 0 || tsSumCount < tsSumCountMax * 7)
                         yield return new ContinuousOtthymoTimeSeries() { DateTime = item.DateTime.AddDays(-7), Value = double.MaxValue };
                     else
                         yield return new ContinuousOtthymoTimeSeries() {
@@ -194,15 +196,18 @@ namespace VO3.BusinessObjects.Interfaces
                     tsSumCount = 0;
                 }
 
+                // dayOfWeek is updated on every item, so only the first Monday item closes the week.
+                dayOfWeek = item.DateTime.DayOfWeek;
+                lastDateTime = item.DateTime;
                 if (item.Value != double.MaxValue)
                 {
-                    // dayOfWeek is only updated on valid values, so a Monday preceded by missing
-                    // values still closes the week.
-                    dayOfWeek = item.DateTime.DayOfWeek;
                     tsSumValue += item.Value;
                     tsSumCount += 1;
                 }
             }
+            DateTime weekStart = lastDateTime.Date.AddDays(-(((int)lastDateTime.DayOfWeek + 6) % 7));
+            if (tsSumCount == 0) yield return new ContinuousOtthymoTimeSeries() { DateTime = weekStart, Value = double.MaxValue };
+            else yield return new ContinuousOtthymoTimeSeries() { DateTime = weekStart, Value = summaryType == ContinouOtthymoDataSummaryType.Average ? tsSumValue / tsSumCount : tsSumValue };
         }
 
         /// <summary>
@@ -383,6 +388,7 @@ namespace VO3.BusinessObjects.Interfaces
             decimalFormat = "".PadRight(decimalPlace, '0');
 
             bool isFirstDay = true;
+            DateTime lastItemDate = DateTime.MinValue;
 
             StreamWriter TextWriter = new StreamWriter(aesFile);
             try
@@ -398,6 +404,7 @@ namespace VO3.BusinessObjects.Interfaces
 
                     mean = item.Value1;
                     maximum = item.Value2;
+                    lastItemDate = item.DateTime;
 
                     // A line is flushed when it already holds numColumns values (this item becomes
                     // the last one), or, for the first day of a non-temperature series, on the
@@ -447,7 +454,7 @@ namespace VO3.BusinessObjects.Interfaces
                         theString = theString + (mean * multiply).ToString(mean >= 0 ? decimalFormat : zeroFormat);
                     }
 
-                    theDate = Convert.ToDateTime(timeseries.Last().DateTime);
+                    theDate = Convert.ToDateTime(lastItemDate);
                     yyMMdd = theDate.Year.ToString().Substring(2).PadLeft(2, '0') + theDate.Month.ToString().PadLeft(2, '0') + theDate.Day.ToString().PadLeft(2, '0');
 
                     TextWriter.WriteLine(prefix + yyMMdd + HydroID + theString);
