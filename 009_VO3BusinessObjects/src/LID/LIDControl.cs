@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq.Expressions;
 using System.Runtime.Serialization;
 using System.Windows.Controls.WpfPropertyGrid;
@@ -680,54 +681,54 @@ namespace VO3.BusinessObjects.LID
                 // roughness, surface slope and swale side slope.
                 case "SURFACE":
                     {
-                        SurfaceStorageDepth = Convert.ToDecimal(parameters[2]);
-                        SurfaceVegetationVolumeFraction = Convert.ToDecimal(parameters[3]);
-                        SurfaceSurfaceRoughness = Convert.ToDecimal(parameters[4]);
-                        SurfaceSurfaceSlope = Convert.ToDecimal(parameters[5]);
-                        SurfaceSwaleSideSlope = Convert.ToDecimal(parameters[6]);
+                        SurfaceStorageDepth = Convert.ToDecimal(parameters[2], CultureInfo.InvariantCulture);
+                        SurfaceVegetationVolumeFraction = Convert.ToDecimal(parameters[3], CultureInfo.InvariantCulture);
+                        SurfaceSurfaceRoughness = Convert.ToDecimal(parameters[4], CultureInfo.InvariantCulture);
+                        SurfaceSurfaceSlope = Convert.ToDecimal(parameters[5], CultureInfo.InvariantCulture);
+                        SurfaceSwaleSideSlope = Convert.ToDecimal(parameters[6], CultureInfo.InvariantCulture);
                         break;
                     }
                 // A SOIL line needs nine fields: thickness, porosity, field capacity, wilting
                 // point, conductivity, conductivity slope and suction head.
                 case "SOIL":
                     {
-                        SoilThickness = Convert.ToDecimal(parameters[2]);
-                        SoilPorosity = Convert.ToDecimal(parameters[3]);
-                        SoilFieldCapacity = Convert.ToDecimal(parameters[4]);
-                        SoilWiltingPoint = Convert.ToDecimal(parameters[5]);
-                        SoilConductivity = Convert.ToDecimal(parameters[6]);
-                        SoilConductivitySlope = Convert.ToDecimal(parameters[7]);
-                        SoilSuctionHead = Convert.ToDecimal(parameters[8]);
+                        SoilThickness = Convert.ToDecimal(parameters[2], CultureInfo.InvariantCulture);
+                        SoilPorosity = Convert.ToDecimal(parameters[3], CultureInfo.InvariantCulture);
+                        SoilFieldCapacity = Convert.ToDecimal(parameters[4], CultureInfo.InvariantCulture);
+                        SoilWiltingPoint = Convert.ToDecimal(parameters[5], CultureInfo.InvariantCulture);
+                        SoilConductivity = Convert.ToDecimal(parameters[6], CultureInfo.InvariantCulture);
+                        SoilConductivitySlope = Convert.ToDecimal(parameters[7], CultureInfo.InvariantCulture);
+                        SoilSuctionHead = Convert.ToDecimal(parameters[8], CultureInfo.InvariantCulture);
                         break;
                     }
                 // A PAVEMENT line needs seven fields: thickness, void ratio, impervious surface
                 // fraction, permeability and clogging factor.
                 case "PAVEMENT":
                     {
-                        PavementThickness = Convert.ToDecimal(parameters[2]);
-                        PavementVoidRatio = Convert.ToDecimal(parameters[3]);
-                        PavementImperviousSurfaceFraction = Convert.ToDecimal(parameters[4]);
-                        PavementPermeability = Convert.ToDecimal(parameters[5]);
-                        PavementCloggingFactor = Convert.ToDecimal(parameters[6]);
+                        PavementThickness = Convert.ToDecimal(parameters[2], CultureInfo.InvariantCulture);
+                        PavementVoidRatio = Convert.ToDecimal(parameters[3], CultureInfo.InvariantCulture);
+                        PavementImperviousSurfaceFraction = Convert.ToDecimal(parameters[4], CultureInfo.InvariantCulture);
+                        PavementPermeability = Convert.ToDecimal(parameters[5], CultureInfo.InvariantCulture);
+                        PavementCloggingFactor = Convert.ToDecimal(parameters[6], CultureInfo.InvariantCulture);
                         break;
                     }
                 // A STORAGE line needs six fields: height, void ratio, infiltration rate and
                 // clogging factor.
                 case "STORAGE":
                     {
-                        StorageHeight = Convert.ToDecimal(parameters[2]);
-                        StorageVoidRatio = Convert.ToDecimal(parameters[3]);
-                        StorageInfiltrationRate = Convert.ToDecimal(parameters[4]);
-                        StorageCloggingFactor = Convert.ToDecimal(parameters[5]);
+                        StorageHeight = Convert.ToDecimal(parameters[2], CultureInfo.InvariantCulture);
+                        StorageVoidRatio = Convert.ToDecimal(parameters[3], CultureInfo.InvariantCulture);
+                        StorageInfiltrationRate = Convert.ToDecimal(parameters[4], CultureInfo.InvariantCulture);
+                        StorageCloggingFactor = Convert.ToDecimal(parameters[5], CultureInfo.InvariantCulture);
                         break;
                     }
                 // A DRAIN line needs six fields: coefficient, exponent, offset height and delay.
                 case "DRAIN":
                     {
-                        UnderdrainDrainCoefficent = Convert.ToDecimal(parameters[2]);
-                        UnderdrainDrainExponent = Convert.ToDecimal(parameters[3]);
-                        UnderdrainDrainOffsetHeight = Convert.ToDecimal(parameters[4]);
-                        UnderdrainDrainDelay = Convert.ToDecimal(parameters[5]);
+                        UnderdrainDrainCoefficent = Convert.ToDecimal(parameters[2], CultureInfo.InvariantCulture);
+                        UnderdrainDrainExponent = Convert.ToDecimal(parameters[3], CultureInfo.InvariantCulture);
+                        UnderdrainDrainOffsetHeight = Convert.ToDecimal(parameters[4], CultureInfo.InvariantCulture);
+                        UnderdrainDrainDelay = Convert.ToDecimal(parameters[5], CultureInfo.InvariantCulture);
                         break;
                     }
             }
