@@ -436,9 +436,9 @@ namespace VO3.BusinessObjects.Otthymo.DesignStorms
         {
             try
             {
-                // TrimEnd removes every trailing '-' and '1' character, not only the "-1"
-                // terminator. That can also strip a final value that ends in 1.
-                parameter = parameter.TrimEnd().TrimEnd("-1".ToCharArray());
+                // Removes the trailing "-1" terminator of the time/intensity pairs, if present.
+                parameter = parameter.TrimEnd();
+                if (parameter.EndsWith("-1")) parameter = parameter.Substring(0, parameter.Length - 2);
                 // Only unsigned numbers are matched. Minus signs are dropped, and a lone digit is
                 // matched only by the second alternative.
                 System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"[0-9]+\.?[0-9]+|\.?[0-9]+");
@@ -447,9 +447,8 @@ namespace VO3.BusinessObjects.Otthymo.DesignStorms
                 TotalDuration = Convert.ToDecimal(matches[1].Value);
                 Ratio = Convert.ToDecimal(matches[2].Value);
                 TimeStep = Convert.ToDecimal(matches[3].Value);
-                // Both branches give RegressionEquation, so the time/intensity branch below is
-                // never taken here.
-                IDFCurve.ICase = ParseInt32(matches[4].Value) == 1 ? ChicagoICase.RegressionEquation : ChicagoICase.RegressionEquation;
+                // ICase is read back as the same number GenerateParameters writes.
+                IDFCurve.ICase = (ChicagoICase)ParseInt32(matches[4].Value);
                 if (IDFCurve.ICase == ChicagoICase.RegressionEquation)
                 {
                     IDFCurve.A = Convert.ToDecimal(matches[5].Value);
