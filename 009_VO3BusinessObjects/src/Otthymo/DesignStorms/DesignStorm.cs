@@ -289,16 +289,16 @@ namespace VO3.BusinessObjects.Otthymo.DesignStorms
             int mode = 1;
             int timeStepCounter = 0;
             bool successful = false;
+            StreamReader reader = null;
             try
             {
-                StreamReader reader = new StreamReader(filePath);
+                reader = new StreamReader(filePath);
                 List<DataValue> values = new List<DataValue>();
                 // The name is the text after the last backslash, so a path using forward slashes
                 // keeps its whole path as the name.
                 this.Name = filePath.Substring(filePath.LastIndexOf("\\") + 1);
                 bool isReadStorm = this as ReadStorm != null;
-                // The reader is never closed, so the file handle stays open until the reader is
-                // garbage collected.
+                // The reader is closed once reading ends, whether or not it succeeds.
                 while ((temporaryLineStorage = reader.ReadLine()) != null && !temporaryLineStorage.Trim().StartsWith("-1"))
                 {
                     switch (mode)
@@ -322,9 +322,9 @@ namespace VO3.BusinessObjects.Otthymo.DesignStorms
                             break;
                     }
                     mode++;
-                    // Any header line read counts as success even if no values follow, so a parse
-                    // error later still returns true while partial data is kept only if the loop
-                    // ends normally.
+                    // Any header line read counts as success even if no values follow; a parse
+                    // error later returns false, and partial data is kept only if the loop ends
+                    // normally.
                     successful = true;
                 }
                 // An exception skips this assignment, so data from a failed read is never stored.
@@ -345,6 +345,14 @@ namespace VO3.BusinessObjects.Otthymo.DesignStorms
                     Resources.DESIGNSTORM_TITLE, MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
                 }
                 Logger.Log.Debug(ex);
+                successful = false;
+            }
+            finally
+            {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
             }
             return successful;
         }
