@@ -233,6 +233,7 @@ namespace VO3.BusinessObjects.Otthymo.DesignStorms
 
                 if (this._userTimeStep > 0)
                 {
+                    decimal userTimeStepHours = this._userTimeStep / 60.0m;
                     // Index 0 stays zero because the curve has no earlier point. This is a
                     // difference of cumulative fractions, for example (0.30-0.20)*65/0.1667 = 39
                     // mm/h.
@@ -241,59 +242,43 @@ namespace VO3.BusinessObjects.Otthymo.DesignStorms
                         dataValuesForStorm[j] = (Convert.ToDecimal(originalValues[j].Value) - Convert.ToDecimal(originalValues[j - 1].Value)) * this._totalPrecipitation / precipitationTimeStepReduction;
                     }//Loop to initialize dataValues
 
-                    // The user step in minutes is compared here with the file step in hours, and
-                    // an exact match replaces the stored user step with the hour value.
-                    if (Math.Abs(precipitationTimeStepReduction - this._userTimeStep) < 0.001m)
+                    // The user step in hours is compared here with the file step in hours, and
+                    // a near match sets the hour value to the file step.
+                    if (Math.Abs(precipitationTimeStepReduction - userTimeStepHours) < 0.001m)
                     {
-                        this._userTimeStep = precipitationTimeStepReduction;
+                        userTimeStepHours = precipitationTimeStepReduction;
                     }
 
                     numberOfIncrements--;   //Index has to be smaller than the numberOfIncrements  by one, or else array out of index.
-                    // Estimated output length, rounded with +0.55. Above 400 the values stay
-                    // unscaled, but they are still stored as DataValues below.
-                    int newNumberOfIncrements = Convert.ToInt32(Math.Floor(numberOfIncrements * precipitationTimeStepReduction / this._userTimeStep + 0.55m));
-                    if (newNumberOfIncrements <= 400)
+                    // Estimated output length, rounded with +0.55. Above 400 the values stay at
+                    // the file step.
+                    int newNumberOfIncrements = Convert.ToInt32(Math.Floor(numberOfIncrements * precipitationTimeStepReduction / userTimeStepHours + 0.55m));
+                    // Splitting is used only when the user step divides the file step almost
+                    // evenly (within 0.01 of a whole ratio); otherwise each value is copied one to
+                    // one.
+                    if (newNumberOfIncrements <= 400 && userTimeStepHours < precipitationTimeStepReduction && Convert.ToDecimal(precipitationTimeStepReduction / userTimeStepHours - Math.Floor(precipitationTimeStepReduction / userTimeStepHours + 0.0001m)) < 0.01m)
                     {
-                        // Splitting is used only when the user step divides the file step almost
-                        // evenly (within 0.01 of a whole ratio); otherwise each value is copied
-                        // one to one.
-                        if (this._userTimeStep < precipitationTimeStepReduction && Convert.ToDecimal(precipitationTimeStepReduction / this._userTimeStep - Math.Floor(precipitationTimeStepReduction / this._userTimeStep + 0.0001m)) < 0.01m)
+                        //Act if the userTimeStep is smaller than the original one (reducing user time step to include more sub-dataValues). But it has to be integral dividable. Otherwise it going to cause problem later on in unitHydro.
+                        // Each file step is split into whole user steps that keep its intensity,
+                        // each stamped as ReadStormFile stamps a value.
+                        int split = Convert.ToInt32(Math.Floor(precipitationTimeStepReduction / userTimeStepHours + 0.0001m));
+                        originalValues = new List<DataValue>();
+                        for (int i = 0; i <= numberOfIncrements * split; i++)
                         {
-                            //Act if the userTimeStep is smaller than the original one (reducing user time step to include more sub-dataValues). But it has to be integral dividable. Otherwise it going to cause problem later on in unitHydro.
-                            //Adding the sub-dataValues into the dataValues. 
-                            decimal sumOfUserTimeStep = 0;
-                            decimal printLine = precipitationTimeStepReduction;
-                            int loopCounter = 0;
-                            dataValuesForStorm[0] = 0;
-                            for (int i = 1; i < numberOfIncrements; i++)
+                            int timeStepInMinutes = Convert.ToInt32(this.TimeStep * i / split);
+                            originalValues.Add(new DataValue
                             {
-                                // sumOfUserTimeStep is never increased in this loop, so from zero
-                                // this loop never runs and only the equality check below can write
-                                // values.
-                                while (sumOfUserTimeStep > printLine)
-                                {
-                                    loopCounter++;
-                                    originalValues[loopCounter].Value = Convert.ToSingle(
-                                            dataValuesForStorm[i - 1] +
-                                            (printLine - (sumOfUserTimeStep - this._userTimeStep)) / this._userTimeStep *
-                                            (dataValuesForStorm[i] - dataValuesForStorm[i - 1]));
-
-                                    printLine += precipitationTimeStepReduction;
-                                }
-                                if (Math.Abs(sumOfUserTimeStep - printLine) <= 0.01m)
-                                {
-                                    loopCounter++;
-                                    originalValues[loopCounter].Value = Convert.ToSingle(dataValuesForStorm[i]);
-                                }
-                            }
+                                DateTime = new DateTime(1, 1, 1 + timeStepInMinutes / 60 / 24, timeStepInMinutes / 60 % 24, timeStepInMinutes % 60, 0),
+                                Value = Convert.ToSingle(dataValuesForStorm[(i + split - 1) / split])
+                            });
                         }
-                        else
+                    }
+                    else
+                    {
+                        //Act if the userTimeStep is longer or equal than the original Time Step.
+                        for (int i = 0; i < numberOfIncrements + 1; i++)
                         {
-                            //Act if the userTimeStep is longer or equal than the original Time Step.
-                            for (int i = 0; i < numberOfIncrements + 1; i++)
-                            {
-                                originalValues[i].Value = Convert.ToSingle(dataValuesForStorm[i]);
-                            }
+                            originalValues[i].Value = Convert.ToSingle(dataValuesForStorm[i]);
                         }
                     }
 
