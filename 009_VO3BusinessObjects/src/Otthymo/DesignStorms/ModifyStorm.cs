@@ -165,12 +165,11 @@ namespace VO3.BusinessObjects.Otthymo.DesignStorms
         {
             try
             {
-                // TrimEnd removes every trailing '-' and '1' character, so a final value ending in
-                // 1 can also lose digits.
-                parameter = parameter.TrimEnd().TrimEnd("-1".ToCharArray());
-                // Unsigned numbers only, so a minus sign is lost. A negative Xm such as -0.156 is
-                // read back as 0.156.
-                System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"[0-9]+\.?[0-9]+|\.?[0-9]+");
+                // Removes a trailing "-1" suffix only, so the digits of the final value are kept.
+                parameter = parameter.TrimEnd();
+                if (parameter.EndsWith("-1")) parameter = parameter.Substring(0, parameter.Length - 2).TrimEnd();
+                // Numbers may carry a leading minus sign, so a negative Xm such as -0.156 is kept.
+                System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"-?[0-9]+\.?[0-9]+|-?\.?[0-9]+");
                 var matches = regex.Matches(parameter);
 
                 // Any code other than 1 is read as XK.
