@@ -873,10 +873,10 @@ namespace VO3.BusinessObjects.Otthymo.HydroGraph
             {
                 int index = 0;
                 for (; index < HORTON_FC.Length; index++)
-                    if (Fc < HORTON_FC[index]) break;
+                    if (Fc >= HORTON_FC[index]) break;
 
                 if (index == 0) return HORTON_FC_CN[0];
-                if (index == HORTON_FC.Length - 1) return HORTON_FC_CN[HORTON_FC.Length - 1];
+                if (index >= HORTON_FC.Length) return HORTON_FC_CN[HORTON_FC.Length - 1];
 
                 return HORTON_FC_CN[index - 1] + (Fc - HORTON_FC[index - 1])
                     * (HORTON_FC_CN[index] - HORTON_FC_CN[index - 1])
