@@ -1496,9 +1496,9 @@ namespace VO3.BusinessObjects.Otthymo
                             continue;
                         }
 
-                        // tmpStr is set only once, from line 3, before the loop starts, so this
-                        // test and the branch below rely on that first command name for every
-                        // line.
+                        // tmpStr is recomputed for every line, so this test and the branch below
+                        // use the command name of the current line.
+                        tmpStr = GetCommandName(line);
                         if (tmpStr != "Invalid Command")
                         {
                             // A "*:" line ends the mandatory part of a command. It flushes the
