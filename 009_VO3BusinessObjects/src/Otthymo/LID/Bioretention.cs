@@ -264,11 +264,10 @@ namespace VO3.BusinessObjects.Otthymo.LID
                 // computed when ConnectGlyphChildViaProperty returns false.
                 Glyph old = MajorFlowGlyph;
                 if (ConnectGlyphChildViaProperty<Glyph>(MinorFlowGlyph, value, "MinorFlow"))
-                    old = MinorFlowGlyph = ChildGlyphs.Where(item => item.NHYD == value).FirstOrDefault();
+                    MinorFlowGlyph = ChildGlyphs.Where(item => item.NHYD == value).FirstOrDefault();
 
-                // MajorFirst is true when the glyph held in old is the first child. If the
-                // connection fails, old still holds the major flow glyph; if it succeeds, old
-                // holds the new minor flow glyph.
+                // MajorFirst is true when the glyph held in old is the first child. Whether or not
+                // the connection succeeds, old holds the major flow glyph.
                 MajorFirst = old == ChildGlyphs.FirstOrDefault();
             }
         }
@@ -923,10 +922,9 @@ namespace VO3.BusinessObjects.Otthymo.LID
             parameters.Add(OutletType == LIDOutletType.StageDischarge ? 0 : (float)Invert);
 
             //START: GENERATED DEPTH-DISCHARGE VALUES
-            parameters.Add((float)DepthCurve.Count); //number of depth-discharge pairs
-            // The loop writes at most 100 depth-discharge pairs, yet the count written just above
-            // is the full DepthCurve.Count, so a curve longer than 100 rows makes the count
-            // disagree with the number of pairs that follow.
+            parameters.Add((float)Math.Min(100, DepthCurve.Count)); //number of depth-discharge pairs
+            // The loop writes at most 100 depth-discharge pairs, and the count written just above
+            // is capped the same way, so it matches the number of pairs that follow.
             for (int i = 0; i < Math.Min(100, DepthCurve.Count); i++)
             {
                 var data = DepthCurve[i];
