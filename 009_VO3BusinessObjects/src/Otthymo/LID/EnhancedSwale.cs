@@ -321,8 +321,8 @@ namespace VO3.BusinessObjects.Otthymo.LID
             {
                 if (a < Depth)
                 {
-                    // In imperial, each pass adds a rounded +0.164 step and then a further +0.05.
-                    // From a = 0, this records 0.2 and then a becomes 0.25.
+                    // In imperial, each pass adds a rounded +0.164 step and records it.
+                    // From a = 0, this records 0.2 and then a becomes 0.2.
                     if (Settings.Singleton.Unit == VO3.BusinessObjects.Unit.Imperial)
                     {
                         listOfValuesForDepthStorage.Add(Math.Round(a + 0.164M, 1));
@@ -331,8 +331,8 @@ namespace VO3.BusinessObjects.Otthymo.LID
                     else
                     {
                         listOfValuesForDepthStorage.Add(Math.Round(a + 0.05M, 2));
+                        a = Math.Round(a + 0.05M, 2);
                     }
-                    a = Math.Round(a + 0.05M, 2);
                 }
             }
             while (a < Depth);
@@ -383,7 +383,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
                 if (_depth[i] == 0)
                     inFlood.Add(0);
                 else
-                    inFlood.Add(Math.Max(0, _depth[i] - ((SSlope * 100) / Length)));
+                    inFlood.Add(Math.Max(0, _depth[i] - ((SSlope / 100) * Length)));
                 bottom.Add((inFlood[i] * Width + inFlood[i] * LTCWidth / 2 + inFlood[i] * RTCWidth / 2));
                 answer.Add((top[i] + bottom[i]) / 2 * InFlood[i]);
             }
@@ -443,9 +443,8 @@ namespace VO3.BusinessObjects.Otthymo.LID
 
             // For a stage-discharge outlet the invert is sent as 0.
             template.Add((OutletType == LIDOutletType.StageDischarge) ? 0 : (float)Invert);
-            // The full DepthCurve count is written but at most 100 pairs follow. A curve longer
-            // than 100 rows leaves the count and the pairs out of step.
-            template.Add((float)DepthCurve.Count);
+            // At most 100 pairs follow, and the written count matches the pairs written.
+            template.Add((float)Math.Min(100, DepthCurve.Count));
             for (int i = 0; i < Math.Min(100, DepthCurve.Count); i++)
             {
                 DepthDischarge dd = DepthCurve[i];
