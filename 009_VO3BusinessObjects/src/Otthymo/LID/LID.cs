@@ -1115,9 +1115,9 @@ namespace VO3.BusinessObjects.Otthymo.LID
 						continue;
 					}
 					// Per-level flow is XValue perforations times the orifice coefficient, the
-					// hole area term π(D/Radius)² and 2·g·√head, where head is water level (depth
+					// hole area term π(D/Radius)² and √(2·g·head), where head is water level (depth
 					// plus invert) minus the level's centroid.
-					Double p = XValue * ((Double)OrificeCoeff * Math.PI * Math.Pow(DValue / Settings.Singleton.Radius, 2) * (2 * Settings.Singleton.Gravity * Math.Pow(((Double)_depthList[Index] + Invert) - centroidElevL[index], 0.5)));
+					Double p = XValue * ((Double)OrificeCoeff * Math.PI * Math.Pow(DValue / Settings.Singleton.Radius, 2) * Math.Pow(2 * Settings.Singleton.Gravity * (((Double)_depthList[Index] + Invert) - centroidElevL[index]), 0.5));
 					// Each level has a mirror row on the other side of the pipe, so flow is
 					// doubled; with an odd row count the last level lies on the invert line with
 					// no mirror and is counted once.
