@@ -229,7 +229,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
             param.Add(this.OutletType == LIDOutletType.StageDischarge ? 0 : (float)this.Invert);
             
             // The count comes first, then at most 100 depth-discharge pairs.
-            param.Add((float)(DepthCurve.Count()));
+            param.Add((float)(Math.Min(100, DepthCurve.Count)));
             for (int i = 0; i < Math.Min(100, DepthCurve.Count); i++)
             {
                 DepthDischarge dd = DepthCurve[i];
