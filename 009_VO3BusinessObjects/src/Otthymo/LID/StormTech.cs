@@ -295,11 +295,11 @@ namespace VO3.BusinessObjects.Otthymo.LID
                     if (StormTechUnit == StormTechUnitType.MC3500)
                     {
                         // When the total height is above 989, the first MC level is recorded as
-                        // zero and _stChamber is not seeded. Any later level would then index an
-                        // empty list.
+                        // zero and _stChamber is seeded with zero for the later levels.
                         if (MAXHeight >989)
                         {
                             _stValue.Add(0);
+                            _stChamber.Add(0);
                           
                         }
                         else
@@ -326,6 +326,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
                         if (MAXHeight > 989)
                         {
                             _stValue.Add(0);
+                            _stChamber.Add(0);
                          
                         }
                         else
@@ -431,7 +432,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
             // built. It is removed at the end so that secondInc lines up with firstInc.
             secondInc.Add(-1);
 
-            for (int i = Convert.ToInt32((double)AboveDepth / Settings.Singleton.MMIConversion) ; i > -900; i--)
+            for (int i = Convert.ToInt32((double)AboveDepth / Settings.Singleton.MMIConversion) ; i > -Math.Max(900, MAXHeight); i--)
             {
                 firstInc.Add(i);
             }
