@@ -5,10 +5,6 @@ namespace VO3.BusinessObjects.Otthymo.LID.Unit.StormTech
 {
     public class StormTechUnit : global::VO3.BusinessObjects.Otthymo.LID.StormTech 
     {
-        /// <summary>
-        /// Static and shared by all instances and threads, so a result set for one unit type
-        /// persists into later calls.
-        /// </summary>
         public static double _unitEndCapArea;
         public override decimal Height { get; set; }
         public virtual double Area { get; set; }
@@ -56,18 +52,17 @@ namespace VO3.BusinessObjects.Otthymo.LID.Unit.StormTech
         }
 
         /// <summary>
-        /// Only MC3500 and MC4500 assign a value; other types return whatever the static field
-        /// already holds, which is 0.0 before any assignment or the last MC value set.
+        /// Only MC3500 and MC4500 assign a value; other types return 0.0.
         /// </summary>
         public virtual double getUnitEndCapArea(StormTechUnitType _unitType)
         {
-
+            double unitEndCapArea = 0.0;
             if (_unitType == StormTechUnitType.MC3500)
-                _unitEndCapArea = new MC3500Unit().EndCapArea;
+                unitEndCapArea = new MC3500Unit().EndCapArea;
             else if (_unitType == StormTechUnitType.MC4500)
-                _unitEndCapArea = new MC4500Unit().EndCapArea;
+                unitEndCapArea = new MC4500Unit().EndCapArea;
 
-            return _unitEndCapArea;
+            return unitEndCapArea;
         }
     }
 }
