@@ -35,7 +35,7 @@ namespace VO3.BusinessObjects.Otthymo.LID.Unit.Triton
 
         public override decimal AboveDepth
         {
-            get { return Convert.ToDecimal(4.003); }
+            get { return Convert.ToDecimal(.003); }
         }
 
         public override decimal BelowDepth
