@@ -263,6 +263,9 @@ namespace VO3.BusinessObjects.Otthymo.Operation
 
             // A first row that is not all zero makes GenerateParameters put a zero row ahead of
             // the table.
+            if (FlowTable.Count == 0)
+                return isWarning;
+
             if ((FlowTable[0].Diversion1 != 0)
                 || (FlowTable[0].Diversion2 != 0)
                 || (FlowTable[0].Diversion3 != 0)
@@ -372,8 +375,8 @@ namespace VO3.BusinessObjects.Otthymo.Operation
         {
             try
             {
-                // Unsigned digits only: the "-1" markers in the example come back as 1.
-                Regex regEx = new Regex(@"[0-9]+\.?[0-9]+|\.?[0-9]+");
+                // Signed values, so the "-1" markers in the example are kept.
+                Regex regEx = new Regex(@"-?[0-9]+\.?[0-9]+|-?\.?[0-9]+");
 
                 MatchCollection collection = regEx.Matches(parameter);
 
@@ -408,7 +411,7 @@ namespace VO3.BusinessObjects.Otthymo.Operation
                 while ((valueIndex + outputCount + 1) < collection.Count)
                 {
                     // Stop at end of table
-                    if (Convert.ToInt32(collection[valueIndex].Value) == -1)
+                    if (Convert.ToDecimal(collection[valueIndex].Value) == -1)
                     {
                         break;
                     }
