@@ -213,7 +213,7 @@ namespace VO3.BusinessObjects.Otthymo.Route
             {
                 if (g is BusinessObjects.Otthymo.HydroGraph.HydroGraph)
                 {
-                    if (this.DT > (g as BusinessObjects.Otthymo.HydroGraph.HydroGraph).DT)
+                    if (dt > (g as BusinessObjects.Otthymo.HydroGraph.HydroGraph).DT)
                     {
                         dt = (g as BusinessObjects.Otthymo.HydroGraph.HydroGraph).DT;
                     }
