@@ -806,11 +806,11 @@ namespace VO3.BusinessObjects.Otthymo.Route
         {
             // Returns the wetted area of one panel, as a triangle below the upper point plus a
             // rectangle above it. Example: elevations 99.5 and 99.6 over width 1.5 with water at
-            // 100 give 0.4 * 1.5 + 0.1 * 1.5 / 2 = 0.675. A flat panel returns 0 at any water
-            // level, so it adds nothing to area or flow.
+            // 100 give 0.4 * 1.5 + 0.1 * 1.5 / 2 = 0.675. A flat panel returns only its rectangle,
+            // or 0 when the water is not above it.
             if (elevation1 == elevation2)
             {
-                return 0;
+                return waterElevation > elevation1 ? (waterElevation - elevation1) * Math.Abs(distance1 - distance2) : 0;
             }
 
             decimal minElevation = Math.Min(elevation1, elevation2);
@@ -961,7 +961,7 @@ namespace VO3.BusinessObjects.Otthymo.Route
             for (int i = 1; i < travelTime.Count - 1; i++)
             {
                 double exponent = (Math.Log10(Convert.ToDouble(travelTime[i + 1].Flow)) - Math.Log10(Convert.ToDouble(travelTime[i].Flow))) / (Math.Log10(Convert.ToDouble(travelTime[i + 1].Depth)) - Math.Log10(Convert.ToDouble(travelTime[i].Depth)));
-                double coef2 = Math.Exp(Math.Log10(Convert.ToDouble(travelTime[i].Flow)) - Math.Log10(Convert.ToDouble(travelTime[i].Depth)) * exponent);
+                double coef2 = Math.Pow(10, Math.Log10(Convert.ToDouble(travelTime[i].Flow)) - Math.Log10(Convert.ToDouble(travelTime[i].Depth)) * exponent);
 
                 coef += Convert.ToDecimal(coef2) / (travelTime.Count - 2);
                 expon += Convert.ToDecimal(exponent) / (travelTime.Count - 2);
