@@ -131,8 +131,7 @@ namespace StormLibrary.BusinessObjects
             get { return _filePath; }
             set
             {
-                // A null value throws here.
-                if (_filePath.Equals(value))
+                if (value == null || _filePath.Equals(value))
                     return;
                 _filePath = value;
                 this.OnPropertyChanged("FilePath");
