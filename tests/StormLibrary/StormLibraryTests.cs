@@ -235,5 +235,21 @@ namespace VO3.Tests.StormLibraryBusinessObjects
             var copy = groups.Added.GroundwaterGauges.Single().MonitoredGroundwaters.Single();
             Assert.Equal(new[] { 101.5, 101.25, 100.75 }, copy.DataCollection.Select(s => s.Value1));
         }
+
+        [Fact]
+        public void DesignStormSCS_WithAStepThatSplitsATableInterval_KeepsTheWholeDepthInConsecutiveSteps()
+        {
+            // CreateSCSs builds storms with the step typed in NewSCSWindow; 10 minutes splits the
+            // 12-hour table's 15-minute intervals. The calculation ends by refreshing the series'
+            // view (ListCollectionView is WPF's), which throws under Mono after the rows are made.
+            OpenSharedLibrary();
+            var scs = new DesignStormSCS();
+
+            Record.Exception(() => scs.TimeStepMinute = 10);
+
+            var rows = scs.DesignStormTimeSeries.Cast<DesignStormTimeSeries>().ToList();
+            Assert.Equal(Enumerable.Range(0, 73).Select(i => 10 * i), rows.Select(r => r.DateTime));
+            Assert.Equal(65, rows.Sum(r => r.Amount * 10 / 60), 9);
+        }
     }
 }
