@@ -251,5 +251,28 @@ namespace VO3.Tests.StormLibraryBusinessObjects
             Assert.Equal(Enumerable.Range(0, 73).Select(i => 10 * i), rows.Select(r => r.DateTime));
             Assert.Equal(65, rows.Sum(r => r.Amount * 10 / 60), 9);
         }
+
+        [Fact]
+        public void DesignStormManualInput_EditingARowsTime_SetsStepAndDurationFromTheRows()
+        {
+            // A row's time edited in the grid. A copy (Duplicate's) gets its own rows, and a storm
+            // of one row has no gap to measure a step from.
+            OpenSharedLibrary();
+            var storm = new DesignStormManualInput();
+            foreach (int minute in new[] { 0, 30, 60 })
+                storm.MappedDesignStormTimeSeries.Add(new DesignStormTimeSeries { DateTime = minute, Amount = 1, DesignStormManualInput = storm });
+            var copy = new DesignStormManualInput(storm);
+            var single = new DesignStormManualInput();
+            var row = new DesignStormTimeSeries { DateTime = 0, Amount = 1, DesignStormManualInput = single };
+            single.MappedDesignStormTimeSeries.Add(row);
+
+            copy.MappedDesignStormTimeSeries[2].DateTime = 90;
+            row.DateTime = 60;
+
+            Assert.Equal(30, copy.TimeStepMinute);
+            Assert.Equal(2, copy.TotalDurationHour);
+            Assert.Equal(10, single.TimeStepMinute);
+            Assert.Equal(1, single.TotalDurationHour);
+        }
     }
 }
