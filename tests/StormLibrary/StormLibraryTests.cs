@@ -274,5 +274,21 @@ namespace VO3.Tests.StormLibraryBusinessObjects
             Assert.Equal(10, single.TimeStepMinute);
             Assert.Equal(1, single.TotalDurationHour);
         }
+
+        [Fact]
+        public void DesignStormChicago_WithThePeakRatio0_PutsThePeakInTheFirstStep()
+        {
+            // The peak ratio's range (0 to 1) allows 0. The calculation ends by refreshing the
+            // series' view (ListCollectionView is WPF's), which throws under Mono after the rows are made.
+            OpenSharedLibrary();
+            var chicago = new DesignStormChicago();
+
+            Record.Exception(() => chicago.PeakRatio = 0);
+
+            var amounts = chicago.DesignStormTimeSeries.Select(r => r.Value1).ToList();
+            Assert.Equal(24, amounts.Count);
+            Assert.Equal(1770 / Math.Pow(10 + 4, 0.82), amounts[0], 1e-3);
+            Assert.Equal(amounts.OrderByDescending(a => a), amounts);
+        }
     }
 }
