@@ -290,5 +290,22 @@ namespace VO3.Tests.StormLibraryBusinessObjects
             Assert.Equal(1770 / Math.Pow(10 + 4, 0.82), amounts[0], 1e-3);
             Assert.Equal(amounts.OrderByDescending(a => a), amounts);
         }
+
+        [Fact]
+        public void MassCurve_LastPoint_IsAcceptedBackAt1()
+        {
+            // An edit in the mass curve grid. Each accepted value recomputes the storm through the
+            // engine's storm (TimeSeriesData holds WPF types), which throws under Mono after the value is kept.
+            OpenSharedLibrary();
+            var mass = new DesignStormMass();
+            foreach (double value in new[] { 0, 0.5, 1 })
+                mass.MassCurveSeries.Add(new MassCurveSeries { Order = mass.MassCurveSeries.Count + 1, Value = value, DesignStormMass = mass });
+            var last = mass.MassCurveSeries[2];
+
+            Record.Exception(() => last.Value = 0.9);
+            Record.Exception(() => last.Value = 1);
+
+            Assert.Equal(1, last.Value);
+        }
     }
 }
