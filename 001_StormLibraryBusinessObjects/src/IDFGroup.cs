@@ -222,8 +222,8 @@ namespace StormLibrary.BusinessObjects
             existingIDF.RainGauge = this as RainGauge;
 
             // IDFGroups and Items are kept in step; each add or remove here updates both.
-            this.IDFGroups.Add(existingIDF);
             this.Items.Add(existingIDF);
+            this.IDFGroups.Add(existingIDF);
             this.OnPropertyChanged("Items");
             this.ItemCollectionView.Refresh();
         }
@@ -269,8 +269,8 @@ namespace StormLibrary.BusinessObjects
             idfGroup.Group = this as Group;
             idfGroup.RainGauge = this as RainGauge;
 
-            this.IDFGroups.Add(idfGroup);
             this.Items.Add(idfGroup);
+            this.IDFGroups.Add(idfGroup);
             this.OnPropertyChanged("Items");
             this.ItemCollectionView.Refresh();
             return idfGroup;
@@ -291,8 +291,8 @@ namespace StormLibrary.BusinessObjects
             idfGroup.Group = this as Group;
             idfGroup.RainGauge = this as RainGauge;
 
-            this.IDFGroups.Add(idfGroup);
             this.Items.Add(idfGroup);
+            this.IDFGroups.Add(idfGroup);
             this.OnPropertyChanged("Items");
             this.ItemCollectionView.Refresh();
 
