@@ -206,6 +206,25 @@ namespace VO3.Tests.StormLibraryBusinessObjects
             Assert.Equal(new[] { "Roof" }, copy.WaterQualityLandUse.Select(l => l.Name));
         }
 
+        [Fact]
+        public void Import_OfARainGaugeWithAnIDFGroup_ListsTheIDFGroupOnceInTheNewGauge()
+        {
+            // The new gauge's list has not been read when the IDF group is added. Under Mono the add
+            // throws where the gauge's view is refreshed (ListCollectionView is WPF's), after the adds.
+            var library = OpenSharedLibrary();
+            var target = new Group { Name = "Region" };
+            library.DBContext.TopGroups.Add(target);
+            var source = new Group { Name = "Region" };
+            var gauge = new RainGauge { Group = source };
+            source.RainGauges.Add(gauge);
+            gauge.IDFGroups.Add(new IDFGroup { RainGauge = gauge });
+
+            Record.Exception(() => library.DBContext.AddGroup(source));
+
+            RainGauge copy = target.RainGauges.Single();
+            Assert.Equal(copy.IDFGroups, copy.Items);
+        }
+
         private class AddedGroups : DbSet<Group>
         {
             public Group Added;
