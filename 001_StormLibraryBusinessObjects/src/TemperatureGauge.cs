@@ -80,8 +80,8 @@ namespace StormLibrary.BusinessObjects
         public MonitoredTemperature AddNewMoniteredTemperature(MonitoredTemperature tmp)
         {
             tmp.TemperatureGauge = this;
-            MonitoredTemperatures.Add(tmp);
             Items.Add(tmp);
+            MonitoredTemperatures.Add(tmp);
             OnPropertyChanged("Items");
             ItemCollectionView.Refresh();
             return tmp;
@@ -91,8 +91,8 @@ namespace StormLibrary.BusinessObjects
         {
             MonitoredTemperature monitoredTemperature = new MonitoredTemperature();
             monitoredTemperature.TemperatureGauge = this;
-            MonitoredTemperatures.Add(monitoredTemperature);
             Items.Add(monitoredTemperature);
+            MonitoredTemperatures.Add(monitoredTemperature);
             OnPropertyChanged("Items");
             ItemCollectionView.Refresh();
             return monitoredTemperature;
