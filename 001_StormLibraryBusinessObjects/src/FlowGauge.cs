@@ -65,8 +65,8 @@ namespace StormLibrary.BusinessObjects
         public MonitoredFlow AddNewFlow(MonitoredFlow tmp)
         {
             tmp.FlowGauge = this;
-            MonitoredFlows.Add(tmp);
             Items.Add(tmp);
+            MonitoredFlows.Add(tmp);
             OnPropertyChanged("Items");
             ItemCollectionView.Refresh();
             return tmp;
@@ -76,8 +76,8 @@ namespace StormLibrary.BusinessObjects
         {
             MonitoredFlow tmp = new MonitoredFlow();
             tmp.FlowGauge = this;
-            MonitoredFlows.Add(tmp);
             Items.Add(tmp);
+            MonitoredFlows.Add(tmp);
             OnPropertyChanged("Items");
             ItemCollectionView.Refresh();
             return tmp;
