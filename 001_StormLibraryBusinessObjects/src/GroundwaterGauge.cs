@@ -64,8 +64,8 @@ namespace StormLibrary.BusinessObjects
         public MonitoredGroundwater AddNewMoniteredGroundwater(MonitoredGroundwater gw)
         {
             gw.GroundwaterGauge = this;
-            MonitoredGroundwaters.Add(gw);
             Items.Add(gw);
+            MonitoredGroundwaters.Add(gw);
             OnPropertyChanged("Items");
             ItemCollectionView.Refresh();
             return gw;
@@ -75,8 +75,8 @@ namespace StormLibrary.BusinessObjects
         {
             MonitoredGroundwater gw = new MonitoredGroundwater();
             gw.GroundwaterGauge = this;
-            MonitoredGroundwaters.Add(gw);
             Items.Add(gw);
+            MonitoredGroundwaters.Add(gw);
             OnPropertyChanged("Items");
             ItemCollectionView.Refresh();
 
