@@ -139,8 +139,8 @@ namespace StormLibrary.BusinessObjects
         public MonitoredEvaporation AddNewMoniteredEvaporation(MonitoredEvaporation evap)
         {
             evap.EvaporationGauge = this;
-            MonitoredEvaporations.Add(evap);
             Items.Add(evap);
+            MonitoredEvaporations.Add(evap);
             OnPropertyChanged("Items");
             ItemCollectionView.Refresh();
             return evap;
@@ -150,8 +150,8 @@ namespace StormLibrary.BusinessObjects
         {
             MonitoredEvaporation monitoredET = new MonitoredEvaporation();
             monitoredET.EvaporationGauge = this;
-            MonitoredEvaporations.Add(monitoredET);
             Items.Add(monitoredET);
+            MonitoredEvaporations.Add(monitoredET);
             OnPropertyChanged("Items");
             ItemCollectionView.Refresh();
             return monitoredET;
