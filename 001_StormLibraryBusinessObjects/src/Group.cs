@@ -720,8 +720,8 @@ namespace StormLibrary.BusinessObjects
         {
             RainGauge newRainGauge = new RainGauge();
             newRainGauge.Group = this;
-            RainGauges.Add(newRainGauge);
             Items.Add(newRainGauge);
+            RainGauges.Add(newRainGauge);
             OnPropertyChanged("Items");
             this.ItemCollectionView.Refresh();
             return newRainGauge;
