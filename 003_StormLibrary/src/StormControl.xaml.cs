@@ -18,8 +18,7 @@ namespace StormLibrary {
 		}
 
 		/// <summary>
-		/// Draws the monitored rainfall as bars over time; with no readings the graph is left as
-		/// it is.
+		/// Draws the monitored rainfall as bars over time; with no readings the graph is cleared.
 		/// </summary>
 		public void UpdateZedGraph() {
 			PointPairList pointlist = new PointPairList();
@@ -30,8 +29,13 @@ namespace StormLibrary {
 				});
 			}
 
-			if (pointlist.Count == 0)
+			if (pointlist.Count == 0) {
+				if (_zedGraph.GraphPane != null) {
+					_zedGraph.GraphPane.CurveList.Clear();
+					_zedGraph.Invalidate();
+				}
 				return;
+			}
 
 			try {
 				if (_zedGraph.MasterPane != null) {
