@@ -60,7 +60,14 @@ namespace StormLibrary
             }
 
             if( pointlist_Min.Count == 0 )
+            {
+                if( _zedGraph.GraphPane != null )
+                {
+                    _zedGraph.GraphPane.CurveList.Clear();
+                    _zedGraph.Invalidate();
+                }
                 return;
+            }
 
             if( pointlist_Max.Count == 0 )
                 return;
