@@ -53,6 +53,10 @@ namespace VO3.GIS.DEMReconditioning
 
 		private void bnAddLayer_Click(object sender, RoutedEventArgs e)
 		{
+			if (SelectedLayer == null)
+			{
+				return;
+			}
 			// Moving the layer between the two lists keeps it from being added twice.
 			DEMReconditionParameters.SelectedLayers.Add(SelectedLayer);
 			AvailableLayers.Remove(SelectedLayer);
@@ -96,6 +100,7 @@ namespace VO3.GIS.DEMReconditioning
 			catch (Exception ex)
 			{
 				Logger.Log.Debug(ex);
+				MessageBox.Show(VO3.Properties.Resources.FLOWPATH_E_GENERATEGISLAYERS, VO3.Properties.Resources.VO3_TITLE_WARNING, MessageBoxButton.OK, MessageBoxImage.Error);
 			}
 			finally
 			{
