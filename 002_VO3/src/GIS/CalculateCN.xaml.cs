@@ -103,6 +103,7 @@ namespace VO3.GIS
             catch (Exception ex)
             {
                 ThirdParty.Logger.Logger.Log.Debug(ex);
+                MessageBox.Show(ex.Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -163,6 +164,7 @@ namespace VO3.GIS
             catch (Exception ex)
             {
                 ThirdParty.Logger.Logger.Log.Debug(ex);
+                MessageBox.Show(ex.Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
