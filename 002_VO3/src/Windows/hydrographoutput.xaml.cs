@@ -31,7 +31,7 @@ namespace VO3.Windows
         public HydrographOutput(Scenario scenario, System.Collections.Generic.IEnumerable<Glyph> selectedGlyphs)
         {
             // Start from infinities so GenerateCurveItems can narrow them to the data range; with
-            // no data the axes receive these infinite limits.
+            // no data the axes keep their own limits.
             var startDate = double.PositiveInfinity;
             var endDate = double.NegativeInfinity;
 
@@ -52,10 +52,13 @@ namespace VO3.Windows
                 ViewModel.ZedGraph = _zedGraph;
                 ViewModel.GenerateCurveItems(ref startDate, ref endDate);
                 // Both panes get the same x range so precipitation lines up above flow.
-                _flowPane.XAxis.Scale.Min = startDate;
-                _flowPane.XAxis.Scale.Max = endDate;
-                _rainFallPane.XAxis.Scale.Min = startDate;
-                _rainFallPane.XAxis.Scale.Max = endDate;
+                if (!double.IsInfinity(startDate) && !double.IsInfinity(endDate))
+                {
+                    _flowPane.XAxis.Scale.Min = startDate;
+                    _flowPane.XAxis.Scale.Max = endDate;
+                    _rainFallPane.XAxis.Scale.Min = startDate;
+                    _rainFallPane.XAxis.Scale.Max = endDate;
+                }
 
 
                 _timer.AutoReset = false;
