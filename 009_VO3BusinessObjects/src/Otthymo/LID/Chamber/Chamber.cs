@@ -1331,8 +1331,8 @@ namespace VO3.BusinessObjects.Otthymo.LID.Chamber
             // invert is written.
             paramList.Add(OutletType == LIDOutletType.StageDischarge ? 0 :(float)Invert);
 
-            // The full DepthCurve count is written, but at most 100 pairs follow it.
-            paramList.Add(DepthCurve.Count);
+            // At most 100 pairs follow, and the count written matches them.
+            paramList.Add(Math.Min(100, DepthCurve.Count));
             for (int i = 0; i < Math.Min(100, DepthCurve.Count); i++)
             {
                 var ds = DepthCurve[i];
