@@ -284,8 +284,8 @@ namespace VO3.BusinessObjects.Otthymo.LID
                 param.Add(Convert.ToSingle(sa.Area));
             }
 
-            // The row count is written first, then at most 100 (depth, discharge) pairs.
-            param.Add((float)DepthCurve.Count);
+            // The row count, capped at 100, is written first, then at most 100 (depth, discharge) pairs.
+            param.Add((float)Math.Min(100, DepthCurve.Count));
             for (int i = 0; i < Math.Min(100, DepthCurve.Count); i++)
             {
                 DepthDischarge dd = DepthCurve[i];
