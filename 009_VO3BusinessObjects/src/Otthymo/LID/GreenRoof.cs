@@ -487,7 +487,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
             parameters.Add((float)this.Porosity);
 
             // storage 
-            parameters.Add((float)this.StorageCurve.Count);
+            parameters.Add((float)Math.Min(100, this.StorageCurve.Count));
             for (int index = 0; index < Math.Min(100, this.StorageCurve.Count); index++)
             {
                 var stageVolume = this.StorageCurve[index];
@@ -496,7 +496,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
             }
 
             // depth discharge
-            parameters.Add((float)DepthCurve.Count);
+            parameters.Add((float)Math.Min(100, DepthCurve.Count));
             for (int index = 0; index < Math.Min(100, this.DepthCurve.Count); index++)
             {
                 var depthDischarge = DepthCurve[index];
