@@ -31,6 +31,8 @@ namespace VO3.BusinessObjects.COtthymo
 
             using (var binaryReader = new BinaryReader(new FileStream(binarySummaryFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
             {
+                // A file still empty or shorter than the two marks has no result yet.
+                if (binaryReader.BaseStream.Length < 2 * BYTE_SIZE) return;
                 var firstInt32 = binaryReader.ReadInt32();
                 // The file must start and end with the same Int32; otherwise it is rejected and
                 // HasResult stays false.
