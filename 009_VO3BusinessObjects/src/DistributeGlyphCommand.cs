@@ -46,8 +46,10 @@ namespace VO3.BusinessObjects {
         _boundingBox.Union(glyph.Bound);
         _selectedGlyphsOriginalPosition.Add(new PointPosition() { x = glyph.Left, y = glyph.Top });
       }
-      _boundingBox.Height -= 35;
-      _boundingBox.Width -= 35;
+      if (!_boundingBox.IsEmpty) {
+        _boundingBox.Height -= 35;
+        _boundingBox.Width -= 35;
+      }
     }
     #endregion
 
