@@ -420,7 +420,7 @@ namespace VO3.BusinessObjects.SWMM
         }
 
         /// <summary>
-        /// Falls back to the base hash, so two series that are Equal can still hash differently.
+        /// Falls back to the base hash, which is by Id, so two series that are Equal hash alike.
         /// </summary>
         public override int GetHashCode()
         {
