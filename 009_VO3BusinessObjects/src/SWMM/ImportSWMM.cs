@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 
 using ESRI.ArcGIS.Geometry;
 
@@ -50,8 +52,11 @@ namespace VO3.BusinessObjects.SWMM
             StreamReader fileStream = null;
             string currentLine;
             string currentCommand = string.Empty;
+            // The file's numbers use a point for decimals, whatever the machine's culture.
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
             try
             {
+                Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
                 scenario.SwmmOptions.LinkOffsets = LinkOffsets.Depth;
                 scenario.RainGauges.Clear();
                 scenario.Name = scenario.Project.GetUniqueScenarioName(Path.GetFileNameWithoutExtension(path));
@@ -120,6 +125,7 @@ namespace VO3.BusinessObjects.SWMM
             }
             finally
             {
+                Thread.CurrentThread.CurrentCulture = culture;
                 if (fileStream != null)
                 {
                     fileStream.Close();
