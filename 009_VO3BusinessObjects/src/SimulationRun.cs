@@ -186,9 +186,7 @@ namespace VO3.BusinessObjects
                 }
                 else
                 {
-                    // The rainfall branch never sets result to true, so callers see false even
-                    // when x and y were filled. A glyph that is not an IRainGauge throws, which is
-                    // logged.
+                    // A glyph that is not an IRainGauge throws, which is logged.
                     var index2 = Scenario.RainGauges.IndexOf((glyph as VO3.BusinessObjects.Interfaces.IRainGauge).RainGauge);
                     var dataValues = StormDatas[index2].DataValues;
                     x = new double[dataValues.Count];
@@ -202,6 +200,7 @@ namespace VO3.BusinessObjects
                         y[index] = dataValue.Value;
                         index++;
                     }
+                    result = true;
                 }
             }
             catch (Exception exc)
