@@ -449,11 +449,11 @@ namespace VO3.BusinessObjects.Otthymo.Route
             q2Pond.OperatedFlowISIG = VO3.BusinessObjects.Qualhymo.CalulcationType.UserDefined;
 
             q2Pond.OperatedFlowSQ2 = new ObservableCollection<StageFlow>();
-            // Uses synthetic stages 100, 101, … in list order, not storage order, so an unsorted
-            // curve pairs stages with unsorted rows.
+            // Uses synthetic stages 100, 101, … assigned in ascending storage order.
+            List<DischargeStorage> sortedDischargeStorage = this.DischargeStorage.OrderBy(ds => ds.Storage).ToList();
             for (int i = 0; i < this.DischargeStorage.Count; i++)
             {
-                q2Pond.OperatedFlowSQ2.Add(new StageFlow() { Stage = (100 + i), Flow = this.DischargeStorage[i].Discharge });
+                q2Pond.OperatedFlowSQ2.Add(new StageFlow() { Stage = (100 + i), Flow = sortedDischargeStorage[i].Discharge });
             }
 
             q2Pond.OverFlowISIG = VO3.BusinessObjects.Qualhymo.CalulcationType.UserDefined;
@@ -463,7 +463,7 @@ namespace VO3.BusinessObjects.Otthymo.Route
             for (int i = 0; i < this.DischargeStorage.Count; i++)
             {
                 // Storage is multiplied by 10000, so 0.0050 becomes a volume of 50.
-                q2Pond.PondRatingSV.Add(new StageVolume() { Stage = (100 + i), Volume = this.DischargeStorage[i].Storage * 10000 });
+                q2Pond.PondRatingSV.Add(new StageVolume() { Stage = (100 + i), Volume = sortedDischargeStorage[i].Storage * 10000 });
             }
 
             q2Pond.SBEGIN = 100;
