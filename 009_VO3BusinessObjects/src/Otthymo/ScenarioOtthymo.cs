@@ -144,9 +144,9 @@ namespace VO3.BusinessObjects.Otthymo
             {
                 this.SetModified(_importedStorms, value);
                 _importedStorms = value;
-                // The change notification uses the name "ImportedStorm", not the property name, so
-                // bindings on ImportedStorms are not notified by this setter.
-                this.OnPropertyChanged("ImportedStorm");
+                // The change notification uses the property name, so bindings on ImportedStorms
+                // see the new collection.
+                this.OnPropertyChanged("ImportedStorms");
             }
         }
 
