@@ -523,12 +523,12 @@ namespace VO3.BusinessObjects.SWMM
                     case PipeShape.POWER: // Parameter row 2
                     case PipeShape.RECT_TRIANGULAR: // Parameter row 2
                     case PipeShape.RECT_ROUND: // Parameter row 2
+                    case PipeShape.PARABOLIC: // Parameter row 2
                         geometry = TopWidth;
                         break;
                     case PipeShape.HORIZ_ELLIPSE: // Parameter row 2
                     case PipeShape.VERT_ELLIPSE: // Parameter row 2
                     case PipeShape.ARCH: // Parameter row 2
-                    case PipeShape.PARABOLIC: // Parameter row 2
                         geometry = MaxWidth;
                         break;
                 }
@@ -659,9 +659,11 @@ namespace VO3.BusinessObjects.SWMM
             CrossSection crossSection = (CrossSection)base.Clone();
 
             _transect = transect;
-            crossSection.Transect = transect;
+            if (transect != null)
+                crossSection.Transect = transect;
             _shapeCurve = shapeCurveCollection;
-            crossSection.ShapeCurve = shapeCurveCollection;
+            if (shapeCurveCollection != null)
+                crossSection.ShapeCurve = shapeCurveCollection;
             State = currentState;
 
             return crossSection;
