@@ -201,10 +201,10 @@ namespace VO3.BusinessObjects
         {
             get
             {
-                // The cached scenario is refreshed whenever the Id changes. It reads _scenarios
-                // directly, which is null until Scenarios has been accessed once.
+                // The cached scenario is refreshed whenever the Id changes. It reads through
+                // Scenarios, which creates the list when needed.
                 if (_defaultScenario == null || _defaultScenario.Id != _defaultScenarioId)
-                    _defaultScenario = _scenarios.Where(item => item.Id == _defaultScenarioId).FirstOrDefault();
+                    _defaultScenario = Scenarios.Where(item => item.Id == _defaultScenarioId).FirstOrDefault();
                 return _defaultScenario;
             }
             set
@@ -567,9 +567,9 @@ namespace VO3.BusinessObjects
                 try
                 {
                     // An empty rain group table means the database has not been upgraded yet. Rain
-                    // groups and run groups are then built from the older data. Once any group
-                    // exists this block never runs again.
-                    if (_rainGroups.Count == 0)
+                    // groups and run groups are then built from the older data. This block runs
+                    // only while the upgrade flag is not set.
+                    if (_rainGroups.Count == 0 && !_upgradedToDatabaseContext)
                     {
                         // If the project file holds project-level rains and runs, each rain
                         // becomes one rain group that keeps the rain's Id. Each run converts to
@@ -868,6 +868,8 @@ namespace VO3.BusinessObjects
             catch (Exception ex)
             {
                 Logger.Log.Debug(ex);
+                MessageBox.Show(Resources.VO3_E_SAVE, Resources.VO3_SAVE,
+                    MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             return result;
         }
@@ -896,7 +898,18 @@ namespace VO3.BusinessObjects
                 }
                 else
                 {
-                    CopyDataAndResults(path,isSaveAsVO3);
+                    try
+                    {
+                        CopyDataAndResults(path,isSaveAsVO3);
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Log.Debug(ex);
+                        FilePath = filepath;
+                        MessageBox.Show(Resources.VO3_E_SAVE, Resources.VO3_SAVE,
+                            MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        return false;
+                    }
                     MessageBox.Show(Resources.VO3_S_SAVE, Resources.VO3_SAVE,
                         MessageBoxButtons.OK, MessageBoxIcon.Information);
                     // The name is taken from the file name with its last four characters cut,
@@ -1018,16 +1031,16 @@ namespace VO3.BusinessObjects
 
         private void CopyDataAndResults(string path, bool isSaveAsVO3 = false)
         {
+            // The VO3 save-as path skips saving and zipping the database.
+            if (!isSaveAsVO3)
+            {
+                DBContext.SaveChanges();
+                Functions.ZipFile(DbFilePath, GetSaveDataPath(path));
+            }
             try
             {
                 var info = new FileInfo(path);
                 var dir = new DirectoryInfo(string.Format("{1}{0}Results{0}{2}{0}", Path.DirectorySeparatorChar, info.DirectoryName, info.Name));
-                // The VO3 save-as path skips saving and zipping the database.
-                if (!isSaveAsVO3)
-                {
-                    DBContext.SaveChanges();
-                    Functions.ZipFile(DbFilePath, GetSaveDataPath(path));
-                }
                 if (dir.Exists)
                 {
                     try
