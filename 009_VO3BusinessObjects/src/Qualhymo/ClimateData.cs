@@ -626,7 +626,7 @@ namespace VO3.BusinessObjects.Qualhymo
         }
 
         /// <summary>
-        /// A file whose first line is shorter than 113 characters is rejected. Only the first line
+        /// A file whose first line is shorter than 80 characters is rejected. Only the first line
         /// is length-checked, so a shorter later line throws. That exception ends the parse with
         /// false and leaves climateData unchanged.
         /// </summary>
@@ -650,7 +650,7 @@ namespace VO3.BusinessObjects.Qualhymo
 
                 sText = sr.ReadLine();
 
-                if (sText != null && sText.Length >= 113)
+                if (sText != null && sText.Length >= 80)
                 {
                     climateData.LeadingBlankCharacters = sText.Substring(0, 2);
 
@@ -670,8 +670,8 @@ namespace VO3.BusinessObjects.Qualhymo
                         for (int iC4 = 0; iC4 < 24; iC4++)
                         {
                             // This reads 24 hourly values of 3 characters each, starting at column
-                            // 8. That uses columns 8 to 79, even though the layout check requires
-                            // 113 characters.
+                            // 8. That uses columns 8 to 79, which the layout check requires as
+                            // 80 characters.
                             dateTime = new DateTime(iYear + iCentury, iMonth, iDay, iC4, 0, 0);
                             dataValue = new DataValue();
                             dataValue.DateTime = dateTime;
