@@ -93,9 +93,13 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 InsertIntoGlyphIdBlocks(glyphIdBlocks, Convert.ToInt32(parameters[index++]), -1);
 
                 var nhyd = parameters[index++].ToString();
-                // Same naming rule as Store: the count of glyphs whose NHYD starts with the number
-                // is appended to keep names distinct.
-                var count = Scenario.Glyphs.Where(item => item.NHYD.StartsWith(nhyd)).Count();
+                // Same naming rule as Store: the smallest count that gives a name not already used
+                // by another glyph is appended to keep names distinct.
+                var count = 0;
+                while (Scenario.Glyphs.Any(item => item.NHYD == nhyd + (count > 0 ? count.ToString() : string.Empty)))
+                {
+                    count++;
+                }
                 NHYD = nhyd + (count > 0 ? count.ToString() : string.Empty);
                 
                 // The next two values are the ids of the two flows being added, connected in the
