@@ -499,7 +499,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
 
                 // LFIM is present only in hour-interval mode. Reading it in the wrong mode would
                 // shift every later value by one position.
-                if (IFLAG == StormEventSeperation.HourInterval)
+                if (IFLAG == StormEventSeperation.HourInterval && repeatingBlock > 0)
                 {
                     LFIM = Convert.ToInt32(parameters[runner++]);
                 }
@@ -509,7 +509,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 FLOWEXES.Clear();
                 for (int i = 0; i < repeatingBlock; i++)
                 {
-                    FLOWEXES.Add(new Flow() { FlowLevel = (decimal)Convert.ToInt32(parameters[runner++]) });
+                    FLOWEXES.Add(new Flow() { FlowLevel = parameters[runner++] });
                 }
 
                 repeatingBlock = Convert.ToInt32(parameters[runner++]);
@@ -554,7 +554,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 // QBAS is stored only in base-flow mode, after all three level groups.
                 if (IFLAG == StormEventSeperation.BaseFlow)
                 {
-                    QBAS = (decimal)Convert.ToInt32(parameters[runner++]);
+                    QBAS = parameters[runner++];
                 }
 
                 // The time-span count comes before the NHYD value. The order must match the
