@@ -401,7 +401,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
         [DisplayName("GRAV")]
         [Description("Gravity.")]
         [NumberRangeAttribute(0, Int32.MaxValue, 0)]
-        [PropertyUnits("m³/s", "ft³/s", 35.3146667, 3)]
+        [PropertyUnits("m/s²", "ft/s²", 3.2808399, 3)]
         [PropertyOrder(23)]
         public decimal OperatedFlowGRAV
 		{
@@ -662,7 +662,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
         [Description("Slope of wall (ex: 3:1 enter 3).")]
         [PropertyOrder(39)]
         [NumberRangeAttribute(0, Int32.MaxValue, 0)]
-        [PropertyUnits("m", "ft", 3.2808399, 3)]
+        [PropertyUnits(":1", ":1", 1.0, 0)]
         public int PondRatingBSLOPE
 		{
             get { return _pondRatingBSLOPE; }
@@ -917,10 +917,13 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 InsertIntoGlyphIdBlocks(glyphIdBlocks, Convert.ToInt32(parameters[index++]), 0);
                 // The ISER value becomes the base of this glyph's NHYD.
                 string nhyd = parameters[index++].ToString();
-                // Counts every glyph in the scenario whose NHYD starts with the base text. When
-                // any match, that count is appended, so that base "3" with two matches becomes
-                // "32". A base with no match is used unchanged.
-                int nhydCount = Scenario.Glyphs.Where(item => item.NHYD.StartsWith(nhyd)).Count();
+                // Appends the smallest count that gives a name no other glyph uses, so that base
+                // "3" with "3" and "31" present becomes "32". A base not in use stays unchanged.
+                int nhydCount = 0;
+                while (Scenario.Glyphs.Any(item => item.NHYD == nhyd + (nhydCount > 0 ? nhydCount.ToString() : string.Empty)))
+                {
+                    nhydCount++;
+                }
                 NHYD = nhyd.ToString() + (nhydCount > 0 ? nhydCount.ToString() : string.Empty);
                 ConnectGlyphBlocks(glyphIdBlocks, Convert.ToInt32(parameters[index++]));
 
