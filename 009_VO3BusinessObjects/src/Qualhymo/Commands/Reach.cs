@@ -509,9 +509,13 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 // downstream glyphs can link to it.
                 InsertIntoGlyphIdBlocks(glyphIdBlocks, Convert.ToInt32(parameters[i++]), 0);
                 var nHYD = parameters[i++].ToString();
-                // Counts existing glyphs whose NHYD starts with the imported value and appends
-                // that count, e.g. importing 5 when 5 and 51 already exist gives 52.
-                var count = Scenario.Glyphs.Where(item => item.NHYD.StartsWith(nHYD)).Count();
+                // Appends the smallest count that gives a name no other glyph uses, e.g. importing
+                // 5 when 5 and 51 already exist gives 52, and 5 stays 5 when it is free.
+                var count = 0;
+                while (Scenario.Glyphs.Any(item => item.NHYD == nHYD + (count > 0 ? count.ToString() : string.Empty)))
+                {
+                    count++;
+                }
                 NHYD = nHYD.ToString() + (count > 0 ? count.ToString() : string.Empty);
                 // Count of headwater source ids; each following value names an upstream block to
                 // connect.
