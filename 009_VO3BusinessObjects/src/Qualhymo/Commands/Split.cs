@@ -222,10 +222,16 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 // NHYD
                 id = Convert.ToInt32(parameters[idx++]);
                 ConnectGlyphBlocks(glyphIdBlocks, id);
-                // The new NHYD gets the count of glyphs whose NHYD starts with this id appended.
-                // For example, id 12 with 1 match becomes "121", and with 0 matches it stays "12".
-                int count = Scenario.Glyphs.Where(item => item.NHYD.StartsWith(id.ToString())).Count();
-                NHYD = id.ToString() + (count > 0 ? count.ToString() : string.Empty);
+                // If the id is already taken, the lowest number that makes it unique is appended.
+                // For example, id 12 with "12" present becomes "121", and with no match it stays "12".
+                int count = 0;
+                string name = id.ToString();
+                while (Scenario.Glyphs.Any(item => item.NHYD == name))
+                {
+                    count++;
+                    name = id.ToString() + count.ToString();
+                }
+                NHYD = name;
 
                 // Major Flow
                 id = Convert.ToInt32(parameters[idx++]);
