@@ -181,7 +181,7 @@ namespace VO3.BusinessObjects.Qualhymo
 
             foreach (Match match in portions.Matches(currentCommandParameter))
             {
-                parameters.Add(Convert.ToDecimal(match.Value));
+                parameters.Add(Convert.ToDecimal(match.Value, System.Globalization.CultureInfo.InvariantCulture));
             }
 
             switch (currentCommand.ToUpper())
