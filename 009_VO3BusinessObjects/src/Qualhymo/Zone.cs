@@ -62,10 +62,10 @@ namespace VO3.BusinessObjects.Qualhymo
                             }
                         }
 
-                        if (_rainGauge == null)
+                        if (_rainGauge == null && Scenario.RainGauges.Count > 0)
                         {
-                            // If the stored id is not found, the first gauge is used. This throws
-                            // when the scenario has no rain gauges.
+                            // If the stored id is not found, the first gauge is used. When the
+                            // scenario has no rain gauges, null is returned.
                             this.RainGauge = Scenario.RainGauges[0];
                         }
                     }
