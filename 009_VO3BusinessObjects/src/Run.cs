@@ -138,8 +138,8 @@ namespace VO3.BusinessObjects
                 string result = string.Empty;
                 if (_scenario != null && _scenario.Project != null) {
                     // Example: temp folder + project id + "\" + run id + "\". Empty when there is
-                    // no scenario or project, which makes ClearSimulationResults use an empty
-                    // path.
+                    // no scenario or project, in which case ClearSimulationResults does
+                    // nothing.
                     result = VALRENO.Functions.GetTempFolder()
                         + _scenario.Project.Id
                         + Path.DirectorySeparatorChar
@@ -200,6 +200,7 @@ namespace VO3.BusinessObjects
         /// </summary>
         public virtual void ClearSimulationResults()
         {
+            if (string.IsNullOrEmpty(TempFolderPath)) { return; }
             DirectoryInfo directory = new DirectoryInfo(TempFolderPath);
             if (directory.Exists) {
                 directory.Delete(recursive: true);
