@@ -126,11 +126,10 @@ namespace VO3.BusinessObjects.SWMM
                     }
                 }
 
-                // Falls back to the first run of the active scenario whenever no run resolves.
-                // This uses ActiveScenario without the null check above, and GetItemAt(0) needs at
-                // least one run to exist.
-                if (_simulationRun == null)
-                    this.SimulationRun = Scenario.ActiveScenario.ScenarioRuns.GetItemAt(0) as IRun;
+                // Falls back to the first run of the active scenario whenever no run resolves and
+                // the active scenario has at least one run.
+                if (_simulationRun == null && scenario != null && scenario.ScenarioRuns.Count > 0)
+                    this.SimulationRun = scenario.ScenarioRuns.GetItemAt(0) as IRun;
                 return _simulationRun;
             }
             set
@@ -216,6 +215,8 @@ namespace VO3.BusinessObjects.SWMM
             set
             {
                 _hyetograph = value;
+                // A null, as the combo box sends when the run changes its list, keeps the index,
+                // so the getter picks the storm at the same place in the new run.
                 if (value != null && this.SimulationRun != null && this.SimulationRun is IRunSimulationSummary)
                 {
                     var rainGroup = (this.SimulationRun as IRunSimulationSummary).RainGroup;
