@@ -114,17 +114,17 @@ namespace VO3.BusinessObjects.SWMM
                         else if (currentTimeSeries != null && (m = sameDayRegex.Match(inputLine)) != null && m.Success)
                             dtString = string.Format("{0}/{1}/{2} {3}:{4}", m.Groups["Month"].Value.PadLeft(2, '0'), m.Groups["Day"].Value.PadLeft(2, '0'), m.Groups["Year"].Value.PadLeft(2, '0'), m.Groups["Hour"].Value.PadLeft(2, '0'), m.Groups["Minute"].Value.PadLeft(2, '0'));
                         else if ((m = timeRegex.Match(inputLine)) != null && m.Success && lastDataEntry != null)
-                            dtString = string.Format("{0} {1}:{2}", lastDataEntry.DateTime.ToString("MM/dd/yyyy"), m.Groups["Hour"].Value.PadLeft(2, '0'), m.Groups["Minute"].Value.PadLeft(2, '0'));
+                            dtString = string.Format("{0} {1}:{2}", lastDataEntry.DateTime.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture), m.Groups["Hour"].Value.PadLeft(2, '0'), m.Groups["Minute"].Value.PadLeft(2, '0'));
 
                         // Both date patterns are tried, so 4-digit and 2-digit years are accepted.
                         // Seconds are never included, so lines differing only in seconds collapse
                         // to the same minute. An empty dtString, meaning no data pattern matched,
                         // fails to parse and the line is ignored.
-                        if ((DateTime.TryParseExact(dtString, "MM/dd/yyyy HH:mm", null, DateTimeStyles.AllowInnerWhite, out dt) ||
-                            DateTime.TryParseExact(dtString, "MM/dd/yy HH:mm", null, DateTimeStyles.AllowInnerWhite, out dt)))
+                        if ((DateTime.TryParseExact(dtString, "MM/dd/yyyy HH:mm", CultureInfo.InvariantCulture, DateTimeStyles.AllowInnerWhite, out dt) ||
+                            DateTime.TryParseExact(dtString, "MM/dd/yy HH:mm", CultureInfo.InvariantCulture, DateTimeStyles.AllowInnerWhite, out dt)))
                             if (lastTime < dt)
                             {
-                                currentTimeSeries.Collection.Add(new TimeSeriesDataEntry(dt, double.Parse(m.Groups["Value"].Value)));
+                                currentTimeSeries.Collection.Add(new TimeSeriesDataEntry(dt, double.Parse(m.Groups["Value"].Value, CultureInfo.InvariantCulture)));
                                 lastTime = dt;
                             }
                     }
@@ -166,7 +166,7 @@ namespace VO3.BusinessObjects.SWMM
                             // value, are skipped without filling.
                             if (dataSplit.Length >= 2)
                             {
-                                if (double.TryParse(dataSplit[1], out convertedValue) &&
+                                if (double.TryParse(dataSplit[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out convertedValue) &&
                                     DateTime.TryParse(dataSplit[0], out dt))
                                 {
                                     // The interval is fixed by the first two rows. For example,
@@ -189,7 +189,7 @@ namespace VO3.BusinessObjects.SWMM
                                             // row at 01:00 and a next row at 01:45 add 01:15 and
                                             // 01:30.
                                             lastTime = lastTime.AddMinutes(timeInterval);
-                                            while (lastTime < dt)
+                                            while (timeInterval > 0 && lastTime < dt)
                                             {
                                                 outputCollection.Add(new TimeSeriesDataEntry() { DateTime = lastTime, Value = double.MaxValue });
                                                 lastTime = lastTime.AddMinutes(timeInterval);
