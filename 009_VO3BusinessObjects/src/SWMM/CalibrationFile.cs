@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Runtime.Serialization;
 using System.Text.RegularExpressions;
@@ -185,8 +186,8 @@ namespace VO3.BusinessObjects.SWMM
         {
             bool result = false;
             // Group 1 is a date, "0" or an element Id; group 2 is the "H:MM" time; group 3
-            // captures only the last character of the value, because the * sits outside the group.
-            Regex timeRegex = new Regex(@"([a-zA-Z0-9:/]*)\s*([0-9:]*)\s*([0-9\.])*");
+            // is the value.
+            Regex timeRegex = new Regex(@"([a-zA-Z0-9:/_\.\-]*)\s*([0-9:]*)\s*([0-9\.]*)");
             Match match;
             string currentId = string.Empty;
             try
@@ -211,8 +212,8 @@ namespace VO3.BusinessObjects.SWMM
 
                 foreach (var line in lines)
                 {
-                    // Lines starting with ";" are comments and are skipped.
-                    if (!line.Trim().StartsWith(";"))
+                    // Lines starting with ";" are comments and are skipped, as are blank lines.
+                    if (line.Trim().Length > 0 && !line.Trim().StartsWith(";"))
                     {
                         match = timeRegex.Match(line.Trim());
                         // A line whose whole match is the first token alone starts a new element
@@ -231,7 +232,7 @@ namespace VO3.BusinessObjects.SWMM
                             // A date of "0" means relative time: it starts from DateTime.MinValue,
                             // so "0 2:30" becomes 2 h 30 min after that base.
                             if (match.Groups[1].Value != "0")
-                                startDate = Convert.ToDateTime(match.Groups[1].Value);
+                                startDate = Convert.ToDateTime(match.Groups[1].Value, CultureInfo.InvariantCulture);
                             // A time with no ':' throws IndexOutOfRange on [1], which is caught
                             // and reported as an invalid format. A data line before any Id line
                             // fails on the empty currentId key.
@@ -241,7 +242,7 @@ namespace VO3.BusinessObjects.SWMM
                             {
                                 DateTime = startDate,
                                 Value =
-                                    Convert.ToDouble(match.Groups[3].Value)
+                                    Convert.ToDouble(match.Groups[3].Value, CultureInfo.InvariantCulture)
                             });
                         }
                     }
@@ -262,8 +263,7 @@ namespace VO3.BusinessObjects.SWMM
             {
                 string result = string.Empty;
                 bool isInvalid = false;
-                // The checks form an else-if chain: with an empty propertyName, only the first
-                // non-empty path is checked and parsed.
+                // With an empty propertyName, every non-empty path is checked and parsed.
                 if ((string.IsNullOrEmpty(propertyName) || propertyName == "SubcatchmentRunoff") &&
                     !string.IsNullOrEmpty(this.SubcatchmentRunoff))
                 {
@@ -278,7 +278,7 @@ namespace VO3.BusinessObjects.SWMM
                         isInvalid = true;
                     }
                 }
-                else if ((string.IsNullOrEmpty(propertyName) || propertyName == "SubcatchmentWashoff") &&
+                if ((string.IsNullOrEmpty(propertyName) || propertyName == "SubcatchmentWashoff") &&
                     !string.IsNullOrEmpty(this.SubcatchmentWashoff))
                 {
                     var file = new FileInfo(this.SubcatchmentWashoff);
@@ -292,7 +292,7 @@ namespace VO3.BusinessObjects.SWMM
                         isInvalid = true;
                     }
                 }
-                else if ((string.IsNullOrEmpty(propertyName) || propertyName == "NodeWaterDepth") &&
+                if ((string.IsNullOrEmpty(propertyName) || propertyName == "NodeWaterDepth") &&
                     !string.IsNullOrEmpty(this.NodeWaterDepth))
                 {
                     var file = new FileInfo(this.NodeWaterDepth);
@@ -306,7 +306,7 @@ namespace VO3.BusinessObjects.SWMM
                         isInvalid = true;
                     }
                 }
-                else if ((string.IsNullOrEmpty(propertyName) || propertyName == "LinkFlowRate") &&
+                if ((string.IsNullOrEmpty(propertyName) || propertyName == "LinkFlowRate") &&
                     !string.IsNullOrEmpty(this.LinkFlowRate))
                 {
                     var file = new FileInfo(this.LinkFlowRate);
@@ -320,7 +320,7 @@ namespace VO3.BusinessObjects.SWMM
                         isInvalid = true;
                     }
                 }
-                else if ((string.IsNullOrEmpty(propertyName) || propertyName == "NodeWaterQuality") &&
+                if ((string.IsNullOrEmpty(propertyName) || propertyName == "NodeWaterQuality") &&
                     !string.IsNullOrEmpty(this.NodeWaterQuality))
                 {
                     var file = new FileInfo(this.NodeWaterQuality);
@@ -334,7 +334,7 @@ namespace VO3.BusinessObjects.SWMM
                         isInvalid = true;
                     }
                 }
-                else if ((string.IsNullOrEmpty(propertyName) || propertyName == "NodeLateralInflow") &&
+                if ((string.IsNullOrEmpty(propertyName) || propertyName == "NodeLateralInflow") &&
                     !string.IsNullOrEmpty(this.NodeLateralInflow))
                 {
                     var file = new FileInfo(this.NodeLateralInflow);
@@ -348,7 +348,7 @@ namespace VO3.BusinessObjects.SWMM
                         isInvalid = true;
                     }
                 }
-                else if ((string.IsNullOrEmpty(propertyName) || propertyName == "NodeFlooding") &&
+                if ((string.IsNullOrEmpty(propertyName) || propertyName == "NodeFlooding") &&
                     !string.IsNullOrEmpty(this.NodeFlooding))
                 {
                     var file = new FileInfo(this.NodeFlooding);
@@ -362,7 +362,7 @@ namespace VO3.BusinessObjects.SWMM
                         isInvalid = true;
                     }
                 }
-                else if ((string.IsNullOrEmpty(propertyName) || propertyName == "GroundwaterFlow") &&
+                if ((string.IsNullOrEmpty(propertyName) || propertyName == "GroundwaterFlow") &&
                     !string.IsNullOrEmpty(this.GroundwaterFlow))
                 {
                     var file = new FileInfo(this.GroundwaterFlow);
@@ -376,7 +376,7 @@ namespace VO3.BusinessObjects.SWMM
                         isInvalid = true;
                     }
                 }
-                else if ((string.IsNullOrEmpty(propertyName) || propertyName == "GroundwaterElevation") &&
+                if ((string.IsNullOrEmpty(propertyName) || propertyName == "GroundwaterElevation") &&
                     !string.IsNullOrEmpty(this.GroundwaterElevation))
                 {
                     var file = new FileInfo(this.GroundwaterElevation);
@@ -390,7 +390,7 @@ namespace VO3.BusinessObjects.SWMM
                         isInvalid = true;
                     }
                 }
-                else if ((string.IsNullOrEmpty(propertyName) || propertyName == "SnowPackDepth") &&
+                if ((string.IsNullOrEmpty(propertyName) || propertyName == "SnowPackDepth") &&
                     !string.IsNullOrEmpty(this.SnowPackDepth))
                 {
                     var file = new FileInfo(this.SnowPackDepth);
@@ -404,7 +404,7 @@ namespace VO3.BusinessObjects.SWMM
                         isInvalid = true;
                     }
                 }
-                else if ((string.IsNullOrEmpty(propertyName) || propertyName == "LinkFlowDepth") &&
+                if ((string.IsNullOrEmpty(propertyName) || propertyName == "LinkFlowDepth") &&
                     !string.IsNullOrEmpty(this.LinkFlowDepth))
                 {
                     var file = new FileInfo(this.LinkFlowDepth);
@@ -418,7 +418,7 @@ namespace VO3.BusinessObjects.SWMM
                         isInvalid = true;
                     }
                 }
-                else if ((string.IsNullOrEmpty(propertyName) || propertyName == "LinkFlowVelocity") &&
+                if ((string.IsNullOrEmpty(propertyName) || propertyName == "LinkFlowVelocity") &&
                     !string.IsNullOrEmpty(this.LinkFlowVelocity))
                 {
                     var file = new FileInfo(this.LinkFlowVelocity);
