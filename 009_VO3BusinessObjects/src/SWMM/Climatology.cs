@@ -682,7 +682,7 @@ namespace VO3.BusinessObjects.SWMM
                         TemperatureDataSource = TemperatureDataSource.ExternalClimateFile;
                         // Surrounding whitespace and double quotes are removed, so a quoted path
                         // with spaces is stored bare.
-                        TemperatureExternalFile = parameters[1].Trim().Trim(new char[] { '"' });
+                        ExternalClimateFilePath = parameters[1].Trim().Trim(new char[] { '"' });
                         // An optional third token is the start date, parsed with the invariant
                         // culture so the result does not depend on the machine locale. Without it,
                         // the start flag and date keep their previous values.
