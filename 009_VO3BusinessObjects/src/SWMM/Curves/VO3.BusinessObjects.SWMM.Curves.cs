@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows.Controls.WpfPropertyGrid;
@@ -255,8 +256,8 @@ namespace VO3.BusinessObjects.SWMM.Curves
                     // for one curve build up in order. Populating again adds duplicates.
                     Collection.Add(new ControlCurveEntry()
                     {
-                        ControllerValue = Convert.ToDouble(parameters[i]),
-                        ControlSetting = Convert.ToDouble(parameters[i + 1])
+                        ControllerValue = Convert.ToDouble(parameters[i], CultureInfo.InvariantCulture),
+                        ControlSetting = Convert.ToDouble(parameters[i + 1], CultureInfo.InvariantCulture)
                     });
                 }
             }
@@ -339,8 +340,8 @@ namespace VO3.BusinessObjects.SWMM.Curves
                 {
                     Collection.Add(new DiversionCurveEntry()
                     {
-                        Inflow = Convert.ToDouble(parameters[i]),
-                        Outflow = Convert.ToDouble(parameters[i + 1])
+                        Inflow = Convert.ToDouble(parameters[i], CultureInfo.InvariantCulture),
+                        Outflow = Convert.ToDouble(parameters[i + 1], CultureInfo.InvariantCulture)
                     });
                 }
             }
@@ -624,8 +625,8 @@ namespace VO3.BusinessObjects.SWMM.Curves
                 {
                     Collection.Add(new PumpCurveEntry()
                     {
-                        Depth = Convert.ToDouble(parameters[i]),
-                        Flow = Convert.ToDouble(parameters[i + 1])
+                        Depth = Convert.ToDouble(parameters[i], CultureInfo.InvariantCulture),
+                        Flow = Convert.ToDouble(parameters[i + 1], CultureInfo.InvariantCulture)
                     });
                 }
             }
