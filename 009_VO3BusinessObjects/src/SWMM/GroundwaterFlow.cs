@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Globalization;
 
 using VALRENO;
 using VALRENO.Common.Metadata;
@@ -339,14 +340,14 @@ namespace VO3.BusinessObjects.SWMM
                 // An unknown aquifer name leaves Aquifer null.
                 gw.Aquifer = scenario.Aquifers.Where(item => item.Name == parameters[1]).FirstOrDefault();
                 gw.ReceivingNode = parameters[2];
-                gw.SurfaceElevation = Convert.ToDouble(parameters[3]);
-                gw.GroundwaterFlowCoefficient = Convert.ToDouble(parameters[4]);
-                gw.GroundwaterFlowExponent = Convert.ToDouble(parameters[5]);
-                gw.SurfaceWaterFlowCoefficient = Convert.ToDouble(parameters[6]);
-                gw.SurfaceWaterFlowExponent = Convert.ToDouble(parameters[7]);
-                gw.SurfaceGWInteractionCoefficient = Convert.ToDouble(parameters[8]);
-                gw.FixedSurfaceWaterDepth = Convert.ToDouble(parameters[9]);
-                if (parameters.Length > 10) gw.ThresholdGroundwaterElevation = Convert.ToDouble(parameters[10]);                
+                gw.SurfaceElevation = Convert.ToDouble(parameters[3], CultureInfo.InvariantCulture);
+                gw.GroundwaterFlowCoefficient = Convert.ToDouble(parameters[4], CultureInfo.InvariantCulture);
+                gw.GroundwaterFlowExponent = Convert.ToDouble(parameters[5], CultureInfo.InvariantCulture);
+                gw.SurfaceWaterFlowCoefficient = Convert.ToDouble(parameters[6], CultureInfo.InvariantCulture);
+                gw.SurfaceWaterFlowExponent = Convert.ToDouble(parameters[7], CultureInfo.InvariantCulture);
+                gw.SurfaceGWInteractionCoefficient = Convert.ToDouble(parameters[8], CultureInfo.InvariantCulture);
+                gw.FixedSurfaceWaterDepth = Convert.ToDouble(parameters[9], CultureInfo.InvariantCulture);
+                if (parameters.Length > 10) gw.ThresholdGroundwaterElevation = Convert.ToDouble(parameters[10], CultureInfo.InvariantCulture);                
             }
             catch (Exception ex)
             {
