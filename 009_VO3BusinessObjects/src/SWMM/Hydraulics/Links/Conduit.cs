@@ -5,6 +5,7 @@ using GIS.BusinessObjects.Attributes;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows.Controls.WpfPropertyGrid;
@@ -83,7 +84,10 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
             get
             {
                 if (_shape == null)
+                {
                     _shape = new CrossSection();
+                    _shape.MaxDepth = _maxDepth;
+                }
 
                 _shape.ParentConduit = this;
 
@@ -668,14 +672,14 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
                 childParent.Add(new Tuple<object, object>(this,parameters[i++]));
                 // A parse failure stops reading at that field and is only logged. Fields already
                 // assigned keep their new values, and the rest keep their previous ones.
-                Length = Convert.ToDouble(parameters[i++]);
-                Roughness = Convert.ToDouble(parameters[i++]);
-                InletOffset = Convert.ToDouble(parameters[i++]);
-                OutletOffset = Convert.ToDouble(parameters[i++]);
+                Length = Convert.ToDouble(parameters[i++], CultureInfo.InvariantCulture);
+                Roughness = Convert.ToDouble(parameters[i++], CultureInfo.InvariantCulture);
+                InletOffset = Convert.ToDouble(parameters[i++], CultureInfo.InvariantCulture);
+                OutletOffset = Convert.ToDouble(parameters[i++], CultureInfo.InvariantCulture);
                 // The trailing fields are optional, so a short line leaves InitialFlow and
                 // MaximumFlow unchanged.
-                if (parameters.Length > i) InitialFlow = Convert.ToDouble(parameters[i++]);
-                if (parameters.Length > i) MaximumFlow = Convert.ToDouble(parameters[i++]);
+                if (parameters.Length > i) InitialFlow = Convert.ToDouble(parameters[i++], CultureInfo.InvariantCulture);
+                if (parameters.Length > i) MaximumFlow = Convert.ToDouble(parameters[i++], CultureInfo.InvariantCulture);
             }
             catch (Exception ex)
             {
