@@ -361,10 +361,9 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
                     // This throws if the node has no such numeric property.
                     double nodeMaxDepth = (double)((object)this.FromNode.GetPropertyValue("MaxDepth"));
 
-                    // UpStreamInvert depends on the offset mode. In depth-offset mode it includes
-                    // the node's invert elevation, so the comparison is not purely offset against
-                    // depth.
-                    if (this.UpStreamInvert > nodeMaxDepth)
+                    // The upstream invert's height above the node invert is compared with the
+                    // node's depth, whichever the offset mode.
+                    if (this.UpStreamInvert - this.FromNode.InvertEl > nodeMaxDepth)
                     {
                         result += Properties.Resources.LINK_E_LARGEINLETOFFSET + Environment.NewLine;
                     }
