@@ -245,7 +245,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
             {
                 // A cached curve that is no longer in the scenario's list is dropped. The curve is
                 // then found again by the stored Id, and stays null if no curve has that Id.
-                if (_ratingCurve != null && (this.Scenario as ScenarioSWMM).RatingCurves.IndexOf(_ratingCurve) == -1) _ratingCurve = null;
+                if (_ratingCurve != null && this.Scenario != null && (this.Scenario as ScenarioSWMM).RatingCurves.IndexOf(_ratingCurve) == -1) _ratingCurve = null;
                 if (_ratingCurve == null && this.Scenario != null)
                 {
                     foreach (RatingCurve _tempCurve in (this.Scenario as ScenarioSWMM).RatingCurves)
@@ -505,15 +505,16 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
                 if (RatingCurve == null)
                 {
                     if (this.RatingCurveMethod == RatingCurveMethod.TABULAR_DEPTH
-                        || this.RatingCurveMethod == RatingCurveMethod.FUNCTIONAL_HEAD)
+                        || this.RatingCurveMethod == RatingCurveMethod.TABULAR_HEAD)
                     {
-                        _warnings += VO3.BusinessObjects.Properties.Resources.MINORCHANNELFEATURE_W_SLOPE + Environment.NewLine;
+                        _warnings += VO3.BusinessObjects.Properties.Resources.OUTLET_E_RATINGCURVES + Environment.NewLine;
                     }
                 }
             }
 
-            // A negative offset is reported on its own. Otherwise the upstream invert is compared
-            // with the from node's MaxDepth. Outfall nodes and a missing from node are skipped.
+            // A negative offset is reported on its own. Otherwise the upstream invert's height above
+            // the from node's invert is compared with the from node's MaxDepth. Outfall nodes and a
+            // missing from node are skipped.
             if (string.IsNullOrEmpty(columnName) || columnName == "InletOffset")
             {
                 if (this.InletOffset < 0)
@@ -523,7 +524,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
                 else if (this.FromNode != null && !(this.FromNode is Outfall))
                 {
                     double fromNodeMDepth = (double)this.FromNode.GetPropertyValue("MaxDepth");
-                    if (this.UpStreamInvert > fromNodeMDepth)
+                    if (this.UpStreamInvert - this.FromNode.InvertEl > fromNodeMDepth)
                     {
                         _warnings += VO3.BusinessObjects.Properties.Resources.LINK_E_LARGEINLETOFFSET + Environment.NewLine;
                     }
