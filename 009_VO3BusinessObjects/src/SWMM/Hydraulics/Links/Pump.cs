@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Runtime.Serialization;
 using VO3.BusinessObjects.SWMM.Curves;
 using ThirdParty.Logger;
@@ -144,8 +145,8 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
                 // Enum.Parse is case-sensitive here, so the status text must match the ONOFF
                 // member names exactly.
                 if (parameters.Length > i) InitialStatus = (ONOFF)Enum.Parse(typeof(ONOFF), parameters[i++]);
-                if (parameters.Length > i) StartupDepth = Convert.ToDouble(parameters[i++]);
-                if (parameters.Length > i) ShutoffDepth = Convert.ToDouble(parameters[i++]);
+                if (parameters.Length > i) StartupDepth = Convert.ToDouble(parameters[i++], CultureInfo.InvariantCulture);
+                if (parameters.Length > i) ShutoffDepth = Convert.ToDouble(parameters[i++], CultureInfo.InvariantCulture);
             }
             catch (Exception exc)
             {
