@@ -137,7 +137,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
                 {
                     point.Project(((IGeoDataset)_demRasterLayer).SpatialReference);
                 }
-                tempNode = Activator.CreateInstance(nodeType) as Node;
+                tempNode = Activator.CreateInstance(nodeType ?? _nodeType) as Node;
                 tempNode.Geometry = point;
 
                 //The scenario local layer, next hydrograph number, the system type, is initialised.
