@@ -2,6 +2,7 @@
 
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Runtime.Serialization;
@@ -290,7 +291,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
                 // i is advanced per field, so the depth fields land after however many type fields
                 // were consumed.
                 Name = NHYD = parameters[i++];
-                InvertEl = Convert.ToDouble(parameters[i++]);
+                InvertEl = Convert.ToDouble(parameters[i++], CultureInfo.InvariantCulture);
                 DivertedLink = parameters[i++];
                 // Enum.Parse ignores case here, so "CUTOFF" and "cutoff" both parse. An unknown
                 // name throws, and the catch below then leaves every later property unset.
@@ -301,7 +302,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
                 switch (DividerType)
                 {
                     case DividerType.Cutoff:
-                        CutoffFlow = Convert.ToDouble(parameters[i++]);
+                        CutoffFlow = Convert.ToDouble(parameters[i++], CultureInfo.InvariantCulture);
                         break;
                     case DividerType.Tabular:
                         // The curve is looked up by name in the scenario or created there, so
@@ -311,18 +312,18 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
                                                   Scenario as ScenarioSWMM) as DiversionCurve;
                         break;
                     case DividerType.Weir:
-                        WeirMinFlow = Convert.ToDouble(parameters[i++]);
-                        WeirMaxDepth = Convert.ToDouble(parameters[i++]);
-                        Coefficient = Convert.ToDouble(parameters[i++]);
+                        WeirMinFlow = Convert.ToDouble(parameters[i++], CultureInfo.InvariantCulture);
+                        WeirMaxDepth = Convert.ToDouble(parameters[i++], CultureInfo.InvariantCulture);
+                        Coefficient = Convert.ToDouble(parameters[i++], CultureInfo.InvariantCulture);
                         break;
                     case DividerType.Overflow:
                         break;
                 }
-                MaxDepth = Convert.ToDouble(parameters[i++]);
-                InitialDepth = Convert.ToDouble(parameters[i++]);
-                SurchargeDepth = Convert.ToDouble(parameters[i++]);
+                MaxDepth = Convert.ToDouble(parameters[i++], CultureInfo.InvariantCulture);
+                InitialDepth = Convert.ToDouble(parameters[i++], CultureInfo.InvariantCulture);
+                SurchargeDepth = Convert.ToDouble(parameters[i++], CultureInfo.InvariantCulture);
                 // The last field is read without advancing i, because nothing follows it.
-                PondedArea = Convert.ToDouble(parameters[i]);
+                PondedArea = Convert.ToDouble(parameters[i], CultureInfo.InvariantCulture);
             }
             catch (Exception ex)
             {
