@@ -269,13 +269,13 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
                 // Name and NHYD are both set to the first field, and any failure to parse aborts
                 // the remaining fields.
                 Name = NHYD = parameters[0];
-                InvertEl = Convert.ToDouble(parameters[1]);
+                InvertEl = Convert.ToDouble(parameters[1], System.Globalization.CultureInfo.InvariantCulture);
                 // A line with only two fields, such as "J1 10.5", yields zero for every depth and
                 // for the ponded area.
-                MaxDepth = parameters.Length > 2 ? Convert.ToDouble(parameters[2]) : 0;
-                InitialDepth = parameters.Length > 3 ? Convert.ToDouble(parameters[3]) : 0;
-                SurchargeDepth = parameters.Length > 4 ? Convert.ToDouble(parameters[4]) : 0;
-                PondedArea = parameters.Length > 5 ? Convert.ToDouble(parameters[5]) : 0;
+                MaxDepth = parameters.Length > 2 ? Convert.ToDouble(parameters[2], System.Globalization.CultureInfo.InvariantCulture) : 0;
+                InitialDepth = parameters.Length > 3 ? Convert.ToDouble(parameters[3], System.Globalization.CultureInfo.InvariantCulture) : 0;
+                SurchargeDepth = parameters.Length > 4 ? Convert.ToDouble(parameters[4], System.Globalization.CultureInfo.InvariantCulture) : 0;
+                PondedArea = parameters.Length > 5 ? Convert.ToDouble(parameters[5], System.Globalization.CultureInfo.InvariantCulture) : 0;
             }
             catch (Exception ex)
             {
