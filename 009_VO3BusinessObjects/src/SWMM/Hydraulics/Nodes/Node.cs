@@ -760,7 +760,17 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
                     treatmentFunction += parameters[i] + " ";
                 }
 
-                Treatment.Add(new TreatmentEntry(pollutant, treatmentFunction));
+                ObservableCollection<TreatmentEntry> treatment = Treatment;
+                TreatmentEntry existing = treatment.FirstOrDefault(entry => entry.Pollutant == pollutant);
+
+                if (existing != null)
+                {
+                    treatment[treatment.IndexOf(existing)] = new TreatmentEntry(pollutant, treatmentFunction);
+                }
+                else
+                {
+                    treatment.Add(new TreatmentEntry(pollutant, treatmentFunction));
+                }
             }
             catch (Exception e)
             {
