@@ -218,8 +218,8 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Support
         /// <param name="childGlyph">The childGlyph.</param>
         protected override void AddChildGlyph(Glyph childGlyph, Glyph originalGlyph)
         {
-            // The original glyph is not passed on to the base.
-            base.AddChildGlyph(childGlyph, null);
+            // The original glyph is passed on to the base.
+            base.AddChildGlyph(childGlyph, originalGlyph);
             // Outlet is derived from ChildGlyphs, so bindings must be told it changed whenever a
             // child is added or removed.
             OnPropertyChanged("Outlet");
