@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using VALRENO;
 using System.Runtime.Serialization;
 using VALRENO.Common.Metadata;
@@ -357,18 +358,18 @@ namespace VO3.BusinessObjects.SWMM.Hydrology
                 // The name is set first, so even a line whose numbers all fail to parse still
                 // yields a named aquifer.
                 a.Name = parameters[0];
-                a.Porosity = Convert.ToDouble(parameters[1]);
-                a.WiltingPoint = Convert.ToDouble(parameters[2]);
-                a.FieldCapacity = Convert.ToDouble(parameters[3]);
-                a.Conductivity = Convert.ToDouble(parameters[4]);
-                a.ConductivitySlope = Convert.ToDouble(parameters[5]);
-                a.TensionSlope = Convert.ToDouble(parameters[6]);
-                a.UpperEvapFraction = Convert.ToDouble(parameters[7]);
-                a.LowerEvapDepth = Convert.ToDouble(parameters[8]);
-                a.LowerGWLossRate = Convert.ToDouble(parameters[9]);
-                a.BottomElevation = Convert.ToDouble(parameters[10]);
-                a.WaterTableElevation = Convert.ToDouble(parameters[11]);
-                a.UnsatZoneMoisture = Convert.ToDouble(parameters[12]);
+                a.Porosity = Convert.ToDouble(parameters[1], CultureInfo.InvariantCulture);
+                a.WiltingPoint = Convert.ToDouble(parameters[2], CultureInfo.InvariantCulture);
+                a.FieldCapacity = Convert.ToDouble(parameters[3], CultureInfo.InvariantCulture);
+                a.Conductivity = Convert.ToDouble(parameters[4], CultureInfo.InvariantCulture);
+                a.ConductivitySlope = Convert.ToDouble(parameters[5], CultureInfo.InvariantCulture);
+                a.TensionSlope = Convert.ToDouble(parameters[6], CultureInfo.InvariantCulture);
+                a.UpperEvapFraction = Convert.ToDouble(parameters[7], CultureInfo.InvariantCulture);
+                a.LowerEvapDepth = Convert.ToDouble(parameters[8], CultureInfo.InvariantCulture);
+                a.LowerGWLossRate = Convert.ToDouble(parameters[9], CultureInfo.InvariantCulture);
+                a.BottomElevation = Convert.ToDouble(parameters[10], CultureInfo.InvariantCulture);
+                a.WaterTableElevation = Convert.ToDouble(parameters[11], CultureInfo.InvariantCulture);
+                a.UnsatZoneMoisture = Convert.ToDouble(parameters[12], CultureInfo.InvariantCulture);
             }
             catch (Exception e)
             {
