@@ -319,13 +319,13 @@ Browsable(false)]
                 }
                 else
                 {
-                    timeIntervalSpan = TimeSpan.FromHours(Convert.ToDouble(parameters[2]));
+                    timeIntervalSpan = TimeSpan.FromHours(Convert.ToDouble(parameters[2], System.Globalization.CultureInfo.InvariantCulture));
                 }
                 
                 // Enum.Parse on a number string succeeds even for a value with no defined member,
                 // so an unusual interval may be stored without error.
                 TimeInterval = (RainGaugeTimeInterval)Enum.Parse(typeof(RainGaugeTimeInterval), Math.Round(timeIntervalSpan.TotalMinutes).ToString());
-                SnowCatchFactor = Convert.ToDouble(parameters[3]);
+                SnowCatchFactor = Convert.ToDouble(parameters[3], System.Globalization.CultureInfo.InvariantCulture);
                 DataSource = (RainGaugeDataSource)Enum.Parse(typeof(RainGaugeDataSource), parameters[4], true);
                 // A quoted empty series name is skipped. The series is only staged in
                 // TempImportTimeSeries here and is not linked to this storm.
@@ -383,10 +383,10 @@ Browsable(false)]
 
         public System.Collections.Generic.List<TimeSeriesDataEntry> GetRain()
         {
-            // StationID is inserted into the pattern without escaping, so regex characters in it
-            // change the match. A null or empty ID makes the prefix match nothing. Each line needs
-            // a year, month, day, hour, minute and value, each separated by non-digits.
-            System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex("^(?:" + StationID + ")?[\\D]*(?<Year>\\d{4})\\D+(?<Month>\\d{1,2})\\D+(?<Day>\\d{1,2})\\D+(?<Hour>\\d{1,2})\\D+(?<Minute>\\d{1,2})\\D+(?<Value>\\d*(?:\\.\\d*)?)");
+            // StationID is escaped and, when set, must begin the line after any spaces. A null or
+            // empty ID adds no prefix. Each line needs a year, month, day, hour, minute and value,
+            // each separated by non-digits.
+            System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex("^\\s*" + (string.IsNullOrEmpty(StationID) ? "" : System.Text.RegularExpressions.Regex.Escape(StationID)) + "[\\D]*(?<Year>\\d{4})\\D+(?<Month>\\d{1,2})\\D+(?<Day>\\d{1,2})\\D+(?<Hour>\\d{1,2})\\D+(?<Minute>\\d{1,2})\\D+(?<Value>\\d*(?:\\.\\d*)?)");
             List<TimeSeriesDataEntry> timeSeriesDataEntries = new List<TimeSeriesDataEntry>();
             string line;
             System.Text.RegularExpressions.Match match;
@@ -417,7 +417,7 @@ Browsable(false)]
                                 // backward time is dropped and the first value for it wins.
                                 if (time > previousTime)
                                 {
-                                    timeSeriesDataEntries.Add(new TimeSeriesDataEntry(time, double.Parse(match.Groups["Value"].Value)));
+                                    timeSeriesDataEntries.Add(new TimeSeriesDataEntry(time, double.Parse(match.Groups["Value"].Value, System.Globalization.CultureInfo.InvariantCulture)));
                                     previousTime = time;
                                 }
                             }
