@@ -1652,7 +1652,7 @@ namespace VO3.BusinessObjects.SWMM.Hydrology
                         // pair's load, or -1 if it is the first pair.
                         if (pollutant != null)
                         {
-                            InitialBuildup.Add(new BuildupAssignment(pollutant, load));
+                            SetBuildupLoad(pollutant, load);
                         }
                         pollutant = BaseQuality.GetOrCreate(parameters[i], typeof(Pollutant), Scenario as ScenarioSWMM) as Pollutant;
                     }
@@ -1664,7 +1664,7 @@ namespace VO3.BusinessObjects.SWMM.Hydrology
                 // Flushes the last pending pair, which the loop never stores itself.
                 if (pollutant != null)
                 {
-                    InitialBuildup.Add(new BuildupAssignment(pollutant, load));
+                    SetBuildupLoad(pollutant, load);
                 }
             }
             catch (Exception exception)
@@ -1673,6 +1673,18 @@ namespace VO3.BusinessObjects.SWMM.Hydrology
             }
 
 
+        }
+        /// <summary>
+        /// Replaces the existing assignment for the pollutant, or adds one if none exists.
+        /// </summary>
+        private void SetBuildupLoad(Pollutant pollutant, double load)
+        {
+            var buildup = InitialBuildup;
+            var existing = buildup.Where(item => item.Pollutant == pollutant).FirstOrDefault();
+            if (existing != null)
+                buildup[buildup.IndexOf(existing)] = new BuildupAssignment(pollutant, load);
+            else
+                buildup.Add(new BuildupAssignment(pollutant, load));
         }
         #endregion
     }
