@@ -592,11 +592,11 @@ namespace VO3.BusinessObjects.SWMM
                             VariableTimeStepUse = VariableTimeStepAdjustmentFactor > 0;
                             break;
                         case "INERTIAL_DAMPING":
-                            // FULL keeps the inertial terms and PARTIAL dampens them. Every other
-                            // value, including NONE, selects Ignore.
+                            // NONE keeps the inertial terms and PARTIAL dampens them. Every other
+                            // value, including FULL, selects Ignore.
                             switch (parameters[1].Trim().ToUpper())
                             {
-                                case "FULL":
+                                case "NONE":
                                     InertialTerms = SWMM.InertialTerms.Keep;
                                     break;
                                 case "PARTIAL":
