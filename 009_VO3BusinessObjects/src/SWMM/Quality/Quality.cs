@@ -211,11 +211,13 @@ namespace VO3.BusinessObjects.SWMM.Quality
                 // Only "YES" in any case sets SnowOnly; anything else clears it.
                 SnowOnly = parameters[6].ToUpper() == "YES";
 
-                // A co-pollutant named later in the input is created here empty and without a
-                // name. That placeholder is added to the scenario before its own line is read.
-                if (parameters.Length > 7)
+                // A co-pollutant named later in the input is created here empty, with only its
+                // name set. That placeholder is added to the scenario before its own line is read.
+                if (parameters.Length > 7 && parameters[7] != "*")
                 {
                     CoPollutant = BaseQuality.GetOrCreate(parameters[7], typeof(Pollutant), scenario) as Pollutant;
+                    if (CoPollutant != null && CoPollutant.Name != parameters[7])
+                    { CoPollutant.Name = parameters[7]; }
                 }
 
                 // The co-fraction is read only when present; otherwise the previous or default
