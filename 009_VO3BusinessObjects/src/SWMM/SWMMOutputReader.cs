@@ -29,12 +29,12 @@ namespace VO3.BusinessObjects.SWMM
         /// </summary>
         private const Int32 RECORDSIZE = 4;
         /// <summary>
-        /// These fields are static, so opening a second file changes the offsets seen by every
-        /// reader instance.
+        /// These fields belong to each reader instance, so opening a file changes only the offsets
+        /// seen by that reader.
         /// </summary>
-        static private Int32 _systemVariableCount;
-        static private Int32 _fileStartPos;
-        static private Int32 _bytesPerPeriod;
+        private Int32 _systemVariableCount;
+        private Int32 _fileStartPos;
+        private Int32 _bytesPerPeriod;
         private string _binaryInputFile;
         public enum ResultType
         {
@@ -170,7 +170,8 @@ namespace VO3.BusinessObjects.SWMM
         {
             BinaryReader binaryReader = null;
             ObservableCollection<SWMMObject> res = new ObservableCollection<SWMMObject>();
-            Int32 curPos, variableCount;
+            Int64 curPos;
+            Int32 variableCount;
 
             variableCount = 0;
             try
@@ -194,9 +195,9 @@ namespace VO3.BusinessObjects.SWMM
                 
                 for (int p = 0; p < _periodsCount; p++)
                 {
-                    // This product is Int32 and can overflow for large files, unlike the Int64
-                    // version in the single-id overload.
-                    curPos = _fileStartPos + p * _bytesPerPeriod;
+                    // This product is Int64, as in the single-id overload, so large files do not
+                    // overflow.
+                    curPos = _fileStartPos + (Int64)p * _bytesPerPeriod;
                     curPos = curPos + 2 * RECORDSIZE;
                     if (type == ResultType.NODE)
                     {
