@@ -101,6 +101,7 @@ namespace VO3.BusinessObjects.SWMM
 
         private static Dictionary<Enum, string> _objectTypeMetricUnits;
         private static Dictionary<Enum, string> _objectTypeImperialUnits;
+        private static string _objectTypeFlowUnit;
 
         private ObservableCollection<PredefinedRatingCurve> _predefinedRatingCurves;
         private ObservableCollection<PredefinedSagRatingCurve> _predefinedSagRatingCurves;
@@ -741,12 +742,29 @@ namespace VO3.BusinessObjects.SWMM
         /// <param name="project">The project.</param>
         public ScenarioSWMM(Project project) : base(project) 
         { 
-            // The same Transect instances are added to every new scenario, so an edit to a
-            // predefined transect in one scenario shows up in all of them.
+            // Each new scenario gets its own copies of the predefined transects, so an edit in
+            // one scenario does not show up in the others.
             foreach (Transect item in _predefinedTransects)
             {                
-                Transects.Add(item);
+                Transects.Add(CopyTransect(item));
             }
+        }
+
+        private static Transect CopyTransect(Transect source)
+        {
+            Transect copy = new Transect();
+            copy.Name = source.Name;
+            copy.Description = source.Description;
+            copy.LeftBank = source.LeftBank;
+            copy.Channel = source.Channel;
+            copy.RightBank = source.RightBank;
+            copy.Left = source.Left;
+            copy.Right = source.Right;
+            foreach (TransectDataEntry entry in source.DataCollection)
+            {
+                copy.DataCollection.Add(new TransectDataEntry() { Station = entry.Station, Elevation = entry.Elevation });
+            }
+            return copy;
         }
 
         #endregion
@@ -1170,11 +1188,11 @@ namespace VO3.BusinessObjects.SWMM
                 // give null, and the exception is logged.
                 string swmmUnit = ActiveScenario == null ? string.Empty : (ActiveScenario as ScenarioSWMM).Unit.ToString().ToLower();
 
-                // The tables are built on the first call only. The flow unit of the scenario
-                // active at that moment is fixed into the flow entries, so a later change to Unit
-                // is not reflected in them.
-                if(_objectTypeMetricUnits == null || _objectTypeImperialUnits == null)
+                // The tables are built on the first call and rebuilt whenever the flow unit of
+                // the active scenario differs from the one held in the flow entries.
+                if(_objectTypeMetricUnits == null || _objectTypeImperialUnits == null || _objectTypeFlowUnit != swmmUnit)
                 {
+                    _objectTypeFlowUnit = swmmUnit;
                     _objectTypeMetricUnits = new Dictionary<Enum, string>();
                     _objectTypeImperialUnits = new Dictionary<Enum, string>();
 
