@@ -178,7 +178,7 @@ namespace VO3.BusinessObjects.SWMM
                 entry = new TimePatternDataEntry { Label = labels[i] };
                 // Values carry over by index; e.g. switching 24 hourly values to monthly keeps the
                 // first 12 and drops the rest, and extra labels get default values.
-                if (i < tmpArray.Length) entry.Value = tmpArray[i].Value;
+                if (i < tmpArray.Length && !tmpArray[i].IsDefaultValue) entry.Value = tmpArray[i].Value;
                 collection.Add(entry);
             }
             return collection;
