@@ -124,7 +124,7 @@ namespace VO3.BusinessObjects.SWMM
                     {
                         // A failed parse part way through keeps the pairs already added, because
                         // the catch does not roll back.
-                        TimeSeriesCollection.Add(new TimeSeriesDataEntry(date.Add(TimeSpan.Parse(parameters[i])), Convert.ToDouble(parameters[i + 1])));
+                        TimeSeriesCollection.Add(new TimeSeriesDataEntry(date.Add(ParseDecimalToTime(parameters[i]) - DateTime.MinValue), Convert.ToDouble(parameters[i + 1])));
                     }
                 }
             }
@@ -201,9 +201,8 @@ namespace VO3.BusinessObjects.SWMM
                             // Runs of whitespace are collapsed to one space so Split yields one
                             // token per word.
                             text = reg.Replace(text, " ");
-                            // An empty line throws here and stops the read, since text[0] does not
-                            // exist.
-                            if (text[0] != ';')
+                            // A blank line is skipped, since text[0] may not exist.
+                            if (text.Trim().Length > 0 && text[0] != ';')
                             {
                                 var words = text.Trim().Split(new char[]{' '});
 
@@ -231,7 +230,7 @@ namespace VO3.BusinessObjects.SWMM
                         while ((text = streamReader.ReadLine()) != null)
                         {
                             text = reg.Replace(text, " ");
-                            if (text[0] != ';')
+                            if (text.Trim().Length > 0 && text[0] != ';')
                             {
                                 var words = text.Trim().Split(new Char[] { ' ' });
 
