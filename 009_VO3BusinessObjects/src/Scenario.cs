@@ -997,11 +997,11 @@ namespace VO3.BusinessObjects {
 			Project project = _project;
 			Scenario parent = _parentScenario;
 
-			//Backup @Glyphs@ and @_glyphSummary@, which will be cleared if necessary:
-			ObservableCollection<Glyph> backupGlyphs = new ObservableCollection<Glyph>(this.Glyphs.ToList());
-			// This copy is made before the clear below, which empties the original dictionary in
-			// place. Without the copy the summary could not be restored afterwards.
-			Dictionary<string, ObservableCollection<Glyph>> backupSummary = new Dictionary<string, ObservableCollection<Glyph>>(_glyphSummary);
+			//Keep @Glyphs@ and @_glyphSummary@, which will be set aside if necessary:
+			ObservableCollection<Glyph> backupGlyphs = this.Glyphs;
+			// The original objects are kept as they are, so existing bindings to them stay valid
+			// and they can be put back afterwards.
+			Dictionary<string, ObservableCollection<Glyph>> backupSummary = _glyphSummary;
 
 			// The references are detached so the object clone does not walk into the whole project
 			// or the parent scenario. They are put back on both objects once the copy exists.
@@ -1010,10 +1010,10 @@ namespace VO3.BusinessObjects {
 
 			//Clear the globalised arrays, as necessary:
 			if (!copyGlyphs) {
-				// The live collections are emptied so the clone is taken without glyphs. They are
-				// replaced with the backups at the end of this method.
-				this._glyphs.Clear();
-				this._glyphSummary.Clear();
+				// The fields are pointed at empty collections so the clone is taken without glyphs.
+				// The originals are put back at the end of this method.
+				this._glyphs = new ObservableCollection<Glyph>();
+				this._glyphSummary = new Dictionary<string, ObservableCollection<Glyph>>();
 			}
 
 			//Clone this object using the basic VALRENO clone (ignore the scenario-specific clone):
@@ -1720,7 +1720,7 @@ namespace VO3.BusinessObjects {
 			}
 
 			foreach(Glyph glyph in clonedGlyphIndex.Values) {
-				GlyphAdd(glyph, isContainedGlyph: false);
+				GlyphAdd(glyph, this.IsImperial ? Unit.Imperial : Unit.Metric, isContainedGlyph: false);
 			}
 
 			foreach(Glyph parent in glyphConnectionCollection.Keys) {
