@@ -28,7 +28,7 @@ namespace VO3.BusinessObjects.Schema
 
         [System.ComponentModel.DisplayName("Depth")]
         [System.ComponentModel.Description("Height of System")]
-        [PropertyUnits("mm", "ft", 3.28084, 3)]
+        [PropertyUnits("mm", "ft", 0.00328084, 3)]
         [DataMember]
         [NumberRange(0, 100000000, 3)]
         public decimal Depth
