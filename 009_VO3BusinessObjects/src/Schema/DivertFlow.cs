@@ -61,6 +61,7 @@ namespace VO3.BusinessObjects.Schema
             {
                 SetModified(_diversion1Field, value);
                 this._diversion1Field = value;
+                this._diversionTotal = null;
                 OnPropertyChanged("Diversion1");
                 // The total is also announced, because grid bindings show it next to the
                 // individual diversions.
@@ -80,6 +81,7 @@ namespace VO3.BusinessObjects.Schema
             {
                 SetModified(_diversion2Field, value);
                 this._diversion2Field = value;
+                this._diversionTotal = null;
                 OnPropertyChanged("Diversion2");
                 OnPropertyChanged("Total");
             }
@@ -97,6 +99,7 @@ namespace VO3.BusinessObjects.Schema
             {
                 SetModified(_diversion3Field, value);
                 this._diversion3Field = value;
+                this._diversionTotal = null;
                 OnPropertyChanged("Diversion3");
                 OnPropertyChanged("Total");
             }
@@ -114,6 +117,7 @@ namespace VO3.BusinessObjects.Schema
             {
                 SetModified(_diversion4Field, value);
                 this._diversion4Field = value;
+                this._diversionTotal = null;
                 OnPropertyChanged("Diversion4");
                 OnPropertyChanged("Total");
             }
@@ -131,6 +135,7 @@ namespace VO3.BusinessObjects.Schema
             {
                 SetModified(_diversion5Field, value);
                 this._diversion5Field = value;
+                this._diversionTotal = null;
                 OnPropertyChanged("Diversion5");
                 OnPropertyChanged("Total");
             }
