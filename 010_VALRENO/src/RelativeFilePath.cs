@@ -60,6 +60,7 @@ namespace VALRENO
             set
             {
                 AbsolutePath = value;
+                this._relativeFilePath = string.Empty;
             }
         }
 
