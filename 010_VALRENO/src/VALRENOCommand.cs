@@ -15,10 +15,11 @@ namespace VALRENO
             {
                 if (_name == null)
                 {
-                    // Derived once from ToString(). The namespace is cut, then trailing characters
-                    // found in "Command" are trimmed, so VALRENO.MoveCommand gives Move. Overriding
+                    // Derived once from ToString(). The namespace is cut, then a trailing
+                    // "Command" suffix is removed, so VALRENO.MoveCommand gives Move. Overriding
                     // ToString changes the result.
-                    _name = ToString().Remove(0, ToString().LastIndexOf('.') + 1).TrimEnd("Command".ToCharArray());
+                    string typeName = ToString().Remove(0, ToString().LastIndexOf('.') + 1);
+                    _name = typeName.EndsWith("Command", StringComparison.Ordinal) ? typeName.Substring(0, typeName.Length - "Command".Length) : typeName;
                 }
 
                 return _name;
