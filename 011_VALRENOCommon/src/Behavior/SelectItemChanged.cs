@@ -54,7 +54,7 @@ namespace VALRENO.Common.Behavior
             ICommand command = (ICommand)control.GetValue(SelectItemChanged.CommandProperty);
             object commandParameter = control.GetValue(SelectItemChanged.CommandParameterProperty);
 
-            command.Execute(e.OldValue);
+            command.Execute(commandParameter ?? e.NewValue);
             e.Handled = true; 
         }
     }
