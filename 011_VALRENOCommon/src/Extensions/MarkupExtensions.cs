@@ -75,7 +75,7 @@ namespace VALRENO.Common.Extensions
             {
                 e.Accepted = (Default == AcceptMode.Accept);
                 // An item passes only if every filter accepts it, and the first rejection stops
-                // the loop. An empty Filters collection accepts every item.
+                // the loop. An item that no filter rejects takes the Default mode.
                 foreach (FilteredCollectionViewFilterBase filter in Filters)
                 {
                     if (!filter.Filter(e.Item))
@@ -84,7 +84,7 @@ namespace VALRENO.Common.Extensions
                         return;
                     }
                 }
-                e.Accepted = true;
+                e.Accepted = (Default == AcceptMode.Accept);
             });
         }
 
