@@ -745,7 +745,7 @@ namespace VALRENO.Common
                 // zoomed to fill the screen.
                 if (glyphs.Count() == 1)
                 {
-                    Point selectDelta = this._zoomableCanvas.GetCanvasPoint(new Point(ActualWidth - 32, ActualHeight - 32));
+                    Point selectDelta = new Point((ActualWidth - 32) / this._zoomableCanvas.Scale, (ActualHeight - 32) / this._zoomableCanvas.Scale);
                     r.Inflate(selectDelta.X / 2, selectDelta.Y / 2);
                 }
 
