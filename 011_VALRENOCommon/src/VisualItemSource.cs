@@ -26,9 +26,9 @@ namespace VALRENO.Common
                if (_quadTree == null)
                {
                    _quadTree = new PriorityQuadTree<IVisualObject>();
-                   // The extent covers the whole double range, so the tree accepts any bound
-                   // without resizing.
-                   _quadTree.Extent = new Rect(double.MinValue, double.MinValue, double.MaxValue, double.MaxValue);
+                   // The extent is centred on zero and spans as much of the double range as a
+                   // finite width allows, so the tree accepts practically any bound without resizing.
+                   _quadTree.Extent = new Rect(double.MinValue / 2, double.MinValue / 2, double.MaxValue, double.MaxValue);
                }
                return _quadTree;
            }
