@@ -183,11 +183,13 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 ConnectGlyphBlocks(glyphIdBlocks, Convert.ToInt32(parameters[index++]));
 
                 var nhyd = parameters[index++].ToString();
-                // Counts every glyph whose NHYD starts with the imported number, so "5" also
-                // matches "50" or "51".
-                var count = Scenario.Glyphs.Where(item => item.NHYD.StartsWith(nhyd)).Count();
-                // Appends the count to keep the name distinct, e.g. "5" with two matching glyphs
-                // becomes "52"; with none it stays "5".
+                // Appends the smallest count that gives a name no other glyph uses, e.g. "5" with
+                // "5" and "51" present becomes "52"; when "5" is free it stays "5".
+                var count = 0;
+                while (Scenario.Glyphs.Any(item => item.NHYD == nhyd + (count > 0 ? count.ToString() : string.Empty)))
+                {
+                    count++;
+                }
                 NHYD = nhyd + (count > 0 ? count.ToString() : string.Empty);
 
                 DT = Convert.ToInt32(parameters[index++]);
