@@ -200,9 +200,13 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 this.ConnectGlyphBlocks(glyphIdBlocks, Convert.ToInt32(parameters[i++]));
                 InsertIntoGlyphIdBlocks(glyphIdBlocks, Convert.ToInt32(parameters[i++]), 0);
                 var nHYD = parameters[i++].ToString();
-                // Makes the imported NHYD unique by appending how many existing glyphs already
-                // start with it.
-                var count = Scenario.Glyphs.Where(item => item.NHYD.StartsWith(nHYD)).Count();
+                // Makes the imported NHYD unique by appending the smallest count that gives a
+                // name no other glyph uses.
+                var count = 0;
+                while (Scenario.Glyphs.Any(item => item.NHYD == nHYD + (count > 0 ? count.ToString() : string.Empty)))
+                {
+                    count++;
+                }
                 NHYD = nHYD.ToString() + (count > 0 ? count.ToString() : string.Empty);
                 OUTFLAG = Convert.ToInt32(parameters[i++]);
                 NINTER = Convert.ToInt32(parameters[i++]);
