@@ -1585,11 +1585,13 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 // with -1 before any property is set.
                 InsertIntoGlyphIdBlocks(glyphIdBlocks, Convert.ToInt32(parameters[index++]), -1);
                 string nhyd = parameters[index++].ToString();
-                // Counts glyphs whose NHYD starts with the incoming id and appends that count to
-                // the id. For example, if "12" and "123" already exist, "12" becomes "122".
-                // Because the prefix test also matches longer ids, the count can be above the
-                // number of exact duplicates.
-                int duplicateCounter = (from item in Scenario.Glyphs where item.NHYD.StartsWith(nhyd) select item).Count();
+                // Appends the smallest count that gives a name no other glyph uses. For example,
+                // if "12" and "121" already exist, "12" becomes "122"; a free id stays unchanged.
+                int duplicateCounter = 0;
+                while (Scenario.Glyphs.Any(item => item.NHYD == nhyd + (duplicateCounter > 0 ? duplicateCounter.ToString() : string.Empty)))
+                {
+                    duplicateCounter++;
+                }
                 NHYD = nhyd.ToString() + (duplicateCounter > 0 ? duplicateCounter.ToString() : string.Empty);
 
                 DT = parameters[index++]; // DT
