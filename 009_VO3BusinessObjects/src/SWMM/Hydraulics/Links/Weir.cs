@@ -501,9 +501,9 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
                     {
                         double maxDepth = (double)FromNode.GetPropertyValue("MaxDepth");
 
-                        // This compares UpStreamInvert, which is an absolute elevation in ABSOLUTE
-                        // mode, against a depth.
-                        if (UpStreamInvert > maxDepth)
+                        // The upstream invert's height above the node invert is compared with
+                        // the node's depth.
+                        if (UpStreamInvert - FromNode.InvertEl > maxDepth)
                         {
                             warnings += Properties.Resources.LINK_E_LARGEINLETOFFSET + Environment.NewLine;
                         }
