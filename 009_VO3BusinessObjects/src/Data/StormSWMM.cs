@@ -277,10 +277,9 @@ namespace VO3.BusinessObjects.Data
 
 		public override IEnumerable<IDateTimeValue> GetDataValues()
 		{
-			// StationID goes into the pattern without escaping, so regex metacharacters in it
-			// change the match. When the optional prefix fails, [\D]* can still skip leading text,
-			// so station filtering is not strict.
-			Regex regex = new Regex("^(?:" + StationID + ")?[\\D]*(?<Year>\\d{4})\\D+(?<Month>\\d{1,2})\\D+(?<Day>\\d{1,2})\\D+(?<Hour>\\d{1,2})\\D+(?<Minute>\\d{1,2})\\D+(?<Value>\\d*(?:\\.\\d*)?)");
+			// StationID is escaped and, when set, must begin the line after any spaces. A null or
+			// empty ID adds no prefix.
+			Regex regex = new Regex("^\\s*" + (string.IsNullOrEmpty(StationID) ? "" : Regex.Escape(StationID)) + "[\\D]*(?<Year>\\d{4})\\D+(?<Month>\\d{1,2})\\D+(?<Day>\\d{1,2})\\D+(?<Hour>\\d{1,2})\\D+(?<Minute>\\d{1,2})\\D+(?<Value>\\d*(?:\\.\\d*)?)");
 			DateTime tempDateTime = DateTime.MinValue;
 			// Lazy iterator: the file is only opened once enumeration starts, and a missing
 			// FilePath throws at that point, not here.
@@ -310,7 +309,7 @@ namespace VO3.BusinessObjects.Data
 						yield return new StormTimeSeries
 						{
 							DateTime = tempDateTime2,
-							Value = double.Parse(match.Groups["Value"].Value)
+							Value = double.Parse(match.Groups["Value"].Value, System.Globalization.CultureInfo.InvariantCulture)
 						};
 						tempDateTime = tempDateTime2;
 					}
