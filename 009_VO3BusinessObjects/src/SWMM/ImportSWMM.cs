@@ -25,7 +25,7 @@ namespace VO3.BusinessObjects.SWMM
     public class ImportSWMM
     {
         /// <summary>
-        /// An unmatched header such as [MAP] keeps the previous section active, so its lines go to
+        /// An unmatched header keeps the previous section active, so its lines go to
         /// the previous handler. The [OUTFALLS] entry leaves its closing bracket unescaped, which
         /// still matches a literal bracket.
         /// </summary>
@@ -33,7 +33,7 @@ namespace VO3.BusinessObjects.SWMM
             @"|\[SUBCATCHMENTS\]|\[SUBAREAS\]|\[INFILTRATION\]|\[LID_CONTROLS\]|\[LID_USAGE\]|\[AQUIFERS\]|\[GROUNDWATER\]|\[SNOWPACKS\]" +
               @"|\[JUNCTIONS\]|\[OUTFALLS]|\[DIVIDERS\]|\[STORAGE\]|\[CONDUITS\]|\[PUMPS\]|\[ORIFICES\]|\[WEIRS\]|\[OUTLETS\]|\[XSECTIONS\]|\[TRANSECTS\]|\[LOSSES\]" +
               @"|\[CONTROLS\]|\[POLLUTANTS\]|\[LANDUSES\]|\[COVERAGES\]|\[BUILDUP\]|\[WASHOFF\]|\[TREATMENT\]|\[INFLOWS\]|\[DWF\]|\[PATTERNS\]|\[RDII\]|\[LOADINGS\]|\[CURVES\]" +
-              @"|\[TIMESERIES\]|\[TAGS\]|\[COORDINATES\]|\[POLYGONS\]|\[VERTICES\]|\[LABELS\]|\[SYMBOLS\]|\[BACKDROP\]";
+              @"|\[TIMESERIES\]|\[TAGS\]|\[MAP\]|\[COORDINATES\]|\[POLYGONS\]|\[VERTICES\]|\[LABELS\]|\[SYMBOLS\]|\[BACKDROP\]";
 
         /// <summary>
         /// These static fields carry state from one line to the next and one method to the next.
