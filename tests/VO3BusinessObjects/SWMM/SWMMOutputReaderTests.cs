@@ -10,10 +10,12 @@ namespace VO3.Tests.VO3BusinessObjects.SWMM
     {
         private const int Magic = 516114522;
         private readonly string _file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".out");
+        private readonly string _other = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".out");
 
         public void Dispose()
         {
             File.Delete(_file);
+            File.Delete(_other);
         }
 
         /// <summary>
@@ -21,14 +23,14 @@ namespace VO3.Tests.VO3BusinessObjects.SWMM
         /// 1 system variable and 2 report periods of 300 s from 2020-01-01. Every result value is
         /// 100 * period + 10 * element + variable, element numbered across the whole period block.
         /// </summary>
-        private void WriteOutFile(int errorFlag)
+        private void WriteOutFile(int errorFlag, string path = null, string subcatchment = "S1")
         {
-            using (var w = new BinaryWriter(File.Create(_file)))
+            using (var w = new BinaryWriter(File.Create(path ?? _file)))
             {
                 w.Write(Magic); w.Write(51000); w.Write(0);
                 w.Write(1); w.Write(2); w.Write(1); w.Write(0);
                 int idPos = (int)w.BaseStream.Position;
-                foreach (var id in new[] { "S1", "J1", "Out1", "C1" })
+                foreach (var id in new[] { subcatchment, "J1", "Out1", "C1" })
                 {
                     w.Write(id.Length); w.Write(id.ToCharArray());
                 }
@@ -71,6 +73,20 @@ namespace VO3.Tests.VO3BusinessObjects.SWMM
             var link = reader.GetSwmmResult("c1", SWMMOutputReader.ResultType.LINK);
             Assert.Equal(new[] { 30f, 31f, 32f, 33f, 34f }, Enumerable.Range(1, 5).Select(j => (float)link.Results.Rows[0][j]));
             Assert.Null(reader.GetSwmmResult("J9", SWMMOutputReader.ResultType.NODE));
+        }
+
+        [Fact]
+        public void EachReaderKeepsTheOffsetsOfItsOwnFile()
+        {
+            WriteOutFile(0);
+            WriteOutFile(0, _other, "Sub1");
+            var first = new SWMMOutputReader();
+
+            Assert.True(first.OpenSwmmOutFile(_file));
+            Assert.True(new SWMMOutputReader().OpenSwmmOutFile(_other));
+            var node = first.GetSwmmResult("OUT1", SWMMOutputReader.ResultType.NODE);
+
+            Assert.Equal(120f, (float)node.Results.Rows[1][1]);
         }
 
         [Fact]
