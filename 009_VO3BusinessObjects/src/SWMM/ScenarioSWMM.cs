@@ -927,30 +927,28 @@ namespace VO3.BusinessObjects.SWMM
             Project project = _project;
             Scenario scenario = _parentScenario;
 
-            // Copies of every collection are taken before any are cleared; the excluded ones are
-            // put back into this scenario after the clone is made. Those restored copies are new
-            // collection objects holding the same items, so any bindings to the old instances now
-            // point at the cleared collections.
-            ObservableCollection<Glyph> glyphCollection = new ObservableCollection<Glyph>(Glyphs.ToList());
-            Dictionary<string, ObservableCollection<Glyph>> glyphSummary = new Dictionary<string, ObservableCollection<Glyph>>(GlyphSummary);
+            // The collections themselves are kept before any are set aside; the excluded ones are
+            // put back into this scenario after the clone is made, so bindings to them stay valid.
+            ObservableCollection<Glyph> glyphCollection = Glyphs;
+            Dictionary<string, ObservableCollection<Glyph>> glyphSummary = GlyphSummary;
 
-            ObservableCollection<Aquifer> aquiferCollection = new ObservableCollection<Aquifer>(Aquifers.ToList());
-            ObservableCollection<SnowPack> snowpackCollection = new ObservableCollection<SnowPack>(SnowPacks.ToList());
-            ObservableCollection<UnitHydrograph> unitHydrographCollection = new ObservableCollection<UnitHydrograph>(UnitHydrographs.ToList());
-            ObservableCollection<LIDControl> lidControls = new ObservableCollection<LIDControl>(LIDControls.ToList());
-            ObservableCollection<Transect> transects = new ObservableCollection<Transect>(Transects.ToList());
-            ObservableCollection<LandUse> landUses = new ObservableCollection<LandUse>(LandUses.ToList());
-            ObservableCollection<Pollutant> pollutants = new ObservableCollection<Pollutant>(Pollutants.ToList());
-            ObservableCollection<TimeSeries> timeSeries = new ObservableCollection<TimeSeries>(TimeSeries.ToList());
-            ObservableCollection<TimePattern> timePatterns = new ObservableCollection<TimePattern>(TimePatterns.ToList());
+            ObservableCollection<Aquifer> aquiferCollection = Aquifers;
+            ObservableCollection<SnowPack> snowpackCollection = SnowPacks;
+            ObservableCollection<UnitHydrograph> unitHydrographCollection = UnitHydrographs;
+            ObservableCollection<LIDControl> lidControls = LIDControls;
+            ObservableCollection<Transect> transects = Transects;
+            ObservableCollection<LandUse> landUses = LandUses;
+            ObservableCollection<Pollutant> pollutants = Pollutants;
+            ObservableCollection<TimeSeries> timeSeries = TimeSeries;
+            ObservableCollection<TimePattern> timePatterns = TimePatterns;
 
-            ObservableCollection<ControlCurve> controlCurves = new ObservableCollection<ControlCurve>(ControlCurves.ToList());
-            ObservableCollection<DiversionCurve> diversionCurves = new ObservableCollection<DiversionCurve>(DiversionCurves.ToList());
-            ObservableCollection<PumpCurve> pumpCurves = new ObservableCollection<PumpCurve>(PumpCurves.ToList());
-            ObservableCollection<RatingCurve> ratingCurves = new ObservableCollection<RatingCurve>(RatingCurves.ToList());
-            ObservableCollection<ShapeCurve> shapeCurves = new ObservableCollection<ShapeCurve>(ShapeCurves.ToList());
-            ObservableCollection<StorageCurve> storageCurves = new ObservableCollection<StorageCurve>(StorageCurves.ToList());
-            ObservableCollection<TidalCurve> tidalCurves = new ObservableCollection<TidalCurve>(TidalCurves.ToList());
+            ObservableCollection<ControlCurve> controlCurves = ControlCurves;
+            ObservableCollection<DiversionCurve> diversionCurves = DiversionCurves;
+            ObservableCollection<PumpCurve> pumpCurves = PumpCurves;
+            ObservableCollection<RatingCurve> ratingCurves = RatingCurves;
+            ObservableCollection<ShapeCurve> shapeCurves = ShapeCurves;
+            ObservableCollection<StorageCurve> storageCurves = StorageCurves;
+            ObservableCollection<TidalCurve> tidalCurves = TidalCurves;
 
             // Detached before cloning and restored below on both this scenario and the clone, so
             // the clone refers to the same project and parent rather than to copies of them.
@@ -959,56 +957,55 @@ namespace VO3.BusinessObjects.SWMM
 
             if(!cloneGlyphs)
             {
-                // The private fields are used directly and rely on the collections already
-                // existing. A collection whose getter has never run is still null here and throws.
-                _glyphs.Clear();
-                _glyphSummary.Clear();
+                // The private fields are pointed at empty collections while the clone is taken.
+                _glyphs = new ObservableCollection<Glyph>();
+                _glyphSummary = new Dictionary<string, ObservableCollection<Glyph>>();
             }
             if (!cloneAquifers)
             {
-                _aquifers.Clear();
+                _aquifers = new ObservableCollection<Aquifer>();
             }
             if (!cloneSnowPacks)
             {
-                _snowPacks.Clear();
+                _snowPacks = new ObservableCollection<SnowPack>();
             }
             if (!cloneUnitHydrographs)
             {
-                _unitHydrographs.Clear();
+                _unitHydrographs = new ObservableCollection<UnitHydrograph>();
             }
             if (!cloneLIDControls)
             {
-                LIDControls.Clear();
+                _lidControls = new ObservableCollection<LIDControl>();
             }
             if (!cloneTransects)
             {
-                _transects.Clear();
+                _transects = new ObservableCollection<Transect>();
             }
             if (!cloneLandUses)
             {
-                _landUses.Clear();
+                _landUses = new ObservableCollection<LandUse>();
             }
             if (!clonePollutants)
             {
-                _pollutants.Clear();
+                _pollutants = new ObservableCollection<Pollutant>();
             }
             if (!cloneTimeSeries)
             {
-                _timeSeries.Clear();
+                _timeSeries = new ObservableCollection<TimeSeries>();
             }
             if (!cloneTimePatterns)
             {
-                _timePatterns.Clear();
+                _timePatterns = new ObservableCollection<TimePattern>();
             }
             if (!cloneCurves)
             {
-                _controlCurves.Clear();
-                _diversionCurves.Clear();
-                _pumpCurves.Clear();
-                _ratingCurves.Clear();
-                _shapeCurves.Clear();
-                _storageCurves.Clear();
-                _tidalCurves.Clear();
+                _controlCurves = new ObservableCollection<ControlCurve>();
+                _diversionCurves = new ObservableCollection<DiversionCurve>();
+                _pumpCurves = new ObservableCollection<PumpCurve>();
+                _ratingCurves = new ObservableCollection<RatingCurve>();
+                _shapeCurves = new ObservableCollection<ShapeCurve>();
+                _storageCurves = new ObservableCollection<StorageCurve>();
+                _tidalCurves = new ObservableCollection<TidalCurve>();
             }
 
              // The base Clone copies the current field values, so the collections that were left
