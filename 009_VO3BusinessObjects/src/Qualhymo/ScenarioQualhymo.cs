@@ -404,8 +404,8 @@ namespace VO3.BusinessObjects.Qualhymo
 
             var project = _project;
             var parentScenario = _parentScenario;
-            var glyphsSafe = new ObservableCollection<Glyph>(Glyphs.ToList());
-            var glyphSummarySafe = new Dictionary<string, ObservableCollection<Glyph>>(_glyphSummary);
+            var glyphsSafe = Glyphs;
+            var glyphSummarySafe = _glyphSummary;
             var temperatureSafe = _temperature;
 
             // Detached so that the general clone does not copy the project or parent graph; both
@@ -414,8 +414,8 @@ namespace VO3.BusinessObjects.Qualhymo
             _parentScenario = null;
             if (!includeResults)
             {
-                _glyphs.Clear();
-                _glyphSummary.Clear();   
+                _glyphs = new ObservableCollection<Glyph>();
+                _glyphSummary = new Dictionary<string, ObservableCollection<Glyph>>();
             }
             if (!includeTemperatures)
             { _temperature = null;}
