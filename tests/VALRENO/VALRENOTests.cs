@@ -99,6 +99,19 @@ namespace VO3.Tests.VALRENO
         }
 
         [Fact]
+        public void FilePathPickedAfterOpenIsKept()
+        {
+            string oldFile = Path.Combine(_folder, "old.stm");
+            string newFile = Path.Combine(_folder, "new.stm");
+            File.WriteAllText(oldFile, "");
+            RelativeFilePath path = new RelativeFilePath { SaveFilePath = () => Path.Combine(_folder, "project.vo3"), RelativePath = "old.stm", AbsolutePath = oldFile };
+
+            path.CurrentFilePath = newFile;
+
+            Assert.Equal(newFile, path.CurrentFilePath);
+        }
+
+        [Fact]
         public void LicenceLineWithoutValidSignatureIsRefused()
         {
             string file = Path.Combine(_folder, "licence.lic");
