@@ -625,7 +625,7 @@ namespace VO3.Wrapper
                     case TemperatureDataSource.ExternalClimateFile:
                         if (climatology.StartReadingFileAt)
                             parameterValue = " " + climatology.StartReadingFileAtDate.ToString(DATEFORMAT, CultureInfo.InvariantCulture);
-                        parameters.AppendLine(AddParameter("FILE", "\"" + climatology.TemperatureExternalFile + "\"" + parameterValue));
+                        parameters.AppendLine(AddParameter("FILE", "\"" + (string.IsNullOrEmpty(climatology.ExternalClimateFilePath) ? climatology.TemperatureExternalFile : climatology.ExternalClimateFilePath) + "\"" + parameterValue));
                         break;
                 }
 
