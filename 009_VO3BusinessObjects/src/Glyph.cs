@@ -1704,6 +1704,21 @@ namespace VO3.BusinessObjects
             }
         }
 
+        /// <summary>
+        /// An imported hydrograph number with the smallest count appended that gives a name no
+        /// other glyph of the scenario uses, e.g. "5" with "5" and "51" present gives "52"; a
+        /// free number stays as it is.
+        /// </summary>
+        protected string UniqueImportedNHYD(string nhyd)
+        {
+            var name = nhyd;
+            for (var count = 1; Scenario.Glyphs.Any(item => item.NHYD == name); count++)
+            {
+                name = nhyd + count.ToString();
+            }
+            return name;
+        }
+
         protected void ConnectGlyphBlocks(Dictionary<int, Tuple<Glyph, int>> glyphIdBlocks, int id)
         {
             // Throws KeyNotFoundException if the id was never registered.

@@ -95,12 +95,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 var nhyd = parameters[index++].ToString();
                 // Same naming rule as Store: the smallest count that gives a name not already used
                 // by another glyph is appended to keep names distinct.
-                var count = 0;
-                while (Scenario.Glyphs.Any(item => item.NHYD == nhyd + (count > 0 ? count.ToString() : string.Empty)))
-                {
-                    count++;
-                }
-                NHYD = nhyd + (count > 0 ? count.ToString() : string.Empty);
+                NHYD = UniqueImportedNHYD(nhyd);
                 
                 // The next two values are the ids of the two flows being added, connected in the
                 // order they appear.

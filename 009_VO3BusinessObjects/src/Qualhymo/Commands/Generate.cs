@@ -1587,12 +1587,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 string nhyd = parameters[index++].ToString();
                 // Appends the smallest count that gives a name no other glyph uses. For example,
                 // if "12" and "121" already exist, "12" becomes "122"; a free id stays unchanged.
-                int duplicateCounter = 0;
-                while (Scenario.Glyphs.Any(item => item.NHYD == nhyd + (duplicateCounter > 0 ? duplicateCounter.ToString() : string.Empty)))
-                {
-                    duplicateCounter++;
-                }
-                NHYD = nhyd.ToString() + (duplicateCounter > 0 ? duplicateCounter.ToString() : string.Empty);
+                NHYD = UniqueImportedNHYD(nhyd);
 
                 DT = parameters[index++]; // DT
                 DA = parameters[index++]; // DA

@@ -919,12 +919,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 string nhyd = parameters[index++].ToString();
                 // Appends the smallest count that gives a name no other glyph uses, so that base
                 // "3" with "3" and "31" present becomes "32". A base not in use stays unchanged.
-                int nhydCount = 0;
-                while (Scenario.Glyphs.Any(item => item.NHYD == nhyd + (nhydCount > 0 ? nhydCount.ToString() : string.Empty)))
-                {
-                    nhydCount++;
-                }
-                NHYD = nhyd.ToString() + (nhydCount > 0 ? nhydCount.ToString() : string.Empty);
+                NHYD = UniqueImportedNHYD(nhyd);
                 ConnectGlyphBlocks(glyphIdBlocks, Convert.ToInt32(parameters[index++]));
 
                 // Convert.ToInt32 on a decimal rounds to the nearest even integer, so 2.5 becomes

@@ -511,12 +511,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 var nHYD = parameters[i++].ToString();
                 // Appends the smallest count that gives a name no other glyph uses, e.g. importing
                 // 5 when 5 and 51 already exist gives 52, and 5 stays 5 when it is free.
-                var count = 0;
-                while (Scenario.Glyphs.Any(item => item.NHYD == nHYD + (count > 0 ? count.ToString() : string.Empty)))
-                {
-                    count++;
-                }
-                NHYD = nHYD.ToString() + (count > 0 ? count.ToString() : string.Empty);
+                NHYD = UniqueImportedNHYD(nHYD);
                 // Count of headwater source ids; each following value names an upstream block to
                 // connect.
                 var continuationCount = Convert.ToInt32(parameters[i++]);

@@ -202,12 +202,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 var nHYD = parameters[i++].ToString();
                 // Makes the imported NHYD unique by appending the smallest count that gives a
                 // name no other glyph uses.
-                var count = 0;
-                while (Scenario.Glyphs.Any(item => item.NHYD == nHYD + (count > 0 ? count.ToString() : string.Empty)))
-                {
-                    count++;
-                }
-                NHYD = nHYD.ToString() + (count > 0 ? count.ToString() : string.Empty);
+                NHYD = UniqueImportedNHYD(nHYD);
                 OUTFLAG = Convert.ToInt32(parameters[i++]);
                 NINTER = Convert.ToInt32(parameters[i++]);
                 SSTORAGE = Convert.ToInt32(parameters[i++]);

@@ -224,14 +224,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 ConnectGlyphBlocks(glyphIdBlocks, id);
                 // If the id is already taken, the lowest number that makes it unique is appended.
                 // For example, id 12 with "12" present becomes "121", and with no match it stays "12".
-                int count = 0;
-                string name = id.ToString();
-                while (Scenario.Glyphs.Any(item => item.NHYD == name))
-                {
-                    count++;
-                    name = id.ToString() + count.ToString();
-                }
-                NHYD = name;
+                NHYD = UniqueImportedNHYD(id.ToString());
 
                 // Major Flow
                 id = Convert.ToInt32(parameters[idx++]);

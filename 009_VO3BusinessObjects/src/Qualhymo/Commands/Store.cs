@@ -185,12 +185,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 var nhyd = parameters[index++].ToString();
                 // Appends the smallest count that gives a name no other glyph uses, e.g. "5" with
                 // "5" and "51" present becomes "52"; when "5" is free it stays "5".
-                var count = 0;
-                while (Scenario.Glyphs.Any(item => item.NHYD == nhyd + (count > 0 ? count.ToString() : string.Empty)))
-                {
-                    count++;
-                }
-                NHYD = nhyd + (count > 0 ? count.ToString() : string.Empty);
+                NHYD = UniqueImportedNHYD(nhyd);
 
                 DT = Convert.ToInt32(parameters[index++]);
 
