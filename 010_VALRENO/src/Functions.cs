@@ -413,12 +413,12 @@ namespace VALRENO
         /// </summary>
         public static void DeleteFolder(String path)
         {
-            DirectoryInfo worksheetDir = new DirectoryInfo(path);
+            DirectoryInfo directory = new DirectoryInfo(path);
             try
             {
-                if (worksheetDir.Exists)
+                if (directory.Exists)
                 {
-                    worksheetDir.Delete(true);
+                    directory.Delete(true);
                 }
             }
             catch (Exception)
@@ -567,13 +567,13 @@ namespace VALRENO
             {
                 // Trailing separators are trimmed so the format does not double them.
                 SourceFolder = SourceFolder.TrimEnd(Path.DirectorySeparatorChar);
-                String fileNameFolder = Path.GetFileNameWithoutExtension(fileName);
+                String baseName = Path.GetFileNameWithoutExtension(fileName);
                 String extension = Path.GetExtension(fileName);
                 Int32 moreAdded = 1;
 
                 do
                 {
-                    completePath = string.Format("{1}{0}{2}{3}{4}", Path.DirectorySeparatorChar, SourceFolder, fileNameFolder, moreAdded++, extension);
+                    completePath = string.Format("{1}{0}{2}{3}{4}", Path.DirectorySeparatorChar, SourceFolder, baseName, moreAdded++, extension);
                 } while (File.Exists(completePath));
             }
 
@@ -721,17 +721,17 @@ namespace VALRENO
                 PropertyInfo nameProperty = collectionType.GetProperty("Name");
                 while (true)
                 {
-                    bool uniqueName = false;
+                    bool nameTaken = false;
                     foreach (object checkElement in collection)
                     {
-                        string v = nameProperty.GetValue(checkElement, null) as string;
-                        if (v != null && string.Compare(v.Trim(), String.Format(tempUniqueName, counter), true) == 0)
+                        string name = nameProperty.GetValue(checkElement, null) as string;
+                        if (name != null && string.Compare(name.Trim(), String.Format(tempUniqueName, counter), true) == 0)
                         {
-                            uniqueName = true;
+                            nameTaken = true;
                         }
                     }
 
-                    if (uniqueName == false)
+                    if (nameTaken == false)
                     {
                         break;
                     }
