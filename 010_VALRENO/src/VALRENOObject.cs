@@ -334,13 +334,13 @@ namespace VALRENO
         /// <returns>The dictionary that don't conain GetPropertiesAndReadOnlys</returns>
         public Dictionary<string, bool> FilterReadyOnlyDictionary(ref Dictionary<string, bool> dictionary)
         {
-            var getPropertiesAndBrowsables = GetPropertiesAndReadOnlys();
-            if (getPropertiesAndBrowsables != null)
+            var getPropertiesAndReadOnlys = GetPropertiesAndReadOnlys();
+            if (getPropertiesAndReadOnlys != null)
             {
-                foreach (var bussinesObjectProperties in getPropertiesAndBrowsables.Keys)
+                foreach (var bussinesObjectProperties in getPropertiesAndReadOnlys.Keys)
                 {
                     if (!dictionary.ContainsKey(bussinesObjectProperties) || dictionary[bussinesObjectProperties])
-                        dictionary[bussinesObjectProperties] = getPropertiesAndBrowsables[bussinesObjectProperties];
+                        dictionary[bussinesObjectProperties] = getPropertiesAndReadOnlys[bussinesObjectProperties];
                 }
             }
             return dictionary;
