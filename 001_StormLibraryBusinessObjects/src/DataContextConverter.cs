@@ -14,9 +14,9 @@ namespace StormLibrary.BusinessObjects
                 // Entity Framework proxies are generated subclasses, so the entity type is
                 // resolved first; otherwise a proxy would never equal the type named in the
                 // parameter.
-                var type1 = System.Data.Entity.Core.Objects.ObjectContext.GetObjectType(value.GetType());
-                var type2 = Type.GetType(parameter.ToString());
-                if (type1.Equals(type2) || type1.IsSubclassOf(type2))
+                var typeOfValue = System.Data.Entity.Core.Objects.ObjectContext.GetObjectType(value.GetType());
+                var typeOfParameter = Type.GetType(parameter.ToString());
+                if (typeOfValue.Equals(typeOfParameter) || typeOfValue.IsSubclassOf(typeOfParameter))
                     return value;
             }
             // Returns null for a null value, a missing parameter or a type mismatch.
