@@ -269,9 +269,9 @@ namespace StormLibrary.BusinessObjects
 			} while (DSxyT[imax] <= 0.9999 && SlopeStplus1 >= 0.0001);
 			// Results are rounded to three decimals. Example: 647.3614 becomes 647.361. C is
 			// stored as the absolute slope.
-			A_tmp = Convert.ToDouble(Math.Floor(DSTD1T[imax] * 1000 + 0.5) / 1000);
-			B_tmp = Convert.ToDouble(Math.Floor(DST2T[imax] * 1000 + 0.5) / 1000);
-			SlopeStplus1 = Convert.ToDouble(Math.Floor(DSST1T[imax] * 1000 + 0.5) / 1000);
+			A_tmp = Math.Floor(DSTD1T[imax] * 1000 + 0.5) / 1000;
+			B_tmp = Math.Floor(DST2T[imax] * 1000 + 0.5) / 1000;
+			SlopeStplus1 = Math.Floor(DSST1T[imax] * 1000 + 0.5) / 1000;
 			_a_curve = A_tmp;
 			_b_curve = B_tmp;
 			_c_curve = SlopeStplus1;
