@@ -371,14 +371,13 @@ namespace StormLibrary.BusinessObjects
         /// <returns></returns>
         virtual public Storm toRainGroupStorm()
         {
-            var _newStorm = new StormOtthymo(Name, Description) 
+            return new StormOtthymo(Name, Description) 
                                                 { 
                                                     TimeStep = TimeStepMinute,
                                                     UserTimeStep = TimeStepMinute,
                                                     TotalDuration = TotalDurationHour,
                                                     IUnit = Unit
                                                 };
-            return _newStorm;
         }
 
         /// <summary>
@@ -461,7 +460,7 @@ namespace StormLibrary.BusinessObjects
         public void Add2RainGroup(ProjectType projectType, RainGroup rg)
         {
             // Event projects reject series above 2000 records before any conversion work is done.
-            if (projectType == ProjectType.Otthymo && ((this as DesignStorm).DataCollection.Count() > 2000))
+            if (projectType == ProjectType.Otthymo && (DataCollection.Count() > 2000))
             {
                 throw new Exception("Otthymo model doesn't support storm data with more than 2000 records.");
             }
