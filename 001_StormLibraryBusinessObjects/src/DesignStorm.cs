@@ -144,7 +144,7 @@ namespace StormLibrary.BusinessObjects
                     // Times are stored as offsets from 1 January 2000; the end time is the last
                     // sample's offset plus one step, for example a last sample at 50 minutes with
                     // a 10-minute step gives 60.
-                    return (DesignStormTimeSeries.Max(item => item.DateTime_DateTime).Subtract(new DateTime(2000, 1, 1)).TotalMinutes + _calTime);
+                    return (DesignStormTimeSeries.Max(item => item.DateTime_DateTime).Subtract(global::StormLibrary.BusinessObjects.DesignStormTimeSeries.STARTING_TIME).TotalMinutes + _calTime);
                 }
                 return _calTime;
             }
