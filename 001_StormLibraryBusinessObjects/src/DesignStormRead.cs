@@ -266,7 +266,7 @@ namespace StormLibrary.BusinessObjects
                             {
                                 if (DesignStormTimeSeries.Count > 0)
                                 {
-                                    int temp=Convert.ToInt32(timeStepCount - ((DesignStormTimeSeries)DesignStormTimeSeries[DesignStormTimeSeries.Count - 1]).DateTime);
+                                    int temp=timeStepCount - ((DesignStormTimeSeries)DesignStormTimeSeries[DesignStormTimeSeries.Count - 1]).DateTime;
                                     if (temp > 0)
                                     {
                                         _timeStepMinute = Math.Min(_timeStepMinute, temp);
@@ -280,7 +280,7 @@ namespace StormLibrary.BusinessObjects
                
                 // Uses the time of the last accepted row, or of the last parse that succeeded.
                 // Example: 120 min gives 2 h.
-                _totalDurationHour =  Convert.ToInt32(timeStepCount ) / 60;
+                _totalDurationHour =  timeStepCount / 60;
                 OnPropertyChanged("TimeStepMinute");
                 OnPropertyChanged("TotalDurationHour");
             }
@@ -325,7 +325,7 @@ namespace StormLibrary.BusinessObjects
             if (anwser != null)
             {
                 anwser.Type = StormFileType.Read;
-                ((ClimateDatabaseItem)anwser).Description = String.IsNullOrEmpty(Description) ? Name : Description;
+                anwser.Description = String.IsNullOrEmpty(Description) ? Name : Description;
                 anwser.DataSource = Storm.DataSourceType.Imported;
                 saveTimeSeriesToOtthymoStorm(anwser);
             }
