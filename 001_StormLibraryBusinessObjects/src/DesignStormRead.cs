@@ -266,10 +266,10 @@ namespace StormLibrary.BusinessObjects
                             {
                                 if (DesignStormTimeSeries.Count > 0)
                                 {
-                                    int temp=timeStepCount - ((DesignStormTimeSeries)DesignStormTimeSeries[DesignStormTimeSeries.Count - 1]).DateTime;
-                                    if (temp > 0)
+                                    int interval=timeStepCount - ((DesignStormTimeSeries)DesignStormTimeSeries[DesignStormTimeSeries.Count - 1]).DateTime;
+                                    if (interval > 0)
                                     {
-                                        _timeStepMinute = Math.Min(_timeStepMinute, temp);
+                                        _timeStepMinute = Math.Min(_timeStepMinute, interval);
                                     }
                                 }
                                 DesignStormTimeSeries.Add(new DesignStormTimeSeries { DesignStormRead = this, DateTime = timeStepCount, Amount = savedDouble });
