@@ -284,7 +284,7 @@ namespace StormLibrary.BusinessObjects
             DesignStormTimeSeries.Clear();
             // The series is taken from the engine storm, so it follows the same resampling that
             // UserTimeStep causes there.
-            IEnumerable<IDateTimeValue> storm = (toRainGroupStorm() as VO3.BusinessObjects.Data.TimeSeriesData).GetDataValues();
+            IEnumerable<IDateTimeValue> storm = toRainGroupStorm().GetDataValues();
             DateTime startTime = storm.First().DateTime;
             foreach (var loopValue in storm)
             {
