@@ -176,7 +176,7 @@ namespace StormLibrary.BusinessObjects
                 for (int i = 0; i < _intDegTimes; i++)
                 {
                     // Times are stored as whole-minute offsets starting at 0.
-                    _curtime = Convert.ToInt32(TimeStepMinute * i);
+                    _curtime = TimeStepMinute * i;
                     _stormTimeSeries.Add(new DesignStormTimeSeries { DateTime = _curtime });
                 }
 

@@ -236,7 +236,7 @@ namespace StormLibrary.BusinessObjects
                     // depth into the next one.
                     for (int i = 1; i <= tempIndex; i++)
                     {
-                        DesignStormTimeSeries.Add(new DesignStormTimeSeries { DateTime = Convert.ToInt32( TimeStepMinute * (startIndex + i)), Amount =amount});
+                        DesignStormTimeSeries.Add(new DesignStormTimeSeries { DateTime = TimeStepMinute * (startIndex + i), Amount =amount});
                     }
 
                 }
