@@ -220,21 +220,21 @@ namespace StormLibrary.BusinessObjects
                 // The amount per step becomes an intensity per hour. Example: 65 mm × 39% = 25.35
                 // mm over 15 min; with a 5 min step that is 8.45 mm per step, or 101.4 mm/h.
                 int startIndex = Convert.ToInt32(previousHour * 60 / TimeStepMinute);
-                int tempIndex = Convert.ToInt32(loopHour * 60 / TimeStepMinute) - startIndex;
+                int stepCount = Convert.ToInt32(loopHour * 60 / TimeStepMinute) - startIndex;
                 pendingAmount += amount;
-                if (tempIndex <= 0)
+                if (stepCount <= 0)
                 {
                     previousHour = loopHour;
                     continue;
                 }
-                amount = pendingAmount / tempIndex;
+                amount = pendingAmount / stepCount;
                 pendingAmount = 0;
                 
                 amount *= 60.0 / TimeStepMinute;
                 {
                     // Interval ends are rounded to whole steps; an interval with no step carries its
                     // depth into the next one.
-                    for (int i = 1; i <= tempIndex; i++)
+                    for (int i = 1; i <= stepCount; i++)
                     {
                         DesignStormTimeSeries.Add(new DesignStormTimeSeries { DateTime = TimeStepMinute * (startIndex + i), Amount =amount});
                     }
