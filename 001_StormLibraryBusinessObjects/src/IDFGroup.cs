@@ -1076,7 +1076,7 @@ namespace StormLibrary.BusinessObjects
                     {
                         // The date of the line is taken from the value that closes it, so the line
                         // carries the day of its last time step.
-                        timestamp = Convert.ToDateTime(item.DateTime_DateTime);
+                        timestamp = item.DateTime_DateTime;
                         writeStr = timestamp.Year.ToString() + timestamp.Month.ToString().PadLeft(2, '0') + timestamp.Day.ToString().PadLeft(2, '0');
 
                         // Each value is scaled by ten and written as a whole number; a

@@ -390,7 +390,7 @@ namespace StormLibrary.BusinessObjects
                     // one that opens it.
                     if (itemsPerLine == count)
                     {
-                        DateTime dt = Convert.ToDateTime(item.DateTime_DateTime);
+                        DateTime dt = item.DateTime_DateTime;
                         date = dt.Year.ToString() + dt.Month.ToString().PadLeft(2, '0') + dt.Day.ToString().PadLeft(2, '0');
                         line += (item.Value1 * 10).ToString(item.Value1 >= 0 ? positiveItem : negativeItem);
                         hy2file.WriteLine(id + date + trailing + line);
@@ -434,7 +434,7 @@ namespace StormLibrary.BusinessObjects
                 {
                     if (itemsPerLine == count)
                     {
-                        DateTime dt = Convert.ToDateTime(aItem.DateTime_DateTime);
+                        DateTime dt = aItem.DateTime_DateTime;
                         date = dt.Year.ToString() + dt.Month.ToString().PadLeft(2, '0') + dt.Day.ToString().PadLeft(2, '0');
                         // Each hourly value is times ten, right-aligned in six characters and
                         // followed by a space.
