@@ -247,12 +247,12 @@ namespace StormLibrary.BusinessObjects
                     Storm storm = rg.Storms[0];
                     if (storm != null)
                     {
-                        double duration = aStorm.TimeStepMinute, totalDuration = aStorm.TotalDurationHour;
+                        double timeStep = aStorm.TimeStepMinute, totalDuration = aStorm.TotalDurationHour;
                         // Duration and total duration are read from the storm this data adds, and
                         // compared with the first storm already in the group.
-                        if (storm.TimeStepMinute != duration)
+                        if (storm.TimeStepMinute != timeStep)
                         {
-                            throw new Exception(string.Format("The time step of the storm ({2} minute) is not consistent with storms in rain group {0} ({1:F2} minutes).", rg.Name, storm.TimeStepMinute, duration));
+                            throw new Exception(string.Format("The time step of the storm ({2} minute) is not consistent with storms in rain group {0} ({1:F2} minutes).", rg.Name, storm.TimeStepMinute, timeStep));
                         }
 
                         if (storm.TotalDurationHour != totalDuration)
