@@ -1021,8 +1021,8 @@ namespace StormLibrary.BusinessObjects
             // The smallest gap between consecutive stamps decides the layout, rounded to whole
             // minutes. Any step other than 5, 10, 15, 20, 60 or 1440 minutes throws before the
             // file is opened.
-            int tp = Convert.ToInt32(timeseries.TimeStepMinute());
-            switch (tp)
+            int timeStep = Convert.ToInt32(timeseries.TimeStepMinute());
+            switch (timeStep)
             {
                 case 5:
                     divisor = 287;
@@ -1043,7 +1043,7 @@ namespace StormLibrary.BusinessObjects
                     divisor = 0;
                     break;
                 default:
-                    throw new Exception("Doesn't support time step as " + tp + " minutes.");
+                    throw new Exception("Doesn't support time step as " + timeStep + " minutes.");
             }
             #endregion
 
@@ -1053,10 +1053,10 @@ namespace StormLibrary.BusinessObjects
             double v1 = 0, v2 = 0, v = 0;
             var isDailyTemperature = timeseries.IsDailyTemperature();
 
-            string writeStr;
+            string date;
             var block = string.Empty;
-            var region = "********".PadLeft(8);
-            var duration = "";
+            var id = "********".PadLeft(8);
+            var trailing = "";
             // These strings are used as custom numeric format strings, so each '0' is a digit
             // placeholder.
             var NEGATIVE_ZERO = "".PadRight(value_length - 1, '0');
@@ -1077,7 +1077,7 @@ namespace StormLibrary.BusinessObjects
                         // The date of the line is taken from the value that closes it, so the line
                         // carries the day of its last time step.
                         timestamp = item.DateTime_DateTime;
-                        writeStr = timestamp.Year.ToString() + timestamp.Month.ToString().PadLeft(2, '0') + timestamp.Day.ToString().PadLeft(2, '0');
+                        date = timestamp.Year.ToString() + timestamp.Month.ToString().PadLeft(2, '0') + timestamp.Day.ToString().PadLeft(2, '0');
 
                         // Each value is scaled by ten and written as a whole number; a
                         // non-negative value pads to four digits, a negative one to three so the
@@ -1090,7 +1090,7 @@ namespace StormLibrary.BusinessObjects
                         if (isDailyTemperature)
                             block += (v2 * 10).ToString(v2 >= 0 ? POSITIVE_ZERO : NEGATIVE_ZERO);
 
-                        sw.WriteLine(region + writeStr + duration + block);
+                        sw.WriteLine(id + date + trailing + block);
 
                         block = string.Empty;
                         n = 0;
