@@ -1050,7 +1050,7 @@ namespace StormLibrary.BusinessObjects
 
             int n = 0;
             DateTime timestamp;
-            double v1 = 0, v2 = 0, v = 0;
+            double v1 = 0, v2 = 0;
             var isDailyTemperature = timeseries.IsDailyTemperature();
 
             string date;
