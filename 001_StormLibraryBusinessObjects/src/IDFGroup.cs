@@ -55,41 +55,41 @@ namespace StormLibrary.BusinessObjects
                 return 0;
             }
 
-            string[] x1;
+            string[] xParts;
             // Split results are cached per string for the life of this comparer, which saves the
             // regex work when one comparer sorts many items. A null x or y throws here unless both
             // are null.
-            if (!this.table.TryGetValue(x, out x1))
+            if (!this.table.TryGetValue(x, out xParts))
             {
                 // Spaces are removed first, and the capturing group keeps the digit runs as their
                 // own elements. Example: "Storm 12a" becomes ["Storm", "12", "a"], so text and
                 // number parts line up by index for comparison.
-                x1 = Regex.Split(x.Replace(" ", ""), "([0-9]+)");
-                this.table.Add(x, x1);
+                xParts = Regex.Split(x.Replace(" ", ""), "([0-9]+)");
+                this.table.Add(x, xParts);
             }
 
-            string[] y1;
-            if (!this.table.TryGetValue(y, out y1))
+            string[] yParts;
+            if (!this.table.TryGetValue(y, out yParts))
             {
-                y1 = Regex.Split(y.Replace(" ", ""), "([0-9]+)");
-                this.table.Add(y, y1);
+                yParts = Regex.Split(y.Replace(" ", ""), "([0-9]+)");
+                this.table.Add(y, yParts);
             }
 
-            for (int i = 0; i < x1.Length && i < y1.Length; i++)
+            for (int i = 0; i < xParts.Length && i < yParts.Length; i++)
             {
-                if (x1[i] != y1[i])
+                if (xParts[i] != yParts[i])
                 {
-                    return PartCompare(x1[i], y1[i]);
+                    return PartCompare(xParts[i], yParts[i]);
                 }
             }
 
             // When every shared part is equal, the string with more parts sorts first. Example:
             // "A1b" comes before "A1".
-            if (y1.Length > x1.Length)
+            if (yParts.Length > xParts.Length)
             {
                 return 1;
             }
-            else if (x1.Length > y1.Length)
+            else if (xParts.Length > yParts.Length)
             {
                 return -1;
             }
@@ -125,11 +125,11 @@ namespace StormLibrary.BusinessObjects
         /// </summary>
         public int Compare(object x, object y)
         {
-            var idf1 = x as StormLibraryItem;
-            var idf2 = y as StormLibraryItem;
-            if (idf1 != null && idf2 != null && idf1.Order < idf2.Order)
+            var xItem = x as StormLibraryItem;
+            var yItem = y as StormLibraryItem;
+            if (xItem != null && yItem != null && xItem.Order < yItem.Order)
                 return -1;
-            if (idf1 != null && idf2 != null && idf1.Order > idf2.Order)
+            if (xItem != null && yItem != null && xItem.Order > yItem.Order)
                 return 1;
 
             // A new comparer, and so a new split cache, is made for each comparison, so nothing is
@@ -143,9 +143,9 @@ namespace StormLibrary.BusinessObjects
                 var pi = t.GetProperty("Name");
                 if (pi != null)
                 {
-                    var idfItem1 = Convert.ToString(pi.GetValue(x, null));
-                    var idfItem2 = Convert.ToString(pi.GetValue(y, null));
-                    return c.Compare(idfItem1, idfItem2);
+                    var xName = Convert.ToString(pi.GetValue(x, null));
+                    var yName = Convert.ToString(pi.GetValue(y, null));
+                    return c.Compare(xName, yName);
                 }
             }
 
