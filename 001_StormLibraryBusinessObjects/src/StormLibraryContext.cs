@@ -1221,55 +1221,48 @@ namespace StormLibrary.BusinessObjects
         public void SaveAllTimeSeries()
         {
             int count = 1;
-            foreach (DesignStormRead timeSeries in CurrentDesignStormReads)
+            foreach (DesignStormRead read in CurrentDesignStormReads)
             {
-                DesignStormRead read = timeSeries as DesignStormRead;
                 read.Id = count++;
                 read.SaveTimeSeries(read.DataCollection, this);
             }
             count = 1;
-            foreach (DesignStormManualInput timeSeries in CurrentDesignStormManualInputs)
+            foreach (DesignStormManualInput manualInput in CurrentDesignStormManualInputs)
             {
-                DesignStormManualInput read = timeSeries as DesignStormManualInput;
-                read.Id = count++;
+                manualInput.Id = count++;
                 // A manual storm's rows are its mapped ones; DataCollection of a copy reads another library.
-                read.SaveTimeSeries(read.DesignStormTimeSeries, this);
+                manualInput.SaveTimeSeries(manualInput.DesignStormTimeSeries, this);
             }
             count = 1;
 
-            foreach (MonitoredStorm timeSeries in CurrentMonitoredStorms)
+            foreach (MonitoredStorm storm in CurrentMonitoredStorms)
             {
-                MonitoredStorm read = timeSeries as MonitoredStorm;
-                read.Id = count++;
-                read.SaveTimeSeries(read.DataCollection, this);
+                storm.Id = count++;
+                storm.SaveTimeSeries(storm.DataCollection, this);
             }
             count = 1;
-            foreach (MonitoredEvaporation timeSeries in CurrentMonitoredEvaporations)
+            foreach (MonitoredEvaporation evaporation in CurrentMonitoredEvaporations)
             {
-                MonitoredEvaporation read = timeSeries as MonitoredEvaporation;
-                read.Id = count++;
-                read.SaveTimeSeries(read.DataCollection, this);
+                evaporation.Id = count++;
+                evaporation.SaveTimeSeries(evaporation.DataCollection, this);
             }
             count = 1;
-            foreach (MonitoredGroundwater timeSeries in CurrentMonitoredGroundwaters)
+            foreach (MonitoredGroundwater groundwater in CurrentMonitoredGroundwaters)
             {
-                MonitoredGroundwater read = timeSeries as MonitoredGroundwater;
-                read.Id = count++;
-                read.SaveTimeSeries(read.DataCollection, this);
+                groundwater.Id = count++;
+                groundwater.SaveTimeSeries(groundwater.DataCollection, this);
             }
             count = 1;
-            foreach (MonitoredTemperature timeSeries in CurrentMonitoredTemperatures)
+            foreach (MonitoredTemperature temperature in CurrentMonitoredTemperatures)
             {
-                MonitoredTemperature read = timeSeries as MonitoredTemperature;
-                read.Id = count++;
-                read.SaveTimeSeries(read.DataCollection, this);
+                temperature.Id = count++;
+                temperature.SaveTimeSeries(temperature.DataCollection, this);
             }
             count = 1;
-            foreach (MonitoredFlow timeSeries in CurrentMonitoredFlows)
+            foreach (MonitoredFlow flow in CurrentMonitoredFlows)
             {
-                MonitoredFlow read = timeSeries as MonitoredFlow;
-                read.Id = count++;
-                read.SaveTimeSeries(read.DataCollection, this);
+                flow.Id = count++;
+                flow.SaveTimeSeries(flow.DataCollection, this);
             }
             this.SaveChanges();
         }
