@@ -1129,8 +1129,7 @@ namespace StormLibrary.BusinessObjects
         {
             try
             {
-                var context = this;
-                var addedEntities = context.ChangeTracker.Entries().ToList();
+                var addedEntities = ChangeTracker.Entries().ToList();
                 foreach (var entity in addedEntities)
                 {
                     if (entity.State == EntityState.Added)
