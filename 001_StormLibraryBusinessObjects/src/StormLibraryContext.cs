@@ -248,60 +248,60 @@ namespace StormLibrary.BusinessObjects
         {
             get
             {
-                ObservableCollection<StormLibraryItem> locations = new ObservableCollection<StormLibraryItem>();
+                ObservableCollection<StormLibraryItem> gauges = new ObservableCollection<StormLibraryItem>();
                 foreach (StormLibraryItem item in CurrentGroups)
                 {
-                    foreach (FlowGauge rainGauge in (item as Group).FlowGauges)
+                    foreach (FlowGauge flowGauge in (item as Group).FlowGauges)
                     {
-                        locations.Add(rainGauge);
+                        gauges.Add(flowGauge);
                     }
                 }
-                return locations;
+                return gauges;
             }
         }
         public ObservableCollection<StormLibraryItem> CurrentTemperatureGauges
         {
             get
             {
-                ObservableCollection<StormLibraryItem> locations = new ObservableCollection<StormLibraryItem>();
+                ObservableCollection<StormLibraryItem> gauges = new ObservableCollection<StormLibraryItem>();
                 foreach (StormLibraryItem item in CurrentGroups)
                 {
-                    foreach (TemperatureGauge rainGauge in (item as Group).TemperatureGauges)
+                    foreach (TemperatureGauge temperatureGauge in (item as Group).TemperatureGauges)
                     {
-                        locations.Add(rainGauge);
+                        gauges.Add(temperatureGauge);
                     }
                 }
-                return locations;
+                return gauges;
             }
         }
         public ObservableCollection<StormLibraryItem> CurrentEvaporationGauges
         {
             get
             {
-                ObservableCollection<StormLibraryItem> locations = new ObservableCollection<StormLibraryItem>();
+                ObservableCollection<StormLibraryItem> gauges = new ObservableCollection<StormLibraryItem>();
                 foreach (StormLibraryItem item in CurrentGroups)
                 {
-                    foreach (EvaporationGauge rainGauge in (item as Group).EvaporationGauges)
+                    foreach (EvaporationGauge evaporationGauge in (item as Group).EvaporationGauges)
                     {
-                        locations.Add(rainGauge);
+                        gauges.Add(evaporationGauge);
                     }
                 }
-                return locations;
+                return gauges;
             }
         }
         public ObservableCollection<StormLibraryItem> CurrentGroundwaterGauges
         {
             get
             {
-                ObservableCollection<StormLibraryItem> locations = new ObservableCollection<StormLibraryItem>();
+                ObservableCollection<StormLibraryItem> gauges = new ObservableCollection<StormLibraryItem>();
                 foreach (StormLibraryItem item in CurrentGroups)
                 {
-                    foreach (GroundwaterGauge rainGauge in (item as Group).GroundwaterGauges)
+                    foreach (GroundwaterGauge groundwaterGauge in (item as Group).GroundwaterGauges)
                     {
-                        locations.Add(rainGauge);
+                        gauges.Add(groundwaterGauge);
                     }
                 }
-                return locations;
+                return gauges;
             }
         }
         public ObservableCollection<StormLibraryItem> CurrentIDFs
@@ -349,60 +349,60 @@ namespace StormLibrary.BusinessObjects
         {
             get
             {
-                ObservableCollection<StormLibraryItem> monitoredStorm = new ObservableCollection<StormLibraryItem>();
-                foreach (StormLibraryItem location in CurrentFlowGauges)
+                ObservableCollection<StormLibraryItem> monitoredFlows = new ObservableCollection<StormLibraryItem>();
+                foreach (StormLibraryItem gauge in CurrentFlowGauges)
                 {
-                    foreach (MonitoredFlow storm in (location as FlowGauge).MonitoredFlows)
+                    foreach (MonitoredFlow flow in (gauge as FlowGauge).MonitoredFlows)
                     {
-                        monitoredStorm.Add(storm);
+                        monitoredFlows.Add(flow);
                     }
                 }
-                return monitoredStorm;
+                return monitoredFlows;
             }
         }
         public ObservableCollection<StormLibraryItem> CurrentMonitoredTemperatures
         {
             get
             {
-                ObservableCollection<StormLibraryItem> monitoredStorm = new ObservableCollection<StormLibraryItem>();
-                foreach (StormLibraryItem location in CurrentTemperatureGauges)
+                ObservableCollection<StormLibraryItem> monitoredTemperatures = new ObservableCollection<StormLibraryItem>();
+                foreach (StormLibraryItem gauge in CurrentTemperatureGauges)
                 {
-                    foreach (MonitoredTemperature storm in (location as TemperatureGauge).MonitoredTemperatures)
+                    foreach (MonitoredTemperature temperature in (gauge as TemperatureGauge).MonitoredTemperatures)
                     {
-                        monitoredStorm.Add(storm);
+                        monitoredTemperatures.Add(temperature);
                     }
                 }
-                return monitoredStorm;
+                return monitoredTemperatures;
             }
         }
         public ObservableCollection<StormLibraryItem> CurrentMonitoredEvaporations
         {
             get
             {
-                ObservableCollection<StormLibraryItem> monitoredStorm = new ObservableCollection<StormLibraryItem>();
-                foreach (StormLibraryItem location in CurrentEvaporationGauges)
+                ObservableCollection<StormLibraryItem> monitoredEvaporations = new ObservableCollection<StormLibraryItem>();
+                foreach (StormLibraryItem gauge in CurrentEvaporationGauges)
                 {
-                    foreach (MonitoredEvaporation storm in (location as EvaporationGauge).MonitoredEvaporations)
+                    foreach (MonitoredEvaporation evaporation in (gauge as EvaporationGauge).MonitoredEvaporations)
                     {
-                        monitoredStorm.Add(storm);
+                        monitoredEvaporations.Add(evaporation);
                     }
                 }
-                return monitoredStorm;
+                return monitoredEvaporations;
             }
         }
         public ObservableCollection<StormLibraryItem> CurrentMonitoredGroundwaters
         {
             get
             {
-                ObservableCollection<StormLibraryItem> monitoredStorm = new ObservableCollection<StormLibraryItem>();
-                foreach (StormLibraryItem location in CurrentGroundwaterGauges)
+                ObservableCollection<StormLibraryItem> monitoredGroundwaters = new ObservableCollection<StormLibraryItem>();
+                foreach (StormLibraryItem gauge in CurrentGroundwaterGauges)
                 {
-                    foreach (MonitoredGroundwater storm in (location as GroundwaterGauge).MonitoredGroundwaters)
+                    foreach (MonitoredGroundwater groundwater in (gauge as GroundwaterGauge).MonitoredGroundwaters)
                     {
-                        monitoredStorm.Add(storm);
+                        monitoredGroundwaters.Add(groundwater);
                     }
                 }
-                return monitoredStorm;
+                return monitoredGroundwaters;
             }
         }
         public ObservableCollection<StormLibraryItem> CurrentDesignStormChicagoes
@@ -500,15 +500,15 @@ namespace StormLibrary.BusinessObjects
         {
             get
             {
-                var designStorm = new ObservableCollection<StormLibraryItem>();
+                var waterQualities = new ObservableCollection<StormLibraryItem>();
                 foreach (var group in CurrentGroups)
                 {
-                    foreach (var w in (group as Group).WaterQuality)
+                    foreach (var waterQuality in (group as Group).WaterQuality)
                     {
-                        designStorm.Add(w);
+                        waterQualities.Add(waterQuality);
                     }
                 }
-                return designStorm;
+                return waterQualities;
             }
         }
         #endregion
