@@ -648,14 +648,14 @@ namespace StormLibrary.BusinessObjects
                 }
                 else if (item is WaterQuality)
                 {
-                    var designStorm = item as WaterQuality;
+                    var waterQuality = item as WaterQuality;
                     // Land use children go back through RemoveItem. No branch of this method
                     // matches WaterQualityLandUse, so the call reaches no removal code for them.
-                    foreach (WaterQualityLandUse idd in designStorm.WaterQualityLandUse.ToList())
+                    foreach (WaterQualityLandUse idd in waterQuality.WaterQualityLandUse.ToList())
                     {
                         this.RemoveItem(idd);
                     }
-                    WaterQualitys.Remove(designStorm);
+                    WaterQualitys.Remove(waterQuality);
                 }
                 else if (item is RainGauge)
                 {
@@ -678,9 +678,9 @@ namespace StormLibrary.BusinessObjects
                 {
                     #region Remove Flow Gauge
                     var fg = item as FlowGauge;
-                    foreach (MonitoredFlow ms in fg.MonitoredFlows.ToList())
+                    foreach (MonitoredFlow monitoredFlow in fg.MonitoredFlows.ToList())
                     {
-                        this.RemoveItem(ms);
+                        this.RemoveItem(monitoredFlow);
                     }
                     FlowGauges.Remove(fg);
                     #endregion
@@ -693,12 +693,12 @@ namespace StormLibrary.BusinessObjects
                 else if (item is TemperatureGauge)
                 {
                     #region Remove Temperature Gauge
-                    var fg = item as TemperatureGauge;
-                    foreach (MonitoredTemperature ms in fg.MonitoredTemperatures.ToList())
+                    var temperatureGauge = item as TemperatureGauge;
+                    foreach (MonitoredTemperature monitoredTemperature in temperatureGauge.MonitoredTemperatures.ToList())
                     {
-                        this.RemoveItem(ms);
+                        this.RemoveItem(monitoredTemperature);
                     }
-                    TemperatureGauges.Remove(fg);
+                    TemperatureGauges.Remove(temperatureGauge);
                     #endregion
                 }
                 else if (item is MonitoredTemperature)
@@ -709,12 +709,12 @@ namespace StormLibrary.BusinessObjects
                 else if (item is EvaporationGauge)
                 {
                     #region Remove Evaporation Gauge
-                    var fg = item as EvaporationGauge;
-                    foreach (MonitoredEvaporation ms in fg.MonitoredEvaporations.ToList())
+                    var evaporationGauge = item as EvaporationGauge;
+                    foreach (MonitoredEvaporation monitoredEvaporation in evaporationGauge.MonitoredEvaporations.ToList())
                     {
-                        this.RemoveItem(ms);
+                        this.RemoveItem(monitoredEvaporation);
                     }
-                    EvaporationGauges.Remove(fg);
+                    EvaporationGauges.Remove(evaporationGauge);
                     #endregion
                 }
                 else if (item is MonitoredEvaporation)
@@ -725,12 +725,12 @@ namespace StormLibrary.BusinessObjects
                 else if (item is GroundwaterGauge)
                 {
                     #region Remove Groundwater Gauge
-                    var fg = item as GroundwaterGauge;
-                    foreach (MonitoredGroundwater ms in fg.MonitoredGroundwaters.ToList())
+                    var groundwaterGauge = item as GroundwaterGauge;
+                    foreach (MonitoredGroundwater monitoredGroundwater in groundwaterGauge.MonitoredGroundwaters.ToList())
                     {
-                        this.RemoveItem(ms);
+                        this.RemoveItem(monitoredGroundwater);
                     }
-                    GroundwaterGauges.Remove(fg);
+                    GroundwaterGauges.Remove(groundwaterGauge);
                     #endregion
                 }
                 else if (item is MonitoredGroundwater)
@@ -754,68 +754,68 @@ namespace StormLibrary.BusinessObjects
                     {
                         this.RemoveItem(rg);
                     }
-                    foreach (FlowGauge rg in group.FlowGauges.ToList())
+                    foreach (FlowGauge flowGauge in group.FlowGauges.ToList())
                     {
-                        this.RemoveItem(rg);
+                        this.RemoveItem(flowGauge);
                     }
-                    foreach (TemperatureGauge rg in group.TemperatureGauges.ToList())
+                    foreach (TemperatureGauge temperatureGauge in group.TemperatureGauges.ToList())
                     {
-                        this.RemoveItem(rg);
+                        this.RemoveItem(temperatureGauge);
                     }
-                    foreach (EvaporationGauge rg in group.EvaporationGauges.ToList())
+                    foreach (EvaporationGauge evaporationGauge in group.EvaporationGauges.ToList())
                     {
-                        this.RemoveItem(rg);
+                        this.RemoveItem(evaporationGauge);
                     }
-                    foreach (GroundwaterGauge rg in group.GroundwaterGauges.ToList())
+                    foreach (GroundwaterGauge groundwaterGauge in group.GroundwaterGauges.ToList())
                     {
-                        this.RemoveItem(rg);
+                        this.RemoveItem(groundwaterGauge);
                     }
 
                     // Cascade IDFGroups
-                    foreach (IDFGroup rg in group.IDFGroups.ToList())
+                    foreach (IDFGroup idfGroup in group.IDFGroups.ToList())
                     {
-                        this.RemoveItem(rg);
+                        this.RemoveItem(idfGroup);
                     }
 
                     // Cascade DesignStormChicago
-                    foreach (DesignStormChicago rg in group.DesignStormChicagoes.ToList())
+                    foreach (DesignStormChicago chicago in group.DesignStormChicagoes.ToList())
                     {
-                        this.RemoveItem(rg);
+                        this.RemoveItem(chicago);
                     }
 
                     // Cascade DesignStormMass
-                    foreach (DesignStormMass rg in group.DesignStormMasses.ToList())
+                    foreach (DesignStormMass mass in group.DesignStormMasses.ToList())
                     {
-                        this.RemoveItem(rg);
+                        this.RemoveItem(mass);
                     }
 
                     // Cascade DesignStormAES
-                    foreach (DesignStormAES rg in group.DesignStormAES.ToList())
+                    foreach (DesignStormAES aes in group.DesignStormAES.ToList())
                     {
-                        this.RemoveItem(rg);
+                        this.RemoveItem(aes);
                     }
 
                     // Cascade DesignStormSCS
-                    foreach (DesignStormSCS rg in group.DesignStormSCS.ToList())
+                    foreach (DesignStormSCS scs in group.DesignStormSCS.ToList())
                     {
-                        this.RemoveItem(rg);
+                        this.RemoveItem(scs);
                     }
 
                     // Cascade DesignStormRead
-                    foreach (DesignStormRead rg in group.DesignStormReads.ToList())
+                    foreach (DesignStormRead read in group.DesignStormReads.ToList())
                     {
-                        this.RemoveItem(rg);
+                        this.RemoveItem(read);
                     }
 
                     // Cascade DesignStormManualInput
-                    foreach (DesignStormManualInput rg in group.DesignStormManualInputs.ToList())
+                    foreach (DesignStormManualInput manualInput in group.DesignStormManualInputs.ToList())
                     {
-                        this.RemoveItem(rg);
+                        this.RemoveItem(manualInput);
                     }
                     // Cascade WaterQuality
-                    foreach (WaterQuality rg in group.WaterQuality.ToList())
+                    foreach (WaterQuality waterQuality in group.WaterQuality.ToList())
                     {
-                        this.RemoveItem(rg);
+                        this.RemoveItem(waterQuality);
                     }   
                     this.Groups.Remove(group);
                     // A top group is also dropped from the cached top level list, because that
