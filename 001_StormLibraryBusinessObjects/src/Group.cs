@@ -63,21 +63,21 @@ namespace StormLibrary.BusinessObjects
                 {
                     RainGauges.Add(new RainGauge(rg, true));
                 }
-                foreach(FlowGauge rg in ExistingGroup.FlowGauges)
+                foreach(FlowGauge flowGauge in ExistingGroup.FlowGauges)
                 {
-                    FlowGauges.Add(new FlowGauge(rg, true));
+                    FlowGauges.Add(new FlowGauge(flowGauge, true));
                 }
-                foreach (TemperatureGauge rg in ExistingGroup.TemperatureGauges)
+                foreach (TemperatureGauge temperatureGauge in ExistingGroup.TemperatureGauges)
                 {
-                    TemperatureGauges.Add(new TemperatureGauge(rg, true));
+                    TemperatureGauges.Add(new TemperatureGauge(temperatureGauge, true));
                 }
-                foreach (EvaporationGauge rg in ExistingGroup.EvaporationGauges)
+                foreach (EvaporationGauge evaporationGauge in ExistingGroup.EvaporationGauges)
                 {
-                    EvaporationGauges.Add(new EvaporationGauge(rg, true));
+                    EvaporationGauges.Add(new EvaporationGauge(evaporationGauge, true));
                 }
-                foreach (GroundwaterGauge rg in ExistingGroup.GroundwaterGauges)
+                foreach (GroundwaterGauge groundwaterGauge in ExistingGroup.GroundwaterGauges)
                 {
-                    GroundwaterGauges.Add(new GroundwaterGauge(rg, true));
+                    GroundwaterGauges.Add(new GroundwaterGauge(groundwaterGauge, true));
                 }
                 foreach (Group g in ExistingGroup.Groups){
                     Groups.Add(new Group(g, true));
@@ -293,21 +293,21 @@ namespace StormLibrary.BusinessObjects
             {
                 existingChildGroup.AddRainGauge(rg);
             }
-            foreach (FlowGauge rg in existingGroup.FlowGauges)
+            foreach (FlowGauge flowGauge in existingGroup.FlowGauges)
             {
-                existingChildGroup.AddFlowGauge(rg);
+                existingChildGroup.AddFlowGauge(flowGauge);
             }
-            foreach (TemperatureGauge rg in existingGroup.TemperatureGauges)
+            foreach (TemperatureGauge temperatureGauge in existingGroup.TemperatureGauges)
             {
-                existingChildGroup.AddTemperatureGauge(rg);
+                existingChildGroup.AddTemperatureGauge(temperatureGauge);
             }
-            foreach (EvaporationGauge rg in existingGroup.EvaporationGauges)
+            foreach (EvaporationGauge evaporationGauge in existingGroup.EvaporationGauges)
             {
-                existingChildGroup.AddEvaporationGauge(rg);
+                existingChildGroup.AddEvaporationGauge(evaporationGauge);
             }
-            foreach (GroundwaterGauge rg in existingGroup.GroundwaterGauges)
+            foreach (GroundwaterGauge groundwaterGauge in existingGroup.GroundwaterGauges)
             {
-                existingChildGroup.AddGroundwaterGauge(rg);
+                existingChildGroup.AddGroundwaterGauge(groundwaterGauge);
             }
             foreach (IDFGroup idfGroup in existingGroup.IDFGroups)
             {
