@@ -149,12 +149,12 @@ namespace StormLibrary.BusinessObjects
                     return;
                 }
 
-                var files = VH_Files.Where(x => x.Name == "stormlibary.sqlite").FirstOrDefault();
+                var libraryFile = VH_Files.Where(x => x.Name == "stormlibary.sqlite").FirstOrDefault();
                 // The number after "VH" in the folder name is compared with the running major
                 // version, so a library is only brought forward from a lower version.
-                if (files != null && Convert.ToInt32(Regex.Split(VH.Name, "VH").LastOrDefault()) < version)
+                if (libraryFile != null && Convert.ToInt32(Regex.Split(VH.Name, "VH").LastOrDefault()) < version)
                 {
-                    files.CopyTo(ApplicationStormLibraryLocation);
+                    libraryFile.CopyTo(ApplicationStormLibraryLocation);
                 }
                 
             }
@@ -920,9 +920,9 @@ namespace StormLibrary.BusinessObjects
         /// True when the object's runtime type differs from its Entity Framework entity type, that
         /// is, when it is a generated proxy.
         /// </summary>
-        protected static bool IsProxy(object type)
+        protected static bool IsProxy(object item)
         {
-            return type != null && System.Data.Entity.Core.Objects.ObjectContext.GetObjectType(type.GetType()) != type.GetType();
+            return item != null && System.Data.Entity.Core.Objects.ObjectContext.GetObjectType(item.GetType()) != item.GetType();
         }
         protected System.Collections.Hashtable _errors = new System.Collections.Hashtable();
     }
