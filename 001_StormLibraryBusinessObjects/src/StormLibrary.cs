@@ -868,8 +868,7 @@ namespace StormLibrary.BusinessObjects
             var eh = PropertyChanged;
             if (eh != null)
             {
-                PropertyChangedEventArgs e = new PropertyChangedEventArgs(propertyName);
-                eh(this, e);
+                eh(this, new PropertyChangedEventArgs(propertyName));
                 if (!GetType().Name.Contains("StormLibraryViewModel"))
                 {
                     StormLibrary.Singleton.DBContext.NotifyChange();

@@ -857,8 +857,7 @@ namespace StormLibrary.BusinessObjects
         {
             if (PropertyChanged != null)
             {
-                PropertyChangedEventArgs e = new PropertyChangedEventArgs(propertyName);
-                PropertyChanged(this, e);
+                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
             }
         }
         #region Extra methods
