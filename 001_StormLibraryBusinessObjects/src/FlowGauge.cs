@@ -51,36 +51,36 @@ namespace StormLibrary.BusinessObjects
                 return null;
             // The imported flow is copied, its readings saved, then it is tied to this gauge and
             // queued as an imported item.
-            MonitoredFlow tmp = new MonitoredFlow(existingFlow);
-            tmp.SaveTimeSeries(tmp.DataCollection);
-            tmp.FlowGauge = this;
-            Items.Add(tmp);
-            MonitoredFlows.Add(tmp);
+            MonitoredFlow flow = new MonitoredFlow(existingFlow);
+            flow.SaveTimeSeries(flow.DataCollection);
+            flow.FlowGauge = this;
+            Items.Add(flow);
+            MonitoredFlows.Add(flow);
             OnPropertyChanged("Items");
             ItemCollectionView.Refresh();
-            StormLibrary.Singleton.DBContext.ImportedItems.Add(tmp);
-            return tmp;
+            StormLibrary.Singleton.DBContext.ImportedItems.Add(flow);
+            return flow;
         }
 
-        public MonitoredFlow AddNewFlow(MonitoredFlow tmp)
+        public MonitoredFlow AddNewFlow(MonitoredFlow flow)
         {
-            tmp.FlowGauge = this;
-            Items.Add(tmp);
-            MonitoredFlows.Add(tmp);
+            flow.FlowGauge = this;
+            Items.Add(flow);
+            MonitoredFlows.Add(flow);
             OnPropertyChanged("Items");
             ItemCollectionView.Refresh();
-            return tmp;
+            return flow;
         }
 
         public MonitoredFlow AddNewFlow()
         {
-            MonitoredFlow tmp = new MonitoredFlow();
-            tmp.FlowGauge = this;
-            Items.Add(tmp);
-            MonitoredFlows.Add(tmp);
+            MonitoredFlow flow = new MonitoredFlow();
+            flow.FlowGauge = this;
+            Items.Add(flow);
+            MonitoredFlows.Add(flow);
             OnPropertyChanged("Items");
             ItemCollectionView.Refresh();
-            return tmp;
+            return flow;
         }
 
         public void RemoveMonitoredFlow(MonitoredFlow temp)

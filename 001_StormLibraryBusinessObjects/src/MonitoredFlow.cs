@@ -159,10 +159,10 @@ namespace StormLibrary.BusinessObjects
             Flow flow = new Flow(Name, Description);
             var startingTime = StartingTime;
             var dt = StartingTime;
-            List<FlowTimeSeries> temp = new List<FlowTimeSeries>();
+            List<FlowTimeSeries> timeSeries = new List<FlowTimeSeries>();
             foreach (IDataWithTimeStamp item in DataCollection)
-                temp.Add(new FlowTimeSeries { DateTime = item.DateTime_DateTime, Value = item.Value1 });
-            flow.SaveTimeSeries(temp);
+                timeSeries.Add(new FlowTimeSeries { DateTime = item.DateTime_DateTime, Value = item.Value1 });
+            flow.SaveTimeSeries(timeSeries);
             return flow;
         }
         #region override timeseries properties
