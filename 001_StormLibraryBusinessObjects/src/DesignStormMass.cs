@@ -130,10 +130,10 @@ namespace StormLibrary.BusinessObjects
         }
         public override void setNameAsFileName()
         {
-            String temp = getFileName(MassCurveFilePath);
-            if (!String.IsNullOrEmpty(temp))
+            String fileName = getFileName(MassCurveFilePath);
+            if (!String.IsNullOrEmpty(fileName))
             {
-                this.Name = temp;
+                this.Name = fileName;
             }
         }
          [Browsable(false)]

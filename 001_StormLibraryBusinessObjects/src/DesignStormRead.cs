@@ -140,10 +140,10 @@ namespace StormLibrary.BusinessObjects
         }
         public override void setNameAsFileName()
         {
-            String temp=getFileName(FilePath);
-            if (!String.IsNullOrEmpty(temp))
+            String fileName=getFileName(FilePath);
+            if (!String.IsNullOrEmpty(fileName))
             {
-                this.Name = temp;
+                this.Name = fileName;
 
             }
         }

@@ -166,10 +166,10 @@ namespace StormLibrary.BusinessObjects
                 return "";
             }
             FileInfo fi = new FileInfo(filePath);
-            int si = fi.Name.IndexOf(fi.Extension);
-            if (si > -1 && fi.Extension.Length > 0)
+            int extensionIndex = fi.Name.IndexOf(fi.Extension);
+            if (extensionIndex > -1 && fi.Extension.Length > 0)
             {
-                return fi.Name.Remove(si);
+                return fi.Name.Remove(extensionIndex);
             }
             else
             {
