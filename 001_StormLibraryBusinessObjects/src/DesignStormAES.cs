@@ -236,25 +236,25 @@ namespace StormLibrary.BusinessObjects
 
         private IEnumerable<MassCurveSeries> getMassCurve(DesignStormAESRegionType region, DesignStormAESDurationType duration)
         {
-            double[] temp = null;
+            double[] massCurve = null;
             // The duration argument is not used; every duration draws on the 1-hour curve of its
             // region.
             switch (region)
             {
-                case DesignStormAESRegionType.AtlanticCanada: temp = MassCurveAtlanticCanada1hr; break;
-                case DesignStormAESRegionType.BCCoast: temp = MassCurveBCCoast1hr; break;
-                case DesignStormAESRegionType.BCInterrior: temp = MassCurveBCInterior1hr; break;
-                case DesignStormAESRegionType.NorthernOntario: temp = MassCurveNorthernOntario1hr; break;
-                case DesignStormAESRegionType.NorthernQuebec: temp = MassCurveNorthernQuebec1hr; break;
-                case DesignStormAESRegionType.Prairies: temp = MassCurvePrairies1hr; break;
-                case DesignStormAESRegionType.SouthernOntario: temp = MassCurveSouthernOntario1hr; break;
-                case DesignStormAESRegionType.SouthwestQuebec: temp = MassCurveSouthwestQuebec1hr; break;
-                case DesignStormAESRegionType.SaultSteMarie: temp = MassCurveSaultSteMarie1hr; break;
+                case DesignStormAESRegionType.AtlanticCanada: massCurve = MassCurveAtlanticCanada1hr; break;
+                case DesignStormAESRegionType.BCCoast: massCurve = MassCurveBCCoast1hr; break;
+                case DesignStormAESRegionType.BCInterrior: massCurve = MassCurveBCInterior1hr; break;
+                case DesignStormAESRegionType.NorthernOntario: massCurve = MassCurveNorthernOntario1hr; break;
+                case DesignStormAESRegionType.NorthernQuebec: massCurve = MassCurveNorthernQuebec1hr; break;
+                case DesignStormAESRegionType.Prairies: massCurve = MassCurvePrairies1hr; break;
+                case DesignStormAESRegionType.SouthernOntario: massCurve = MassCurveSouthernOntario1hr; break;
+                case DesignStormAESRegionType.SouthwestQuebec: massCurve = MassCurveSouthwestQuebec1hr; break;
+                case DesignStormAESRegionType.SaultSteMarie: massCurve = MassCurveSaultSteMarie1hr; break;
             }
             var i = 1;
-            // An enum value with no case leaves temp null, which fails here when the sequence is
+            // An enum value with no case leaves massCurve null, which fails here when the sequence is
             // enumerated.
-            foreach (var item in temp)
+            foreach (var item in massCurve)
             {
                 // Order starts at 1 and follows the position of each cumulative fraction.
                 yield return new MassCurveSeries { Order = i++, Value = item };

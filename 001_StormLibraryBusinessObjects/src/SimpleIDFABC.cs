@@ -9,16 +9,16 @@ namespace StormLibrary.BusinessObjects
     {
         public SimpleIDFABC(IIDFABC abc)
         {
-            IIDFABC tmp = abc;
+            IIDFABC curve = abc;
             // A two-parameter curve is converted to its three-parameter form first so A, B and C
             // are always filled from the same shape.
-            if (tmp is IDFCurveAB)
+            if (curve is IDFCurveAB)
             {
-                tmp = (tmp as IDFCurveAB).toIDFCurveABC();
+                curve = (curve as IDFCurveAB).toIDFCurveABC();
             }
-            A = tmp.A;
-            B = tmp.B;
-            C = tmp.C;
+            A = curve.A;
+            B = curve.B;
+            C = curve.C;
         }
 
         #region IIDFABC Members
