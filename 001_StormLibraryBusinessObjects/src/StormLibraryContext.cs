@@ -1033,7 +1033,7 @@ namespace StormLibrary.BusinessObjects
             if (_connection != null)
                 return _connection;
 
-            string conn =
+            string connectionString =
             new SQLiteConnectionStringBuilder()
             {
                 DataSource = _filePath,
@@ -1042,7 +1042,7 @@ namespace StormLibrary.BusinessObjects
             }.ToString();
             // The connection is opened once and cached. It is reused until SaveChanges,
             // RejectChanges or CloseDatabase closes it and sets the field back to null.
-            _connection = new SQLiteConnection(conn);
+            _connection = new SQLiteConnection(connectionString);
             _connection.Open();
             return _connection;
         }
