@@ -53,16 +53,16 @@ namespace VO3.MetaDrawHelper
         {
             Dictionary<int, SymbolInfo> symbolLocations = new Dictionary<int, SymbolInfo>();
 
-            Form f1 = new Form();
+            Form hostForm = new Form();
             AxMDrawPro MetaDraw = new AxMDrawPro();
 
             try
             {
-                f1.ShowInTaskbar = false;
-                f1.Opacity = 0;
-                f1.Show();
+                hostForm.ShowInTaskbar = false;
+                hostForm.Opacity = 0;
+                hostForm.Show();
 
-                f1.Controls.Add(MetaDraw);
+                hostForm.Controls.Add(MetaDraw);
                 MetaDraw.LoadData(filepath);
 
                 // Scanning starts from object 5 and stops once Current drops to 10 or below; the
@@ -107,9 +107,9 @@ namespace VO3.MetaDrawHelper
             }
             finally
             {
-                f1.Hide();
+                hostForm.Hide();
                 MetaDraw.Dispose();
-                f1.Dispose();
+                hostForm.Dispose();
             }
             return symbolLocations;
         }
