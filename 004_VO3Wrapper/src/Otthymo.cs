@@ -509,7 +509,7 @@ namespace VO3.Wrapper
             // Underdrain and any other index is used as the flow type directly.
             if (parentGlyph is DuHyd && (dataIndex == (int)DataIndex.OVERFLOW || dataIndex == (int)DataIndex.OUTFLOW))
             {
-                summary.FlowType = (FlowType)(dataIndex == (int)DataIndex.OVERFLOW ? (int)FlowType.Major : (int)FlowType.Minor);
+                summary.FlowType = dataIndex == (int)DataIndex.OVERFLOW ? FlowType.Major : FlowType.Minor;
             }
             else if (parentGlyph is AddHyd || parentGlyph is Junction || parentGlyph is DivertHyd)
             {
@@ -517,7 +517,7 @@ namespace VO3.Wrapper
             }
             else
             {
-                summary.FlowType = (FlowType)(dataIndex == 7 ? (int)FlowType.Underdrain : dataIndex);
+                summary.FlowType = dataIndex == (int)DataIndex.UNDERDRAIN ? FlowType.Underdrain : (FlowType)dataIndex;
             }
             summary.ChildGlyphId = parentGlyph.ChildGlyphs.Count <= childIndex ? (Guid?)null : (Guid?)parentGlyph.ChildGlyphs[childIndex].Id;
             if (_currentRun.SimulationSummary.IndexOf(summary) < 0)
