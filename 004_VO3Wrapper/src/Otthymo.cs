@@ -481,7 +481,7 @@ namespace VO3.Wrapper
             // The native side reports the step count in the first integer slot, and one more slot
             // is allocated. Its last element is set to zero afterwards, so every stored hydrograph
             // ends with a zero-flow step.
-            var length = Convert.ToInt32(hydraulicInt[0]) + 1;
+            var length = hydraulicInt[0] + 1;
             var outFlow = new float[length];
             VBGETFLOWDATA(ref dataIndex, ref length, ref outFlow[0]);
             outFlow[outFlow.Length - 1] = 0;
@@ -519,7 +519,7 @@ namespace VO3.Wrapper
             {
                 summary.FlowType = dataIndex == (int)DataIndex.UNDERDRAIN ? FlowType.Underdrain : (FlowType)dataIndex;
             }
-            summary.ChildGlyphId = parentGlyph.ChildGlyphs.Count <= childIndex ? (Guid?)null : (Guid?)parentGlyph.ChildGlyphs[childIndex].Id;
+            summary.ChildGlyphId = parentGlyph.ChildGlyphs.Count <= childIndex ? (Guid?)null : parentGlyph.ChildGlyphs[childIndex].Id;
             if (_currentRun.SimulationSummary.IndexOf(summary) < 0)
             {
                 // A summary is added when it has more than the closing zero step or when the glyph
@@ -669,7 +669,7 @@ namespace VO3.Wrapper
             int[] hydraulicInt = new int[20];
             float[] flow;
             VBGETHYDDATA(ref dataIndex, ref hydraulic[0], ref hydraulicInt[0]);
-            int length = Convert.ToInt32(hydraulicInt[0]) + 1;
+            int length = hydraulicInt[0] + 1;
             flow = new float[length];
             VBGETFLOWDATA(ref dataIndex, ref length, ref flow[0]);
             return flow;
@@ -836,7 +836,7 @@ namespace VO3.Wrapper
             summary.OutflowFactor = _scenario.Unit == Unit.Metric ? 0.02831788f : 1f;
             summary.OutFlow = result;
             summary.FlowType = FlowType.Outflow;
-            summary.ChildGlyphId = glyph.ChildGlyphs.Count <= 0 ? (Guid?)null : (Guid?)glyph.ChildGlyphs[0].Id;
+            summary.ChildGlyphId = glyph.ChildGlyphs.Count <= 0 ? (Guid?)null : glyph.ChildGlyphs[0].Id;
 
             if (_currentRun.SimulationSummary.IndexOf(summary) < 0)
             {
