@@ -67,12 +67,12 @@ namespace VO3.Wrapper
 
             //Generate input file for Otthymo
             //Initialize output
-            var file = tempPath + "scenariosum.txt";
-            var file2 = tempPath + "scenariodetail.txt";
+            var summaryFile = tempPath + "scenariosum.txt";
+            var detailFile = tempPath + "scenariodetail.txt";
             // The first init, START and FINISH cycle creates the summary and detail files. Only
             // then can they be opened for reading below, and a second init and START begin the
             // real run.
-            FOTTINIT(Convert.ToInt32(_scenario.Unit), "", file, file2, "", "", "", "", "",
+            FOTTINIT(Convert.ToInt32(_scenario.Unit), "", summaryFile, detailFile, "", "", "", "", "",
                 "", "", "", "", "", "", _currentRun.WaterQuality == null ? 0 : 1);
 
             //Start program with the ID of the scenario
@@ -80,14 +80,14 @@ namespace VO3.Wrapper
             FINISH();
 
             //Start monitoring the file
-            FOTTINIT(Convert.ToInt32(_scenario.Unit), "", file, file2, "", "", "", "", "", "Company",
+            FOTTINIT(Convert.ToInt32(_scenario.Unit), "", summaryFile, detailFile, "", "", "", "", "", "Company",
                 "", "Serial", "", "", "", _currentRun.WaterQuality == null ? 0 : 1);
             // The files are shared for ReadWrite because the engine keeps writing them while they
             // are read here.
             _readDetail = new StreamReader(
-                new FileStream(file2, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
+                new FileStream(detailFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
             _readSummary = new StreamReader(
-                new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
+                new FileStream(summaryFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
 
             //Send parameters for simulation
             SendParameterData(new float[]{ 0, Convert.ToInt32(_scenario.Unit), 0, 0});
@@ -769,23 +769,23 @@ namespace VO3.Wrapper
             SendSummary(sumIn, (int)DataIndex.INHYD);
             SendFlow(qhd, (int)DataIndex.INHYD);
             RTCHANNEL((int)RtChannelOption.COMPOUNDCHAN, 1, eMsg); //RtChannel with compud channel
-            var outHyd = GetFlow((int)DataIndex.OUTHYD);
+            var outHydMain = GetFlow((int)DataIndex.OUTHYD);
             // The depth array is read with the same length as the routed outflow so the two line
             // up step for step.
-            var depthMain = GetChannelDepth(outHyd.Length);
+            var depthMain = GetChannelDepth(outHydMain.Length);
 
             SendParameterData(channel.GenerateParametersFloodPlain());
             SendSummary(sumOver, (int)DataIndex.INHYD);
             SendFlow(qhdo, (int)DataIndex.INHYD);
             RTCHANNEL((int)RtChannelOption.CCHAN2, 1, eMsg);  //RtChannel with overbank channel
 
-            var outHyd2 = GetFlow((int)DataIndex.OUTHYD);
-            var depthFp = GetChannelDepth(outHyd2.Length);
+            var outHydFp = GetFlow((int)DataIndex.OUTHYD);
+            var depthFp = GetChannelDepth(outHydFp.Length);
 
-            int n = Math.Max(outHyd.Length, outHyd2.Length);
+            int n = Math.Max(outHydMain.Length, outHydFp.Length);
             var result = new float[n];
             float pkfw = float.MinValue;
-            float pkfw2 = float.MinValue;
+            float maxDepth = float.MinValue;
             int tp = -1;
             float sum = 0;
             // channel.DT of 1 or more is treated as minutes and divided by 60 to get hours;
@@ -797,7 +797,7 @@ namespace VO3.Wrapper
                 // The two routed hydrographs can differ in length; a missing step on the shorter
                 // one counts as zero flow. For example lengths 100 and 120 give 120 result steps,
                 // and the last 20 come only from the longer one.
-                result[i] = (i < outHyd.Length ? outHyd[i] : 0) + (i < outHyd2.Length ? outHyd2[i] : 0);
+                result[i] = (i < outHydMain.Length ? outHydMain[i] : 0) + (i < outHydFp.Length ? outHydFp[i] : 0);
                 if (pkfw < result[i])
                 {
                     pkfw = result[i];
@@ -806,7 +806,7 @@ namespace VO3.Wrapper
                 // This tracks the largest per-step sum of main-channel depth and flood-plain
                 // depth; it is passed as the depth column of both the INFLOW and OUTFLOW report
                 // lines.
-                pkfw2 = Math.Max(pkfw2, (i < depthMain.Length ? depthMain[i] : 0) + (i < depthFp.Length ? depthFp[i] : 0));
+                maxDepth = Math.Max(maxDepth, (i < depthMain.Length ? depthMain[i] : 0) + (i < depthFp.Length ? depthFp[i] : 0));
                 sum += result[i];
             }
 
@@ -862,8 +862,8 @@ namespace VO3.Wrapper
 
             // Travel-time table column 3 is used as input and column 4 as output for each peak
             // flow in the report line.
-            Write2Detail(" INFLOW : ID= 2 " + flowIn.GetChannelDetailString(pkfw2, InterpolateTravelTimeTable(table, 3, flowIn.PKFW, 4)));
-            Write2Detail(" OUTFLOW: ID= 1 " + summary.GetChannelDetailString(pkfw2, InterpolateTravelTimeTable(table, 3, summary.PKFW, 4)));
+            Write2Detail(" INFLOW : ID= 2 " + flowIn.GetChannelDetailString(maxDepth, InterpolateTravelTimeTable(table, 3, flowIn.PKFW, 4)));
+            Write2Detail(" OUTFLOW: ID= 1 " + summary.GetChannelDetailString(maxDepth, InterpolateTravelTimeTable(table, 3, summary.PKFW, 4)));
             Write2Detail("");
             Write2Detail("-------------------------------------------------------------------------------");
         }
@@ -901,7 +901,6 @@ namespace VO3.Wrapper
             if (!channel.MainChannelExist)
                 return 0;
 
-            var scenario = _scenario;
             int rows = Convert.ToInt32((channel as BusinessObjects.Otthymo.Route.CompoundChannel).ChannelDivider);
             float mainDepth = Convert.ToSingle(channel.MainChannelDepth);
             for (int i = 0; i < rows; i++)
@@ -910,7 +909,7 @@ namespace VO3.Wrapper
                 // with the model's main-channel depth. Only an exact match within 1E-4 is
                 // accepted; otherwise the capacity is 0, and every inflow then counts as over
                 // capacity.
-                if (Math.Abs(table[0, i] / scenario.DepthConversionFactor - mainDepth) < 1E-4)
+                if (Math.Abs(table[0, i] / _scenario.DepthConversionFactor - mainDepth) < 1E-4)
                 {
                     // Column 3 of the table is flow, and this row's flow is the main-channel
                     // capacity. The same column is used as the interpolation input in the report
