@@ -225,8 +225,8 @@ namespace VO3.Wrapper
         {
             if (data != null && data.Length > 0)
             {
-                int no = data.Length;
-                OO_SENDPARM(ref no, data);
+                int length = data.Length;
+                OO_SENDPARM(ref length, data);
             }
         }
 
@@ -281,21 +281,21 @@ namespace VO3.Wrapper
         {
             if (glyph is IContinuousGlyph)
             {
-                string qdsfTTFile = "";
+                string temperatureFile = "";
                 string evaporationFile = "";
                 // Creates the temp folder on first use; later calls keep the same folder, so
                 // exported files survive between glyphs.
                 this.Initialize();
 
-                TimeSeriesData outputStorm,outputTT,outputCDess,outputGW;
+                TimeSeriesData outputStorm,outputTemperature,outputEvaporation,outputGW;
                 string stormFile = getClimateFile(glyph, BusinessObjects.COtthymo.TimeSeriesType.Precipitation, out outputStorm);
-                qdsfTTFile = getClimateFile(glyph, BusinessObjects.COtthymo.TimeSeriesType.Temperature, out outputTT);
-                evaporationFile = getClimateFile(glyph, BusinessObjects.COtthymo.TimeSeriesType.Evaporation, out outputCDess);
+                temperatureFile = getClimateFile(glyph, BusinessObjects.COtthymo.TimeSeriesType.Temperature, out outputTemperature);
+                evaporationFile = getClimateFile(glyph, BusinessObjects.COtthymo.TimeSeriesType.Evaporation, out outputEvaporation);
                 string gwFile = getClimateFile(glyph, BusinessObjects.COtthymo.TimeSeriesType.GroundwaterElevation,out outputGW);
                 // Storm data is assumed present and of type Storm; a missing or other series fails
                 // here. Evaporation type is None when evaporation is off, Constant when it is on
                 // but no series exists, otherwise the series' own type.
-                OO_OPENCLIMATE(stormFile, getAESType(Convert.ToInt32(outputStorm.TimeStepMinute)), (outputStorm as Storm).IsSingleEvent ? 1 : 0, qdsfTTFile, evaporationFile, _scenario.Project.ContinuousOtthymoEngineParameters.SoilParameters.SimulateEvaporation?outputCDess == null?Convert.ToInt32(EvaporationType.Constant):Convert.ToInt32((outputCDess as Evaporation).EvaporationType) : Convert.ToInt32(EvaporationType.None));
+                OO_OPENCLIMATE(stormFile, getAESType(Convert.ToInt32(outputStorm.TimeStepMinute)), (outputStorm as Storm).IsSingleEvent ? 1 : 0, temperatureFile, evaporationFile, _scenario.Project.ContinuousOtthymoEngineParameters.SoilParameters.SimulateEvaporation?outputEvaporation == null?Convert.ToInt32(EvaporationType.Constant):Convert.ToInt32((outputEvaporation as Evaporation).EvaporationType) : Convert.ToInt32(EvaporationType.None));
                 // Groundwater is opened only for wetlands that have a series; InitializeRun
                 // already rejects wetlands when the run has no groundwater group.
                 if (glyph is RouteWetland && outputGW != null)
