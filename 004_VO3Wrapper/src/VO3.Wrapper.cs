@@ -356,7 +356,7 @@ namespace VO3.Wrapper
         #region Initialize / Cleanup
         protected override void Initialize()
         {
-            foreach (RainGauge raingauge in (_scenario as Scenario).RainGauges)
+            foreach (RainGauge raingauge in _scenario.RainGauges)
             {
                 // Climate files are exported only for rain gauges that at least one zone uses,
                 // which keeps the device numbering tied to gauges that can actually be selected.
@@ -471,7 +471,7 @@ namespace VO3.Wrapper
                 // 60-character pieces and right-aligned in an 80-character field, so every line
                 // has a 20-space indent.
                 WRITEF(string.Empty.PadRight(80, '-'));
-                WRITEF((command).ToString().PadRight(80));
+                WRITEF(command.PadRight(80));
             }
             // Splitting on both CR and LF yields an empty string between each pair. Empty entries
             // skip the while loop, so they produce no blank lines.
@@ -635,8 +635,8 @@ namespace VO3.Wrapper
                 // MajorFirst swaps which output slot of the split series maps to child 0 and which
                 // to child 1. Both outflows are then read back as separate summaries, without
                 // reusing existing ones.
-                parameters[1] = AddDataIndex(glyph, (split as VO3.BusinessObjects.Qualhymo.Commands.Split).MajorFirst ? 1 : 0); 
-                parameters[3] = AddDataIndex(glyph, (split as VO3.BusinessObjects.Qualhymo.Commands.Split).MajorFirst ? 0 : 1); 
+                parameters[1] = AddDataIndex(glyph, split.MajorFirst ? 1 : 0); 
+                parameters[3] = AddDataIndex(glyph, split.MajorFirst ? 0 : 1); 
                 ExecuteCommand(QUALHYMOCOMMANDS.SPLITSERIES, parameters);
                 FillGlyphOutFlow(glyph, GetDataIndex(glyph, 0), 0, false);
                 FillGlyphOutFlow(glyph, GetDataIndex(glyph, 1), 1, false);
