@@ -271,17 +271,17 @@ namespace VO3.Wrapper
         #region Helper Methods
         private int CountAllParentGlyphs(Glyph glyph)
         {
-            int i;
+            int count;
 
             // Counts ancestors along every path recursively, so a shared ancestor is counted once
             // per path reaching it.
-            i = glyph.ParentGlyphs.Count;
+            count = glyph.ParentGlyphs.Count;
             foreach (Glyph parentGlyph in glyph.ParentGlyphs)
             {
-                i += CountAllParentGlyphs(parentGlyph);
+                count += CountAllParentGlyphs(parentGlyph);
             }
 
-            return i;
+            return count;
         }
         #endregion
         
@@ -443,9 +443,9 @@ namespace VO3.Wrapper
 
         private static void ExecuteCommand(QUALHYMOCOMMANDS command, float[] parameters)
         {
-            int c = Convert.ToInt32(command);
-            int n = parameters.Length;
-            EXECUTE(ref c, ref n, parameters);
+            int commandId = Convert.ToInt32(command);
+            int length = parameters.Length;
+            EXECUTE(ref commandId, ref length, parameters);
         }
 
         private static void PopulateFlowArray(int flowID, int size, float[] fDataArray)
