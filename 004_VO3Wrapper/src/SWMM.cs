@@ -107,12 +107,12 @@ namespace VO3.Wrapper
                             // The engine executable is expected beside the application. The input,
                             // report and binary output paths are quoted, so folders with spaces
                             // work.
-                            var swmmFile = Process.Start(Application.StartupPath + @"\swmm5.exe", arguments);
-                            swmmFile.WaitForExit();
+                            var swmmProcess = Process.Start(Application.StartupPath + @"\swmm5.exe", arguments);
+                            swmmProcess.WaitForExit();
 
                             // An exit code of 0 is reported as completed, and anything else as
                             // failed.
-                            Task.Factory.StartNew(() => run.Status = swmmFile.ExitCode == 0 ? " [Completed]" : " [Failed]", CancellationToken.None, TaskCreationOptions.None, uiThreadContext);
+                            Task.Factory.StartNew(() => run.Status = swmmProcess.ExitCode == 0 ? " [Completed]" : " [Failed]", CancellationToken.None, TaskCreationOptions.None, uiThreadContext);
                         });
                         // The continuation runs on the UI scheduler once the engine process has
                         // exited.
@@ -771,22 +771,22 @@ namespace VO3.Wrapper
     
         private void ExportJunctions(StringBuilder parameters)
         {
-            var subcatchments = _currentScenario.FindGlyphs<Junction>().OrderBy(item => item.NHYD);
-            if (subcatchments.Count() == 0) return;
+            var junctions = _currentScenario.FindGlyphs<Junction>().OrderBy(item => item.NHYD);
+            if (junctions.Count() == 0) return;
 
             parameters.AppendLine(string.Empty);
             parameters.AppendLine("[JUNCTIONS]");
             parameters.AppendLine(";;               Invert     Max.       Init.      Surcharge  Ponded    ");
             parameters.AppendLine(";;Name           Elev.      Depth      Depth      Depth      Area      ");
             parameters.AppendLine(";;-------------- ---------- ---------- ---------- ---------- ----------");
-            foreach (Junction item in subcatchments)
+            foreach (Junction item in junctions)
                 parameters.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0,-16} {1,-10} {2,-10} {3,-10} {4,-10} {5,-10}", item.NHYD, item.InvertEl, item.MaxDepth, item.InitialDepth, item.SurchargeDepth, item.PondedArea));
         }
 
         private void ExportOutfalls(StringBuilder parameters)
         {
-            var subcatchments = _currentScenario.FindGlyphs<Outfall>().OrderBy(item => item.NHYD);
-            if (subcatchments.Count() == 0) return;
+            var outfalls = _currentScenario.FindGlyphs<Outfall>().OrderBy(item => item.NHYD);
+            if (outfalls.Count() == 0) return;
 
             var data = string.Empty;
 
@@ -795,7 +795,7 @@ namespace VO3.Wrapper
             parameters.AppendLine(";;               Invert     Outfall    Stage/Table      Tide");
             parameters.AppendLine(";;Name           Elev.      Type       Time Series      Gate");
             parameters.AppendLine(";;-------------- ---------- ---------- ---------------- ----");
-            foreach (Outfall item in subcatchments)
+            foreach (Outfall item in outfalls)
             {
                 switch (item.OutfallType)
                 {
@@ -818,16 +818,16 @@ namespace VO3.Wrapper
 
         private void ExportDividers(StringBuilder parameters)
         {
-            var subcatchments = _currentScenario.FindGlyphs<Divider>().OrderBy(item => item.NHYD);
+            var dividers = _currentScenario.FindGlyphs<Divider>().OrderBy(item => item.NHYD);
             var divertedFlow = string.Empty;
-            if (subcatchments.Count() == 0) return;
+            if (dividers.Count() == 0) return;
 
             parameters.AppendLine(string.Empty);
             parameters.AppendLine("[DIVIDERS]");
             parameters.AppendLine(";;               Invert     Diverted         Divider   ");
             parameters.AppendLine(";;Name           Elev.      Link             Type       Parameters");
             parameters.AppendLine(";;-------------- ---------- ---------------- ---------- ----------");
-            foreach (Divider item in subcatchments)
+            foreach (Divider item in dividers)
             {
                 switch (item.DividerType)
                 {
@@ -865,9 +865,9 @@ namespace VO3.Wrapper
 
         private void ExportStorage(StringBuilder parameters)
         {
-            var subcatchments = _currentScenario.FindGlyphs<StorageUnit>().OrderBy(item => item.NHYD);
+            var storageUnits = _currentScenario.FindGlyphs<StorageUnit>().OrderBy(item => item.NHYD);
             var parameterValue = string.Empty;
-            if (subcatchments.Count() == 0) return;
+            if (storageUnits.Count() == 0) return;
 
             parameters.AppendLine(string.Empty);
             parameters.AppendLine("[STORAGE]");
@@ -875,7 +875,7 @@ namespace VO3.Wrapper
             parameters.AppendLine(";;Name           Elev.    Depth    Depth    Curve      Params                     Area     Frac.    Infiltration Parameters");
             parameters.AppendLine(";;-------------- -------- -------- -------- ---------- -------- -------- -------- -------- -------- -----------------------");
             var infiltrationData = string.Empty;
-            foreach (StorageUnit item in subcatchments)
+            foreach (StorageUnit item in storageUnits)
             {
                 switch (item.StorageCurveMethod)
                 {
@@ -901,29 +901,29 @@ namespace VO3.Wrapper
 
         private void ExportConduits(StringBuilder parameters)
         {
-            var subcatchments = _currentScenario.FindGlyphs<Conduit>().OrderBy(item => item.NHYD);
-            if (subcatchments.Count() == 0) return;
+            var conduits = _currentScenario.FindGlyphs<Conduit>().OrderBy(item => item.NHYD);
+            if (conduits.Count() == 0) return;
 
             parameters.AppendLine(string.Empty);
             parameters.AppendLine("[CONDUITS]");
             parameters.AppendLine(";;               Inlet            Outlet                      Manning    Inlet      Outlet     Init.      Max.      ");
             parameters.AppendLine(";;Name           Node             Node             Length     N          Offset     Offset     Flow       Flow      ");
             parameters.AppendLine(";;-------------- ---------------- ---------------- ---------- ---------- ---------- ---------- ---------- ----------");
-            foreach (Conduit item in subcatchments)
+            foreach (Conduit item in conduits)
                 parameters.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0,-16} {1,-16} {2,-16} {3,-10} {4,-10} {5,-10} {6,-10} {7,-10} {8,-10}", item.NHYD, item.ParentGlyphs.Count > 0 ? item.ParentGlyphs[0].NHYD.ToString(CultureInfo.InvariantCulture) : "*", item.ChildGlyphs.Count > 0 ? item.ChildGlyphs[0].NHYD.ToString(CultureInfo.InvariantCulture) : "*", item.Length, item.Roughness, item.InletOffset, item.OutletOffset, item.InitialFlow, item.MaximumFlow));
         }
 
         private void ExportPumps(StringBuilder parameters)
         {
-            var subcatchments = _currentScenario.FindGlyphs<Pump>().OrderBy(item => item.NHYD);
-            if (subcatchments.Count() == 0) return;
+            var pumps = _currentScenario.FindGlyphs<Pump>().OrderBy(item => item.NHYD);
+            if (pumps.Count() == 0) return;
 
             parameters.AppendLine(string.Empty);
             parameters.AppendLine("[PUMPS]");
             parameters.AppendLine(";;               Inlet            Outlet           Pump             Init.  Startup  Shutoff ");
             parameters.AppendLine(";;Name           Node             Node             Curve            Status Depth    Depth   ");
             parameters.AppendLine(";;-------------- ---------------- ---------------- ---------------- ------ -------- --------");
-            foreach (Pump item in subcatchments)
+            foreach (Pump item in pumps)
             {
                 parameters.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0,-16} {1,-16} {2,-16} {3,-16} {4,-6} {5,-8} {6,-8}", item.NHYD, item.ParentGlyphs.Count > 0 ? item.ParentGlyphs[0].NHYD.ToString(CultureInfo.InvariantCulture) : "*", item.ChildGlyphs.Count > 0 ? item.ChildGlyphs[0].NHYD.ToString(CultureInfo.InvariantCulture) : "*", GetTableVariableName(item.PumpCurve), item.InitialStatus.ConvertToString(), item.StartupDepth, item.ShutoffDepth));
             }
@@ -931,15 +931,15 @@ namespace VO3.Wrapper
 
         private void ExportOrifices(StringBuilder parameters)
         {
-            var subcatchments = _currentScenario.FindGlyphs<Orifice>().OrderBy(item => item.NHYD);
-            if (subcatchments.Count() == 0) return;
+            var orifices = _currentScenario.FindGlyphs<Orifice>().OrderBy(item => item.NHYD);
+            if (orifices.Count() == 0) return;
 
             parameters.AppendLine(string.Empty);
             parameters.AppendLine("[ORIFICES]");
             parameters.AppendLine(";;               Inlet            Outlet           Orifice      Crest      Disch.     Flap Open/Close");
             parameters.AppendLine(";;Name           Node             Node             Type         Height     Coeff.     Gate Time      ");
             parameters.AppendLine(";;-------------- ---------------- ---------------- ------------ ---------- ---------- ---- ----------");
-            foreach (Orifice item in subcatchments)
+            foreach (Orifice item in orifices)
             {
                 parameters.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0,-16} {1,-16} {2,-16} {3,-12} {4,-10} {5,-10} {6,-4} {7,-10}", item.NHYD, item.ParentGlyphs.Count > 0 ? item.ParentGlyphs[0].NHYD.ToString(CultureInfo.InvariantCulture) : "*", item.ChildGlyphs.Count > 0 ? item.ChildGlyphs[0].NHYD.ToString(CultureInfo.InvariantCulture) : "*", item.OrificeType.ConvertToString(), item.InletOffset, item.DischargeCoeff, item.FlapGate.ConvertToString(), item.TimeToOpenClose));
             }
@@ -947,15 +947,15 @@ namespace VO3.Wrapper
 
         private void ExportWeirs(StringBuilder parameters)
         {
-            var subcatchments = _currentScenario.FindGlyphs<Weir>().OrderBy(item => item.NHYD);
-            if (subcatchments.Count() == 0) return;
+            var weirs = _currentScenario.FindGlyphs<Weir>().OrderBy(item => item.NHYD);
+            if (weirs.Count() == 0) return;
 
             parameters.AppendLine(string.Empty);
             parameters.AppendLine("[WEIRS]");
             parameters.AppendLine(";;               Inlet            Outlet           Weir         Crest      Disch.     Flap End      End       ");
             parameters.AppendLine(";;Name           Node             Node             Type         Height     Coeff.     Gate Con.     Coeff.     ");
             parameters.AppendLine(";;-------------- ---------------- ---------------- ------------ ---------- ---------- ---- -------- ----------");
-            foreach (Weir item in subcatchments)
+            foreach (Weir item in weirs)
             {
                 parameters.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0,-16} {1,-16} {2,-16} {3,-12} {4,-10} {5,-10} {6,-4} {7,-10} {8,-10}", item.NHYD, item.ParentGlyphs.Count > 0 ? item.ParentGlyphs[0].NHYD.ToString(CultureInfo.InvariantCulture) : "*", item.ChildGlyphs.Count > 0 ? item.ChildGlyphs[0].NHYD.ToString(CultureInfo.InvariantCulture) : "*", item.Type.ConvertToString(), item.InletOffset, item.DischargeCoeff, item.FlapGate.ConvertToString(), item.EndContractions.ConvertToString(), item.EndCoeff));
             }
@@ -963,15 +963,15 @@ namespace VO3.Wrapper
 
         private void ExportOutlets(StringBuilder parameters)
         {
-            var subcatchments = _currentScenario.FindGlyphs<Outlet>().OrderBy(item => item.NHYD);
-            if (subcatchments.Count() == 0) return;
+            var outlets = _currentScenario.FindGlyphs<Outlet>().OrderBy(item => item.NHYD);
+            if (outlets.Count() == 0) return;
 
             parameters.AppendLine(string.Empty);
             parameters.AppendLine("[OUTLETS]");
             parameters.AppendLine(";;               Inlet            Outlet           Outflow    Outlet          Qcoeff/                     Flap");
             parameters.AppendLine(";;Name           Node             Node             Height     Type            QTable           Qexpon     Gate");
             parameters.AppendLine(";;-------------- ---------------- ---------------- ---------- --------------- ---------------- ---------- ----");
-            foreach (Outlet item in subcatchments)
+            foreach (Outlet item in outlets)
             {
                 parameters.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0,-16} {1,-16} {2,-16} {3,-10} {4,-15} {5,-16} {6,-10} {7,-4}", 
                     item.NHYD, 
