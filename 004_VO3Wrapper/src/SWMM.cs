@@ -1153,7 +1153,7 @@ namespace VO3.Wrapper
 
         private void ExportCurves(StringBuilder parameters)
         {
-            bool hasBeenExported = false;
+            bool isFirstRow = false;
             string name;
             string curveType;
             // Union removes duplicates, so a curve held in two of these lists is written once.
@@ -1177,7 +1177,7 @@ namespace VO3.Wrapper
             {
                 // The flag makes only the first row of each curve carry the curve type. Later rows
                 // leave that column empty, which is how the file continues a curve.
-                hasBeenExported = true;
+                isFirstRow = true;
                 name = GetTableVariableName(item);
                 if (!string.IsNullOrWhiteSpace(item.Description))
                     parameters.AppendLine(";" + item.Description);
@@ -1192,8 +1192,8 @@ namespace VO3.Wrapper
                 // property called Collection whose entries are CurveEntryInterface.
                 foreach (CurveEntryInterface entry in (item.GetPropertyValue("Collection") as IEnumerable))
                 {
-                    parameters.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0,-16} {1,-10} {2,-10} {3,-10}", name, hasBeenExported ? curveType : string.Empty, entry.X, entry.Y));
-                    hasBeenExported = false;
+                    parameters.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0,-16} {1,-10} {2,-10} {3,-10}", name, isFirstRow ? curveType : string.Empty, entry.X, entry.Y));
+                    isFirstRow = false;
                 }
             }
         }
@@ -1370,13 +1370,13 @@ namespace VO3.Wrapper
             parameters.AppendLine(";;Node           Pollutant        Function");
             parameters.AppendLine(";;-------------- ---------------- ----------");
 
-            foreach (var nodes in _currentScenario.Glyphs.OfType<Node>().ToList())
-                foreach (var item in nodes.Treatment)
+            foreach (var node in _currentScenario.Glyphs.OfType<Node>().ToList())
+                foreach (var item in node.Treatment)
                 {
                     // Treatment lines need both a pollutant and a non-empty expression.
                     if (item.Pollutant != null && !string.IsNullOrEmpty(item.Expression))
                         parameters.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0,-16} {1,-16} {2,-10}",
-                            nodes.NHYD,
+                            node.NHYD,
                             GetTableVariableName(item.Pollutant),
                             item.Expression
                             ));
