@@ -635,11 +635,11 @@ namespace VO3.Wrapper
                         parameters.AppendLine(AddParameter("WINDSPEED", "FILE"));
                         break;
                     case WindSpeedSource.MonthlyAverages:
-                        var temp = string.Empty;
+                        var windSpeeds = string.Empty;
                         foreach (var item in climatology.MonthlyWindSpeed)
-                            temp += " " + item.WindSpeed;
+                            windSpeeds += " " + item.WindSpeed;
 
-                        parameters.AppendLine(AddParameter("WINDSPEED", "MONTHLY" + temp));
+                        parameters.AppendLine(AddParameter("WINDSPEED", "MONTHLY" + windSpeeds));
                         break;
                 }
 
