@@ -46,14 +46,14 @@ namespace StormLibrary
             if (currentRange.HasData)
             {
                 // Negative values are clamped to 0, so they plot at the left edge.
-                double num2 = Math.Max(value.ToDouble(), 0.0);
+                double plotValue = Math.Max(value.ToDouble(), 0.0);
                 Range<double> range = currentRange.ToDoubleRange();
                 // One pixel is reserved, so the mapping covers length-1. For example, with a range
                 // of 0..60 and a length of 301, the scale is 5 px per unit, and a value of 12 maps
                 // to 60 px.
-                double num = Math.Max((double)(length - 1.0), (double)0.0);
-                double num3 = range.Maximum - range.Minimum;
-                return new UnitValue(((num2 - range.Minimum) * (num / num3)), Unit.Pixels);
+                double usableLength = Math.Max((double)(length - 1.0), (double)0.0);
+                double rangeSpan = range.Maximum - range.Minimum;
+                return new UnitValue(((plotValue - range.Minimum) * (usableLength / rangeSpan)), Unit.Pixels);
             }
             return UnitValue.NaN();
         }
