@@ -51,7 +51,7 @@ namespace StormLibrary
                 // One pixel is reserved, so the mapping covers length-1. For example, with a range
                 // of 0..60 and a length of 301, the scale is 5 px per unit, and a value of 12 maps
                 // to 60 px.
-                double usableLength = Math.Max((double)(length - 1.0), (double)0.0);
+                double usableLength = Math.Max(length - 1.0, 0.0);
                 double rangeSpan = range.Maximum - range.Minimum;
                 return new UnitValue(((plotValue - range.Minimum) * (usableLength / rangeSpan)), Unit.Pixels);
             }
