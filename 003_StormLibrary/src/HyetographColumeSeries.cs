@@ -153,8 +153,8 @@ namespace StormLibrary
 
             if (!range.HasData)
                 return;
-            double left = (double)range.Minimum.Value;
-            double allWidth = (double)range.Maximum.Value - left;
+            double left = range.Minimum.Value;
+            double allWidth = range.Maximum.Value - left;
 
             // The span is shared by all column series on this axis. For example, a 40 px span with
             // 2 series gives each column 20 px.
