@@ -159,11 +159,11 @@ namespace StormLibrary
             // The span is shared by all column series on this axis. For example, a 40 px span with
             // 2 series gives each column 20 px.
             int seriesCount = this.SeriesHost.Series.OfType<ColumnSeries>().Where(series => series.ActualIndependentAxis == this.ActualIndependentAxis).Count();
-            double w = allWidth / seriesCount;
+            double seriesWidth = allWidth / seriesCount;
             // Positions are rounded to whole pixels, which avoids hairline gaps between adjacent
             // columns.
             double firstPoint = Math.Round(left);
-            double width = Math.Round(w);
+            double width = Math.Round(seriesWidth);
             Canvas.SetLeft(dataPoint, firstPoint);
             dataPoint.Width = width;
         }
