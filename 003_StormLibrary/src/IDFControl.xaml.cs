@@ -41,24 +41,24 @@ namespace StormLibrary {
             // Handlers are moved from the old group to the new one so a replaced group no longer
             // redraws this chart.
             DataContextChanged += (s, e) => {
-                var vm1 = e.OldValue as IDFGroup;
-                if (vm1 != null) {
-                    vm1.IDFCurves.CollectionChanged -= updateChart;
-                    foreach (var curve in vm1.IDFCurves) {
+                var oldGroup = e.OldValue as IDFGroup;
+                if (oldGroup != null) {
+                    oldGroup.IDFCurves.CollectionChanged -= updateChart;
+                    foreach (var curve in oldGroup.IDFCurves) {
                         (curve as IDFCurve).PropertyChanged -= RedrawCharts;
                     }
                 }
 
-                var vm = e.NewValue as IDFGroup;
-                if (vm != null) {
+                var newGroup = e.NewValue as IDFGroup;
+                if (newGroup != null) {
                     idfChart.Series.Clear();
-                    vm.IDFCurves.CollectionChanged += updateChart;
-                    foreach (var curve in vm.IDFCurves) {
+                    newGroup.IDFCurves.CollectionChanged += updateChart;
+                    foreach (var curve in newGroup.IDFCurves) {
                         (curve as IDFCurve).PropertyChanged += RedrawCharts;
                     }
                     // Colours are set once after all curves are added, since each colour depends
                     // on the group's return-period range.
-                    foreach (IDFCurve curve in vm.IDFCurves) {
+                    foreach (IDFCurve curve in newGroup.IDFCurves) {
                         AddCurve(curve, false);
                     }
                     UpdateCurveColor();
@@ -87,12 +87,12 @@ namespace StormLibrary {
                 return;
             }
             var grid = param as VALRENODataGrid;
-            var cb = ClipboardHelper.ParseClipboardData();
+            var clipboardRows = ClipboardHelper.ParseClipboardData();
             // IndexOf gives -1 with no current row, so pasting then starts at the first row.
             var start_index = Math.Max(grid.Items.IndexOf(grid.CurrentItem), 0);
             // Clamped to the last row, so pasting 5 clipboard rows at row 8 of 10 touches rows 8
             // to 9 only.
-            var end_index = Math.Min(grid.Items.Count - 1, start_index + cb.Count - 1);
+            var end_index = Math.Min(grid.Items.Count - 1, start_index + clipboardRows.Count - 1);
 
             // remove curve first
             var list_view = idf.IDFCurves as ListCollectionView;
@@ -177,17 +177,17 @@ namespace StormLibrary {
             if (curve == null) {
                 return;
             }
-            LineSeries series1 = new LineSeries();
-            series1.DependentValuePath = "Intensity";
-            series1.IndependentValuePath = "Duration_Int";
+            LineSeries series = new LineSeries();
+            series.DependentValuePath = "Intensity";
+            series.IndependentValuePath = "Duration_Int";
             var binding = new Binding("IDFDurationIntensities");
             binding.Source = curve;
-            series1.SetBinding(LineSeries.ItemsSourceProperty, binding);
+            series.SetBinding(LineSeries.ItemsSourceProperty, binding);
             binding = new Binding("ReturnPeriod");
             binding.Source = curve;
             binding.Converter = new ReturnPeriodConverter();
-            series1.SetBinding(LineSeries.TitleProperty, binding);
-            idfChart.Series.Add(series1);
+            series.SetBinding(LineSeries.TitleProperty, binding);
+            idfChart.Series.Add(series);
             if (updateColor) {
                 UpdateCurveColor();
             }
@@ -256,8 +256,8 @@ namespace StormLibrary {
                 // When min equals max every series stays at 0 and is drawn green, which avoids
                 // dividing by zero.
                 if (return_max > return_min) {
-                    var xx = idfChart.Series[i] as LineSeries;
-                    percentage = (Convert.ToInt32(converter.ConvertBack(xx.Title, null, null, null)) - return_min) * 1.0f / (return_max - return_min);
+                    var series = idfChart.Series[i] as LineSeries;
+                    percentage = (Convert.ToInt32(converter.ConvertBack(series.Title, null, null, null)) - return_min) * 1.0f / (return_max - return_min);
                 }
                 byte r = (byte)Math.Round(start_color.R * (1 - percentage) + end_color.R * percentage);
                 byte g = (byte)Math.Round(start_color.G * (1 - percentage) + end_color.G * percentage);
