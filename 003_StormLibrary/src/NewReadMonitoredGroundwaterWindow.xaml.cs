@@ -58,7 +58,7 @@ namespace StormLibrary
 
         private void bBrowse_Click(object sender, RoutedEventArgs e)
         {
-            string filePath = getMonitoredTemperatureFile();
+            string filePath = getMonitoredGroundwaterFile();
             if (!string.IsNullOrEmpty(filePath))
             {
                 // Stored before reading, so a file that yields no rows still leaves a path set; OK
@@ -134,7 +134,7 @@ namespace StormLibrary
             return string.Empty;
         }
 
-        private string getMonitoredTemperatureFile()
+        private string getMonitoredGroundwaterFile()
         {
             return getFile("csv", "CSV file (*.csv)|*.csv", false);
         }
