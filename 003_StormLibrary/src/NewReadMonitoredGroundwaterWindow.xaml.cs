@@ -29,7 +29,7 @@ namespace StormLibrary
         /// <summary>
         /// The instance the dialog fills in; read it after ShowDialog returns true.
         /// </summary>
-        public MonitoredGroundwater MonitoredEvaporation
+        public MonitoredGroundwater MonitoredGroundwater
         {
             get { return _monitoredGroundwater; }
         }
@@ -40,8 +40,8 @@ namespace StormLibrary
         private void bOK_Click(object sender, RoutedEventArgs e)
         {
             // Needs both a path and at least one record; returning keeps the dialog open.
-            if (string.IsNullOrEmpty(MonitoredEvaporation.SourceFilePath) ||
-                MonitoredEvaporation.DataCollection.Count() == 0)
+            if (string.IsNullOrEmpty(MonitoredGroundwater.SourceFilePath) ||
+                MonitoredGroundwater.DataCollection.Count() == 0)
             {
                 MessageBox.Show(
                     "Please assign a correct monitored groundwater file before you could continue.",

@@ -1535,7 +1535,7 @@ namespace StormLibrary.BusinessObjects
                     window.Owner = _libraryWindow;
                     if (window.ShowDialog() == true)
                     {
-                        MonitoredGroundwater me = window.MonitoredEvaporation;
+                        MonitoredGroundwater me = window.MonitoredGroundwater;
                         me.SaveTimeSeries(me.DataCollection);
                         me.GroundwaterGauge = gg;
                         gg.AddNewMoniteredGroundwater(me);
