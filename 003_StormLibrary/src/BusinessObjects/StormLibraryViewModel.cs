@@ -661,7 +661,7 @@ namespace StormLibrary.BusinessObjects
                 // entities, which speeds up large deletes; the finally block always turns it back
                 // on, even on early return or exception.
                 StormLibrary.Singleton.DBContext.Configuration.AutoDetectChangesEnabled = false;
-                StormLibraryBase removedItem = item as StormLibraryBase;
+                StormLibraryBase removedItem = item;
                 if (removedItem != null)
                 {
                     if (removedItem is StormLibraryItem)
@@ -1512,7 +1512,7 @@ namespace StormLibrary.BusinessObjects
             try
             {
                 GroundwaterGauge gg = null;
-                if ((item as StormLibraryBase) is MonitoredGroundwater)
+                if (item is MonitoredGroundwater)
                 {
                     gg = (item as MonitoredGroundwater).GroundwaterGauge;
                 }
@@ -1558,7 +1558,7 @@ namespace StormLibrary.BusinessObjects
             try
             {
                 EvaporationGauge eg = null;
-                if ((item as StormLibraryBase) is MonitoredEvaporation)
+                if (item is MonitoredEvaporation)
                 {
                     eg = (item as MonitoredEvaporation).EvaporationGauge;
                 }
