@@ -712,11 +712,11 @@ namespace StormLibrary.BusinessObjects
                             }
                             else
                             {
-                                Group g1 = (removedItem as StormLibraryItem).getParentGroup();
-                                if (g1 != null)
+                                Group parentGroup = (removedItem as StormLibraryItem).getParentGroup();
+                                if (parentGroup != null)
                                 {
-                                    g1.IsExpanded = true;
-                                    NotifyNewItem(g1);
+                                    parentGroup.IsExpanded = true;
+                                    NotifyNewItem(parentGroup);
                                 }
                                 (removedItem as StormLibraryItem).Remove();
                                 updateHasChangeProperty();
@@ -1535,12 +1535,12 @@ namespace StormLibrary.BusinessObjects
                     window.Owner = _libraryWindow;
                     if (window.ShowDialog() == true)
                     {
-                        MonitoredGroundwater me = window.MonitoredGroundwater;
-                        me.SaveTimeSeries(me.DataCollection);
-                        me.GroundwaterGauge = gg;
-                        gg.AddNewMoniteredGroundwater(me);
+                        MonitoredGroundwater mg = window.MonitoredGroundwater;
+                        mg.SaveTimeSeries(mg.DataCollection);
+                        mg.GroundwaterGauge = gg;
+                        gg.AddNewMoniteredGroundwater(mg);
                         gg.IsExpanded = true;
-                        NotifyNewItem(me);
+                        NotifyNewItem(mg);
                     }
                 }
                 else
