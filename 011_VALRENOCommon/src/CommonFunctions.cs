@@ -364,9 +364,9 @@ namespace VALRENO.Common
 
                     if (BindingOperations.IsDataBound(parent, current.Property))
                     {
-                        var b = BindingOperations.GetBinding(parent, current.Property);
-                        if (b != null)
-                            foreach (var rule in b.ValidationRules)
+                        var binding = BindingOperations.GetBinding(parent, current.Property);
+                        if (binding != null)
+                            foreach (var rule in binding.ValidationRules)
                             {
                                 // Rules are run against the current target value with a null
                                 // culture, whether or not the user edited the field.
