@@ -269,7 +269,7 @@ namespace VALRENO.Common
                     // so dropping back on the source makes no link.
                     if(rect != null && rect.DataContext != _connectionStartGlyph)
                     {
-                        this.ExecuteAddLink(this._connectionStartGlyph, ((result.VisualHit as Rectangle).DataContext as IVisualObject));
+                        this.ExecuteAddLink(this._connectionStartGlyph, (rect.DataContext as IVisualObject));
                     }
                 }
             }
