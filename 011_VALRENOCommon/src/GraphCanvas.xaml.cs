@@ -291,7 +291,7 @@ namespace VALRENO.Common
         /// <returns></returns>
         private IVisualObject GetVisualObject(object sender, MouseButtonEventArgs e)
         {
-            IVisualObject test = null;
+            IVisualObject hitObject = null;
 
             // Hit tests every visual under the point and stops at the first rectangle or arrow
             // whose data context is a visual object; null means empty canvas.
@@ -299,9 +299,9 @@ namespace VALRENO.Common
             {
                 if (result.VisualHit is Rectangle || result.VisualHit is Arrow)
                 {
-                    test = ((FrameworkElement)result.VisualHit).DataContext as IVisualObject;
+                    hitObject = ((FrameworkElement)result.VisualHit).DataContext as IVisualObject;
 
-                    if (test != null)
+                    if (hitObject != null)
                     {
                         return HitTestResultBehavior.Stop;
                     }
@@ -311,7 +311,7 @@ namespace VALRENO.Common
 
             }, new PointHitTestParameters(e.GetPosition((UIElement)sender)));
 
-            return test;
+            return hitObject;
         }
 
         private void Window_MouseDown(object sender, MouseButtonEventArgs e)
