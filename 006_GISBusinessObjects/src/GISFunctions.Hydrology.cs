@@ -34,15 +34,15 @@ namespace GIS.BusinessObjects
         {
             IRasterAnalysisEnvironment environment = new RasterAnalysisClass();
             IRasterProps rasterProps = (IRasterProps)raster;
-            double cellSize = rasterProps.MeanCellSize().X;
-            double num2 = rasterProps.MeanCellSize().Y;
-            double num3 = (cellSize > num2) ? cellSize : num2;
+            double cellSizeX = rasterProps.MeanCellSize().X;
+            double cellSizeY = rasterProps.MeanCellSize().Y;
+            double maxCellSize = (cellSizeX > cellSizeY) ? cellSizeX : cellSizeY;
             object value;
             // A zero mean cell size is not applied, and the previous default cell size stays in
             // effect.
-            if (num3 != 0.0)
+            if (maxCellSize != 0.0)
             {
-                value = num3;
+                value = maxCellSize;
                 environment.SetCellSize(esriRasterEnvSettingEnum.esriRasterEnvValue, ref value);
             }
             value = envelop;
@@ -61,21 +61,21 @@ namespace GIS.BusinessObjects
         public static bool ValidateFeatureSourceFiles(string filePath, esriGeometryType type)
         {
             IGPUtilities2 util = new GPUtilitiesClass();
-            bool flag = false;
+            bool isValid = false;
             try
             {
                 // Returns false rather than throwing when the path cannot be opened as a feature
                 // class.
                 if (util.OpenFeatureClassFromString(filePath).ShapeType == type)
                 {
-                    flag = true;
+                    isValid = true;
                 }
             }
             catch (Exception)
             {
             }
             // True only when the feature class opened and its shape type matches exactly.
-            return flag;
+            return isValid;
         }
 
         public static bool ValidateRasterSourceFiles(string catalogPath)
@@ -97,15 +97,15 @@ namespace GIS.BusinessObjects
             Geoprocessor geoprocessor = Processor;
             CreateTin process = new CreateTin(outputFolder);
             IGPUtilities2 util = new GPUtilitiesClass();
-            IGpValueTableObject obj2 = new GpValueTableObjectClass();
+            IGpValueTableObject inputTable = new GpValueTableObjectClass();
             int row = 0;
-            bool flag = false;
+            bool success = false;
 
             try
             {
                 // The value table has four columns: input features, height field, surface feature
                 // type and tag field.
-                obj2.SetColumns(4);
+                inputTable.SetColumns(4);
                 foreach (string catalogPath in sourceFiles)
                 {
                     IFeatureClass featureClass = util.OpenFeatureClassFromString(catalogPath);
@@ -115,48 +115,48 @@ namespace GIS.BusinessObjects
                     if (((featureClass.ShapeType == esriGeometryType.esriGeometryPolyline) || (featureClass.ShapeType == esriGeometryType.esriGeometryPoint)) || ((featureClass.ShapeType == esriGeometryType.esriGeometryPolygon) || (featureClass.ShapeType == esriGeometryType.esriGeometryMultipoint)))
                     {
                         object value = featureClass;
-                        obj2.AddRow(ref value);
+                        inputTable.AddRow(ref value);
                         value = "Shape.Z";
-                        obj2.SetValue(row, 1, ref value);
+                        inputTable.SetValue(row, 1, ref value);
                         esriGeometryType shapeType = featureClass.ShapeType;
                         // Lines and polygon outlines are enforced as breaklines. Points are used
                         // as mass points.
                         if ((shapeType == esriGeometryType.esriGeometryPolygon) || (shapeType == esriGeometryType.esriGeometryPolyline))
                         {
                             value = "hardline";
-                            obj2.SetValue(row, 2, ref value);
+                            inputTable.SetValue(row, 2, ref value);
                         }
                         else
                         {
                             value = "masspoints";
-                            obj2.SetValue(row, 2, ref value);
+                            inputTable.SetValue(row, 2, ref value);
                         }
                         value = "<None>";
                         // The row index advances only after the last column of the row is written.
-                        obj2.SetValue(row++, 3, ref value);
+                        inputTable.SetValue(row++, 3, ref value);
                     }
                 }
-                process.in_features = obj2;
+                process.in_features = inputTable;
                 geoprocessor.OverwriteOutput = true;
                 // Extent MAXOF and CellSize MINOF make tools cover the union of the inputs at the
                 // finest input cell size. Every tool call below sets the same pair.
                 geoprocessor.SetEnvironmentValue("Extent", "MAXOF");
                 geoprocessor.SetEnvironmentValue("CellSize", "MINOF");
                 geoprocessor.Execute(process, null);
-                flag = true;
+                success = true;
             }
             catch (Exception exception)
             {
                 ThirdParty.Logger.Logger.Log.Debug(exception);
                 ThirdParty.Logger.Logger.Log.Debug(GetMessages(geoprocessor));
             }
-            return flag;
+            return success;
         }
         public static bool CreateTinRaster(object sourceTin, object outputRaster, decimal cellSize)
         {
             Geoprocessor geoprocessor = Processor;
             TinRaster process = new TinRaster(sourceTin, outputRaster);
-            bool flag = false;
+            bool success = false;
             try
             {
                 process.data_type = "FLOAT";
@@ -168,21 +168,21 @@ namespace GIS.BusinessObjects
                 geoprocessor.SetEnvironmentValue("Extent", "MAXOF");
                 geoprocessor.SetEnvironmentValue("CellSize", "MINOF");
                 geoprocessor.Execute(process, null);
-                flag = true;
+                success = true;
             }
             catch (Exception exception)
             {
                 ThirdParty.Logger.Logger.Log.Debug(exception);
                 ThirdParty.Logger.Logger.Log.Debug(GetMessages(geoprocessor));
             }
-            return flag;
+            return success;
         }
 
         public static bool CreateFlowDirection(string sourceRaster, string outputRaster)
         {
             Geoprocessor geoprocessor = Processor;
             FlowDirection process = new FlowDirection(sourceRaster, outputRaster);
-            bool flag = false;
+            bool success = false;
             try
             {
                 process.force_flow = "false";
@@ -190,21 +190,21 @@ namespace GIS.BusinessObjects
                 geoprocessor.SetEnvironmentValue("Extent", "MAXOF");
                 geoprocessor.SetEnvironmentValue("CellSize", "MINOF");
                 geoprocessor.Execute(process, null);
-                flag = true;
+                success = true;
             }
             catch (Exception exception)
             {
                 ThirdParty.Logger.Logger.Log.Debug(exception);
                 ThirdParty.Logger.Logger.Log.Debug(GetMessages(geoprocessor));
             }
-            return flag;
+            return success;
         }
 
         public static bool CreateFlowAccumulation(string sourceRaster, string outputRaster)
         {
             Geoprocessor geoprocessor = Processor;
             FlowAccumulation process;
-            bool flag = false;
+            bool success = false;
             try
             {
                 process = new FlowAccumulation(sourceRaster, outputRaster);
@@ -212,14 +212,14 @@ namespace GIS.BusinessObjects
                 geoprocessor.SetEnvironmentValue("Extent", "MAXOF");
                 geoprocessor.SetEnvironmentValue("CellSize", "MINOF");
                 geoprocessor.Execute(process, null);
-                flag = true;
+                success = true;
             }
             catch (Exception exception)
             {
                 ThirdParty.Logger.Logger.Log.Debug(exception);
                 ThirdParty.Logger.Logger.Log.Debug(GetMessages(geoprocessor));
             }
-            return flag;
+            return success;
         }
 
         public static bool CreateStreamDefinition(string flowAccumlationRaster, string outputRaster, int numberOfCells)
@@ -229,78 +229,78 @@ namespace GIS.BusinessObjects
             // a cell with 100 upstream cells stays, and one with 99 becomes NoData.
             string tempFolder = VALRENO.Functions.GetTempFolder() + Guid.NewGuid() + @"\";
             Geoprocessor geoprocessor = Processor;
-            bool flag = false;
+            bool success = false;
             try
             {
                 Directory.CreateDirectory(tempFolder);
                 IGeoDataset raster = (IGeoDataset)LoadEsriLayer(flowAccumlationRaster);
-                IRasterLayer layer2 = (IRasterLayer)raster;
-                SetRasterAnalysisEnvironment(layer2.Raster, tempFolder);
-                RasterMakerOpClass class2 = new RasterMakerOpClass();
-                IGeoDataset dataset2 = class2.MakeConstant((double)numberOfCells, true);
-                RasterMathOpsClass class3 = new RasterMathOpsClass();
+                IRasterLayer rasterLayer = (IRasterLayer)raster;
+                SetRasterAnalysisEnvironment(rasterLayer.Raster, tempFolder);
+                RasterMakerOpClass rasterMaker = new RasterMakerOpClass();
+                IGeoDataset thresholdRaster = rasterMaker.MakeConstant((double)numberOfCells, true);
+                RasterMathOpsClass comparisonOps = new RasterMathOpsClass();
                 // The operands are ordered constant-then-raster, so this is true (1) where the
                 // threshold exceeds the accumulation, which marks the cells to drop.
-                IGeoDataset dataset3 = class3.GreaterThan(dataset2, raster);
-                IGeoDataset newRaster = class2.MakeConstant(1.0, true);
-                RasterConditionalOpClass class4 = new RasterConditionalOpClass();
+                IGeoDataset belowThresholdRaster = comparisonOps.GreaterThan(thresholdRaster, raster);
+                IGeoDataset newRaster = rasterMaker.MakeConstant(1.0, true);
+                RasterConditionalOpClass conditionalOp = new RasterConditionalOpClass();
                 // SetNull returns NoData where the condition is true and the constant 1 elsewhere.
                 // The result holds only 1 and NoData, never 0.
-                IGeoDataset dataset5 = class4.SetNull(dataset3, newRaster);
-                RasterMathOpsClass class5 = new RasterMathOpsClass();
+                IGeoDataset streamRaster = conditionalOp.SetNull(belowThresholdRaster, newRaster);
+                RasterMathOpsClass integerOps = new RasterMathOpsClass();
                 // Converting to integer before copying gives StreamLink an integer stream raster
                 // as input.
-                CopyRaster process = new CopyRaster(class5.Int(dataset5), outputRaster);
+                CopyRaster process = new CopyRaster(integerOps.Int(streamRaster), outputRaster);
                 geoprocessor.OverwriteOutput = true;
                 geoprocessor.SetEnvironmentValue("Extent", "MAXOF");
                 geoprocessor.SetEnvironmentValue("CellSize", "MINOF");
                 geoprocessor.Execute(process, null);
-                flag = true;
+                success = true;
             }
             catch (Exception exception)
             {
                 ThirdParty.Logger.Logger.Log.Debug(exception);
                 ThirdParty.Logger.Logger.Log.Debug(GetMessages(geoprocessor));
             }
-            return flag;
+            return success;
         }
 
         public static bool CreateStreamSegementation(string flowDirection, string streamDefinition, string outputRaster)
         {
             Geoprocessor geoprocessor = Processor;
-            bool flag = false;
+            bool success = false;
             try
             {
                 IGeoDataset raster = (IGeoDataset)LoadEsriLayer(streamDefinition);
-                IGeoDataset dataset2 = (IGeoDataset)LoadEsriLayer(flowDirection);
-                RasterConditionalOpClass class2 = new RasterConditionalOpClass();
-                RasterHydrologyOpClass class3 = new RasterHydrologyOpClass();
+                IGeoDataset flowDirectionRaster = (IGeoDataset)LoadEsriLayer(flowDirection);
+                RasterConditionalOpClass conditionalOp = new RasterConditionalOpClass();
+                RasterHydrologyOpClass hydrologyOp = new RasterHydrologyOpClass();
                 // StreamLink gives each stream segment between junctions its own value, which is
                 // then copied to the requested output.
-                CopyRaster process = new CopyRaster(class3.StreamLink(raster, dataset2), outputRaster);
+                CopyRaster process = new CopyRaster(hydrologyOp.StreamLink(raster, flowDirectionRaster), outputRaster);
                 geoprocessor.OverwriteOutput = true;
                 geoprocessor.SetEnvironmentValue("Extent", "MAXOF");
                 geoprocessor.SetEnvironmentValue("CellSize", "MINOF");
                 geoprocessor.Execute(process, null);
-                flag = true;
+                success = true;
             }
             catch (Exception exception)
             {
                 ThirdParty.Logger.Logger.Log.Debug(exception);
                 ThirdParty.Logger.Logger.Log.Debug(GetMessages(geoprocessor));
             }
-            return flag;
+            return success;
         }
 
         public static bool CreateDrainageLines(string flowDirection, string streamSegmentation, string outputRaster)
         {
-            GPUtilitiesClass class2 = new GPUtilitiesClass();
+            GPUtilitiesClass gpUtilities = new GPUtilitiesClass();
             Geoprocessor processor = Processor;
             IVariantArray parameters = new VarArrayClass();
             // The temporary path is built from a fresh temp file name without its extension, so
             // each call writes to its own grid name.
             string temporaryFile = Path.GetTempPath() + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(Path.GetTempFileName());
-            bool flag = false;
+            bool success = false;
             try
             {
                 // Con_sa takes its arguments as condition raster, true raster, output, false value
@@ -325,14 +325,14 @@ namespace GIS.BusinessObjects
                 // This runs only after both tools succeed, so on failure the temporary grid stays
                 // on disk.
                 Directory.Delete(temporaryFile, true);
-                flag = true;
+                success = true;
             }
             catch (Exception exception)
             {
                 ThirdParty.Logger.Logger.Log.Debug(exception);
                 ThirdParty.Logger.Logger.Log.Debug(GetMessages(processor));
             }
-            return flag;
+            return success;
         }
 
         public static string GetMessages(Geoprocessor processor)
@@ -362,22 +362,22 @@ namespace GIS.BusinessObjects
                     Directory.CreateDirectory(tempFolder);
                     SetRasterAnalysisEnvironment(flowDirectionRaster as IRaster, tempFolder);
                     IWorkspace workspace = OpenScratchWorkspace();
-                    IWorkspace workspace2 = GetRasterWorkspace(tempFolder);
+                    IWorkspace rasterWorkspace = GetRasterWorkspace(tempFolder);
                     // Pour points are labelled by idField, so the grid codes read back below are
                     // those ids, not sequential zone numbers.
                     Watershed process = new Watershed(flowDirectionRaster, pointLayer, tempFolder + "Raster");
                     comReleaser.ManageLifetime(workspace);
-                    comReleaser.ManageLifetime(workspace2);
+                    comReleaser.ManageLifetime(rasterWorkspace);
                     comReleaser.ManageLifetime(process);
                     process.pour_point_field = idField;
                     geoprocessor.OverwriteOutput = true;
                     geoprocessor.SetEnvironmentValue("Extent", "MAXOF");
                     geoprocessor.SetEnvironmentValue("CellSize", "MINOF");
                     geoprocessor.Execute(process, null);
-                    RasterToPolygon process2 = new RasterToPolygon(tempFolder + "Raster", workspace.PathName + @"\Polygon");
-                    geoprocessor.Execute(process2, null);
+                    RasterToPolygon polygonProcess = new RasterToPolygon(tempFolder + "Raster", workspace.PathName + @"\Polygon");
+                    geoprocessor.Execute(polygonProcess, null);
                     IFeatureLayer layer = LoadEsriLayer(workspace.PathName + @"\Polygon") as IFeatureLayer;
-                    comReleaser.ManageLifetime(process2);
+                    comReleaser.ManageLifetime(polygonProcess);
                     comReleaser.ManageLifetime(layer);
                     // The value field written by RasterToPolygon may be named Grid_code or
                     // gridcode, so both names are tried before giving up.
@@ -418,7 +418,7 @@ namespace GIS.BusinessObjects
         public static bool CreateFilledRaster(IRasterLayer demRasterLayer, string outputRaster)
         {
             Geoprocessor geoprocessor = Processor;
-            bool flag = false;
+            bool success = false;
             string tempFolder = VALRENO.Functions.GetTempFolder() + Guid.NewGuid() + @"\";
             try
             {
@@ -447,58 +447,58 @@ namespace GIS.BusinessObjects
                 geoprocessor.SetEnvironmentValue("Extent", "MAXOF");
                 geoprocessor.SetEnvironmentValue("CellSize", "MINOF");
                 geoprocessor.Execute(process, null);
-                flag = true;
+                success = true;
             }
             catch (Exception exception)
             {
                 ThirdParty.Logger.Logger.Log.Debug(exception);
                 ThirdParty.Logger.Logger.Log.Debug(GetMessages(geoprocessor));
             }
-            return flag;
+            return success;
         }
 
         public static bool CreateMosiac(IEnumerable<ILayer> sourceFiles, string outputRaster, rstPixelType pixelType, MosiacOperator mosiacOperator, 
             MosiacColormap colormap, double? cellSize = null)
         {
             // Pixel types with no case below fall back to 32-bit float.
-            MosiacPixelType Pixel_8_bit_unsigned = MosiacPixelType._32_BIT_FLOAT;
+            MosiacPixelType mosiacPixelType = MosiacPixelType._32_BIT_FLOAT;
             switch(pixelType)
             {
                 case rstPixelType.PT_U1:
-                    Pixel_8_bit_unsigned = MosiacPixelType._1_BIT;
+                    mosiacPixelType = MosiacPixelType._1_BIT;
                     break;
                 case rstPixelType.PT_U2:
-                    Pixel_8_bit_unsigned = MosiacPixelType._2_BIT;
+                    mosiacPixelType = MosiacPixelType._2_BIT;
                     break;
                 case rstPixelType.PT_U4:
-                    Pixel_8_bit_unsigned = MosiacPixelType._4_BIT;
+                    mosiacPixelType = MosiacPixelType._4_BIT;
                     break;
                 case rstPixelType.PT_UCHAR:
-                    Pixel_8_bit_unsigned = MosiacPixelType._8_BIT_UNSIGNED;
+                    mosiacPixelType = MosiacPixelType._8_BIT_UNSIGNED;
                     break;
                 case rstPixelType.PT_CHAR:
-                    Pixel_8_bit_unsigned = MosiacPixelType._8_BIT_SIGNED;
+                    mosiacPixelType = MosiacPixelType._8_BIT_SIGNED;
                     break;
                 case rstPixelType.PT_USHORT:
-                    Pixel_8_bit_unsigned = MosiacPixelType._16_BIT_UNSIGNED;
+                    mosiacPixelType = MosiacPixelType._16_BIT_UNSIGNED;
                     break;
                 case rstPixelType.PT_SHORT:
-                    Pixel_8_bit_unsigned = MosiacPixelType._16_BIT_SIGNED;
+                    mosiacPixelType = MosiacPixelType._16_BIT_SIGNED;
                     break;
                 case rstPixelType.PT_ULONG:
-                    Pixel_8_bit_unsigned = MosiacPixelType._32_BIT_UNSIGNED;
+                    mosiacPixelType = MosiacPixelType._32_BIT_UNSIGNED;
                     break;
                 case rstPixelType.PT_LONG:
-                    Pixel_8_bit_unsigned = MosiacPixelType._32_BIT_SIGNED;
+                    mosiacPixelType = MosiacPixelType._32_BIT_SIGNED;
                     break;
                 case rstPixelType.PT_FLOAT:
-                    Pixel_8_bit_unsigned = MosiacPixelType._32_BIT_FLOAT;
+                    mosiacPixelType = MosiacPixelType._32_BIT_FLOAT;
                     break;
                 case rstPixelType.PT_DOUBLE:
-                    Pixel_8_bit_unsigned = MosiacPixelType._64_BIT;
+                    mosiacPixelType = MosiacPixelType._64_BIT;
                     break;
             }
-            return CreateMosiac(sourceFiles, outputRaster, Pixel_8_bit_unsigned, mosiacOperator, colormap, cellSize);
+            return CreateMosiac(sourceFiles, outputRaster, mosiacPixelType, mosiacOperator, colormap, cellSize);
         }
         public static bool CreateMosiac(IEnumerable<ILayer> sourceFiles, string outputRaster, MosiacPixelType pixelType, MosiacOperator mosiacOperator,
             MosiacColormap colormap, double? cellSize = null)
@@ -508,16 +508,16 @@ namespace GIS.BusinessObjects
             Geoprocessor geoprocessor = Processor;
             MosaicToNewRaster process = new MosaicToNewRaster();
             string inputRasters = String.Empty;
-            GPUtilitiesClass class2 = new GPUtilitiesClass();
-            bool flag = false;
-            IGpValueTableObject table2 = new GpValueTableObjectClass();
+            GPUtilitiesClass gpUtilities = new GPUtilitiesClass();
+            bool success = false;
+            IGpValueTableObject valueTable = new GpValueTableObjectClass();
             try
             {
                 // The output is split into folder and file name because the tool takes them as
                 // separate parameters.
                 process.output_location = fileInfo.DirectoryName + "\\";
                 process.raster_dataset_name_with_extension = fileInfo.Name;
-                table2.SetColumns(1);
+                valueTable.SetColumns(1);
                 foreach (var layer in sourceFiles)
                 {
                     // Inputs are passed as a semicolon-separated path list built from each layer's
@@ -543,14 +543,14 @@ namespace GIS.BusinessObjects
                 geoprocessor.SetEnvironmentValue("Extent", "MAXOF");
                 geoprocessor.SetEnvironmentValue("CellSize", "MINOF");
                 geoprocessor.Execute(process, null);
-                flag = true;
+                success = true;
             }
             catch (Exception exception)
             {
                 ThirdParty.Logger.Logger.Log.Debug(exception);
                 ThirdParty.Logger.Logger.Log.Debug(GetMessages(geoprocessor));
             }
-            return flag;
+            return success;
         }
     }
 }
