@@ -237,7 +237,7 @@ namespace GIS.BusinessObjects
                 IRasterLayer rasterLayer = (IRasterLayer)raster;
                 SetRasterAnalysisEnvironment(rasterLayer.Raster, tempFolder);
                 RasterMakerOpClass rasterMaker = new RasterMakerOpClass();
-                IGeoDataset thresholdRaster = rasterMaker.MakeConstant((double)numberOfCells, true);
+                IGeoDataset thresholdRaster = rasterMaker.MakeConstant(numberOfCells, true);
                 RasterMathOpsClass comparisonOps = new RasterMathOpsClass();
                 // The operands are ordered constant-then-raster, so this is true (1) where the
                 // threshold exceeds the accumulation, which marks the cells to drop.
@@ -440,8 +440,7 @@ namespace GIS.BusinessObjects
                     // Passing Missing leaves the fill without a z limit, so every sink is filled
                     // regardless of depth.
                     object zLimit = Type.Missing;
-                    ESRI.ArcGIS.Analyst3DTools.Int i = new ESRI.ArcGIS.Analyst3DTools.Int(new RasterHydrologyOpClass().Fill(raster, ref zLimit), outputRaster);
-                    process = i;
+                    process = new ESRI.ArcGIS.Analyst3DTools.Int(new RasterHydrologyOpClass().Fill(raster, ref zLimit), outputRaster);
                 }
                 geoprocessor.OverwriteOutput = true;
                 geoprocessor.SetEnvironmentValue("Extent", "MAXOF");
