@@ -41,7 +41,7 @@ namespace GIS.BusinessObjects
                     // The buffer distance is wallBuffer counted in cells: with a 0.5 map-unit cell
                     // and wallBuffer 4 the walls are buffered by 2 map units. Abs keeps a negative
                     // wallBuffer from shrinking polygons; a zero value skips buffering.
-                    System.Double jj = System.Math.Abs(System.Convert.ToDouble(rProps.MeanCellSize().X) * System.Convert.ToDouble(wallBuffer));
+                    System.Double bufferDistance = System.Math.Abs(System.Convert.ToDouble(rProps.MeanCellSize().X) * System.Convert.ToDouble(wallBuffer));
                     SetRasterAnalysisEnvironment((originalDEMDataset as IRasterLayer).Raster, saveFolder);
                     // MAXOF extent and MINOF cell size make later tools cover the union of their
                     // inputs at the finest resolution.
@@ -75,7 +75,7 @@ namespace GIS.BusinessObjects
                             }
                             featureClass = newFeatureClass;
                         }
-                        if (jj > 0)
+                        if (bufferDistance > 0)
                         {
                             var bufferName = System.IO.Path.GetFileNameWithoutExtension(System.IO.Path.GetTempFileName());
 
@@ -86,7 +86,7 @@ namespace GIS.BusinessObjects
                                 IFeature newFeature;
                                 try { newFeature = fClass.CreateFeature(); }
                                 catch { newFeature = fClass.CreateFeature(); }
-                                newFeature.Shape = (polygon.Shape as ITopologicalOperator).Buffer(jj);
+                                newFeature.Shape = (polygon.Shape as ITopologicalOperator).Buffer(bufferDistance);
                                 try { newFeature.Store(); }
                                 catch { newFeature.Store(); }
                             }
@@ -94,17 +94,17 @@ namespace GIS.BusinessObjects
                         }
 
                         #region Conversion
-                        ESRI.ArcGIS.GeoAnalyst.FeatureClassDescriptor newFeature2 = new ESRI.ArcGIS.GeoAnalyst.FeatureClassDescriptor();
-                        newFeature2.Create(featureClass, null, featureClass.OIDFieldName);
+                        ESRI.ArcGIS.GeoAnalyst.FeatureClassDescriptor featureClassDescriptor = new ESRI.ArcGIS.GeoAnalyst.FeatureClassDescriptor();
+                        featureClassDescriptor.Create(featureClass, null, featureClass.OIDFieldName);
                         ESRI.ArcGIS.GeoAnalyst.IConversionOp converter = new ESRI.ArcGIS.GeoAnalyst.RasterConversionOp();
-                        IGeoDataset pWallsGeo = converter.ToRasterDataset(newFeature2 as IGeoDataset, "GRID", rasterOutputworkspace, "pWallsGeo").CreateDefaultRaster() as IGeoDataset;
+                        IGeoDataset pWallsGeo = converter.ToRasterDataset(featureClassDescriptor as IGeoDataset, "GRID", rasterOutputworkspace, "pWallsGeo").CreateDefaultRaster() as IGeoDataset;
                         #endregion
                         #region
                         ESRI.ArcGIS.SpatialAnalyst.RasterMathOpsClass isNullClass = new ESRI.ArcGIS.SpatialAnalyst.RasterMathOpsClass();
                         // IsNull is 1 where no wall was rasterized and 0 on wall cells, so in the
                         // Con below true cells keep the DEM and false cells take DEM plus
                         // innerWallHeight.
-                        IGeoDataset theOriginalPolyRaster = isNullClass.IsNull(pWallsGeo);
+                        IGeoDataset noWallRaster = isNullClass.IsNull(pWallsGeo);
 
                         // The constant raster covers the DEM's full extent at its cell size, so
                         // the sum has a value everywhere the DEM does.
@@ -119,7 +119,7 @@ namespace GIS.BusinessObjects
                         if (!rProps.IsInteger)
                         {
                             ESRI.ArcGIS.SpatialAnalystTools.Con convalue = new ESRI.ArcGIS.SpatialAnalystTools.Con
-                                (theOriginalPolyRaster, originalDEMDataset, outputLayer)
+                                (noWallRaster, originalDEMDataset, outputLayer)
                             { in_false_raster_or_constant = newWallsGeodataset };
 
                             comRelease.ManageLifetime(convalue);
@@ -127,9 +127,9 @@ namespace GIS.BusinessObjects
                             gp.Execute(convalue, null);
                             comRelease.ManageLifetime(newWallsGeodataset);
 
-                            comRelease.ManageLifetime(theOriginalPolyRaster);
+                            comRelease.ManageLifetime(noWallRaster);
                             comRelease.ManageLifetime(pWallsGeo);
-                            comRelease.ManageLifetime(newFeature2);
+                            comRelease.ManageLifetime(featureClassDescriptor);
                         }
                         else
                         {
@@ -138,7 +138,7 @@ namespace GIS.BusinessObjects
                             object rasterToUse = newWallsGeodataset;
 
                             ESRI.ArcGIS.Analyst3DTools.Int convalue = new ESRI.ArcGIS.Analyst3DTools.Int
-                                (conOperator.Con(theOriginalPolyRaster, originalRasterOuputLayer, ref rasterToUse), outputLayer);
+                                (conOperator.Con(noWallRaster, originalRasterOuputLayer, ref rasterToUse), outputLayer);
 
 
                             comRelease.ManageLifetime(convalue);
@@ -146,9 +146,9 @@ namespace GIS.BusinessObjects
                             gp.Execute(convalue, null);
 
                             comRelease.ManageLifetime(newWallsGeodataset);
-                            comRelease.ManageLifetime(theOriginalPolyRaster);
+                            comRelease.ManageLifetime(noWallRaster);
                             comRelease.ManageLifetime(pWallsGeo);
-                            comRelease.ManageLifetime(newFeature2);
+                            comRelease.ManageLifetime(featureClassDescriptor);
                         }
                     }
                     // The scratch workspace is deleted only on success; after an exception it is
@@ -179,12 +179,12 @@ namespace GIS.BusinessObjects
             ESRI.ArcGIS.GeoAnalyst.RasterMakerOpClass rm = new ESRI.ArcGIS.GeoAnalyst.RasterMakerOpClass();
             ESRI.ArcGIS.GeoAnalyst.IRasterAnalysisEnvironment rmEnv = (ESRI.ArcGIS.GeoAnalyst.IRasterAnalysisEnvironment)rm;
             rmEnv.OutWorkspace = workSpace;
-            System.Object obj = new System.Object();
-            obj = cellSize;
-            rmEnv.SetCellSize(ESRI.ArcGIS.GeoAnalyst.esriRasterEnvSettingEnum.esriRasterEnvValue, ref obj);
-            object o = System.Reflection.Missing.Value;
-            obj = extent;
-            rmEnv.SetExtent(ESRI.ArcGIS.GeoAnalyst.esriRasterEnvSettingEnum.esriRasterEnvValue, ref obj, ref o);
+            System.Object value = new System.Object();
+            value = cellSize;
+            rmEnv.SetCellSize(ESRI.ArcGIS.GeoAnalyst.esriRasterEnvSettingEnum.esriRasterEnvValue, ref value);
+            object snapRaster = System.Reflection.Missing.Value;
+            value = extent;
+            rmEnv.SetExtent(ESRI.ArcGIS.GeoAnalyst.esriRasterEnvSettingEnum.esriRasterEnvValue, ref value, ref snapRaster);
             rmEnv.OutSpatialReference = spatialRefernce;
             return ((ESRI.ArcGIS.GeoAnalyst.IRasterMakerOp)rm).MakeConstant(constant, false) as ESRI.ArcGIS.Geodatabase.IRaster;
         }
@@ -285,14 +285,14 @@ namespace GIS.BusinessObjects
                     // layer that is filtered and intersected below; the intermediate "dissolve"
                     // name is fixed, so it is overwritten on every call in the same scratch
                     // workspace.
-                    ESRI.ArcGIS.DataManagementTools.Dissolve disOperation1 = new ESRI.ArcGIS.DataManagementTools.Dissolve(workSpace.PathName + "\\dissolve", workSpace.PathName + "\\multiPart");
-                    disOperation1.multi_part = "SINGLE_PART";
+                    ESRI.ArcGIS.DataManagementTools.Dissolve secondDissolve = new ESRI.ArcGIS.DataManagementTools.Dissolve(workSpace.PathName + "\\dissolve", workSpace.PathName + "\\multiPart");
+                    secondDissolve.multi_part = "SINGLE_PART";
                     gp.OverwriteOutput = true;
                     gp.SetEnvironmentValue("Extent", "MAXOF");
                     gp.SetEnvironmentValue("CellSize", "MINOF");
-                    gp.Execute(disOperation1, null);
+                    gp.Execute(secondDissolve, null);
 
-                    dissolveComService.ManageLifetime(disOperation1);
+                    dissolveComService.ManageLifetime(secondDissolve);
                 }
                 using (ComReleaser filteredLayerComService = new ComReleaser())
                 {
@@ -339,7 +339,7 @@ namespace GIS.BusinessObjects
         {
             bool success = false;
             var gp = GISFunctions.Processor;
-            var features = new System.Collections.Generic.Dictionary<int, int>();
+            var culvertPairs = new System.Collections.Generic.Dictionary<int, int>();
             var pointDict = new System.Collections.Generic.Dictionary<string, int>();
             string saveFolder = VALRENO.Functions.GetTempFolder() + System.Guid.NewGuid().ToString() + "\\";
             var culvertLayer = new ESRI.ArcGIS.Analyst3DTools.SplineWithBarriers();
@@ -376,27 +376,27 @@ namespace GIS.BusinessObjects
                     {
                         // A point already used as either end of a pair is not paired again, so A→B
                         // and B→A give only one culvert.
-                        if ((features.ContainsKey(item.OID) == false) && (features.ContainsValue(item.OID) == false))
+                        if ((culvertPairs.ContainsKey(item.OID) == false) && (culvertPairs.ContainsValue(item.OID) == false))
                         {
                             string objectID = item.get_Value(toIdFieldIndex).ToString().ToLower().Trim();
                             if (pointDict.ContainsKey(objectID))
-                                features.Add(item.OID, pointDict[objectID]);
+                                culvertPairs.Add(item.OID, pointDict[objectID]);
                         }
                     }
 
-                    IFeatureClass createdFeatureClass = CreateFeatureClass(tempGDBWorkSpace.PathName, System.IO.Path.GetFileNameWithoutExtension(System.IO.Path.GetTempFileName()),
+                    IFeatureClass corridorFeatureClass = CreateFeatureClass(tempGDBWorkSpace.PathName, System.IO.Path.GetFileNameWithoutExtension(System.IO.Path.GetTempFileName()),
                      esriGeometryType.esriGeometryPolygon, "", "DISABLED", "DISABLED", spatialre);
-                    IFeatureClass createdFeatureClass2 = CreateFeatureClass(tempGDBWorkSpace.PathName, System.IO.Path.GetFileNameWithoutExtension(System.IO.Path.GetTempFileName()),
+                    IFeatureClass barrierFeatureClass = CreateFeatureClass(tempGDBWorkSpace.PathName, System.IO.Path.GetFileNameWithoutExtension(System.IO.Path.GetTempFileName()),
                       esriGeometryType.esriGeometryPolygon, "", "DISABLED", "DISABLED", spatialre);
-                    releaser.ManageLifetime(createdFeatureClass);
-                    releaser.ManageLifetime(createdFeatureClass2);
-                    foreach (int key in features.Keys)
+                    releaser.ManageLifetime(corridorFeatureClass);
+                    releaser.ManageLifetime(barrierFeatureClass);
+                    foreach (int key in culvertPairs.Keys)
                     {
-                        IFeature feature1 = pointClass.GetFeature(key), feature2 = pointClass.GetFeature(features[key]);
+                        IFeature feature1 = pointClass.GetFeature(key), feature2 = pointClass.GetFeature(culvertPairs[key]);
                         // A pair is skipped when either X or Y matches, not only when the points
                         // coincide, so a culvert running exactly north-south or east-west gets no
                         // corridor.
-                        if (feature1 != null && feature2 != null && key != features[key] &&
+                        if (feature1 != null && feature2 != null && key != culvertPairs[key] &&
                             (feature1.ShapeCopy as IPoint).X != (feature2.ShapeCopy as IPoint).X &&
                             (feature1.ShapeCopy as IPoint).Y != (feature2.ShapeCopy as IPoint).Y)
                             try
@@ -404,7 +404,7 @@ namespace GIS.BusinessObjects
                                 var polyLine = new ESRI.ArcGIS.Geometry.PolylineClass();
                                 polyLine.AddPoint(feature1.ShapeCopy as IPoint);
                                 polyLine.AddPoint(feature2.ShapeCopy as IPoint);
-                                var newFeature = createdFeatureClass.CreateFeature();
+                                var newFeature = corridorFeatureClass.CreateFeature();
                                 // The corridor is buffered by at least 1 map unit; a width of 0.3
                                 // still gives 1. A null or non-numeric width value throws.
                                 double width = Math.Max(1, Convert.ToDouble(feature1.get_Value(culvertWidthFieldId)));
@@ -414,15 +414,15 @@ namespace GIS.BusinessObjects
                                     newFeature.Store();
                                 }
                                 catch { newFeature.Store(); }
-                                var newFeature2 = createdFeatureClass2.CreateFeature();
+                                var barrierFeature = barrierFeatureClass.CreateFeature();
                                 // The barrier polygon is one unit wider than the corridor; only
                                 // this wider polygon class is passed to the spline as barriers.
-                                newFeature2.Shape = (polyLine as ITopologicalOperator).Buffer(width + 1);
+                                barrierFeature.Shape = (polyLine as ITopologicalOperator).Buffer(width + 1);
                                 try
                                 {
-                                    newFeature2.Store();
+                                    barrierFeature.Store();
                                 }
-                                catch { newFeature2.Store(); }
+                                catch { barrierFeature.Store(); }
                             }
 
                             catch (Exception ex)
@@ -430,7 +430,7 @@ namespace GIS.BusinessObjects
                                 throw ex;
                             }
                     }
-                    culvertLayer.Input_barrier_features = tempGDBWorkSpace.PathName + "\\" + createdFeatureClass2.AliasName;
+                    culvertLayer.Input_barrier_features = tempGDBWorkSpace.PathName + "\\" + barrierFeatureClass.AliasName;
                     culvertLayer.Input_point_features = pointFeatureLayer;
                     // The spline uses the DEM's mean X cell size so the mosaic combines grids of
                     // equal resolution.
