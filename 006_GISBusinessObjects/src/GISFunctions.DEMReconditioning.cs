@@ -134,11 +134,10 @@ namespace GIS.BusinessObjects
                         else
                         {
                             ESRI.ArcGIS.SpatialAnalyst.RasterConditionalOpClass conOperator = new ESRI.ArcGIS.SpatialAnalyst.RasterConditionalOpClass();
-                            IGeoDataset originalRasterOuputLayer = originalDEMDataset;
                             object rasterToUse = newWallsGeodataset;
 
                             ESRI.ArcGIS.Analyst3DTools.Int convalue = new ESRI.ArcGIS.Analyst3DTools.Int
-                                (conOperator.Con(noWallRaster, originalRasterOuputLayer, ref rasterToUse), outputLayer);
+                                (conOperator.Con(noWallRaster, originalDEMDataset, ref rasterToUse), outputLayer);
 
 
                             comRelease.ManageLifetime(convalue);
