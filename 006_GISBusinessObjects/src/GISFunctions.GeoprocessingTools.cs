@@ -83,9 +83,9 @@ namespace GIS.BusinessObjects
                 {
                     // The zonal operator is released when the using block ends. The returned table
                     // stays valid, and on any failure the method returns null.
-                    var classObj = new RasterZonalOpClass();
-                    disposer.ManageLifetime(classObj);
-                    return classObj.ZonalStatisticsAsTable(zone, raster, ignoreNoData);
+                    var zonalOp = new RasterZonalOpClass();
+                    disposer.ManageLifetime(zonalOp);
+                    return zonalOp.ZonalStatisticsAsTable(zone, raster, ignoreNoData);
                 }
             }
             catch (Exception exception)
@@ -366,7 +366,7 @@ namespace GIS.BusinessObjects
             // The current extent is captured before any change, and the finally block puts it
             // back. A temporary envelope therefore never outlives this call, even when the call
             // fails.
-            object val = gp.GetEnvironmentValue("Extent");
+            object previousExtent = gp.GetEnvironmentValue("Extent");
             try
             {
                 if (!file.Directory.Exists)
@@ -392,7 +392,7 @@ namespace GIS.BusinessObjects
             }
             finally
             {
-                gp.SetEnvironmentValue("Extent", val);
+                gp.SetEnvironmentValue("Extent", previousExtent);
             }
             return result;
         }
@@ -550,7 +550,7 @@ namespace GIS.BusinessObjects
         {
             var gp = Processor;
             bool result = false;
-            var srvObj = new Kriging();
+            var kriging = new Kriging();
             object extentVal = null;
             try
             {
@@ -559,15 +559,15 @@ namespace GIS.BusinessObjects
                 System.GC.Collect();
                 using (var disposer = new ComReleaser())
                 {
-                    disposer.ManageLifetime(srvObj);
+                    disposer.ManageLifetime(kriging);
 
-                    srvObj.in_point_features = pointLayer;
-                    srvObj.out_surface_raster = outputPath;
-                    srvObj.cell_size = Convert.ToDouble(cellSize);
-                    srvObj.z_field = zField;
+                    kriging.in_point_features = pointLayer;
+                    kriging.out_surface_raster = outputPath;
+                    kriging.cell_size = Convert.ToDouble(cellSize);
+                    kriging.z_field = zField;
                     // The spherical semivariogram is given the cell size as its parameter. For
                     // example, a cell size of 25 produces "Spherical 25".
-                    srvObj.semiVariogram_props = String.Format("Spherical {0}", Convert.ToDouble(cellSize));
+                    kriging.semiVariogram_props = String.Format("Spherical {0}", Convert.ToDouble(cellSize));
                     if (extent != null)
                     {
                         // The caller's envelope is changed in place. It is first merged with the
@@ -590,7 +590,7 @@ namespace GIS.BusinessObjects
                     }
 
                     gp.OverwriteOutput = true;
-                    gp.Execute(srvObj, null);
+                    gp.Execute(kriging, null);
                 }
                 result = true;
             }
@@ -614,18 +614,18 @@ namespace GIS.BusinessObjects
         {
             var gp = Processor;
             bool result = false;
-            var srvObj = new Idw(pointLayer, zField, outputPath);
+            var idw = new Idw(pointLayer, zField, outputPath);
             object extentVal = null;
             try
             {
                 System.GC.Collect();
                 using (var disposer = new ComReleaser())
                 {
-                    disposer.ManageLifetime(srvObj);
+                    disposer.ManageLifetime(idw);
 
-                    srvObj.in_point_features = pointLayer;
-                    srvObj.cell_size = Convert.ToDouble(cellSize);
-                    srvObj.z_field = zField;
+                    idw.in_point_features = pointLayer;
+                    idw.cell_size = Convert.ToDouble(cellSize);
+                    idw.z_field = zField;
                     if (extent != null)
                     {
                         extentVal = gp.GetEnvironmentValue("extent") ?? "";
@@ -636,7 +636,7 @@ namespace GIS.BusinessObjects
                     }
 
                     gp.OverwriteOutput = true;
-                    gp.Execute(srvObj, null);
+                    gp.Execute(idw, null);
                 }
                 result = true;
             }
@@ -663,7 +663,7 @@ namespace GIS.BusinessObjects
             // not affect this run.
             var gp = new Geoprocessor();
             bool result = false;
-            var srvObj = new Spline();
+            var spline = new Spline();
             object extentVal = null;
             try
             {
@@ -676,20 +676,20 @@ namespace GIS.BusinessObjects
                 using (var disposer = new ComReleaser())
                 {
                     gp.ResetEnvironments();
-                    disposer.ManageLifetime(srvObj);
+                    disposer.ManageLifetime(spline);
 
-                    srvObj.in_point_features = pointLayer;
-                    srvObj.out_raster = outputPath;
-                    srvObj.spline_type = isTensionType ? "TENSION" : "REGULARIZED";
+                    spline.in_point_features = pointLayer;
+                    spline.out_raster = outputPath;
+                    spline.spline_type = isTensionType ? "TENSION" : "REGULARIZED";
                 
                     // Without a cell size, the tool's default is used.
                     if(cellSize.HasValue)
                     {
-                        srvObj.cell_size = Convert.ToDouble(cellSize.Value);
+                        spline.cell_size = Convert.ToDouble(cellSize.Value);
                     }
-                    srvObj.weight = Convert.ToDouble(weight);
-                    srvObj.number_points = numberOfPoints;
-                    srvObj.z_field = zField;
+                    spline.weight = Convert.ToDouble(weight);
+                    spline.number_points = numberOfPoints;
+                    spline.z_field = zField;
                     if (extent != null)
                     {
                         // The point layer is merged into the extent only when it is passed as a
@@ -708,7 +708,7 @@ namespace GIS.BusinessObjects
                     }
 
                     gp.OverwriteOutput = true;
-                    gp.Execute(srvObj, null);
+                    gp.Execute(spline, null);
                 }
                 result = true;
             }
@@ -825,7 +825,7 @@ namespace GIS.BusinessObjects
             bool result = false;
             // The environment extent is saved here and restored in the finally block, so the
             // envelope applies only to this conversion.
-            object raster = gp.GetEnvironmentValue("Extent");    
+            object previousExtent = gp.GetEnvironmentValue("Extent");    
             try
             {
                 ShowGeoprocessingStatusDialog();
@@ -851,7 +851,7 @@ namespace GIS.BusinessObjects
             }
             finally
             {
-                gp.SetEnvironmentValue("Extent", raster);
+                gp.SetEnvironmentValue("Extent", previousExtent);
             }
             return result;
         }
