@@ -53,23 +53,23 @@ namespace GIS.BusinessObjects
         public static bool PolygonToRaster(object sourceFeature, string valueField, string outputPath, string cellAssignmentType, string priorityField, string cellSize)
         {
             var processor = Processor;
-            var pint = new PolygonToRaster(sourceFeature, valueField, outputPath);
+            var process = new PolygonToRaster(sourceFeature, valueField, outputPath);
             var success = false;
             try
             {
                 // The status dialog is opened before execution so tool events raised during
                 // Execute have a grid to append to.
                 ShowGeoprocessingStatusDialog();       
-                pint.cell_assignment = cellAssignmentType;
-                pint.cellsize = cellSize;
-                pint.priority_field = priorityField;
+                process.cell_assignment = cellAssignmentType;
+                process.cellsize = cellSize;
+                process.priority_field = priorityField;
                 
                 // Existing rasters at outputPath are replaced rather than making Execute fail.
                 processor.OverwriteOutput = true;
 
                 // Execute throws when the tool fails. The catch then logs the geoprocessor
                 // messages and the method returns false.
-                processor.Execute(pint, null);
+                processor.Execute(process, null);
                 success = true;
 
             }
@@ -88,18 +88,18 @@ namespace GIS.BusinessObjects
         public static bool PointToRaster(ILayer sourceFeature, string valueField, string outputPath, string cellAssignmentType, string priorityField, string cellSize)
         {
             var processor = Processor;
-            var pint = new PointToRaster(sourceFeature, valueField, outputPath);
+            var process = new PointToRaster(sourceFeature, valueField, outputPath);
             var success = false;
             try
             {
                 ShowGeoprocessingStatusDialog();
-                pint.cell_assignment = cellAssignmentType;
-                pint.cellsize = cellSize;
-                pint.priority_field = priorityField;
+                process.cell_assignment = cellAssignmentType;
+                process.cellsize = cellSize;
+                process.priority_field = priorityField;
 
                 processor.OverwriteOutput = true;
 
-                processor.Execute(pint, null);               
+                processor.Execute(process, null);               
                    
                 success = true;
 
@@ -130,13 +130,13 @@ namespace GIS.BusinessObjects
                 ISpatialReference spatialReference = (polygonFLayer as IGeoDataset).SpatialReference;
                 // The Z and M flags are taken from the shape field's geometry definition so the
                 // output geometry type matches the source.
-                IField field1 = polygoneFClass.Fields.get_Field(polygoneFClass.Fields.FindField(polygoneFClass.ShapeFieldName));
+                IField shapeField = polygoneFClass.Fields.get_Field(polygoneFClass.Fields.FindField(polygoneFClass.ShapeFieldName));
                 IFeatureClass outFClass = CreateFeatureClass(System.IO.Path.GetDirectoryName(polylineOutputFilePath), 
                                             System.IO.Path.GetFileName(polylineOutputFilePath),
                                             esriGeometryType.esriGeometryPolyline,
                                             "",
-                                            field1.GeometryDef.HasZ ? "ENABLED" : "DISABLED",
-                                            field1.GeometryDef.HasM ? "ENABLED" : "DISABLED",
+                                            shapeField.GeometryDef.HasZ ? "ENABLED" : "DISABLED",
+                                            shapeField.GeometryDef.HasM ? "ENABLED" : "DISABLED",
                                             spatialReference);
 
                 // All features are materialised before writing, so the source cursor is done
