@@ -157,7 +157,7 @@ namespace GIS.BusinessObjects
                     }
                     IPolyline polylineGeometry = CreatePolylineFromPolygon(polygonFeature.Shape as IPolygon);
                     ((ITopologicalOperator)polylineGeometry).Simplify();
-                    polylineFeature.Shape = (IGeometry)polylineGeometry;
+                    polylineFeature.Shape = polylineGeometry;
                     try
                     {
                         // Store follows the same two-try pattern as CreateFeature.
@@ -399,7 +399,7 @@ namespace GIS.BusinessObjects
                 // FinishExporting and Cleanup must follow, in that order, to write the file and
                 // release the context.
                 int hDC = export.StartExporting();
-                activeView.Output((int)hDC, (short)export.Resolution, ref exportRECT, null, null);
+                activeView.Output(hDC, (short)export.Resolution, ref exportRECT, null, null);
 
                 export.FinishExporting();
                 export.Cleanup();
@@ -452,7 +452,7 @@ namespace GIS.BusinessObjects
             {
                 IRgbColor pRGBColor = new RgbColorClass();
                 pRGBColor.Red = 255;
-                IColor pColor = (IColor)pRGBColor;
+                IColor pColor = pRGBColor;
                 ISimpleFillSymbol simpleF = new SimpleFillSymbolClass();
                 simpleF.Color = pColor;
                 simpleF.Style = esriSimpleFillStyle.esriSFSSolid;

@@ -92,7 +92,7 @@ namespace GIS.BusinessObjects
                 // This projects the caller's geometry in place into the layer's spatial reference,
                 // so the caller sees the change afterwards. The cast throws if the layer is not a
                 // geodataset.
-                geometry.Project(((object)featureLayer as ESRI.ArcGIS.Geodatabase.IGeoDataset).SpatialReference);
+                geometry.Project((featureLayer as ESRI.ArcGIS.Geodatabase.IGeoDataset).SpatialReference);
 
                 ESRI.ArcGIS.Geodatabase.SpatialFilter spatialFilter = new ESRI.ArcGIS.Geodatabase.SpatialFilterClass()
                 {
