@@ -402,11 +402,11 @@ namespace GIS.BusinessObjects
                         geometry.Close();
                         geometry.SimplifyPreserveFromTo();
                     }
-                    ISpatialReference serviceDeskBounderyPolygonSpatialReference = geometry.SpatialReference;
+                    ISpatialReference geometrySpatialReference = geometry.SpatialReference;
                     geometryCollection.AddGeometry(geometry, Type.Missing, Type.Missing);
                     // The spatial reference is set again on the bag's last member so every member
                     // carries its source's reference into the union.
-                    geometryCollection.get_Geometry(geometryCollection.GeometryCount - 1).SpatialReference = serviceDeskBounderyPolygonSpatialReference;
+                    geometryCollection.get_Geometry(geometryCollection.GeometryCount - 1).SpatialReference = geometrySpatialReference;
                 }
                 // With no input geometries the result is an empty polygon.
                 allTopOp.ConstructUnion(geometryCollection as IEnumGeometry);
@@ -431,9 +431,9 @@ namespace GIS.BusinessObjects
             {
                 foreach (IPolyline geometry in geometries)
                 {
-                    ISpatialReference serviceDeskBounderyPolygonSpatialReference = geometry.SpatialReference;
+                    ISpatialReference geometrySpatialReference = geometry.SpatialReference;
                     geometryCollection.AddGeometry(geometry, Type.Missing, Type.Missing);
-                    geometryCollection.get_Geometry(geometryCollection.GeometryCount - 1).SpatialReference = serviceDeskBounderyPolygonSpatialReference;
+                    geometryCollection.get_Geometry(geometryCollection.GeometryCount - 1).SpatialReference = geometrySpatialReference;
                 }
                 // With no input geometries the result is an empty polyline.
                 allTopOp.ConstructUnion(geometryCollection as IEnumGeometry);
@@ -882,7 +882,7 @@ namespace GIS.BusinessObjects
                     rasterDirectory.Create();
                 }
 
-                IWorkspace fgdbWorkspace = GetRasterWorkspace(tempRasterWorkspacePath);
+                IWorkspace rasterWorkspace = GetRasterWorkspace(tempRasterWorkspacePath);
 
                 // A cell size of 0 is skipped, so the default setting is kept.
                 if (rasterBase.MeanCellSize().X != 0)
@@ -892,9 +892,9 @@ namespace GIS.BusinessObjects
 
 
                 // Set the analysis environment
-                if (fgdbWorkspace != null)
+                if (rasterWorkspace != null)
                 {
-                    rastAnalysis.OutWorkspace = fgdbWorkspace;
+                    rastAnalysis.OutWorkspace = rasterWorkspace;
                 }
                 if (rasterBase.Extent != null)
                 {
