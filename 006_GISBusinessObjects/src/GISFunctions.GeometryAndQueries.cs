@@ -203,9 +203,7 @@ namespace GIS.BusinessObjects
             // A new GUID name gives each call its own file geodatabase in the temp folder, so
             // repeated calls never collide.
             var name = workspaceFactory.Create(VALRENO.Functions.GetTempFolder(), Guid.NewGuid() + ".gdb", null, 0) as IName;
-            var workspace = (IWorkspace)name.Open();
-
-            return workspace;
+            return (IWorkspace)name.Open();
         }
 
 
@@ -242,9 +240,7 @@ namespace GIS.BusinessObjects
             // The workspace is named after the type string itself, for example "FileGeodatabase"
             // inside the given directory.
             var workspaceName = workspaceFactory.Create(workspaceDirectory + @"\", workspaceType, null, 0) as IName;
-            var workspace = (IWorkspace)workspaceName.Open();
-
-            return workspace;
+            return (IWorkspace)workspaceName.Open();
         }
 
         /// <summary>
@@ -258,9 +254,7 @@ namespace GIS.BusinessObjects
             // The in-memory workspace needs no path, so the empty string is passed and the name is
             // fixed.
             var name = workspaceFactory.Create(string.Empty, "InMemoryWorkspace", null, 0) as IName;
-            var workspace = (IWorkspace)name.Open();
-
-            return workspace;
+            return (IWorkspace)name.Open();
         }
 
         public static void DeleteDatasetWorkspace(IWorkspace workspace, ESRI.ArcGIS.ADF.ComReleaser comReleaser)
@@ -714,12 +708,11 @@ namespace GIS.BusinessObjects
         {
 
 
-            string rasterLayerName = path;
             var workspaceFactory = new RasterWorkspaceFactoryClass();
 
 
             // Opens the path as a folder raster workspace.
-            return workspaceFactory.OpenFromFile(rasterLayerName, 0);
+            return workspaceFactory.OpenFromFile(path, 0);
         }
 
         /// <summary>
