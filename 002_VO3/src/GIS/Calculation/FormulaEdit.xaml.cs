@@ -521,15 +521,15 @@ namespace VO3.GIS.Calculation
         /// </returns>
         private bool ValidateAllRequiredInformation()
         {
-            bool b = true;
+            bool isValid = true;
             // A sub-property is required only when the chosen property's type declares properties
             // of its own, as shown by a non-empty _lbSubProperty.
             if (TargetGlyphType == null || TargetProperty == null || (_lbSubProperty.Items.Count > 0 && TargetSubProperty == null))
             {
-                b = false;
+                isValid = false;
                 MessageBox.Show(VO3.Properties.Resources.VO3_FORMULA_W_INCOMPLETE, VO3.Properties.Resources.VO3_TITLE_WARNING, MessageBoxButton.OK, MessageBoxImage.Error);
             }
-            return b;
+            return isValid;
         }
 
         /// <summary>
