@@ -38,10 +38,10 @@ namespace VO3.GIS.DEMReconditioning
 			// "WalledDem1", then "WalledDem2", so a new run doesn't overwrite an older one.
 			if (!String.IsNullOrWhiteSpace(Map.Scenario.Project.DirectoryPath))
 			{
-				int a = 1;
+				int suffix = 1;
 				do
 				{
-					BuildWallParameters.OutputFilePath = Map.Scenario.Project.DirectoryPath + "\\WalledDem" + a++;
+					BuildWallParameters.OutputFilePath = Map.Scenario.Project.DirectoryPath + "\\WalledDem" + suffix++;
 				} while (new DirectoryInfo(BuildWallParameters.OutputFilePath).Exists);
 			}
 			// BeginEdit has to come before any user input so that CancelEdit in OnClosing can roll
