@@ -148,11 +148,11 @@ namespace VO3.GIS.SWMM
                 {
                     if (toCompare == null)
                         toCompare = feature;
-                    double item1 = 0;
-                    double item2 = 0;
-                    double.TryParse(toCompare.Value[valueIndex]?.ToString() ?? string.Empty, out item1);
-                    double.TryParse(feature.Value[valueIndex]?.ToString() ?? string.Empty, out item2);
-                    if (item2 < item1)
+                    double lowestValue = 0;
+                    double featureValue = 0;
+                    double.TryParse(toCompare.Value[valueIndex]?.ToString() ?? string.Empty, out lowestValue);
+                    double.TryParse(feature.Value[valueIndex]?.ToString() ?? string.Empty, out featureValue);
+                    if (featureValue < lowestValue)
                         toCompare = feature;
                 }
                 // For each target point the whole cross section is copied so that its anchor lands
