@@ -61,7 +61,7 @@ namespace VO3.GIS
             {
                 // A further copy is stored, so the layer does not share the instance bound to this
                 // dialog.
-                _component.CoordinateSystem = (BaseCoordinateSystem)((GeographicCS)_clone).Clone();
+                _component.CoordinateSystem = (BaseCoordinateSystem)_clone.Clone();
                 ((GenericLayer)_component).ArcLayer.ChangeSpatialReference(_clone.ArcObject);
             }
             else if (_projectedCoordinateSystem != null) _projectedCoordinateSystem.GeographicCoordinateSystem = _clone;

@@ -96,7 +96,7 @@ namespace VO3.GIS.MapTools
                             pl.QueryPoint(esriSegmentExtension.esriNoExtension, 0.5, true, point);
                             if (point != null)
                             {
-                                mp = (IPoint)point;
+                                mp = point;
                             }
                         }
                         _lineFeedback.MoveTo(mp);
@@ -155,7 +155,7 @@ namespace VO3.GIS.MapTools
                             pl.QueryPoint(esriSegmentExtension.esriNoExtension, 0.5, true, point);
                             if (point != null)
                             {
-                                mp = (IPoint)point;
+                                mp = point;
                             }
                         }
                         _lineFeedback.Start(mp);

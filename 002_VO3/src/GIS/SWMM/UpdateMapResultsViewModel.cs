@@ -327,7 +327,7 @@ namespace VO3.GIS.SWMM
                             // Every stormwater link touching the node keeps the worse of its
                             // current rating and this node's rating.
                             foreach (var item in node.ParentGlyphs.Union(node.ChildGlyphs).OfType<Link>().Where(item => item.SystemType.Equals(SewageType.Storm)))
-                                item.FloodAnalysisResult = GetHighestEnumValue((MajorNodeSurcharge)majorNodeSurcharge, ((MajorNodeSurcharge)Enum.Parse(typeof(MajorNodeSurcharge), item.FloodAnalysisResult))).ToString();
+                                item.FloodAnalysisResult = GetHighestEnumValue(majorNodeSurcharge, ((MajorNodeSurcharge)Enum.Parse(typeof(MajorNodeSurcharge), item.FloodAnalysisResult))).ToString();
                         }
                         else
                         {
