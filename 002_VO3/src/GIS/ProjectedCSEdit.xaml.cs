@@ -35,9 +35,9 @@ namespace VO3.GIS
 
         private void _btnModify_Click(object sender, RoutedEventArgs e)
         {
-            GeographicCSEdit ss = new GeographicCSEdit(_clone);
-            ss.Owner = this;
-            ss.ShowDialog();
+            GeographicCSEdit geographicEdit = new GeographicCSEdit(_clone);
+            geographicEdit.Owner = this;
+            geographicEdit.ShowDialog();
         }
 
         private void _btnOK_Click(object sender, RoutedEventArgs e)
