@@ -16,7 +16,6 @@ using System.Data;
 using VO3.BusinessObjects.Interfaces;
 using NLog;
 using System.Drawing;
-using VO3._3_GeneralWindows;
 using Fluent;
 using System.Windows.Media;
 
@@ -1068,7 +1067,7 @@ namespace VO3.Windows.COtthymo
                 // adds nothing to the project.
                 if (_scenarioComparison == null)
                 {
-                    var ownerWindow = new _3_GeneralWindows.ScenarioComparisonName { Owner = Application.Current.MainWindow };
+                    var ownerWindow = new ScenarioComparisonName { Owner = Application.Current.MainWindow };
                     ownerWindow.ShowDialog();
 
                     if (ownerWindow.DialogResult.HasValue && ownerWindow.DialogResult.Value == true)

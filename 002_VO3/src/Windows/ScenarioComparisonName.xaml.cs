@@ -1,4 +1,4 @@
-namespace VO3._3_GeneralWindows
+namespace VO3.Windows
 {
     using System.Windows;
 
