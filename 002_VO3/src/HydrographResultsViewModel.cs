@@ -114,7 +114,7 @@ namespace VO3
 
         public SimulationSummary SelectedSummary { get; set; }
 
-        // Ticket #194 - add Flow Data button to Results window.
+        // Add Flow Data button to Results window.
         // View of the data grid with results
         public DataGrid DataGridResults { get; set; }
 

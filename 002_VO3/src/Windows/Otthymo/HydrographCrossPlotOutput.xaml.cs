@@ -257,7 +257,7 @@ namespace VO3.Windows.Otthymo
                 _zedGraph.IsShowHScrollBar = true;
                 _zedGraph.IsShowVScrollBar = true;
                 _zedGraph.IsSynchronizeXAxes = true;
-                _zedGraph.IsEnableVZoom = false; //Issue #212
+                _zedGraph.IsEnableVZoom = false;
             }
 
             // Force the graph to redraw
