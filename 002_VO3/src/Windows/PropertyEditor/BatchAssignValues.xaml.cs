@@ -91,15 +91,15 @@ namespace VO3.Windows.PropertyEditor
                 }
                 else
                 {
-                    var list = t.GetBrowsableProperties();
-                    foreach (var prop in list)
+                    var browsableProperties = t.GetBrowsableProperties();
+                    foreach (var prop in browsableProperties)
                     {
                         // Each browsable property expands into its contained property paths, and
                         // each path becomes its own selectable row.
-                        var list2 = prop.GetContainedPropertyPath(false);
-                        foreach (var prop2 in list2)
+                        var propertyPaths = prop.GetContainedPropertyPath(false);
+                        foreach (var propertyPath in propertyPaths)
                         {
-                            TypePaths.Add(new TypePath() { Type = t, Path = prop2 });
+                            TypePaths.Add(new TypePath() { Type = t, Path = propertyPath });
                         }
                     }
 
