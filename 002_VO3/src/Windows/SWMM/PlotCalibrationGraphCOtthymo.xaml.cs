@@ -579,14 +579,14 @@ namespace VO3.Windows.SWMM
                             minY = Math.Min(minY, Y);
                             maxY = Math.Max(maxY, Y);
 
-                            var d = DateTime.FromOADate(X);
+                            var date = DateTime.FromOADate(X);
 
                             if (previousDate != DateTime.MinValue)
                             {
-                                volume += Y * (d - previousDate).TotalSeconds;
+                                volume += Y * (date - previousDate).TotalSeconds;
                             }
 
-                            previousDate = d;
+                            previousDate = date;
                         }
                     }
 
@@ -614,10 +614,10 @@ namespace VO3.Windows.SWMM
             // Rect.Union on a Rect.Empty value adopts the other rect. This is how the first series
             // seeds the combined flow-pane bounds and later series widen them.
             Rect modeledAndMeasured = Rect.Empty;
-            double m = 0;
-            double n = 0;
-            double p = 0;
-            double o = 0;
+            double measuredVolume = 0;
+            double modeledVolume = 0;
+            double rainfallVolume = 0;
+            double groundwaterVolume = 0;
 
             _rainFallPane.CurveList.Clear();
             _flowPane.CurveList.Clear();
@@ -630,7 +630,7 @@ namespace VO3.Windows.SWMM
                 var pointsRainfall = this.Rainfall.getPointList(this.SelectedInterval);
                 if (pointsRainfall != null)
                 {
-                    rainfallData = this.CalculateStatistics(pointsRainfall, out p);
+                    rainfallData = this.CalculateStatistics(pointsRainfall, out rainfallVolume);
                     
                     BarItem barItem = new BarItem("Precipitation", pointsRainfall, Color.Blue);
                     barItem.Bar.Fill = new Fill(Color.Blue);
@@ -640,7 +640,7 @@ namespace VO3.Windows.SWMM
                 var pointsMeasured = this.Measured.getPointList(this.SelectedInterval);
                 if (pointsMeasured != null)
                 {
-                    modeledAndMeasured.Union(this.CalculateStatistics(pointsMeasured, out m));
+                    modeledAndMeasured.Union(this.CalculateStatistics(pointsMeasured, out measuredVolume));
 
                     LineItem lineItemMeasured = new LineItem("Measured", pointsMeasured, Color.Green, SymbolType.None);
                     lineItemMeasured.Line.IsAntiAlias = true;
@@ -653,7 +653,7 @@ namespace VO3.Windows.SWMM
                 var pointsModeled = this.Modeled.getPointList(this.SelectedInterval);
                 if(pointsModeled != null)
                 {
-                    modeledAndMeasured.Union(this.CalculateStatistics(pointsModeled, out n));
+                    modeledAndMeasured.Union(this.CalculateStatistics(pointsModeled, out modeledVolume));
                     LineItem lineItemModeled = new LineItem("Modelled", pointsModeled, Color.DarkRed, SymbolType.None);
                     lineItemModeled.Line.IsAntiAlias = true;
                     lineItemModeled.Symbol.IsVisible = false;
@@ -668,7 +668,7 @@ namespace VO3.Windows.SWMM
 
 					if (pointsGroundwater != null)
 					{
-						modeledAndMeasured.Union(this.CalculateStatistics(pointsGroundwater, out o));
+						modeledAndMeasured.Union(this.CalculateStatistics(pointsGroundwater, out groundwaterVolume));
 						LineItem lineItemGroundwater = new LineItem("Groundwater", pointsGroundwater, Color.Blue, SymbolType.None);
 						lineItemGroundwater.Line.IsAntiAlias = true;
 						lineItemGroundwater.Symbol.IsVisible = false;
@@ -773,7 +773,7 @@ namespace VO3.Windows.SWMM
                 if (measuredValue != Double.MaxValue)
                 {
                     bool isValid = false;
-                    DateTime d = DateTime.FromOADate(measuredX);
+                    DateTime measuredDate = DateTime.FromOADate(measuredX);
 
                     // A measured point counts only when its whole period fits in the window. For
                     // example, a weekly point dated on the 1st needs the window to reach at least
@@ -781,13 +781,13 @@ namespace VO3.Windows.SWMM
                     switch (sumType)
                     {
                         case ContinuousOtthymoDataSummaryIntervalType.Day:
-                            isValid = startingDate <= d && endingDate >= d.AddDays(1);
+                            isValid = startingDate <= measuredDate && endingDate >= measuredDate.AddDays(1);
                             break;
                         case ContinuousOtthymoDataSummaryIntervalType.Week:
-                            isValid = startingDate <= d && endingDate >= d.AddDays(7);
+                            isValid = startingDate <= measuredDate && endingDate >= measuredDate.AddDays(7);
                             break;
                         case ContinuousOtthymoDataSummaryIntervalType.Month:
-                            isValid = startingDate <= d && endingDate >= d.AddDays(DateTime.DaysInMonth(d.Year, d.Month));
+                            isValid = startingDate <= measuredDate && endingDate >= measuredDate.AddDays(DateTime.DaysInMonth(measuredDate.Year, measuredDate.Month));
                             break;
                     }
 
