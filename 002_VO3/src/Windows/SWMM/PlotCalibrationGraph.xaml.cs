@@ -582,8 +582,8 @@ namespace VO3.Windows.SWMM
             }
             using (StreamWriter sw = new StreamWriter(filePath))
             {
-                int num = points.Count;
-                for (int i = 0; i < num; i++)
+                int count = points.Count;
+                for (int i = 0; i < count; i++)
                 {
                     // Each point is written as one CSV line: the timestamp to the minute, a comma,
                     // then the value.
@@ -613,7 +613,7 @@ namespace VO3.Windows.SWMM
             // Pairs are keyed by the exact OA date, so a modeled value counts only when its time
             // matches a measured time exactly. Hashtable.Add throws on a repeated key, so measured
             // times must be unique.
-            Hashtable h = new Hashtable();
+            Hashtable pairs = new Hashtable();
 
             for (int i = 0; i < measured.Count; i++)
             {
@@ -624,7 +624,7 @@ namespace VO3.Windows.SWMM
                 {
                     // The measured value is stored in X. Y holds double.MaxValue as an "unpaired"
                     // mark until a modeled value at the same time fills it.
-                    h.Add(xValue, new PointPair(value, double.MaxValue));
+                    pairs.Add(xValue, new PointPair(value, double.MaxValue));
                 }
             }
 
@@ -634,22 +634,22 @@ namespace VO3.Windows.SWMM
                 double xValue = modeled[i].X;
 
                 if (value != double.MaxValue && xValue >= xMinLimit && xValue <= xMaxLimit
-                    && h.ContainsKey(xValue))
+                    && pairs.ContainsKey(xValue))
                 {
                     // When ignoreNegativeLevel is set and the config Type converts to 1, a modeled
                     // value is not paired where the measured value is negative. That time then
                     // stays unpaired and drops out of every sum below.
                     if(!(Convert.ToInt32(CalibrationConfig.Type) == 1 & ignoreNegativeLevel 
-                        && (h[xValue] as PointPair).X < 0 )
+                        && (pairs[xValue] as PointPair).X < 0 )
                         )
-                        (h[xValue] as PointPair).Y = value;
+                        (pairs[xValue] as PointPair).Y = value;
                 }
             }
 
             int curCnt = 0;
             double xAvg = 0;
             double yAvg = 0;
-            foreach (PointPair p in h.Values)
+            foreach (PointPair p in pairs.Values)
             {
                 if (p.Y != double.MaxValue)
                 {
@@ -670,12 +670,12 @@ namespace VO3.Windows.SWMM
             double sumSquareResidual = 0.0;
             double sumSquareDiffObs = 0.0;
 
+            double sumModeled = 0;
             double sumMeasured = 0;
-            double sumModeled_Measured = 0;
 
             double sum = 0;
 
-            foreach (PointPair p in h.Values)
+            foreach (PointPair p in pairs.Values)
             {
                 if (p.Y != double.MaxValue)
                 {
@@ -685,8 +685,8 @@ namespace VO3.Windows.SWMM
                     sumDiffResidual += Math.Pow((p.X - p.Y), 2.0);
                     sumSquareResidual += Math.Pow((p.X - xAvg), 2.0);
 
-                    sumMeasured += p.Y;
-                    sumModeled_Measured += p.X;
+                    sumModeled += p.Y;
+                    sumMeasured += p.X;
 
                     sum += p.X;
                 }
@@ -698,10 +698,10 @@ namespace VO3.Windows.SWMM
             // NSE is 1 minus the squared errors over the measured variance about its mean. For
             // example, measured 1,3 and modeled 2,2 give 1 - 2/2 = 0.
             nse = 1.0 - (sumDiffResidual / sumSquareResidual);
-            // By what the sums hold (modeled in sumMeasured, measured in sumModeled_Measured and
+            // By what the sums hold (modeled in sumModeled, measured in sumMeasured and
             // sum), this is (modeled total - measured total) / measured total * 100. Measured
             // totalling 10 and modeled 12 gives 20.
-            perdiff = ((sumMeasured - sumModeled_Measured) / sum) * 100.0;
+            perdiff = ((sumModeled - sumMeasured) / sum) * 100.0;
         }
 
         /// <summary>
