@@ -54,7 +54,7 @@ namespace VO3.Windows.COtthymo
         /// </summary>
         public Boolean validateOperation(VO3.BusinessObjects.Glyph glyph)
         {
-            bool flag = false;
+            bool isValid = false;
             // Parents are sorted by NHYD so that the Junction check below always looks at the
             // parent with the lowest NHYD.
             var parentGlyphs = new List<VO3.BusinessObjects.Glyph>(glyph.ParentGlyphs.OrderBy(item => item.NHYD).Distinct());
@@ -63,16 +63,16 @@ namespace VO3.Windows.COtthymo
             {
                 // A Junction qualifies only if its first parent after sorting is a NasHyd or
                 // StandHyd; parents after the first are ignored.
-                flag = parentGlyphs.Count > 0 && (parentGlyphs[0] is NasHyd || parentGlyphs[0] is StandHyd);
+                isValid = parentGlyphs.Count > 0 && (parentGlyphs[0] is NasHyd || parentGlyphs[0] is StandHyd);
             }
             else if (glyph is AddHyd)
             {
                 // An AddHyd qualifies if any of its parents is a NasHyd or StandHyd.
-                flag = parentGlyphs.Any(g => (g is NasHyd || g is StandHyd));
+                isValid = parentGlyphs.Any(g => (g is NasHyd || g is StandHyd));
             }
 
 
-            return flag;
+            return isValid;
         }
 
         public bool IsOperation
