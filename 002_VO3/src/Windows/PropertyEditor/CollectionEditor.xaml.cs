@@ -175,7 +175,7 @@ namespace VO3.Windows.PropertyEditor
 
         private void bnOK_Click(object sender, RoutedEventArgs e)
         {
-            var tmptype = _datagrid.DataContext.GetType(); var temcollectiontype = new[] { tmptype, _type};
+            var collectionType = _datagrid.DataContext.GetType(); var knownTypes = new[] { collectionType, _type};
 
             // The object's string indexer returns the validation error for the property, or null
             // or empty when it is valid.
@@ -196,33 +196,33 @@ namespace VO3.Windows.PropertyEditor
 
             // A fresh collection of the same runtime type is filled from the sorted view, so the
             // saved order matches what the user sees.
-            object tmpcollection = _datagrid.DataContext is DataTable ? (object)((DataTable)_datagrid.DataContext).Clone() : Activator.CreateInstance(tmptype);
-            var tmp=CollectionViewSource.GetDefaultView(_datagrid.ItemsSource);
+            object newCollection = _datagrid.DataContext is DataTable ? (object)((DataTable)_datagrid.DataContext).Clone() : Activator.CreateInstance(collectionType);
+            var view=CollectionViewSource.GetDefaultView(_datagrid.ItemsSource);
 
-            var mi=tmptype.GetMethod("Add");
+            var addMethod=collectionType.GetMethod("Add");
 
-            if (tmp.MoveCurrentToFirst())
+            if (view.MoveCurrentToFirst())
             {
                 do
                 {
                     // The new-row placeholder is a marker for the grid's blank input row, not a
                     // data item, so it must not be added.
-                    if (tmp.CurrentItem != CollectionView.NewItemPlaceholder)
+                    if (view.CurrentItem != CollectionView.NewItemPlaceholder)
                     {
-                        if (tmpcollection is DataTable)
-                            ((DataTable)tmpcollection).ImportRow(((DataRowView)tmp.CurrentItem).Row);
+                        if (newCollection is DataTable)
+                            ((DataTable)newCollection).ImportRow(((DataRowView)view.CurrentItem).Row);
                         else
-                            mi.Invoke(tmpcollection,new []{tmp.CurrentItem});
+                            addMethod.Invoke(newCollection,new []{view.CurrentItem});
                     }
-                } while (tmp.MoveCurrentToNext());
+                } while (view.MoveCurrentToNext());
             }
 
             for (int i = 0; i < _sourceObjects.Length; i++)
             {
                 // Each object gets its own deserialized copy, so no two objects share one
                 // collection instance.
-                tmpcollection = tmpcollection.CompressedSerialize<object>(temcollectiontype, null).CompressedDeserialize<object>(temcollectiontype, _contractResolver);
-                _sourceObjects[i].GetType().GetProperty(_propertyName).SetValue(_sourceObjects[i],tmpcollection,null);
+                newCollection = newCollection.CompressedSerialize<object>(knownTypes, null).CompressedDeserialize<object>(knownTypes, _contractResolver);
+                _sourceObjects[i].GetType().GetProperty(_propertyName).SetValue(_sourceObjects[i],newCollection,null);
             }
 
             _sourceObjects[0].EndEdit();
