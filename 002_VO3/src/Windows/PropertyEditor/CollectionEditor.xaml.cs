@@ -196,7 +196,7 @@ namespace VO3.Windows.PropertyEditor
 
             // A fresh collection of the same runtime type is filled from the sorted view, so the
             // saved order matches what the user sees.
-            object newCollection = _datagrid.DataContext is DataTable ? (object)((DataTable)_datagrid.DataContext).Clone() : Activator.CreateInstance(collectionType);
+            object newCollection = _datagrid.DataContext is DataTable ? ((DataTable)_datagrid.DataContext).Clone() : Activator.CreateInstance(collectionType);
             var view=CollectionViewSource.GetDefaultView(_datagrid.ItemsSource);
 
             var addMethod=collectionType.GetMethod("Add");
