@@ -61,8 +61,8 @@ namespace VO3.Windows.COtthymo
                 // when the dialog returns true.
                 var para = oldParameter.Clone() as BusinessObjects.COtthymo.Parameters.SinusoidalParameter;
                 var wnd = new SinusoidalParameterEditor(para);
-                var b = wnd.ShowDialog();
-                if (b.HasValue && b.Value)
+                var dialogResult = wnd.ShowDialog();
+                if (dialogResult.HasValue && dialogResult.Value)
                 {
                     oldParameter.Min = para.Min;
                     oldParameter.Max = para.Max;
@@ -98,8 +98,8 @@ namespace VO3.Windows.COtthymo
                 }
 
                 var wnd = new MonthlyDataEditor(newMonthlyValues);
-                var b = wnd.ShowDialog();
-                if (b.HasValue && b.Value)
+                var dialogResult = wnd.ShowDialog();
+                if (dialogResult.HasValue && dialogResult.Value)
                 {
                     for (int i = 0; i < monthlyValues.Count; i++)
                     {
