@@ -99,8 +99,8 @@ namespace VO3.Windows.COtthymo
                     {
                         var r = i.Current;
 
-                        var c = ColorRotator.GetNextColor();
-                        var clr = System.Windows.Media.Color.FromArgb(c.A, c.R, c.G, c.B);
+                        var nextColor = ColorRotator.GetNextColor();
+                        var clr = System.Windows.Media.Color.FromArgb(nextColor.A, nextColor.R, nextColor.G, nextColor.B);
                         System.Windows.Media.Color ccClr = new System.Windows.Media.Color();
                         var compData = existingComparison.ScenarioRun.Where(e => e.RunName == r.Run.Name && e.ScenarioName == r.Scenario.Name);
 
@@ -221,8 +221,8 @@ namespace VO3.Windows.COtthymo
                     var existCOttRun = item as RunGroupContinuousOtthymo;
                     if (existCOttRun.HasData())
                     {
-                        var c = ColorRotator.GetNextColor();
-                        var clr = System.Windows.Media.Color.FromArgb(c.A, c.R, c.G, c.B);
+                        var nextColor = ColorRotator.GetNextColor();
+                        var clr = System.Windows.Media.Color.FromArgb(nextColor.A, nextColor.R, nextColor.G, nextColor.B);
                         var wrapper = new ScenarioRunWrapper { Scenario = scenario, Run = item as IRun, Color = clr, IsChecked = existCOttRun.IsSimiarTo(defRun as RunGroupContinuousOtthymo) };
 
                         // Each check change validates the checked set. It then drops the caches
