@@ -1067,14 +1067,14 @@ namespace VO3.Windows.COtthymo
                 // adds nothing to the project.
                 if (_scenarioComparison == null)
                 {
-                    var ownerWindow = new ScenarioComparisonName { Owner = Application.Current.MainWindow };
-                    ownerWindow.ShowDialog();
+                    var nameDialog = new ScenarioComparisonName { Owner = Application.Current.MainWindow };
+                    nameDialog.ShowDialog();
 
-                    if (ownerWindow.DialogResult.HasValue && ownerWindow.DialogResult.Value == true)
+                    if (nameDialog.DialogResult.HasValue && nameDialog.DialogResult.Value == true)
                     {
                         // saveComparison creates the object, so the name can only be set after it.
                         saveComparison();
-                        _scenarioComparison.Name = ownerWindow.SCName;
+                        _scenarioComparison.Name = nameDialog.SCName;
                         OnPropertyChanged("Title");
                         Project.ActiveProject.ScenarioComparisons.Add(_scenarioComparison);
                         MessageBox.Show("Scenario comparsion is saved to project. It could be found in the Project Manager.", VO3.Properties.Resources.VO3_MESSAGE_S_SAVE, MessageBoxButton.OK, MessageBoxImage.Asterisk, MessageBoxResult.OK);
