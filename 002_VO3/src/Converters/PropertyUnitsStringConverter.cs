@@ -35,9 +35,8 @@ namespace VO3.Converters
             PropertyInfo p = null;
             try
             {
-                object o = value;
                 // A null value or parameter throws here. The empty catch then returns "".
-                p = o.GetType().GetProperty(parameter as string);
+                p = value.GetType().GetProperty(parameter as string);
 
                 if (p != null)
                 {
