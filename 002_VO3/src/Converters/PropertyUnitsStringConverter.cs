@@ -32,15 +32,15 @@ namespace VO3.Converters
             string result = "";
 
             object[] arrUnits = null;
-            PropertyInfo p = null;
+            PropertyInfo property = null;
             try
             {
                 // A null value or parameter throws here. The empty catch then returns "".
-                p = value.GetType().GetProperty(parameter as string);
+                property = value.GetType().GetProperty(parameter as string);
 
-                if (p != null)
+                if (property != null)
                 {
-                    arrUnits = p.GetCustomAttributes(typeof(PropertyUnitsAttribute), false);
+                    arrUnits = property.GetCustomAttributes(typeof(PropertyUnitsAttribute), false);
                     // Metric or imperial follows the active scenario, not the bound object. Only
                     // the first PropertyUnitsAttribute is read.
                     if (arrUnits.Length > 0)
