@@ -119,7 +119,7 @@ namespace VO3.Windows.PropertyEditor
                 }
                 else
                 {
-                    object list = Activator.CreateInstance(targetType);
+                    object newCollection = Activator.CreateInstance(targetType);
                     ICollectionView collectionView;
                     collectionView = CollectionViewSource.GetDefaultView(((VALRENODataGrid)_dgLandUse).ItemsSource);
                     MethodInfo addMethod = targetType.GetMethod("Add");
@@ -130,7 +130,7 @@ namespace VO3.Windows.PropertyEditor
                         {
                             if (collectionView.CurrentItem != CollectionView.NewItemPlaceholder)
                             {
-                                addMethod.Invoke(list, new object[] { collectionView.CurrentItem });
+                                addMethod.Invoke(newCollection, new object[] { collectionView.CurrentItem });
                             }
                         } while (collectionView.MoveCurrentToNext());
                     }
@@ -139,8 +139,8 @@ namespace VO3.Windows.PropertyEditor
                     {
                         // Each target object gets its own serialized copy, so the selected objects
                         // never share one collection instance.
-                        list = VALRENO.Functions.CompressedDeserialize<object>(VALRENO.Functions.CompressedSerialize<object>(list, concreteTypes, null), concreteTypes, _contractResolver);
-                        _sourceObjects[index].GetType().GetProperty(_propertyName).SetValue(_sourceObjects[index], list, null);
+                        newCollection = VALRENO.Functions.CompressedDeserialize<object>(VALRENO.Functions.CompressedSerialize<object>(newCollection, concreteTypes, null), concreteTypes, _contractResolver);
+                        _sourceObjects[index].GetType().GetProperty(_propertyName).SetValue(_sourceObjects[index], newCollection, null);
                     }
                     // Only the first object has its edit ended.
                     _sourceObjects[0].EndEdit();
