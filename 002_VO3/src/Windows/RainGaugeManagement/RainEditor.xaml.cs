@@ -350,14 +350,14 @@ namespace VO3.Windows.RainGaugeManagement
             {
                 // The items are copied first because removing storms changes the bound
                 // SelectedItems collection while it is being iterated.
-                var list = storms.OfType<Storm>().ToList();
+                var stormsToDelete = storms.OfType<Storm>().ToList();
                 // The selection is cleared first so the handler is removed from storms that are
                 // about to be deleted.
                 SelectedStorm = null;
                 // Change detection is turned off for the batch of removals and turned back on
                 // afterwards. An exception from the confirmation path would leave it disabled.
                 Project.ActiveProject.DBContext.Configuration.AutoDetectChangesEnabled = false;
-                foreach (var storm in list)
+                foreach (var storm in stormsToDelete)
                 {
                     try
                     {
