@@ -274,12 +274,12 @@ namespace VO3.Windows.SWMM
                         // assumed to share the same length and timestamps. If nothing is both
                         // visible and selected, lists is empty, the indexer throws, and the catch
                         // only logs it, leaving a file with just the header line.
-                        var list = lists[0];
-                        for (int i = 0; i < list.Count; i++)
+                        var firstSeries = lists[0];
+                        for (int i = 0; i < firstSeries.Count; i++)
                         {
                             // The first column holds the timestamps of the first exported series
                             // only; the other series contribute values alone.
-                            writer.Write(list[i].DateTime);
+                            writer.Write(firstSeries[i].DateTime);
 
                             foreach (var item in lists)
                             {
