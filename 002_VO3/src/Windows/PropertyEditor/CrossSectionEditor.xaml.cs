@@ -34,19 +34,19 @@ namespace VO3.Windows.PropertyEditor
             // Each table is replaced on the channel by a working copy before the grids bind to it.
             // The chart reads _channel and so shows the copy, and the instance that existed when
             // the dialog opened is left untouched.
-            object clone1 = getClonedTable(_channel, "DistanceElevationTable");
-            _datagrid.DataContext = clone1;
+            object distanceElevationClone = getClonedTable(_channel, "DistanceElevationTable");
+            _datagrid.DataContext = distanceElevationClone;
             // An empty Binding binds ItemsSource to the DataContext itself, which is the cloned
             // table.
             BindingOperations.SetBinding(_datagrid, ThirdParty.Controls.VALRENODataGrid.ItemsSourceProperty, new Binding());
-            object clone2 = getClonedTable(_channel, "RoughnessSegmentTable");
-            _datagrid_manning.DataContext = clone2;
+            object roughnessSegmentClone = getClonedTable(_channel, "RoughnessSegmentTable");
+            _datagrid_manning.DataContext = roughnessSegmentClone;
             BindingOperations.SetBinding(_datagrid_manning, ThirdParty.Controls.VALRENODataGrid.ItemsSourceProperty, new Binding());
 
             // Columns are built from the element type. The numbers passed are 20 for the point
             // table and 6 for the segment table.
-            _datagrid.SetupDataGridColumns(Functions.GetElementType(clone1.GetType()), 20);
-            _datagrid_manning.SetupDataGridColumns(Functions.GetElementType(clone2.GetType()), 6);
+            _datagrid.SetupDataGridColumns(Functions.GetElementType(distanceElevationClone.GetType()), 20);
+            _datagrid_manning.SetupDataGridColumns(Functions.GetElementType(roughnessSegmentClone.GetType()), 6);
         }
         /// <summary>
         /// Replaces the named property on obj with a copy and returns that copy. A DataTable is
@@ -79,9 +79,9 @@ namespace VO3.Windows.PropertyEditor
         static void saveClonedTable(object obj, string propertyName, System.ComponentModel.ICollectionView view)
         {
             var ppTable = obj.GetType().GetProperty(propertyName);
-            var t = ppTable.PropertyType;
-            var clone = Activator.CreateInstance(t);
-            var miAdd = t.GetMethod("Add");
+            var tableType = ppTable.PropertyType;
+            var clone = Activator.CreateInstance(tableType);
+            var miAdd = tableType.GetMethod("Add");
 
             // An empty view fails MoveCurrentToFirst, so an empty collection is saved.
             if (view.MoveCurrentToFirst())
@@ -119,10 +119,10 @@ namespace VO3.Windows.PropertyEditor
                 view.SortDescriptions.Add(new SortDescription("Distance", ListSortDirection.Ascending));
                 view.Refresh();
 
-                var view2 = CollectionViewSource.GetDefaultView(_datagrid_manning.ItemsSource);
-                view2.SortDescriptions.Clear();
-                view2.SortDescriptions.Add(new SortDescription("SegmentDistance", ListSortDirection.Ascending));
-                view2.Refresh();
+                var roughnessView = CollectionViewSource.GetDefaultView(_datagrid_manning.ItemsSource);
+                roughnessView.SortDescriptions.Clear();
+                roughnessView.SortDescriptions.Add(new SortDescription("SegmentDistance", ListSortDirection.Ascending));
+                roughnessView.Refresh();
             }
             catch (Exception ex)
             {
@@ -150,12 +150,12 @@ namespace VO3.Windows.PropertyEditor
         {
             // IDataErrorInfo returns an empty string or null when a column has no error. Only the
             // first table's message is added to the text shown to the user.
-            string erross = ((IDataErrorInfo)_channel)["DistanceElevationTable"];
-            string erross2 = ((IDataErrorInfo)_channel)["RoughnessSegmentTable"];
+            string distanceElevationErrors = ((IDataErrorInfo)_channel)["DistanceElevationTable"];
+            string roughnessSegmentErrors = ((IDataErrorInfo)_channel)["RoughnessSegmentTable"];
 
-            if (!string.IsNullOrEmpty(erross) || !string.IsNullOrEmpty(erross2))
+            if (!string.IsNullOrEmpty(distanceElevationErrors) || !string.IsNullOrEmpty(roughnessSegmentErrors))
             {
-                MessageBox.Show(VO3.Properties.Resources.BO_E_FIXERRORS + erross, Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show(VO3.Properties.Resources.BO_E_FIXERRORS + distanceElevationErrors, Title, MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
 
@@ -237,43 +237,43 @@ namespace VO3.Windows.PropertyEditor
                 textObj.FontSpec.FontColor = color;
                 pane.GraphObjList.Add(textObj);
 
-                ArrowObj arrowObj1 = new ArrowObj(color, 10, x - xOffset, yMannaing, xMinSeg, yMannaing);
-                arrowObj1.IsClippedToChartRect = true;
-                pane.GraphObjList.Add(arrowObj1);
-                ArrowObj arrowObj2 = new ArrowObj(color, 10, x + xOffset, yMannaing, xMaxSeg, yMannaing);
-                arrowObj2.IsClippedToChartRect = true;
-                pane.GraphObjList.Add(arrowObj2);
+                ArrowObj leftArrow = new ArrowObj(color, 10, x - xOffset, yMannaing, xMinSeg, yMannaing);
+                leftArrow.IsClippedToChartRect = true;
+                pane.GraphObjList.Add(leftArrow);
+                ArrowObj rightArrow = new ArrowObj(color, 10, x + xOffset, yMannaing, xMaxSeg, yMannaing);
+                rightArrow.IsClippedToChartRect = true;
+                pane.GraphObjList.Add(rightArrow);
             }
         }
         void addLeftRightOverbank(GraphPane pane)
         {
-            var point1 = _channel.LeftOverbank;
-            var point2 = _channel.RightOverbank;
-            var pts1 = new PointPairList();
+            var leftOverbank = _channel.LeftOverbank;
+            var rightOverbank = _channel.RightOverbank;
+            var overbankPoints = new PointPairList();
 
             // An overbank point is plotted only when its elevation is above 0. Points at or below
             // zero are left off the chart.
-            if (point1.Elevation > 0)
-                pts1.Add(Convert.ToDouble(point1.Distance), Convert.ToDouble(point1.Elevation));
-            if (point2.Elevation > 0)
-                pts1.Add(Convert.ToDouble(point2.Distance), Convert.ToDouble(point2.Elevation));
+            if (leftOverbank.Elevation > 0)
+                overbankPoints.Add(Convert.ToDouble(leftOverbank.Distance), Convert.ToDouble(leftOverbank.Elevation));
+            if (rightOverbank.Elevation > 0)
+                overbankPoints.Add(Convert.ToDouble(rightOverbank.Distance), Convert.ToDouble(rightOverbank.Elevation));
 
-            var curve1 = pane.AddCurve(string.Empty, pts1, System.Drawing.Color.Red);
-            (curve1 as LineItem).Line.IsVisible = false;
-            (curve1 as LineItem).Symbol.Type = SymbolType.Square;
-            (curve1 as LineItem).Symbol.Size = 5;
-            (curve1 as LineItem).Symbol.Fill = new Fill(System.Drawing.Color.Red);
+            var overbankCurve = pane.AddCurve(string.Empty, overbankPoints, System.Drawing.Color.Red);
+            (overbankCurve as LineItem).Line.IsVisible = false;
+            (overbankCurve as LineItem).Symbol.Type = SymbolType.Square;
+            (overbankCurve as LineItem).Symbol.Size = 5;
+            (overbankCurve as LineItem).Symbol.Fill = new Fill(System.Drawing.Color.Red);
         }
         void addCrossSection(GraphPane pane)
         {
             // Points are read through the grid's sorted view, so the line is drawn in ascending
             // distance order.
-            var pts2 = getPointsFromDataGrid(_datagrid, "Distance", "Elevation");
+            var crossSectionPoints = getPointsFromDataGrid(_datagrid, "Distance", "Elevation");
             // Add pts
-            var curve2 = pane.AddCurve(string.Empty, pts2, System.Drawing.Color.Blue);
-            (curve2 as LineItem).Symbol.Type = SymbolType.Square;
-            (curve2 as LineItem).Symbol.Size = 5;
-            (curve2 as LineItem).Symbol.Fill = new Fill(System.Drawing.Color.Black);
+            var crossSectionCurve = pane.AddCurve(string.Empty, crossSectionPoints, System.Drawing.Color.Blue);
+            (crossSectionCurve as LineItem).Symbol.Type = SymbolType.Square;
+            (crossSectionCurve as LineItem).Symbol.Size = 5;
+            (crossSectionCurve as LineItem).Symbol.Fill = new Fill(System.Drawing.Color.Black);
         }
         private GraphPane CreateGraphPane()
         {
@@ -344,7 +344,7 @@ namespace VO3.Windows.PropertyEditor
         }
         PointPairList getPointsFromDataGrid(ThirdParty.Controls.VALRENODataGrid grid, string propertyNameX, string propertyNameY)
         {
-            PointPairList pts1 = new PointPairList();
+            PointPairList points = new PointPairList();
             Type itemType = Functions.GetElementType(grid.ItemsSource.GetType());
             PropertyInfo propertyX = itemType.GetProperty(propertyNameX);
             PropertyInfo propertyY = itemType.GetProperty(propertyNameY);
@@ -359,11 +359,11 @@ namespace VO3.Windows.PropertyEditor
                         continue;
                     double x = Convert.ToDouble(propertyX.GetValue(view.CurrentItem, null));
                     double y = Convert.ToDouble(propertyY.GetValue(view.CurrentItem, null));
-                    pts1.Add(x, y);
+                    points.Add(x, y);
                 }
                 while (view.MoveCurrentToNext());
             }
-            return pts1;
+            return points;
         }
     }
 }
