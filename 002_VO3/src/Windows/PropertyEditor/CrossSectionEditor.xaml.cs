@@ -259,10 +259,10 @@ namespace VO3.Windows.PropertyEditor
                 overbankPoints.Add(Convert.ToDouble(rightOverbank.Distance), Convert.ToDouble(rightOverbank.Elevation));
 
             var overbankCurve = pane.AddCurve(string.Empty, overbankPoints, System.Drawing.Color.Red);
-            (overbankCurve as LineItem).Line.IsVisible = false;
-            (overbankCurve as LineItem).Symbol.Type = SymbolType.Square;
-            (overbankCurve as LineItem).Symbol.Size = 5;
-            (overbankCurve as LineItem).Symbol.Fill = new Fill(System.Drawing.Color.Red);
+            overbankCurve.Line.IsVisible = false;
+            overbankCurve.Symbol.Type = SymbolType.Square;
+            overbankCurve.Symbol.Size = 5;
+            overbankCurve.Symbol.Fill = new Fill(System.Drawing.Color.Red);
         }
         void addCrossSection(GraphPane pane)
         {
@@ -271,9 +271,9 @@ namespace VO3.Windows.PropertyEditor
             var crossSectionPoints = getPointsFromDataGrid(_datagrid, "Distance", "Elevation");
             // Add pts
             var crossSectionCurve = pane.AddCurve(string.Empty, crossSectionPoints, System.Drawing.Color.Blue);
-            (crossSectionCurve as LineItem).Symbol.Type = SymbolType.Square;
-            (crossSectionCurve as LineItem).Symbol.Size = 5;
-            (crossSectionCurve as LineItem).Symbol.Fill = new Fill(System.Drawing.Color.Black);
+            crossSectionCurve.Symbol.Type = SymbolType.Square;
+            crossSectionCurve.Symbol.Size = 5;
+            crossSectionCurve.Symbol.Fill = new Fill(System.Drawing.Color.Black);
         }
         private GraphPane CreateGraphPane()
         {
