@@ -572,31 +572,31 @@ namespace VO3.Windows.SWMM
                 waterQualityGraphPane.BarSettings.ClusterScaleWidthAuto = false;
 
                 var groundCurve = waterQualityGraphPane.AddCurve(string.Empty, _nodeGroundLevelElevation, Color.Green, SymbolType.None);
-                ((groundCurve as LineItem).Line as Line).Width = 2.0f;
-                ((groundCurve as LineItem).Line as Line).IsAntiAlias = true;
+                groundCurve.Line.Width = 2.0f;
+                groundCurve.Line.IsAntiAlias = true;
 
                 var nodeCurve = waterQualityGraphPane.AddCurve(string.Empty, _nodeElevation, Color.Black, SymbolType.None);
-                ((nodeCurve as LineItem).Line as Line).Width = 2.0f;
-                ((nodeCurve as LineItem).Line as Line).IsAntiAlias = true;
+                nodeCurve.Line.Width = 2.0f;
+                nodeCurve.Line.IsAntiAlias = true;
 
                 var conduitCurve = waterQualityGraphPane.AddCurve(string.Empty, _linkElevation, Color.Purple, SymbolType.None);
-                ((conduitCurve as LineItem).Line as Line).Width = 2.0f;
-                ((conduitCurve as LineItem).Line as Line).IsAntiAlias = true;
+                conduitCurve.Line.Width = 2.0f;
+                conduitCurve.Line.IsAntiAlias = true;
                 if(_hydraulicGradeLineElevation.Count>0)
                 {
                     var hydraulicGradeLineCurve = waterQualityGraphPane.AddCurve(string.Empty, _hydraulicGradeLineElevation, Color.Red, SymbolType.None);
-                    ((hydraulicGradeLineCurve as LineItem).Line as Line).Width = 2.0f;
-                    ((hydraulicGradeLineCurve as LineItem).Line as Line).IsAntiAlias = true;
+                    hydraulicGradeLineCurve.Line.Width = 2.0f;
+                    hydraulicGradeLineCurve.Line.IsAntiAlias = true;
                 }
                 if (_waterDepthLineElevation.Count > 0)
                 {
                     var waterLowerLineCurve = waterQualityGraphPane.AddCurve(string.Empty, _waterDepthLowerElevation, Color.DeepSkyBlue, SymbolType.None);
-                    ((waterLowerLineCurve as LineItem).Line as Line).Width = 1.0f;
-                    (waterLowerLineCurve as LineItem).Line.Fill = new Fill(Color.White);
+                    waterLowerLineCurve.Line.Width = 1.0f;
+                    waterLowerLineCurve.Line.Fill = new Fill(Color.White);
                     var waterLineCurve = waterQualityGraphPane.AddCurve(string.Empty, _waterDepthLineElevation, Color.DeepSkyBlue, SymbolType.None);
-                    ((waterLineCurve as LineItem).Line as Line).Width = 1.0f;
-                    ((waterLineCurve as LineItem).Line as Line).IsAntiAlias = true;
-                    (waterLineCurve as LineItem).Line.Fill = new Fill(Color.DeepSkyBlue);
+                    waterLineCurve.Line.Width = 1.0f;
+                    waterLineCurve.Line.IsAntiAlias = true;
+                    waterLineCurve.Line.Fill = new Fill(Color.DeepSkyBlue);
                 }
 
                 DataGridSources = null;
