@@ -283,10 +283,10 @@ namespace VO3.Windows.SWMM
 								dateFormat = "{0:yyyy-MM},{1:F2},{2:F3},{3:F3}";
 							}
 
-							var dateFormat2 = ",{0:F3}";
+							var groundwaterFormat = ",{0:F3}";
 
 							// The GW column is written only for wetland water-level configs.
-							var F1 = (this.CalibrationConfig.IsWetlandWaterLevel);
+							var writeGroundwater = (this.CalibrationConfig.IsWetlandWaterLevel);
 
 							sw.WriteLine("Time, Rainfall, Measured, Modeled, GW");
 
@@ -329,9 +329,9 @@ namespace VO3.Windows.SWMM
 								sw.Write(dateFormat, dataR[i].DateTime, dataR[i].Value, measured == double.MaxValue ? -99.0 : measured, dataM[i].Value);
 
 
-								if (F1 && i < dataGW.Count)
+								if (writeGroundwater && i < dataGW.Count)
 								{
-									sw.Write(dateFormat2, dataGW[i].Value);
+									sw.Write(groundwaterFormat, dataGW[i].Value);
 								}
 
 								sw.WriteLine();
