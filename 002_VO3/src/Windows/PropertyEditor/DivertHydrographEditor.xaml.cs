@@ -250,15 +250,15 @@ namespace VO3.Windows.PropertyEditor
                         // place: two Moves, re-reading the second index because the first Move
                         // shifts it. With order A,B,C, picking C in the box that showed A gives
                         // C,B,A.
-                        int index1 = _divert.ChildGlyphs.IndexOf(added);
-                        int index2 = _divert.ChildGlyphs.IndexOf(removed);
+                        int addedIndex = _divert.ChildGlyphs.IndexOf(added);
+                        int removedIndex = _divert.ChildGlyphs.IndexOf(removed);
                         //Move second removed item to the position of the first added one 
-                        _divert.ChildGlyphs.Move(index1, index2);
+                        _divert.ChildGlyphs.Move(addedIndex, removedIndex);
 
                         //Move first added one to the position of the second removed one
                         //We have to re-read the index though
-                        index2 = _divert.ChildGlyphs.IndexOf(removed);
-                        _divert.ChildGlyphs.Move(index2, index1);
+                        removedIndex = _divert.ChildGlyphs.IndexOf(removed);
+                        _divert.ChildGlyphs.Move(removedIndex, addedIndex);
                     }
                 }
                     //Add an outgoing link to the divert if not already present
