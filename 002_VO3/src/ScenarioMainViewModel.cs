@@ -598,7 +598,7 @@ namespace VO3
 
         private void ConvertCNStarExecute()
         {
-            var g = new List<HydroGraph>();
+            var hydrographs = new List<HydroGraph>();
 
             try
             {
@@ -608,7 +608,7 @@ namespace VO3
                 {
                     if (!(item is ScsHyd))
                     {
-                        g.Add(item);
+                        hydrographs.Add(item);
                         // ScsHyd items are left out of the conversion list. StandHyd flags come
                         // from its LossMethod, and other hydrograph types are read by property
                         // name. The flags OR together, so one flagged item is enough to trigger
@@ -638,7 +638,7 @@ namespace VO3
                 // The editor receives only the non-ScsHyd hydrographs collected above. When its
                 // modified-CN check changes, the property grid is reloaded so it shows the edited
                 // values.
-                var dialog = new VO3.Windows.Otthymo.CNStarEditor(g);
+                var dialog = new VO3.Windows.Otthymo.CNStarEditor(hydrographs);
                 dialog.onModifiedCNCheckChanged += (s, e) =>
                 {
                     if (_propertyGridViewModel != null)
@@ -689,7 +689,7 @@ namespace VO3
         }
         private void ConvertCNIIIExecute()
         {
-            var g = new List<HydroGraph>();
+            var hydrographs = new List<HydroGraph>();
 
             try
             {
@@ -698,7 +698,7 @@ namespace VO3
                 {
                     if (!(item is ScsHyd))
                     {
-                        g.Add(item);
+                        hydrographs.Add(item);
                         hasCNStar |= (item is StandHyd) ? ((StandHyd)item).LossMethod.IsCNIII : Convert.ToBoolean(item.GetPropertyValue("IsCNIII"));
                     }
                 }
@@ -712,7 +712,7 @@ namespace VO3
 
                 // Every listed hydrograph is converted, whether or not it was converted before,
                 // once the user has confirmed.
-                foreach (var hyd in g)
+                foreach (var hyd in hydrographs)
                 {
                     if (hyd is StandHyd)
                     {
