@@ -724,7 +724,7 @@ namespace VO3
                         // repeated in the else branch, so both must change together. Running the
                         // conversion twice compounds it: 70 becomes 84, then 84 becomes 92.
                         decimal newCN = ((StandHyd)hyd).LossMethod.Cn;
-                        ((StandHyd)hyd).LossMethod.Cn = Math.Round(Math.Min(100, Math.Max(2, (23 * (decimal)newCN / (10 + 0.13m * (decimal)newCN)))), MidpointRounding.ToEven);
+                        ((StandHyd)hyd).LossMethod.Cn = Math.Round(Math.Min(100, Math.Max(2, (23 * newCN / (10 + 0.13m * newCN)))), MidpointRounding.ToEven);
                         ((StandHyd)hyd).LossMethod.IsCNIII = true;
                     }
                     else
@@ -734,7 +734,7 @@ namespace VO3
                         // hydrograph type keeps Cn and IsCNIII as named properties rather than on
                         // a LossMethod object. Cn must convert to decimal here, or Convert throws
                         // and the whole batch stops in the catch below.
-                        hyd.SetPropertyValue("Cn", Math.Round(Math.Min(100, Math.Max(2, (23 * (decimal)newCN / (10 + 0.13m * (decimal)newCN)))), MidpointRounding.ToEven));
+                        hyd.SetPropertyValue("Cn", Math.Round(Math.Min(100, Math.Max(2, (23 * newCN / (10 + 0.13m * newCN)))), MidpointRounding.ToEven));
                         hyd.SetPropertyValue("IsCNIII", true);
                     }
 
