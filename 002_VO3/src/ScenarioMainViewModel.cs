@@ -693,19 +693,19 @@ namespace VO3
 
             try
             {
-                bool hasCNStar = false;
+                bool hasCNIII = false;
                 foreach (var item in Scenario.ActiveScenario.SelectedGlyphs.OfType<HydroGraph>().ToList())
                 {
                     if (!(item is ScsHyd))
                     {
                         hydrographs.Add(item);
-                        hasCNStar |= (item is StandHyd) ? ((StandHyd)item).LossMethod.IsCNIII : Convert.ToBoolean(item.GetPropertyValue("IsCNIII"));
+                        hasCNIII |= (item is StandHyd) ? ((StandHyd)item).LossMethod.IsCNIII : Convert.ToBoolean(item.GetPropertyValue("IsCNIII"));
                     }
                 }
 
                 // The flag is read from IsCNIII and chooses between the repeat warning and the
                 // first-time prompt. Anything other than Yes leaves all CN values untouched.
-                if (System.Windows.MessageBox.Show(hasCNStar ? "The Converted to CNIII has been applied selected commands. It's not recommanded to do it twice. Do you want to continue?" : "Do you want to convert CN (AMC II) to CN (AMC III)? This is only necessary when reginal storm (e.g. Hazel and Timmins) is used.", "Convert to CNIII", System.Windows.MessageBoxButton.YesNoCancel, System.Windows.MessageBoxImage.Information) != System.Windows.MessageBoxResult.Yes)
+                if (System.Windows.MessageBox.Show(hasCNIII ? "The Converted to CNIII has been applied selected commands. It's not recommanded to do it twice. Do you want to continue?" : "Do you want to convert CN (AMC II) to CN (AMC III)? This is only necessary when reginal storm (e.g. Hazel and Timmins) is used.", "Convert to CNIII", System.Windows.MessageBoxButton.YesNoCancel, System.Windows.MessageBoxImage.Information) != System.Windows.MessageBoxResult.Yes)
                 {
                     return;
                 }
