@@ -31,29 +31,29 @@ namespace VO3.Windows.COtthymo
             {             
                 List<ScenarioRunWrapper> compareList = this._viewModel.SelectedScenarioRuns;
 
-                ScenarioComparisons temp = new ScenarioComparisons();
+                ScenarioComparisons comparison = new ScenarioComparisons();
 
-                temp.Name = ScenarioComparisonName.Text;
+                comparison.Name = ScenarioComparisonName.Text;
                 // Throws if no glyph is selected; the catch below turns that into an error message
                 // and the window stays open.
-                temp.Command = _viewModel.SelectedGlyph.Name;
-                temp.SelectVariable = _viewModel.SelectVariable;
-                temp.ScenarioRun = new List<ScenarioRun>();
+                comparison.Command = _viewModel.SelectedGlyph.Name;
+                comparison.SelectVariable = _viewModel.SelectVariable;
+                comparison.ScenarioRun = new List<ScenarioRun>();
 
                 foreach (ScenarioRunWrapper wrapper in compareList)
                 {
-                    ScenarioRun t = new ScenarioRun();
+                    ScenarioRun scenarioRun = new ScenarioRun();
 
-                    t.ScenarioName = wrapper.Scenario.Name.ToString();
-                    t.RunName = wrapper.Run.Name.ToString();
+                    scenarioRun.ScenarioName = wrapper.Scenario.Name.ToString();
+                    scenarioRun.RunName = wrapper.Run.Name.ToString();
 
-                    temp.ScenarioRun.Add(t);
+                    comparison.ScenarioRun.Add(scenarioRun);
 
                 }
 
                 // The comparison is added only after every run is copied, so a failure partway
                 // leaves the project untouched.
-                Project.ActiveProject.ScenarioComparisons.Add(temp); 
+                Project.ActiveProject.ScenarioComparisons.Add(comparison); 
                 
                 MessageBox.Show("Scenario comparsion is saved to project. It could be found in the Project Manager",
                     Properties.Resources.VO3_MESSAGE_S_SAVE, MessageBoxButton.OK, MessageBoxImage.Asterisk, MessageBoxResult.OK);
