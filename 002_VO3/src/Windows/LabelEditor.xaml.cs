@@ -360,10 +360,10 @@ namespace VO3.Windows
             double rightOffset = Math.Abs(bounds.Width - positionInDraggedItem.X);
 
             Size dragThreshold = new Size(bounds.Width, bounds.Height);
-            Rect r = new Rect(this._click, dragThreshold);
-            r.Offset(-leftOffset, -topOffset);
+            Rect thresholdRect = new Rect(this._click, dragThreshold);
+            thresholdRect.Offset(-leftOffset, -topOffset);
 
-            return !r.Contains(p);
+            return !thresholdRect.Contains(p);
         }
         
         #endregion
