@@ -311,22 +311,22 @@ namespace VO3.Windows
         /// </summary>
         public void GenerateCurveItems(ref double minX, ref double maxX)
         {
-            double rx = double.PositiveInfinity, ry = double.NegativeInfinity;
+            double curveMinX = double.PositiveInfinity, curveMaxX = double.NegativeInfinity;
 
             try
             {
                 foreach (HydrographOutputGlyphViewModel glyph in Glyphs)
                 {
-                    glyph.GenerateCurveItem(ref rx, ref ry);
-                    minX = Math.Min(minX, rx);
-                    maxX = Math.Max(maxX, ry);
+                    glyph.GenerateCurveItem(ref curveMinX, ref curveMaxX);
+                    minX = Math.Min(minX, curveMinX);
+                    maxX = Math.Max(maxX, curveMaxX);
                 }
 
                 foreach (HydrographOutputStormViewModel storm in Storms)
                 {
-                    storm.GenerateCurveItem(ref rx, ref ry);
-                    minX = Math.Min(minX, rx);
-                    maxX = Math.Max(maxX, ry);
+                    storm.GenerateCurveItem(ref curveMinX, ref curveMaxX);
+                    minX = Math.Min(minX, curveMinX);
+                    maxX = Math.Max(maxX, curveMaxX);
                 }
 
                 RefreshGraph();
