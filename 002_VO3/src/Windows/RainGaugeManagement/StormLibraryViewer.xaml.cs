@@ -206,20 +206,20 @@ namespace VO3.Windows.RainGaugeManagement
         {
             if (_viewModel.HasChanges)
             {
-                var rr = MessageBox.Show("There are unsaved changes. Do you want to save these changes before closing library?",
+                var answer = MessageBox.Show("There are unsaved changes. Do you want to save these changes before closing library?",
                     StormLibrary.BusinessObjects.StormLibrary.LibraryName, MessageBoxButton.YesNoCancel, MessageBoxImage.Warning);
 
                 // Cancel keeps the window open with the database closed, and closing again passes
                 // through the same prompt.
-                if (rr == MessageBoxResult.Cancel)
+                if (answer == MessageBoxResult.Cancel)
                 {
                     StormLibrary.BusinessObjects.StormLibrary.Singleton.DBContext.CloseDatabase();
                     e.Cancel = true;
                     return;
                 }
-                else if (rr == MessageBoxResult.Yes)
+                else if (answer == MessageBoxResult.Yes)
                     StormLibrary.BusinessObjects.StormLibrary.Singleton.DBContext.SaveChanges();
-                else if (rr == MessageBoxResult.No)
+                else if (answer == MessageBoxResult.No)
                     StormLibrary.BusinessObjects.StormLibrary.Singleton.DBContext.RejectChanges();
             }
 
