@@ -552,12 +552,12 @@ namespace VO3.Windows.COtthymo
         gPane.AddPieSlice(waterBalance.WaterBalance.Infiltration, System.Drawing.Color.Blue, System.Drawing.Color.White, 45f, 0, "Infiltration");
         foreach (CurveItem curve in gPane.CurveList)
         {
-          PieItem p1 = curve as PieItem;
+          PieItem pieItem = curve as PieItem;
           // The border inflate factor is scaled by the ratio of the new font size to the old one
           // before the size changes to 14, because it reads the old size.
-          p1.LabelDetail.FontSpec.Border.InflateFactor = 14 / p1.LabelDetail.FontSpec.Size;
-          p1.LabelDetail.FontSpec.Size = 14;
-          p1.LabelType = PieLabelType.Name_Value_Percent;
+          pieItem.LabelDetail.FontSpec.Border.InflateFactor = 14 / pieItem.LabelDetail.FontSpec.Size;
+          pieItem.LabelDetail.FontSpec.Size = 14;
+          pieItem.LabelType = PieLabelType.Name_Value_Percent;
         }
       }
       return gPane;
