@@ -360,9 +360,8 @@ namespace VO3.Windows.PropertyEditor
 
             using (var g = zgControl.CreateGraphics())
             {
-                var gc = zgControl;
                 masterPane.SetLayout(g, PaneLayout.SingleColumn);
-                gc.AxisChange();
+                zgControl.AxisChange();
             }
 
             zgControl.Refresh();

@@ -333,9 +333,8 @@ namespace VO3.Windows.PropertyEditor
 
             using (var gr = zgControl.CreateGraphics())
             {
-                var zg = zgControl;
                 master.SetLayout(gr, ZedGraph.PaneLayout.SingleColumn);
-                zg.AxisChange();
+                zgControl.AxisChange();
             }
             zgControl.Refresh();
             zgControl.IsEnableVZoom = false;

@@ -298,9 +298,8 @@ namespace VO3.Windows.PropertyEditor
 
             using (var g = zgControl.CreateGraphics())
             {
-                var gc = zgControl;
                 masterPane.SetLayout(g, PaneLayout.SingleColumn);
-                gc.AxisChange();
+                zgControl.AxisChange();
             }
             // The timer is not re-enabled here. It only restarts when a row change or deletion is
             // raised.
