@@ -478,17 +478,17 @@ namespace VO3.Windows
                     scenarioOtthymo.GlyphAdd(routeReservoir, Unit.Metric, false);
                     glyphDictionary.Add(glyph, routeReservoir);
                 }
-                foreach (Glyph glyph1 in scenario.Glyphs)
+                foreach (Glyph parentGlyph in scenario.Glyphs)
                 {
                     // For each glyph, tabulated channel children are sorted first (false sorts
                     // before true), so links to channels are added before links to other children.
-                    foreach (Glyph glyph2 in glyph1.ChildGlyphs.OrderBy(item => !(item is Conduit && (item as Conduit).Shape.PipeShape == PipeShape.IRREGULAR)))
+                    foreach (Glyph childGlyph in parentGlyph.ChildGlyphs.OrderBy(item => !(item is Conduit && (item as Conduit).Shape.PipeShape == PipeShape.IRREGULAR)))
                     {
                         // Only glyphs that were converted above are linked. Source glyphs of any
                         // other kind are skipped.
-                        if (glyphDictionary.ContainsKey(glyph1) && glyphDictionary.ContainsKey(glyph2))
+                        if (glyphDictionary.ContainsKey(parentGlyph) && glyphDictionary.ContainsKey(childGlyph))
                         {
-                            glyphDictionary[glyph1].AddLink(glyphDictionary[glyph2], false);
+                            glyphDictionary[parentGlyph].AddLink(glyphDictionary[childGlyph], false);
                         }
                     }
                 }
