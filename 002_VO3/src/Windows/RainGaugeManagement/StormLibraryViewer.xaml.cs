@@ -191,9 +191,9 @@ namespace VO3.Windows.RainGaugeManagement
 
             if (parent.Items.Count > 0)
             {
-                foreach (object child1 in parent.Items)
+                foreach (object childItem in parent.Items)
                 {
-                    ItemsControl childControl = parent.ItemContainerGenerator.ContainerFromItem(child1) as ItemsControl;
+                    ItemsControl childControl = parent.ItemContainerGenerator.ContainerFromItem(childItem) as ItemsControl;
                     if (this.SetSelected(childControl, child))
                         return true;
                 }
