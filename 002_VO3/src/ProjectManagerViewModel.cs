@@ -732,10 +732,10 @@ namespace VO3
                     RunGroupSWMM rg = new BusinessObjects.Data.RunGroupSWMM();
                     rg.Scenario = Scenario.ActiveScenario;
                     rg.SetUniqueRunName();
-                    SWMRunEditor run = new SWMRunEditor(rg) { Owner = Application.Current.MainWindow };
+                    SWMRunEditor runEditor = new SWMRunEditor(rg) { Owner = Application.Current.MainWindow };
                     // ShowDialog returns a nullable bool; .Value reads the result the dialog set
                     // on closing.
-                    if (run.ShowDialog().Value == true)
+                    if (runEditor.ShowDialog().Value == true)
                     {
                         Project.RunGroups.Add(rg);
                         Project.DBContext.SaveChanges();
@@ -864,8 +864,8 @@ namespace VO3
             }
             else if (param is RunGroup)
             {
-                SWMRunEditor run = new SWMRunEditor(param as RunGroup) { Owner = Application.Current.MainWindow };
-                run.ShowDialog();
+                SWMRunEditor runEditor = new SWMRunEditor(param as RunGroup) { Owner = Application.Current.MainWindow };
+                runEditor.ShowDialog();
 
                 // Reset ScenarioRuns when RunGroups is changed
                 foreach (var eachScenario in Project.Scenarios.OfType<ScenarioSWMM>())
