@@ -1012,17 +1012,17 @@ namespace VO3
                         Project.RainGroups.Where(group => group.Id == (param as Storm).RainGroupId).First();
                     if (param is StormOtthymo)
                     {
-                        StormOtthymo s = (param as StormOtthymo).Clone() as StormOtthymo;
+                        StormOtthymo stormCopy = (param as StormOtthymo).Clone() as StormOtthymo;
                         // The copy goes to the end of the group: in a group of 3 storms it gets
                         // Order 4.
-                        s.Order = rainGroup.Storms.Count + 1;
-                        rainGroup.Storms.Add(s);
+                        stormCopy.Order = rainGroup.Storms.Count + 1;
+                        rainGroup.Storms.Add(stormCopy);
                     }
                     else if (param is StormContinuousOtthymo)
                     {
-                        StormContinuousOtthymo s = (param as StormContinuousOtthymo).Clone() as StormContinuousOtthymo;
-                        s.Order = rainGroup.Storms.Count + 1;
-                        rainGroup.Storms.Add(s);
+                        StormContinuousOtthymo stormCopy = (param as StormContinuousOtthymo).Clone() as StormContinuousOtthymo;
+                        stormCopy.Order = rainGroup.Storms.Count + 1;
+                        rainGroup.Storms.Add(stormCopy);
                     }
                 }
                 else if (param is BusinessObjects.Data.WaterQuality )
