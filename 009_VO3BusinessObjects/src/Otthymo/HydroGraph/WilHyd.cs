@@ -306,14 +306,14 @@ namespace VO3.BusinessObjects.Otthymo.HydroGraph
             // This leading value is read back as the glyph id slot at the first position.
             para.Add(1);
             para.Add(Convert.ToInt32(NHYD));
-            para.Add((float)(float)DT);
-            para.Add((float)(float)Area);
-            para.Add((float)(float)Dwf);
-            para.Add((float)(int)Bb);
-            para.Add((float)(float)Cn);
-            para.Add((float)(float)Ia);
-            para.Add((float)(float)K);
-            para.Add((float)(float)Tp);
+            para.Add((float)DT);
+            para.Add((float)Area);
+            para.Add((float)Dwf);
+            para.Add((float)Bb);
+            para.Add((float)Cn);
+            para.Add((float)Ia);
+            para.Add((float)K);
+            para.Add((float)Tp);
             // With no rain ordinates, the array holds the ten header values followed by -1.
             for (int i = 0; i < Rain.Count; i++)
                 para.Add(Convert.ToSingle(Rain[i].Rain));

@@ -408,19 +408,19 @@ namespace VO3.BusinessObjects.Otthymo.LID
 
             //Specific Parameters
 
-            template.Add((float)(float)Depth);
-            template.Add((float)(float)Width);
-            template.Add((float)(float)Length);
-            template.Add((float)(float)LTCWidth);
-            template.Add((float)(float)RTCWidth);
-            template.Add((float)(float)SRoughness);
-            template.Add((float)(float)SSlope);
-            template.Add((float)(float)SLInfiltrationRate);
+            template.Add((float)Depth);
+            template.Add((float)Width);
+            template.Add((float)Length);
+            template.Add((float)LTCWidth);
+            template.Add((float)RTCWidth);
+            template.Add((float)SRoughness);
+            template.Add((float)SSlope);
+            template.Add((float)SLInfiltrationRate);
 
-            template.Add((float)(float)Height);
-            template.Add((float)(float)Porosity);
-            template.Add((float)(float)Drawdown);
-            template.Add((float)(float)SoilInfiltrationRate);
+            template.Add((float)Height);
+            template.Add((float)Porosity);
+            template.Add((float)Drawdown);
+            template.Add((float)SoilInfiltrationRate);
 
             // Each table is preceded by its row count, and the rows follow as depth/value pairs.
             // The DepthStorage and DepthLength getters recompute the table on each access,
@@ -454,7 +454,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
 
             template.Add((float)TSSRemovalEfficiency);
             template.Add((float)TPRemovalEfficiency);
-            template.Add((float)(float)Drawdown);
+            template.Add((float)Drawdown);
             template.Add(-1);
 
             return template.ToArray();
