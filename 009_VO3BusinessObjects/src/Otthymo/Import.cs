@@ -151,13 +151,13 @@ namespace VO3.BusinessObjects.Otthymo
                             var hg = scenario.GetGlyphByHydroGraphNumber(id) as HydroGraph.NasHyd;
                             if (hg == null)
                                 continue;
-                            (hg as HydroGraph.NasHyd).N = mc;
+                            hg.N = mc;
                             break;
                         case "SLGI":
                             var lg = scenario.GetGlyphByHydroGraphNumber(id) as HydroGraph.StandHyd;
                             if (lg == null)
                                 continue;
-                            (lg as HydroGraph.StandHyd).Lgi = mc;
+                            lg.Lgi = mc;
                             break;
                         case "CN":
                         case "CNC":
@@ -167,22 +167,22 @@ namespace VO3.BusinessObjects.Otthymo
                             // checked in this order: StandHyd loss method, NasHyd, WilHyd, ScsHyd.
                             var sca = scenario.GetGlyphByHydroGraphNumber(id) as HydroGraph.StandHyd;
                             if (sca != null)
-                                (sca as HydroGraph.StandHyd).LossMethod.Cn = mc;
+                                sca.LossMethod.Cn = mc;
                             else
                             {
                                 var nash = scenario.GetGlyphByHydroGraphNumber(id) as HydroGraph.NasHyd;
                                 if (nash != null)
-                                    (nash as HydroGraph.NasHyd).Cn = mc;
+                                    nash.Cn = mc;
                                 else
                                 {
                                     var wil = scenario.GetGlyphByHydroGraphNumber(id) as HydroGraph.WilHyd;
                                     if (wil != null)
-                                        (wil as HydroGraph.WilHyd).Cn = mc;
+                                        wil.Cn = mc;
                                     else
                                     {
                                         var sc = scenario.GetGlyphByHydroGraphNumber(id) as HydroGraph.ScsHyd;
                                         if (sc != null)
-                                            (sc as HydroGraph.ScsHyd).Cn = mc;
+                                            sc.Cn = mc;
                                     }
                                 }
                             }
