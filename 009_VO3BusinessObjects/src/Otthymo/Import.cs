@@ -841,21 +841,21 @@ namespace VO3.BusinessObjects.Otthymo
         private static bool JustStartCommand(ref RecStruct record, String line)
         {
             bool output = false;
-            String tmpStr;
-            String tmpStr1 = line.Length > 1 ? line.Substring(0, 2) : string.Empty;
+            String commandName;
+            String linePrefix = line.Length > 1 ? line.Substring(0, 2) : string.Empty;
             try
             {
-                tmpStr = GetCommandName(line);
-                if (!string.IsNullOrEmpty(tmpStr) && tmpStr != "FINISH")
+                commandName = GetCommandName(line);
+                if (!string.IsNullOrEmpty(commandName) && commandName != "FINISH")
                 {
-                    record.command = tmpStr;
+                    record.command = commandName;
                     // Parameters are accumulated with a line break after each one, and the storm
                     // and glyph parsers split on those breaks.
                     record.parameterString = record.parameterString + GetParameterString(line) + System.Environment.NewLine;
                 }
                 else
                 {
-                    switch (tmpStr1)
+                    switch (linePrefix)
                     {
                         case "*%":
                             record.position = line;
@@ -985,18 +985,18 @@ namespace VO3.BusinessObjects.Otthymo
             // The first alternative needs at least two digits, so one-digit numbers are matched by
             // the second alternative.
             Regex regexObj = new Regex(@"[0-9]+\.?[0-9]+|\.?[0-9]+");
-            int n = 0;
+            int stormFileCount = 0;
             try
             {
                 MatchCollection matchResults = regexObj.Matches(record.parameterString);
-                n = Convert.ToInt32(Convert.ToDecimal(matchResults[2].Value));
+                stormFileCount = Convert.ToInt32(Convert.ToDecimal(matchResults[2].Value));
                 // The fourth number is only converted, which throws if it is missing and so aborts
                 // the mapping.
                 Convert.ToInt32(Convert.ToDecimal(matchResults[3].Value));
-                if (n > 0)
+                if (stormFileCount > 0)
                 {
                     String[] filePaths = record.parameterString.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-                    for (var i = filePaths.Count() - 1; i > filePaths.Count() - 1 - n; i--)
+                    for (var i = filePaths.Count() - 1; i > filePaths.Count() - 1 - stormFileCount; i--)
                     {
                         _stormMapping.Add("STORM." + (_stormMapping.Count + 1).ToString("D3"), filePaths[i]);
                     }
@@ -1447,7 +1447,7 @@ namespace VO3.BusinessObjects.Otthymo
             {
                 Scenario scenario = null;
                 string line = string.Empty;
-                string tmpStr = string.Empty;
+                string commandName = string.Empty;
                 bool bCommandEnd = false;
                 FileStream fileStream = null;
                 bool bIsMandatoryLineComplete = false;
@@ -1469,7 +1469,7 @@ namespace VO3.BusinessObjects.Otthymo
                     sr.ReadLine();
 
                     line = sr.ReadLine();
-                    tmpStr = GetCommandName(line);
+                    commandName = GetCommandName(line);
                     RecStruct record = new RecStruct();
                     bIsMandatoryLineComplete = false;
                     ClearRecordStruct(ref record);
@@ -1496,10 +1496,10 @@ namespace VO3.BusinessObjects.Otthymo
                             continue;
                         }
 
-                        // tmpStr is recomputed for every line, so this test and the branch below
+                        // commandName is recomputed for every line, so this test and the branch below
                         // use the command name of the current line.
-                        tmpStr = GetCommandName(line);
-                        if (tmpStr != "Invalid Command")
+                        commandName = GetCommandName(line);
+                        if (commandName != "Invalid Command")
                         {
                             // A "*:" line ends the mandatory part of a command. It flushes the
                             // record, and the comment lines that follow are collected by
@@ -1534,14 +1534,14 @@ namespace VO3.BusinessObjects.Otthymo
                                     ClearRecordStruct(ref record);
                                 }
 
-                                if (!string.IsNullOrEmpty(tmpStr))
+                                if (!string.IsNullOrEmpty(commandName))
                                 {
-                                    if (tmpStr == "FINISH")
+                                    if (commandName == "FINISH")
                                         bCommandEnd = true;
                                     else
                                     {
                                         bIsMandatoryLineComplete = true;
-                                        record.command = tmpStr;
+                                        record.command = commandName;
                                         record.parameterString = record.parameterString + GetParameterString(line) + Environment.NewLine;
                                     }
                                 }
