@@ -100,23 +100,23 @@ namespace VO3.BusinessObjects.Otthymo
         /// 16-character key, an Int16 id and a Single value, and reading stops at the "ModifyStorm"
         /// key or at the end of the stream. The 16 characters read before the loop are skipped.
         /// </summary>
-        private static void LoadInfoOnCorrectReal(BinaryReader b, Scenario scenario, List<RainGroup> raingroups)
+        private static void LoadInfoOnCorrectReal(BinaryReader reader, Scenario scenario, List<RainGroup> raingroups)
         {
             String keyName;
-            long stop = b.BaseStream.Length;
+            long stop = reader.BaseStream.Length;
 
             int id;
             int previousId = 0;
-            keyName = new String(b.ReadChars(16));
-            while (b.BaseStream.Position < stop)
+            keyName = new String(reader.ReadChars(16));
+            while (reader.BaseStream.Position < stop)
             {
-                keyName = new String(b.ReadChars(16)).Trim();
+                keyName = new String(reader.ReadChars(16)).Trim();
 
                 if (keyName == "ModifyStorm")
                     break;
-                id = b.ReadInt16();
+                id = reader.ReadInt16();
                 Decimal mc;
-                mc = Convert.ToDecimal(b.ReadSingle());
+                mc = Convert.ToDecimal(reader.ReadSingle());
 
                 if (id != previousId)
                 {
@@ -203,28 +203,28 @@ namespace VO3.BusinessObjects.Otthymo
         /// because an unknown field name throws from the dictionary lookup and leaves the stream
         /// out of step.
         /// </summary>
-        private static ObjectData ReadBlock(BinaryReader b)
+        private static ObjectData ReadBlock(BinaryReader reader)
         {
             var output = new ObjectData();
             output.blockData = new List<BlockData>();
 
-            output.name = new string(b.ReadChars(16)).Trim();
-            output.alph= new string(b.ReadChars(16)).Trim();
-            output.number = b.ReadInt16();
-            output.index = b.ReadInt16();
-            output.status = b.ReadInt16();
+            output.name = new string(reader.ReadChars(16)).Trim();
+            output.alph= new string(reader.ReadChars(16)).Trim();
+            output.number = reader.ReadInt16();
+            output.index = reader.ReadInt16();
+            output.status = reader.ReadInt16();
 
             // An unused Int16 that sits between status and the labels.
-            b.ReadInt16();
+            reader.ReadInt16();
 
             // The labels are not trimmed here. Callers trim them and treat any label containing
             // "__" as empty.
-            output.label1 = new string(b.ReadChars(16));
-            output.label2 = new string(b.ReadChars(16));
-            output.label3 = new string(b.ReadChars(16));
-            output.label4 = new string(b.ReadChars(16));
+            output.label1 = new string(reader.ReadChars(16));
+            output.label2 = new string(reader.ReadChars(16));
+            output.label3 = new string(reader.ReadChars(16));
+            output.label4 = new string(reader.ReadChars(16));
 
-            var totalOtkeys = b.ReadInt32();
+            var totalOtkeys = reader.ReadInt32();
 
             for (int n= 0; n<totalOtkeys; n++)
             {
@@ -233,20 +233,20 @@ namespace VO3.BusinessObjects.Otthymo
                 // The two characters read here fill keyName. The 16-character code after them
                 // fills key, which is the field callers compare against values such as "RA" or
                 // "DS".
-                blockData.keyName = new string(b.ReadChars(2));
-                blockData.key = new string(b.ReadChars(16)).Trim();
-                blockData.cardindex = b.ReadInt16();
-                blockData.caardstatus = b.ReadInt32();
+                blockData.keyName = new string(reader.ReadChars(2));
+                blockData.key = new string(reader.ReadChars(16)).Trim();
+                blockData.cardindex = reader.ReadInt16();
+                blockData.caardstatus = reader.ReadInt32();
                 blockData.values = new List<FieldData>();
 
-                var totalOtInfos = b.ReadInt32();
+                var totalOtInfos = reader.ReadInt32();
 
                 for (var i = 0; i < totalOtInfos; i++)
                 {
                     int Slen;
                     object value = null;
 
-                    var fieldName = new string(b.ReadChars(16)).Trim();
+                    var fieldName = new string(reader.ReadChars(16)).Trim();
 
                     switch (_dataType[fieldName].dataType)
                     {
@@ -255,21 +255,21 @@ namespace VO3.BusinessObjects.Otthymo
                         case FldType.ftSTRING:
                             // Strings carry three Int16 prefixes. Only the last one is used as the
                             // character count.
-                            Slen = b.ReadInt16();
-                            Slen = b.ReadInt16();
-                            Slen = b.ReadInt16();
-                            value = new String(b.ReadChars(Slen)).Trim();
+                            Slen = reader.ReadInt16();
+                            Slen = reader.ReadInt16();
+                            Slen = reader.ReadInt16();
+                            value = new String(reader.ReadChars(Slen)).Trim();
                             break;
                         case FldType.ftSINGLE:
-                            value = b.ReadSingle();
+                            value = reader.ReadSingle();
                             break;
                         case FldType.ftLONG:
                             // Long values are stored as double so they convert later the same way
                             // singles do.
-                            value = Convert.ToDouble(b.ReadInt32());
+                            value = Convert.ToDouble(reader.ReadInt32());
                             break;
                         case FldType.ftINTEGER:
-                            value = b.ReadInt16();
+                            value = reader.ReadInt16();
                             break;
                         case FldType.ftNR:
                             break;
@@ -1240,23 +1240,23 @@ namespace VO3.BusinessObjects.Otthymo
                     scenario = new ScenarioOtthymo(project);
                     scenario.Name = project.GetUniqueScenarioName(Path.GetFileNameWithoutExtension(path));
                     scenario.Description = scenario.Name;
-                    using (var b = new BinaryReader(stream))
+                    using (var reader = new BinaryReader(stream))
                     {
                         // The header text is compared without regard to case. When it does not
                         // match, one extra character is consumed before the fixed-size fields are
                         // read.
-                        if (string.Compare(new String(b.ReadChars(header.Length)), header, true) != 0)
-                            b.ReadChar();
-                        b.ReadInt16();
-                        b.ReadInt16();
-                        b.ReadInt16();
-                        b.ReadInt32();
-                        scenario.IsShowLabel = Convert.ToBoolean(b.ReadInt16());
+                        if (string.Compare(new String(reader.ReadChars(header.Length)), header, true) != 0)
+                            reader.ReadChar();
+                        reader.ReadInt16();
+                        reader.ReadInt16();
+                        reader.ReadInt16();
+                        reader.ReadInt32();
+                        scenario.IsShowLabel = Convert.ToBoolean(reader.ReadInt16());
 
-                        int totalGauges = b.ReadInt16();
+                        int totalGauges = reader.ReadInt16();
                         for (int i = 0; i < totalGauges; i++)
                         {
-                            b.ReadInt16();
+                            reader.ReadInt16();
                         }
                         scenario.RainGauges.Clear();
 
@@ -1282,25 +1282,25 @@ namespace VO3.BusinessObjects.Otthymo
                         }
 
                         // This block is read only to move past it; its content is not used.
-                        ReadBlock(b);
+                        ReadBlock(reader);
 
-                        int totalStorms = b.ReadInt32();
+                        int totalStorms = reader.ReadInt32();
                         for (int i = 0; i < totalStorms; i++)
                         {
                             // The leading Int32 of each stored block is an identifier that is
                             // skipped for storms and modify storms.
-                            b.ReadInt32();
-                            AddStorm(ReadBlock(b), raingroups[i % 10], path);
+                            reader.ReadInt32();
+                            AddStorm(ReadBlock(reader), raingroups[i % 10], path);
                         }
 
-                        int totalGlyphs = b.ReadInt32();
+                        int totalGlyphs = reader.ReadInt32();
                         for (int i = 0; i < totalGlyphs; i++)
                         {
                             // The glyph id is the key that the drawing symbols use for positions
                             // and links. It is separate from the hydrograph number that
                             // GenerateGlyph sets.
-                            int id = b.ReadInt32();
-                            Glyph glyph = GenerateGlyph(ReadBlock(b), scenario, path);
+                            int id = reader.ReadInt32();
+                            Glyph glyph = GenerateGlyph(ReadBlock(reader), scenario, path);
                             if (glyph != null)
                             {
                                 // Glyphs are added here with the last argument false; positions
@@ -1312,16 +1312,16 @@ namespace VO3.BusinessObjects.Otthymo
 
                         // Reads the real-value corrections up to the "ModifyStorm" marker, leaving
                         // the stream positioned at the modify-storm count.
-                        LoadInfoOnCorrectReal(b, scenario, raingroups);
+                        LoadInfoOnCorrectReal(reader, scenario, raingroups);
 
-                        int totalModifyStorms = b.ReadInt32();
+                        int totalModifyStorms = reader.ReadInt32();
                         for (int i = 0; i < totalModifyStorms; i++)
                         {
-                            b.ReadInt32();
+                            reader.ReadInt32();
                             // This uses the same i % 10 / i / 10 mapping as the storms. If a group
                             // holds fewer storms than this needs, the indexer throws and the outer
                             // catch discards the whole scenario.
-                            UpdateModifyStorm(ReadBlock(b), raingroups[i % 10].Storms[i / 10] as StormOtthymo);
+                            UpdateModifyStorm(ReadBlock(reader), raingroups[i % 10].Storms[i / 10] as StormOtthymo);
                         }
                     }
 
