@@ -1047,46 +1047,46 @@ namespace VO3.BusinessObjects.Otthymo.LID
 				_depthList.Clear();
 			}
 			_depthList.Add(0);
-			decimal temp = 0.0M;
+			decimal depth = 0.0M;
 			// The loop always adds at least one step past 0 and the last value may overshoot
 			// _height; a metric height of 0.35 gives 0, 0.1, 0.2, 0.3, 0.4.
 			do
 			{
-				if (temp < _height)
+				if (depth < _height)
 				{
 					if (Settings.Singleton.Unit == VO3.BusinessObjects.Unit.Imperial)
 					{
 						// Rounding to one decimal after each step makes the imperial step 0.3 in
 						// practice: 0.3, 0.6 (from 0.628), 0.9 (from 0.928).
-						this._depthList.Add(Math.Round(temp + 0.328M, 1));
-						temp = Math.Round(temp + 0.328M, 1);
+						this._depthList.Add(Math.Round(depth + 0.328M, 1));
+						depth = Math.Round(depth + 0.328M, 1);
 
 					}
 					else
 					{
-						this._depthList.Add(Math.Round(temp + 0.100M, 1));
-                        temp = Math.Round(temp + 0.100M, 1);
+						this._depthList.Add(Math.Round(depth + 0.100M, 1));
+                        depth = Math.Round(depth + 0.100M, 1);
 					}
 				}
-			} while (temp < _height);
+			} while (depth < _height);
 			return _depthList;
 		}
 		public List<Double> CurveCalculation()
 		{
 			// Half the rows, rounded away from zero, is the number of perforation levels on one
 			// side of the pipe; 4 rows give 2 levels and 5 rows give 3 (2.5 rounds up).
-			Double number = Math.Round(this.PipeRows / 2.00, MidpointRounding.AwayFromZero);
-			List<Double> P1 = new List<Double>();
+			Double levelCount = Math.Round(this.PipeRows / 2.00, MidpointRounding.AwayFromZero);
+			List<Double> totalFlows = new List<Double>();
 			List<Double> centroidElevL = new List<Double>();
 			List<Double> verticalDisL = new List<Double>();
 			List<Double> pAngle = new List<Double>();
-			List<Double> _flist = new List<double>();
+			List<Double> flowList = new List<double>();
 			// The first level sits at π/PipeRows from the crown, and each further level is
 			// 2π/PipeRows lower; with 4 rows that is π/4 and then 3π/4.
 			pAngle.Add(Angle);
-			for (int index = 0; index < number; index++)
+			for (int index = 0; index < levelCount; index++)
 			{
-				List<Double> calclist1 = new List<Double>();
+				List<Double> levelFlows = new List<Double>();
 
 				if (index == 0)
 				{
@@ -1111,64 +1111,64 @@ namespace VO3.BusinessObjects.Otthymo.LID
 					// index.
 					if (((Double)_depthList[Index] + Invert) < centroidElevL[index])
 					{
-						calclist1.Add(0);
+						levelFlows.Add(0);
 						continue;
 					}
 					// Per-level flow is XValue perforations times the orifice coefficient, the
 					// hole area term π(D/Radius)² and √(2·g·head), where head is water level (depth
 					// plus invert) minus the level's centroid.
-					Double p = XValue * ((Double)OrificeCoeff * Math.PI * Math.Pow(DValue / Settings.Singleton.Radius, 2) * Math.Pow(2 * Settings.Singleton.Gravity * (((Double)_depthList[Index] + Invert) - centroidElevL[index]), 0.5));
+					Double levelFlow = XValue * ((Double)OrificeCoeff * Math.PI * Math.Pow(DValue / Settings.Singleton.Radius, 2) * Math.Pow(2 * Settings.Singleton.Gravity * (((Double)_depthList[Index] + Invert) - centroidElevL[index]), 0.5));
 					// Each level has a mirror row on the other side of the pipe, so flow is
 					// doubled; with an odd row count the last level lies on the invert line with
 					// no mirror and is counted once.
 					if (PipeRows % 2 == 0)
 					{
-						p = p * 2;
+						levelFlow = levelFlow * 2;
 					}
 					else
 					{
-						if (index != (number - 1))
+						if (index != (levelCount - 1))
 						{
-							p = p * 2;
+							levelFlow = levelFlow * 2;
 						}
 					}
-					calclist1.Add(p);
+					levelFlows.Add(levelFlow);
 				}
 				// The first level seeds the totals and later levels add to them element by
 				// element, which relies on every level list having the same length.
-				if (calclist1.Count() > 0)
+				if (levelFlows.Count() > 0)
 				{
-					if (P1.Count() == 0)
+					if (totalFlows.Count() == 0)
 					{
-						foreach (Double ss in calclist1)
+						foreach (Double flow in levelFlows)
 						{
-							P1.Add(ss);
+							totalFlows.Add(flow);
 						}
 					}
 					else
 					{
-						for (int i = 0; i < calclist1.Count(); i++)
+						for (int i = 0; i < levelFlows.Count(); i++)
 						{
-							P1[i] = (P1[i] + calclist1[i]);
+							totalFlows[i] = (totalFlows[i] + levelFlows[i]);
 						}
 					}
 				}
 			}
 
-			if (P1.Count() > 0)
+			if (totalFlows.Count() > 0)
 			{
-				if (_flist.Count() > 0)
+				if (flowList.Count() > 0)
 				{
-					_flist.Clear();
+					flowList.Clear();
 				}
-				foreach (Double s in P1)
+				foreach (Double flow in totalFlows)
 				{
 					// The summed flow is divided by the safety factor; a factor of 1 leaves the
 					// curve unchanged and 2 halves it.
-					_flist.Add(s / SafteyFactor);
+					flowList.Add(flow / SafteyFactor);
 				}
 			}
-			return (_flist);
+			return (flowList);
 		}
 
 
