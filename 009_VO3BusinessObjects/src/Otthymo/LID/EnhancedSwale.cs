@@ -224,14 +224,14 @@ namespace VO3.BusinessObjects.Otthymo.LID
             // field. A value given to the setter is therefore lost on the next read.
             get
             {
-                List<decimal> _depth = CalculateDepths();
-                List<decimal> _storage = SwaleVolumeCalculation(_depth);
+                List<decimal> depths = CalculateDepths();
+                List<decimal> storages = SwaleVolumeCalculation(depths);
                 _depthStorage = new ObservableCollection<DepthStorage>();
 
 
-                for (int i = 0; i < _depth.Count(); i++)
+                for (int i = 0; i < depths.Count(); i++)
                 {
-                    _depthStorage.Add(new DepthStorage() { Depth = _depth[i], Storage = _storage[i] });
+                    _depthStorage.Add(new DepthStorage() { Depth = depths[i], Storage = storages[i] });
                 }
 
                 return _depthStorage;
@@ -259,16 +259,14 @@ namespace VO3.BusinessObjects.Otthymo.LID
             // current Depth, Length and SSlope.
             get
             {
-                List<decimal> _depth = CalculateDepths();
-                List<decimal> _length = SwaleLengthCalculation(_depth);
+                List<decimal> depths = CalculateDepths();
+                List<decimal> lengths = SwaleLengthCalculation(depths);
                 _depthLength = new ObservableCollection<DepthLength>();
 
 
-                for (int i = 0; i < _depth.Count(); i++)
+                for (int i = 0; i < depths.Count(); i++)
                 {
-                    decimal d = _depth[i];
-                    decimal l = _length[i];
-                    _depthLength.Add(new DepthLength() { Depth = _depth[i], Length = _length[i] });
+                    _depthLength.Add(new DepthLength() { Depth = depths[i], Length = lengths[i] });
                 }
 
                 return _depthLength;
@@ -316,26 +314,26 @@ namespace VO3.BusinessObjects.Otthymo.LID
 
             listOfValuesForDepthStorage.Add(0M);
 
-            decimal a = 0.00M;
+            decimal depth = 0.00M;
             do
             {
-                if (a < Depth)
+                if (depth < Depth)
                 {
                     // In imperial, each pass adds a rounded +0.164 step and records it.
-                    // From a = 0, this records 0.2 and then a becomes 0.2.
+                    // From depth = 0, this records 0.2 and then depth becomes 0.2.
                     if (Settings.Singleton.Unit == VO3.BusinessObjects.Unit.Imperial)
                     {
-                        listOfValuesForDepthStorage.Add(Math.Round(a + 0.164M, 1));
-                        a = Math.Round(a + 0.164M, 1);
+                        listOfValuesForDepthStorage.Add(Math.Round(depth + 0.164M, 1));
+                        depth = Math.Round(depth + 0.164M, 1);
                     }
                     else
                     {
-                        listOfValuesForDepthStorage.Add(Math.Round(a + 0.05M, 2));
-                        a = Math.Round(a + 0.05M, 2);
+                        listOfValuesForDepthStorage.Add(Math.Round(depth + 0.05M, 2));
+                        depth = Math.Round(depth + 0.05M, 2);
                     }
                 }
             }
-            while (a < Depth);
+            while (depth < Depth);
 
             return listOfValuesForDepthStorage;
         }
@@ -344,22 +342,22 @@ namespace VO3.BusinessObjects.Otthymo.LID
         /// Wetted length at each depth, capped at Length. With SSlope 0.001 and depth 0.05,
         /// 100/0.001*0.05 gives 5000, so the result is capped at Length.
         /// </summary>
-        public List<decimal> SwaleLengthCalculation(List<decimal> _depth)
+        public List<decimal> SwaleLengthCalculation(List<decimal> depths)
         {
-            List<decimal> infolder = new List<decimal>();
-            for (int i = 0; i < _depth.Count; i++)
+            List<decimal> wettedLengths = new List<decimal>();
+            for (int i = 0; i < depths.Count; i++)
             {
                 // At depth 0 the entry is always 0, whatever Length and SSlope are.
-                if (_depth[i] == 0)
+                if (depths[i] == 0)
                 {
-                    infolder.Add(Length / SSlope * _depth[i]);
+                    wettedLengths.Add(Length / SSlope * depths[i]);
                 }
                 else
                 {
-                    infolder.Add(Math.Min((Length), (100 / SSlope) * _depth[i]));
+                    wettedLengths.Add(Math.Min((Length), (100 / SSlope) * depths[i]));
                 }
             }
-            return infolder;
+            return wettedLengths;
         }
 
 
@@ -369,23 +367,23 @@ namespace VO3.BusinessObjects.Otthymo.LID
         /// the wetted length from SwaleLengthCalculation. Each cross-section is the depth times
         /// Width plus half of each side width.
         /// </summary>
-        public List<decimal> SwaleVolumeCalculation(List<decimal> _depth)
+        public List<decimal> SwaleVolumeCalculation(List<decimal> depths)
         {
             List<decimal> answer = new List<decimal>();
             List<decimal> top = new List<decimal>();
             List<decimal> bottom = new List<decimal>();
             List<decimal> inFlood = new List<decimal>();
-            List<decimal> InFlood = SwaleLengthCalculation(_depth);
+            List<decimal> wettedLengths = SwaleLengthCalculation(depths);
 
-            for (int i = 0; i < _depth.Count; i++)
+            for (int i = 0; i < depths.Count; i++)
             {
-                top.Add(_depth[i] * Width + (_depth[i] * (LTCWidth / 2)) + (_depth[i] * (RTCWidth / 2)));
-                if (_depth[i] == 0)
+                top.Add(depths[i] * Width + (depths[i] * (LTCWidth / 2)) + (depths[i] * (RTCWidth / 2)));
+                if (depths[i] == 0)
                     inFlood.Add(0);
                 else
-                    inFlood.Add(Math.Max(0, _depth[i] - ((SSlope / 100) * Length)));
+                    inFlood.Add(Math.Max(0, depths[i] - ((SSlope / 100) * Length)));
                 bottom.Add((inFlood[i] * Width + inFlood[i] * LTCWidth / 2 + inFlood[i] * RTCWidth / 2));
-                answer.Add((top[i] + bottom[i]) / 2 * InFlood[i]);
+                answer.Add((top[i] + bottom[i]) / 2 * wettedLengths[i]);
             }
 
             return answer;
@@ -436,9 +434,9 @@ namespace VO3.BusinessObjects.Otthymo.LID
             template.Add(DepthLength.Count);
             for (int i = 0; i < DepthLength.Count; i++)
             {
-                DepthLength ds = DepthLength[i];
-                template.Add(Convert.ToSingle(ds.Depth));
-                template.Add(Convert.ToSingle(ds.Length));
+                DepthLength dl = DepthLength[i];
+                template.Add(Convert.ToSingle(dl.Depth));
+                template.Add(Convert.ToSingle(dl.Length));
             }
 
             // For a stage-discharge outlet the invert is sent as 0.
