@@ -52,10 +52,10 @@ namespace VO3.BusinessObjects.Extention
 
                     // The tooltip carrying the converted errors is set only while the box has a
                     // validation error.
-                    Trigger t = new Trigger() { Property = Validation.HasErrorProperty, Value = true };
-                    t.Setters.Add(new Setter() { Property = TextBox.ToolTipProperty, Value = binding });
+                    Trigger errorTrigger = new Trigger() { Property = Validation.HasErrorProperty, Value = true };
+                    errorTrigger.Setters.Add(new Setter() { Property = TextBox.ToolTipProperty, Value = binding });
 
-                    _cellEditStyle.Triggers.Add(t);
+                    _cellEditStyle.Triggers.Add(errorTrigger);
                 }
                 return _cellEditStyle;
             }
@@ -73,9 +73,9 @@ namespace VO3.BusinessObjects.Extention
                 return x.Name == y.Name && x.PropertyType == y.PropertyType;
             }
 
-            public int GetHashCode(PropertyInfo codeh)
+            public int GetHashCode(PropertyInfo property)
             {
-                return codeh.Name.GetHashCode();
+                return property.Name.GetHashCode();
             }
         }
 
@@ -147,17 +147,17 @@ namespace VO3.BusinessObjects.Extention
 
         public static string GetDescription(PropertyInfo prop)
         {
-            string descriptionType = string.Empty;
+            string description = string.Empty;
             try
             {
                 Attribute[] atts = (Attribute[])prop.GetCustomAttributes(typeof(DescriptionAttribute), false);
-                descriptionType = atts.Length == 0 ? string.Empty : (atts[0] as DescriptionAttribute).Description;
+                description = atts.Length == 0 ? string.Empty : (atts[0] as DescriptionAttribute).Description;
             }
             catch (Exception err)
             {
                 ThirdParty.Logger.Logger.Log.Debug(err);
             }
-            return descriptionType;
+            return description;
         }
 
         /// <summary>
