@@ -39,12 +39,11 @@ namespace VO3.BusinessObjects.Interfaces
             if (timeseries.Count() == 0) return null;
             // double.MaxValue marks missing values and is excluded before grouping, so an
             // all-missing year yields no entry.
-            var list = timeseries.Where(item => item.Value != double.MaxValue).GroupBy(item => new DateTime(item.DateTime.Year, 1, 1), (year,data) => new ContinuousOtthymoTimeSeries()
+            return timeseries.Where(item => item.Value != double.MaxValue).GroupBy(item => new DateTime(item.DateTime.Year, 1, 1), (year,data) => new ContinuousOtthymoTimeSeries()
             {
                 DateTime = year,
                 Value = summaryType == ContinouOtthymoDataSummaryType.Summation ? data.Sum(d => d.Value) : data.Average(d => d.Value)
             });
-            return list;
         }
 
         /// <summary>
@@ -56,7 +55,7 @@ namespace VO3.BusinessObjects.Interfaces
         public static IEnumerable<IDateTimeValue> MonthlySummary(this IEnumerable<IDateTimeValue> timeseries,ContinouOtthymoDataSummaryType summaryType)
         {
             if (timeseries.Count() == 0) return null;
-            var list = timeseries
+            return timeseries
                 .YearMonthSummary(summaryType)
                 .Where(item => item.Value != double.MaxValue)
                 .GroupBy(item => item.DateTime.Month, (month,data) => new ContinuousOtthymoTimeSeries()
@@ -64,7 +63,6 @@ namespace VO3.BusinessObjects.Interfaces
                     DateTime = new DateTime(2000,month,1),
                     Value = data.Average(d => d.Value)
                 }).OrderBy(item => item.DateTime.Month);
-            return list;
         }
 
         /// <summary>
@@ -131,11 +129,11 @@ namespace VO3.BusinessObjects.Interfaces
             double tsSumValue = 0;
             int tsSumCount = 0;
             double tsSumCountMax = Convert.ToInt32(1440 / (double)timeseries.TimeStepMinute()) - 1;
-            DateTime nextMonth = new DateTime(timeseries.First().DateTime.Year, timeseries.First().DateTime.Month, timeseries.First().DateTime.Day).AddDays(1);
+            DateTime nextDay = new DateTime(timeseries.First().DateTime.Year, timeseries.First().DateTime.Month, timeseries.First().DateTime.Day).AddDays(1);
             foreach (var item in timeseries)
             {
 
-                if (item.DateTime >= nextMonth)
+                if (item.DateTime >= nextDay)
                 {
                     // A day needs at least steps-per-day - 1 valid values, for example 287 for
                     // 5-minute data, or it is emitted as double.MaxValue.
@@ -146,8 +144,8 @@ namespace VO3.BusinessObjects.Interfaces
 
                     tsSumValue = 0;
                     tsSumCount = 0;
-                    tsSum.DateTime = nextMonth;
-                    nextMonth = nextMonth.AddDays(1);
+                    tsSum.DateTime = nextDay;
+                    nextDay = nextDay.AddDays(1);
                 }
 
                 if (item.Value != double.MaxValue)
@@ -390,7 +388,7 @@ namespace VO3.BusinessObjects.Interfaces
             bool isFirstDay = true;
             DateTime lastItemDate = DateTime.MinValue;
 
-            StreamWriter TextWriter = new StreamWriter(aesFile);
+            StreamWriter writer = new StreamWriter(aesFile);
             try
             {
                 foreach (var item in timeseries)
@@ -414,7 +412,7 @@ namespace VO3.BusinessObjects.Interfaces
                         || ((!timeseries.IsDailyTemperature() && isFirstDay)
                         && item.DateTime.AddMinutes(timeStep) == item.DateTime.Date.AddDays(1)))
                     {
-                        theDate = Convert.ToDateTime(item.DateTime);
+                        theDate = item.DateTime;
                         yyMMdd = theDate.Year.ToString().Substring(2).PadLeft(2, '0') + theDate.Month.ToString().PadLeft(2, '0') + theDate.Day.ToString().PadLeft(2, '0');
 
                         // Values are scaled by multiply and formatted with a custom pattern of
@@ -429,7 +427,7 @@ namespace VO3.BusinessObjects.Interfaces
                         int PadCount = (decimalPlace * (numColumns + 1)) - theString.Length;
                         if (PadCount > 0)
                             theString = String.Empty.PadLeft(PadCount, '0') + theString;
-                        TextWriter.WriteLine(prefix + yyMMdd + HydroID + theString);
+                        writer.WriteLine(prefix + yyMMdd + HydroID + theString);
                         theString = string.Empty;
                         columnCount = 0;
                         isFirstDay = false;
@@ -454,10 +452,10 @@ namespace VO3.BusinessObjects.Interfaces
                         theString = theString + (mean * multiply).ToString(mean >= 0 ? decimalFormat : zeroFormat);
                     }
 
-                    theDate = Convert.ToDateTime(lastItemDate);
+                    theDate = lastItemDate;
                     yyMMdd = theDate.Year.ToString().Substring(2).PadLeft(2, '0') + theDate.Month.ToString().PadLeft(2, '0') + theDate.Day.ToString().PadLeft(2, '0');
 
-                    TextWriter.WriteLine(prefix + yyMMdd + HydroID + theString);
+                    writer.WriteLine(prefix + yyMMdd + HydroID + theString);
                     theString = string.Empty;
                     columnCount = 0;
                 }
@@ -468,7 +466,7 @@ namespace VO3.BusinessObjects.Interfaces
             {
                 // The writer is disposed even when formatting throws, so the file handle is
                 // released.
-                TextWriter.Dispose();
+                writer.Dispose();
             }
         }
     }
