@@ -164,7 +164,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
                             // The perforation span is D*X + Y*(X+1), and it is compared with
                             // PipeLength*1000. Example: D=10, X=20, Y=40 gives 200 + 840 = 1040.
                             // That exceeds 1000 when PipeLength is 1.0, so the error is reported.
-                            if (((double)(DValue * XValue + YValue * (XValue + 1))) > (double)PipeLength * 1000d)
+                            if (DValue * XValue + YValue * (XValue + 1) > (double)PipeLength * 1000d)
                             {
                                 msg = msg + Resources.SOAKAWAYPIT_VALIDATE_UNDERDRAIN_PIPELENGTH + Environment.NewLine;
                             }
@@ -181,7 +181,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
                             // PipeRows openings of width D, plus spacing Y, must fit around the
                             // pipe circumference pi*Diameter. Example: (10 + 40) * 4 = 200, which
                             // is within pi*100 ≈ 314, so there is no error.
-                            if (((double)(DValue + YValue) * PipeRows) > ((double)Math.PI * Diameter))
+                            if (((DValue + YValue) * PipeRows) > (Math.PI * Diameter))
                             {
                                 msg = msg + Resources.SOAKAWAYPIT_VALIDATE_UNDERDRAIN_PIPEDIAMETER + Environment.NewLine;
                             }
@@ -232,7 +232,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
                 {
                     if (OutletType.Equals(LIDOutletType.Orifice))
                     {
-                        if (((double)Math.PI * Diameter - PipeRows * DValue) / PipeRows < YValue)
+                        if ((Math.PI * Diameter - PipeRows * DValue) / PipeRows < YValue)
                         {
                             msg += Resources.SOAKAWAYPIT_VALIDATE_UNDERDRAIN_WARNING;
                         }

@@ -124,7 +124,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
                         {
                             // Example: D=10, X=20, Y=40 gives a span of 1040, which fails when
                             // PipeLength*1000 is 1000.
-                            if (((double)(DValue * XValue + YValue * (XValue + 1))) > (double)PipeLength * 1000d)
+                            if (DValue * XValue + YValue * (XValue + 1) > (double)PipeLength * 1000d)
                             {
                                 msg = msg + Resources.SOAKAWAYPIT_VALIDATE_UNDERDRAIN_PIPELENGTH + Environment.NewLine;
                             }
@@ -140,7 +140,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
                         {
                             // The rows of openings plus spacing must fit within pi*Diameter.
                             // Example: (10 + 40) * 4 = 200 against about 314 for Diameter 100.
-                            if (((double)(DValue + YValue) * PipeRows) > ((double)Math.PI * Diameter))
+                            if (((DValue + YValue) * PipeRows) > (Math.PI * Diameter))
                             {
                                 msg = msg + Resources.SOAKAWAYPIT_VALIDATE_UNDERDRAIN_PIPEDIAMETER + Environment.NewLine;
                             }
@@ -188,7 +188,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
                 {
                     if (OutletType.Equals(LIDOutletType.Orifice))
                     {
-                        if (((double)Math.PI * Diameter - PipeRows * DValue) / PipeRows < YValue)
+                        if ((Math.PI * Diameter - PipeRows * DValue) / PipeRows < YValue)
                         {
                             msg += Resources.SOAKAWAYPIT_VALIDATE_UNDERDRAIN_WARNING;
                         }

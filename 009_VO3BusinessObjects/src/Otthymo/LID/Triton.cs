@@ -323,9 +323,9 @@ namespace VO3.BusinessObjects.Otthymo.LID
                     Double inc;
                     // Only positive growth in chamber storage takes space from the stone. Above
                     // the chamber, EndCapVol drops to 0, so the increment is clamped to 0.
-                    if ((Double)(stoneValues[i] - stoneValues[i - 1]) > 0)
+                    if ((stoneValues[i] - stoneValues[i - 1]) > 0)
                     {
-                        inc = (Double)(stoneValues[i] - stoneValues[i - 1]);
+                        inc = stoneValues[i] - stoneValues[i - 1];
                     }
                     else
                     {
@@ -333,7 +333,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
                     }
                     // Running stone storage: porosity times the footprint slice for this step (the
                     // depth difference in mm × 0.001 gives metres), minus the new chamber volume.
-                    double vol = stoneVol[i - 1] + Convert.ToDouble(this.Porosity) * ((Double)(this.UnitFootPrint) * (((Double)depthList[i] - Convert.ToDouble(depthList[i - 1])) * 0.001) - inc);
+                    double vol = stoneVol[i - 1] + Convert.ToDouble(this.Porosity) * (this.UnitFootPrint * (((Double)depthList[i] - Convert.ToDouble(depthList[i - 1])) * 0.001) - inc);
                     stoneVol.Add(Math.Round(vol, 1));
 
                 }
