@@ -78,39 +78,39 @@ namespace VO3.BusinessObjects.Otthymo.Operation
         {
             get
             {
-                var inType = 0;
-                if (ParentGlyphs.Count == 0) return inType;
+                var inType = FlowType.Default;
+                if (ParentGlyphs.Count == 0) return (int)inType;
                 if (ParentGlyphs[0] is LID.LID)
                 {
                     if (ParentGlyphs[0] is LID.Chamber.Chamber || ParentGlyphs[0] is Bioretention)
                     {
                         if (this == ((ParentGlyphs[0] as LID.LID).MajorFlowGlyph))
-                            inType = 1;
+                            inType = FlowType.Outflow;
                         else if (this == ((ParentGlyphs[0] as LID.LID).MinorFlowGlyph))
-                            inType = 3;
+                            inType = FlowType.Overflow;
                         else if (this == ((ParentGlyphs[0] as LID.LID).UnderdrainFlowGlyph))
-                            inType = 4;
+                            inType = FlowType.Underdrain;
                     }
                     else
                     {
                         if (this == ((ParentGlyphs[0] as LID.LID).MajorFlowGlyph))
-                            inType = 3;
+                            inType = FlowType.Overflow;
                         else if (this == ((ParentGlyphs[0] as LID.LID).MinorFlowGlyph))
-                            inType = 4;
+                            inType = FlowType.Underdrain;
                     }
                 }
                 else if (ParentGlyphs[0] is Route.RouteReservoir)
                 {
                     if (this == (ParentGlyphs[0] as RouteReservoir).MajorFlowGlyph)
-                        inType = 1;  //normal flow
+                        inType = FlowType.Outflow;  //normal flow
                     else if (this == (ParentGlyphs[0] as RouteReservoir).MinorFlowGlyph)
-                        inType = 3;  // lateral flow or baseflow
+                        inType = FlowType.Overflow;  // lateral flow or baseflow
                 }
                 else if (ParentGlyphs[0] is HydroGraph.HydroGraph)
-                    inType = 2; //Gauge readings flow
+                    inType = FlowType.Inflow; //Gauge readings flow
                 else
-                    inType = 1; //Default-other type of flow
-                return inType;
+                    inType = FlowType.Outflow; //Default-other type of flow
+                return (int)inType;
             }
         }
 
