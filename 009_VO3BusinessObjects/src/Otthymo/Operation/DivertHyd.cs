@@ -86,10 +86,10 @@ namespace VO3.BusinessObjects.Otthymo.Operation
         {
             get
             {
-                int type = 0;
+                var type = FlowType.Default;
                 if (ParentGlyphs.Count == 0)
                 {
-                    return type;
+                    return (int)type;
                 }
 
                 // The type depends only on the first parent and on which outlet of that parent
@@ -102,16 +102,16 @@ namespace VO3.BusinessObjects.Otthymo.Operation
                         // underdrain 4; any other outlet falls through as 0.
                         if (this == (ParentGlyphs[0] as VO3.BusinessObjects.Otthymo.LID.LID).MajorFlowGlyph)
                         {
-                            return 1;
+                            return (int)FlowType.Outflow;
                         }
                         else if (this == (ParentGlyphs[0] as VO3.BusinessObjects.Otthymo.LID.LID).MinorFlowGlyph)
                         {
-                            type = 3;
+                            type = FlowType.Overflow;
 
                         }
                         else if (this == (ParentGlyphs[0] as VO3.BusinessObjects.Otthymo.LID.LID).UnderdrainFlowGlyph)
                         {
-                            type = 4;
+                            type = FlowType.Underdrain;
                         }
                     }
                     else
@@ -119,11 +119,11 @@ namespace VO3.BusinessObjects.Otthymo.Operation
                         // For other LIDs the numbering shifts: major gives 3, minor 4.
                         if (this == (ParentGlyphs[0] as VO3.BusinessObjects.Otthymo.LID.LID).MajorFlowGlyph)
                         {
-                            return 3;
+                            return (int)FlowType.Overflow;
                         }
                         else if (this == (ParentGlyphs[0] as VO3.BusinessObjects.Otthymo.LID.LID).MinorFlowGlyph)
                         {
-                            type = 4;
+                            type = FlowType.Underdrain;
 
                         }
                     }
@@ -132,25 +132,25 @@ namespace VO3.BusinessObjects.Otthymo.Operation
                 {
                     if (this == (ParentGlyphs[0] as RouteReservoir).MajorFlowGlyph)
                     {
-                        return 1;
+                        return (int)FlowType.Outflow;
                     }
                     else if (this == (ParentGlyphs[0] as RouteReservoir).MinorFlowGlyph)
                     {
-                        type = 3;
+                        type = FlowType.Overflow;
                     }
                 }
                 else if (ParentGlyphs[0] is VO3.BusinessObjects.Otthymo.HydroGraph.HydroGraph || ParentGlyphs[0] is Junction)
                 {
                     // Hydrograph and junction parents give 2, and any parent type not listed gives
                     // 1.
-                    type = 2;
+                    type = FlowType.Inflow;
                 }
                 else
                 {
-                    type = 1;
+                    type = FlowType.Outflow;
                 }
                 
-                return type;
+                return (int)type;
             }
         }
 

@@ -256,10 +256,10 @@ namespace VO3.BusinessObjects.Otthymo.Operation
         {
             get
             {
-                int type = 0;
+                var type = FlowType.Default;
                 if (ParentGlyphs.Count == 0)
                 {
-                    return type;
+                    return (int)type;
                 }
 
                 // Same mapping as the divert node: only the first parent and this node's role on
@@ -270,27 +270,27 @@ namespace VO3.BusinessObjects.Otthymo.Operation
                     {
                         if (this == (ParentGlyphs[0] as VO3.BusinessObjects.Otthymo.LID.LID).MajorFlowGlyph)
                         {
-                            return 1;
+                            return (int)FlowType.Outflow;
                         }
                         else if (this == (ParentGlyphs[0] as VO3.BusinessObjects.Otthymo.LID.LID).MinorFlowGlyph)
                         {
-                            type = 3;
+                            type = FlowType.Overflow;
 
                         }
                         else if (this == (ParentGlyphs[0] as VO3.BusinessObjects.Otthymo.LID.LID).UnderdrainFlowGlyph)
                         {
-                            type = 4;
+                            type = FlowType.Underdrain;
                         }
                     }
                     else
                     {
                         if (this == (ParentGlyphs[0] as VO3.BusinessObjects.Otthymo.LID.LID).MajorFlowGlyph)
                         {
-                            return 3;
+                            return (int)FlowType.Overflow;
                         }
                         else if (this == (ParentGlyphs[0] as VO3.BusinessObjects.Otthymo.LID.LID).MinorFlowGlyph)
                         {
-                            type = 4;
+                            type = FlowType.Underdrain;
 
                         }
                     }
@@ -299,23 +299,23 @@ namespace VO3.BusinessObjects.Otthymo.Operation
                 {
                     if (this == (ParentGlyphs[0] as RouteReservoir).MajorFlowGlyph)
                     {
-                        return 1;
+                        return (int)FlowType.Outflow;
                     }
                     else if (this == (ParentGlyphs[0] as RouteReservoir).MinorFlowGlyph)
                     {
-                        type = 3;
+                        type = FlowType.Overflow;
                     }
                 }
                 else if (ParentGlyphs[0] is VO3.BusinessObjects.Otthymo.HydroGraph.HydroGraph || ParentGlyphs[0] is Junction)
                 {
-                    type = 2;
+                    type = FlowType.Inflow;
                 }
                 else
                 {
-                    type = 1;
+                    type = FlowType.Outflow;
                 }
 
-                return type;
+                return (int)type;
             }
         }
 
