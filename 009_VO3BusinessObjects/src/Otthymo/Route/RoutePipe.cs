@@ -372,7 +372,7 @@ namespace VO3.BusinessObjects.Otthymo.Route
                 // Tokens: 0 shape code, 1 this block id, 2 NHYD, 3 PipeId, 4 (and 5 if
                 // rectangular) size, then Length, Rough, Slope, connecting block and DT.
                 int pipeTypeCategory = ParseInt32(m[0].Value);
-                int connect1 = ParseInt32(m[1].Value);
+                int currentBlock = ParseInt32(m[1].Value);
                 
                 NHYD = m[2].Value;
                 PipeId = ParseInt32(m[3].Value);
@@ -398,14 +398,14 @@ namespace VO3.BusinessObjects.Otthymo.Route
                 Rough = Convert.ToDecimal(m[i++].Value);
                 Slope = Convert.ToDecimal(m[i++].Value);
 
-                int connect2 = ParseInt32(m[i++].Value);
+                int connectingBlock = ParseInt32(m[i++].Value);
                 DT = ParseInt32(m[i++].Value);
 
                 // Registers this pipe under its own block id after linking to the connecting
                 // block, mapped with -1.
-                ConnectGlyphBlocks(glyphIdBlocks, connect2);
+                ConnectGlyphBlocks(glyphIdBlocks, connectingBlock);
                 
-                glyphIdBlocks[connect1] = new Tuple<Glyph, int>(this, -1);
+                glyphIdBlocks[currentBlock] = new Tuple<Glyph, int>(this, -1);
             }
             catch (Exception e)
             {

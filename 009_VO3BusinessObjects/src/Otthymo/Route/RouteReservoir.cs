@@ -374,16 +374,16 @@ namespace VO3.BusinessObjects.Otthymo.Route
                     {
                         var sortedDischargeStorage = DischargeStorage.OrderBy(ds => ds.Storage);
 
-                        decimal d = sortedDischargeStorage.First().Discharge;
+                        decimal previousDischarge = sortedDischargeStorage.First().Discharge;
                         foreach (DischargeStorage ds in sortedDischargeStorage)
                         {
-                            if (ds.Discharge < d)
+                            if (ds.Discharge < previousDischarge)
                             {
                                 error += String.Format(Properties.Resources.ROUTERESERVOIR_E_DISCHARGESTORAGE_DISCHARGE, ds.Discharge, ds.Storage) + Environment.NewLine;
                                 break;
                             }
 
-                            d = ds.Discharge;
+                            previousDischarge = ds.Discharge;
                         }
                     }
                 }
