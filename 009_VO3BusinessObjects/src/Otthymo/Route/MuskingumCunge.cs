@@ -93,13 +93,13 @@ namespace VO3.BusinessObjects.Otthymo.Route
             paraList.Add((float)Beta);
 
             // At most 6 roughness segments are written; extra rows are dropped without notice.
-            var number = Math.Min(6, RoughnessSegmentTable.Count);
+            var segmentCount = Math.Min(6, RoughnessSegmentTable.Count);
 
             // The segment count precedes the pairs so the reader knows how many follow; unlike the
             // cross section, missing segments are not padded.
-            paraList.Add(number);
+            paraList.Add(segmentCount);
 
-            for (int i = 0; i < number; i++)
+            for (int i = 0; i < segmentCount; i++)
             {
                 var seg = RoughnessSegmentTable[i];
                 paraList.Add(Convert.ToSingle(seg.Rough));
@@ -129,7 +129,7 @@ namespace VO3.BusinessObjects.Otthymo.Route
 
         public override void PopulateProperties(string parameter, Dictionary<int, Tuple<Glyph, int>> glyphIdBlocks)
         {
-            int inputId, outputId,number;
+            int inputId, outputId,segmentCount;
             // Start of the cross-section tokens when there are no roughness segments; the loop
             // below moves it past each segment pair.
             int index = 10; // parameter index
@@ -151,14 +151,14 @@ namespace VO3.BusinessObjects.Otthymo.Route
                 Vsn = Convert.ToDecimal(matches[7].Value);
 
                 Beta = Convert.ToDecimal(matches[8].Value);
-                number = ParseInt32(matches[9].Value);
+                segmentCount = ParseInt32(matches[9].Value);
 
                 // Tables are cleared only after the scalar fields parse, and are rebuilt from
                 // scratch rather than merged.
                 RoughnessSegmentTable.Clear();
                 DistanceElevationTable.Clear();
 
-                for (int i = 0; i < number; i++)
+                for (int i = 0; i < segmentCount; i++)
                 {
                     var se = new RoughnessSegment();
                     // Segment i occupies tokens 10+2i and 11+2i. With 2 segments the cross section
