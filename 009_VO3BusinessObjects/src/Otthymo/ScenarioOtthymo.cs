@@ -420,7 +420,7 @@ namespace VO3.BusinessObjects.Otthymo
                     Data.Storm storm = null;
                     if (raingaugeIndex < item.Storms.Count)
                     {
-                        storm = item.Storms[raingaugeIndex] as Data.Storm;
+                        storm = item.Storms[raingaugeIndex];
                     }
                     else
                     {
