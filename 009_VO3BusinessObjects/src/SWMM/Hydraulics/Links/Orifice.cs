@@ -359,7 +359,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
                 {
                     // The node's MaxDepth is read through a property lookup and unboxed to double.
                     // This throws if the node has no such numeric property.
-                    double nodeMaxDepth = (double)((object)this.FromNode.GetPropertyValue("MaxDepth"));
+                    double nodeMaxDepth = (double)this.FromNode.GetPropertyValue("MaxDepth");
 
                     // The upstream invert's height above the node invert is compared with the
                     // node's depth, whichever the offset mode.
