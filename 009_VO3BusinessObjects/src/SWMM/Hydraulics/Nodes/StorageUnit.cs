@@ -378,7 +378,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
                 // The new node is created without a scenario. Only Junction and Divider receive
                 // the depth and ponded-area values. Any other target type gets only the common
                 // Node fields copied below.
-                to = GlyphFactory.CreateGlyphInstance(type, this.NHYD, (Scenario)null, null) as Node;
+                to = GlyphFactory.CreateGlyphInstance(type, this.NHYD, null, null) as Node;
                 if (type == typeof(Junction))
                 {
                     ((Junction)to).MaxDepth = this.MaxDepth;
