@@ -856,7 +856,7 @@ namespace VO3.BusinessObjects.SWMM
         /// <returns>Scenario.</returns>
         public override Scenario Clone(IList<DuplicateOption> options)
         {
-            VALRENO.State tmp = this.State;
+            VALRENO.State previousState = this.State;
 
             Scenario clone = null;
             bool cloneGlyphs = true;
@@ -1015,7 +1015,7 @@ namespace VO3.BusinessObjects.SWMM
 
             // State is saved before cloning and set back afterwards so that clearing and restoring
             // the fields does not leave this scenario marked as changed.
-            State = tmp;
+            State = previousState;
 
             // The clone gets a fresh Id so it is never confused with the scenario it was copied
             // from.
