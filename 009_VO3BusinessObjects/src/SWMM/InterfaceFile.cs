@@ -72,29 +72,29 @@ namespace VO3.BusinessObjects.SWMM
         {
             get
             {
-                string tmp = null;
+                string filter = null;
                 switch (FileType)
                 {
                     case FileType.HOTSTART:
-                        tmp = "HotStart Files *.HSF|*.hsf";
+                        filter = "HotStart Files *.HSF|*.hsf";
                         break;
                     case FileType.INFLOWS:
-                        tmp = "Text Files *.TXT|*.txt";
+                        filter = "Text Files *.TXT|*.txt";
                         break;
                     case FileType.OUTFLOWS:
-                        tmp = "Text Files *.TXT|*.txt";
+                        filter = "Text Files *.TXT|*.txt";
                         break;
                     case FileType.RAINFALL:
-                        tmp = "Rainfall Files *.RFF|*.rff";
+                        filter = "Rainfall Files *.RFF|*.rff";
                         break;
                     case FileType.RUNOFF:
-                        tmp = "Runoff Files *.ROF|*.rof";
+                        filter = "Runoff Files *.ROF|*.rof";
                         break;
                     case FileType.RDII:
-                        tmp = "Text Files *.TXT|*txt";
+                        filter = "Text Files *.TXT|*txt";
                         break;
                 }
-                return tmp;
+                return filter;
             }
         }
 
