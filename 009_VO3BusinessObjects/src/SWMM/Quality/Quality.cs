@@ -259,24 +259,24 @@ namespace VO3.BusinessObjects.SWMM.Quality
         /// </summary>
         public static BaseQuality GetOrCreate(String name, Type type, ScenarioSWMM scenario)
         {
-            BaseQuality obj = null;
+            BaseQuality quality = null;
             try
             {
                 switch (type.Name)
                 {
                     case "Pollutant":
-                        obj = scenario.Pollutants.Where(item => item.Name == name).FirstOrDefault();
+                        quality = scenario.Pollutants.Where(item => item.Name == name).FirstOrDefault();
                         break;
                     case "LandUse":
-                        obj = scenario.LandUses.Where(item => item.Name == name).FirstOrDefault();
+                        quality = scenario.LandUses.Where(item => item.Name == name).FirstOrDefault();
                         break;
                 }
-                if (obj == null)
+                if (quality == null)
                 {
                     // A type with no parameterless constructor, or one not derived from
                     // BaseQuality, leads to an exception or a null result here.
-                    obj = Activator.CreateInstance(type) as BaseQuality;
-                    scenario.AddQuality(obj);
+                    quality = Activator.CreateInstance(type) as BaseQuality;
+                    scenario.AddQuality(quality);
                 }
             }
             catch (Exception ex)
@@ -284,7 +284,7 @@ namespace VO3.BusinessObjects.SWMM.Quality
                 Logger.Log.Debug(ex);
             }
 
-            return obj;
+            return quality;
         }
 
         /// <summary>
