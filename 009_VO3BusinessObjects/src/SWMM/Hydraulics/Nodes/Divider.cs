@@ -402,15 +402,15 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
             DiversionCurve savedata = _diversionCurve;
             _diversionCurve = null;
             // Clone
-            Divider temp = (Divider)base.Clone();
+            Divider clone = (Divider)base.Clone();
 
             _diversionCurve = savedata;
             // The curve is assigned through the property so that the clone's change tracking and
             // notification run for it.
-            temp.DiversionCurve = savedata;
+            clone.DiversionCurve = savedata;
             // State is restored because the property setters above may mark this object modified.
             State = holder;
-            return temp;
+            return clone;
         }
 
         public override string GetDefaultPrefix()

@@ -227,17 +227,17 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
             TidalCurve savedataTidalCurve = _tidalCurve;
             _timeSeries = null;
             _tidalCurve = null;
-            Outfall temp = (Outfall)base.Clone();
+            Outfall clone = (Outfall)base.Clone();
 
             _timeSeries = savedata;
-            temp.TimeSeries = savedata;
+            clone.TimeSeries = savedata;
 
             _tidalCurve = savedataTidalCurve;
-            temp.TidalCurve = savedataTidalCurve;
+            clone.TidalCurve = savedataTidalCurve;
             // State is restored after the setters have run on the clone, so this object is not
             // left marked modified.
             State = holder;
-            return temp;
+            return clone;
         }
 
         public override Dictionary<string, Boolean> GetPropertiesAndBrowsables()
