@@ -430,9 +430,9 @@ namespace VO3.BusinessObjects.SWMM
         {
             List<IDateTimeValue> res = new List<IDateTimeValue>();
             string fieldIndex;
-            SWMMObject obj = GetSwmmResult(glyph);
+            SWMMObject swmmObject = GetSwmmResult(glyph);
 
-            if (obj == null)
+            if (swmmObject == null)
             {
                 return res;
             }
@@ -440,7 +440,7 @@ namespace VO3.BusinessObjects.SWMM
             // The enum's string form must match a column name built in SetupDataTable. Otherwise
             // the lookup throws.
             fieldIndex = ResourceEnumConverter.ConvertToString(enumValue);
-            foreach (DataRow r in obj.Results.Rows)
+            foreach (DataRow r in swmmObject.Results.Rows)
             {
                 res.Add(new SWMMTimeSeries() { DateTime = (DateTime)r["Date"], Value = Convert.ToDouble(r[fieldIndex]) });
             }
