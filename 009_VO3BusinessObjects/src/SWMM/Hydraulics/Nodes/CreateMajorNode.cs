@@ -418,10 +418,10 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
             // no visited set, so it assumes the flowpath network has no cycles.
             while (vertices.Count > 0)
             {
-                List<string> temp = new List<string>(vertices);
+                List<string> currentVertices = new List<string>(vertices);
                 vertices.Clear();
 
-                foreach (var vertex in temp)
+                foreach (var vertex in currentVertices)
                 {
                     foreach (var edge in _flowPathGraph.InEdges(vertex))
                     {
@@ -658,11 +658,11 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
             //This checks if the point falls on a flow path feature.
             if ((flowPath = GISFunctions.GetFeaturePointBelongsOn(point, _flowPathLayer as FeatureLayerClass, _map.ArcMap)) != null) // If it is none -> not in the flowpath, it does not belong
             {
-                foreach (var temp in AddedFeatures)
+                foreach (var addedFeature in AddedFeatures)
                 {
                     // This skips creating a second node at a point already added in this
                     // operation.
-                    if (temp.Geometry is IPoint && (temp.Geometry as IPoint).Compare(point) == 0)
+                    if (addedFeature.Geometry is IPoint && (addedFeature.Geometry as IPoint).Compare(point) == 0)
                     {
                         featureAdded = true;
                     }
