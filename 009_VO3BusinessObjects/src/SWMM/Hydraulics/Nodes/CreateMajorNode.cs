@@ -357,13 +357,13 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
                     edge.InMajorNode.Remove(node);
                 }
             }
-            AddedFeatures.Add((Glyph)downstreamNode);  // Added downstream node to added features
+            AddedFeatures.Add(downstreamNode);  // Added downstream node to added features
             DeletedFeatures.AddRange(majorNodes);
             DeletedFeatures.AddRange(upstreamChannels);
             CreateChannels(false, false);
             // The downstream node was only listed so that CreateChannels would reconnect it, and
             // it is not reported as newly added.
-            AddedFeatures.Remove((Glyph)downstreamNode);
+            AddedFeatures.Remove(downstreamNode);
         }
 
         #endregion public Methods
