@@ -735,7 +735,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
             }
             tempLink.Geometry = channelGeometry;
 
-            if (_sewageType != 0 && oldFeature == null)
+            if (_sewageType != SewageType.Blank && oldFeature == null)
             {
                 tempLink.SystemType = _sewageType;
             }
