@@ -560,8 +560,7 @@ namespace VO3.BusinessObjects.SWMM
                 // Generic geometry value 3. Unlike geometry 2, shapes not listed fall back to
                 // LeftSlope instead of 0.
                 double geometry = 0.0;
-                PipeShape pipeShapeType = PipeShape;
-                switch (pipeShapeType)
+                switch (PipeShape)
                 {
                     case PipeShape.TRAPEZOIDAL: // Parameter row 3
                         geometry = LeftSlope;
@@ -607,8 +606,7 @@ namespace VO3.BusinessObjects.SWMM
             {
                 // Both branches read RightSlope, so every shape reports RightSlope here.
                 double geometry = 0.0;
-                PipeShape pipeShapeType = PipeShape;
-                switch (pipeShapeType)
+                switch (PipeShape)
                 {
                     case PipeShape.TRAPEZOIDAL: // Parameter row 4
                         geometry = RightSlope;
