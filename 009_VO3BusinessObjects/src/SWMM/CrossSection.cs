@@ -650,7 +650,7 @@ namespace VO3.BusinessObjects.SWMM
             // SetModified.
             State currentState = State;
             Transect transect = _transect;
-            ShapeCurve shapeCurveCollection = _shapeCurve;
+            ShapeCurve shapeCurve = _shapeCurve;
 
             _transect = null;
             _shapeCurve = null;
@@ -659,9 +659,9 @@ namespace VO3.BusinessObjects.SWMM
             _transect = transect;
             if (transect != null)
                 crossSection.Transect = transect;
-            _shapeCurve = shapeCurveCollection;
-            if (shapeCurveCollection != null)
-                crossSection.ShapeCurve = shapeCurveCollection;
+            _shapeCurve = shapeCurve;
+            if (shapeCurve != null)
+                crossSection.ShapeCurve = shapeCurve;
             State = currentState;
 
             return crossSection;
