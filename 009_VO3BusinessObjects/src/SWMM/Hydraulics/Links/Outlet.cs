@@ -98,29 +98,29 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
                 // invert. Otherwise the offset already is the elevation. Example: an offset of 1.5
                 // over a node invert of 100 gives 101.5. If the link has no scenario, the active
                 // scenario is used.
-                ScenarioSWMM Se = ((this.Scenario ?? Scenario.ActiveScenario) as ScenarioSWMM);
-                double tempVal = InletOffset;
-                if (Se != null)
+                ScenarioSWMM scenario = ((this.Scenario ?? Scenario.ActiveScenario) as ScenarioSWMM);
+                double upStreamInvert = InletOffset;
+                if (scenario != null)
                 {
-                    if (Se.SwmmOptions.LinkOffsets == LinkOffsets.Depth)
+                    if (scenario.SwmmOptions.LinkOffsets == LinkOffsets.Depth)
                     {
                         if (FromNode != null)
                         {
-                            tempVal += FromNode.InvertEl;
+                            upStreamInvert += FromNode.InvertEl;
                         }
                     }
                 }
-                return tempVal;
+                return upStreamInvert;
             }
             set
             {
                 // This is the inverse of the getter: in DEPTH mode the node invert is subtracted
                 // before storing. Example: 101.5 over an invert of 100 stores an offset of 1.5.
                 // With no from node, the value is stored unchanged.
-                ScenarioSWMM Se = ((this.Scenario ?? Scenario.ActiveScenario) as ScenarioSWMM);
-                if (Se != null)
+                ScenarioSWMM scenario = ((this.Scenario ?? Scenario.ActiveScenario) as ScenarioSWMM);
+                if (scenario != null)
                 {
-                    if (Se.SwmmOptions.LinkOffsets == LinkOffsets.Depth)
+                    if (scenario.SwmmOptions.LinkOffsets == LinkOffsets.Depth)
                     {
                         if (FromNode != null)
                         {
