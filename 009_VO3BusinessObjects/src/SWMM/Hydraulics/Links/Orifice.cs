@@ -193,16 +193,16 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
             get 
             {
                 ScenarioSWMM currentScenario = (this.Scenario ?? Scenario.ActiveScenario) as ScenarioSWMM;
-                double val = InletOffset;
+                double upStreamInvert = InletOffset;
                 // In depth-offset mode the stored offset is relative to the inlet node, so the
                 // absolute invert adds the node's invert elevation. Example: offset 0.5 and node
                 // invert 10.0 give 10.5. With no scenario, another offset mode, or no FromNode,
                 // the raw offset is returned unchanged.
                 if (currentScenario != null && currentScenario.SwmmOptions.LinkOffsets == LinkOffsets.Depth && FromNode != null)
                 {
-                    val += FromNode.InvertEl; 
+                    upStreamInvert += FromNode.InvertEl; 
                 }
-                return val;
+                return upStreamInvert;
             }
             set 
             {
