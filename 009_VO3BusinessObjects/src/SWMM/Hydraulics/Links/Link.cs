@@ -432,9 +432,7 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
 
             for (int i = 0; i < pointColl.PointCount; i++)
             {
-                IPoint point = pointColl.get_Point(i);
-
-                yield return point;
+                yield return pointColl.get_Point(i);
             }
         }
 
