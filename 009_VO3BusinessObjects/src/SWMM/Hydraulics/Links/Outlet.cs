@@ -383,11 +383,11 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
             dynamic state = this.State;
             RatingCurve curve = _ratingCurve;
             _ratingCurve = null;
-            Outlet p = (Outlet)base.Clone();
+            Outlet clone = (Outlet)base.Clone();
             _ratingCurve = curve;
-            p.RatingCurve = curve;
+            clone.RatingCurve = curve;
             this.State = state;
-            return p;
+            return clone;
         }
 
         /// <summary>

@@ -166,11 +166,11 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Links
             dynamic state = this.State;
             PumpCurve curve = _pumpCurve;
             _pumpCurve = null;
-            Pump p = (Pump)base.Clone();
+            Pump clone = (Pump)base.Clone();
             _pumpCurve = curve;
-            p.PumpCurve = curve;
+            clone.PumpCurve = curve;
             this.State = state;
-            return p;
+            return clone;
         }
 
         /// <summary>
