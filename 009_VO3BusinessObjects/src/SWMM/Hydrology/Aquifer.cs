@@ -345,7 +345,7 @@ namespace VO3.BusinessObjects.SWMM.Hydrology
         /// <param name="parameters">string values to convert to double and populate members</param>
         public static Aquifer CreateAquifer(string[] parameters)
         {
-            Aquifer a = new Aquifer();
+            Aquifer aquifer = new Aquifer();
 
 
 
@@ -357,19 +357,19 @@ namespace VO3.BusinessObjects.SWMM.Hydrology
             {
                 // The name is set first, so even a line whose numbers all fail to parse still
                 // yields a named aquifer.
-                a.Name = parameters[0];
-                a.Porosity = Convert.ToDouble(parameters[1], CultureInfo.InvariantCulture);
-                a.WiltingPoint = Convert.ToDouble(parameters[2], CultureInfo.InvariantCulture);
-                a.FieldCapacity = Convert.ToDouble(parameters[3], CultureInfo.InvariantCulture);
-                a.Conductivity = Convert.ToDouble(parameters[4], CultureInfo.InvariantCulture);
-                a.ConductivitySlope = Convert.ToDouble(parameters[5], CultureInfo.InvariantCulture);
-                a.TensionSlope = Convert.ToDouble(parameters[6], CultureInfo.InvariantCulture);
-                a.UpperEvapFraction = Convert.ToDouble(parameters[7], CultureInfo.InvariantCulture);
-                a.LowerEvapDepth = Convert.ToDouble(parameters[8], CultureInfo.InvariantCulture);
-                a.LowerGWLossRate = Convert.ToDouble(parameters[9], CultureInfo.InvariantCulture);
-                a.BottomElevation = Convert.ToDouble(parameters[10], CultureInfo.InvariantCulture);
-                a.WaterTableElevation = Convert.ToDouble(parameters[11], CultureInfo.InvariantCulture);
-                a.UnsatZoneMoisture = Convert.ToDouble(parameters[12], CultureInfo.InvariantCulture);
+                aquifer.Name = parameters[0];
+                aquifer.Porosity = Convert.ToDouble(parameters[1], CultureInfo.InvariantCulture);
+                aquifer.WiltingPoint = Convert.ToDouble(parameters[2], CultureInfo.InvariantCulture);
+                aquifer.FieldCapacity = Convert.ToDouble(parameters[3], CultureInfo.InvariantCulture);
+                aquifer.Conductivity = Convert.ToDouble(parameters[4], CultureInfo.InvariantCulture);
+                aquifer.ConductivitySlope = Convert.ToDouble(parameters[5], CultureInfo.InvariantCulture);
+                aquifer.TensionSlope = Convert.ToDouble(parameters[6], CultureInfo.InvariantCulture);
+                aquifer.UpperEvapFraction = Convert.ToDouble(parameters[7], CultureInfo.InvariantCulture);
+                aquifer.LowerEvapDepth = Convert.ToDouble(parameters[8], CultureInfo.InvariantCulture);
+                aquifer.LowerGWLossRate = Convert.ToDouble(parameters[9], CultureInfo.InvariantCulture);
+                aquifer.BottomElevation = Convert.ToDouble(parameters[10], CultureInfo.InvariantCulture);
+                aquifer.WaterTableElevation = Convert.ToDouble(parameters[11], CultureInfo.InvariantCulture);
+                aquifer.UnsatZoneMoisture = Convert.ToDouble(parameters[12], CultureInfo.InvariantCulture);
             }
             catch (Exception e)
             {
@@ -381,7 +381,7 @@ namespace VO3.BusinessObjects.SWMM.Hydrology
 
 
 
-            return a;
+            return aquifer;
         }
         #endregion
     }
