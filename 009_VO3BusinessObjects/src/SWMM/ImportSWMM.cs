@@ -564,7 +564,7 @@ namespace VO3.BusinessObjects.SWMM
                         (link as Orifice).OrificeShape = (OrificeShape)Enum.Parse(typeof(OrificeShape), crossSection.Item2.PipeShape.ToString(), true);
                         // Height and width are copied only for the default shape and RECT_CLOSED,
                         // and other orifice shapes keep their previous dimensions.
-                        if ((link as Orifice).OrificeShape == default(OrificeShape))
+                        if ((link as Orifice).OrificeShape == OrificeShape.CIRCULAR)
                         {
                             (link as Orifice).Height = crossSection.Item2.Geometry1;
                             (link as Orifice).Width = crossSection.Item2.Geometry2;
