@@ -272,8 +272,8 @@ namespace VO3.BusinessObjects.SWMM
                 // Only name/value pairs are handled; lines with any other token count are ignored.
                 if (parameters.Length == 2)
                 {
-                    string newParameters = parameters[0].ToUpper();
-                    switch (newParameters)
+                    string optionName = parameters[0].ToUpper();
+                    switch (optionName)
                     {
                         // Date keys parse with the invariant culture, so month/day order does not
                         // depend on the user's locale.
