@@ -138,7 +138,7 @@ namespace VO3.BusinessObjects.SWMM
         public static ObservableCollection<TimePatternDataEntry> PopulateTimePatternCollection(ObservableCollection<TimePatternDataEntry> collection, TimePatternType type)
         {
             string[] labels;
-            TimePatternDataEntry[] tmpArray;
+            TimePatternDataEntry[] previousEntries;
 
             if (collection == null)
             {
@@ -146,7 +146,7 @@ namespace VO3.BusinessObjects.SWMM
             }
             // The old entries are copied before Clear so their values can be carried over by
             // position.
-            tmpArray = new TimePatternDataEntry[collection.Count];
+            previousEntries = new TimePatternDataEntry[collection.Count];
 
             switch (type)
             {
@@ -169,7 +169,7 @@ namespace VO3.BusinessObjects.SWMM
             }
 
             //save the values in case the user has already entered them
-            collection.CopyTo(tmpArray, 0);
+            collection.CopyTo(previousEntries, 0);
             collection.Clear();
 
             TimePatternDataEntry entry;
@@ -178,7 +178,7 @@ namespace VO3.BusinessObjects.SWMM
                 entry = new TimePatternDataEntry { Label = labels[i] };
                 // Values carry over by index; e.g. switching 24 hourly values to monthly keeps the
                 // first 12 and drops the rest, and extra labels get default values.
-                if (i < tmpArray.Length && !tmpArray[i].IsDefaultValue) entry.Value = tmpArray[i].Value;
+                if (i < previousEntries.Length && !previousEntries[i].IsDefaultValue) entry.Value = previousEntries[i].Value;
                 collection.Add(entry);
             }
             return collection;
