@@ -267,7 +267,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
         /// that is loaded or entered never takes effect.
         /// </summary>
         [Browsable(false)]
-        public decimal PercolationCoefficient//#1927
+        public decimal PercolationCoefficient
         {
             get
             {
@@ -483,8 +483,8 @@ namespace VO3.BusinessObjects.COtthymo.LID
                 parameters.Add(Convert.ToSingle(pair.Discharge));
             }
 
-            parameters.Add((float)TSSRemovalEfficiency);//#1941
-            parameters.Add((float)TPRemovalEfficiency);//#1941
+            parameters.Add((float)TSSRemovalEfficiency);
+            parameters.Add((float)TPRemovalEfficiency);
 
             // -1 is always the last value in the list.
             parameters.Add(-1);//Undocumented

@@ -248,7 +248,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
             }
         }
         #endregion
-        #region #1927
+        #region TextureValues
         /// <summary>
         /// Both values come from the texture table alone; their setters discard what they are
         /// given.
@@ -365,8 +365,8 @@ namespace VO3.BusinessObjects.COtthymo.LID
                 parameters.Add(Convert.ToSingle(pair.Depth));
                 parameters.Add(Convert.ToSingle(pair.Discharge));
             }
-            parameters.Add((float)TSSRemovalEfficiency);//#1941
-            parameters.Add((float)TPRemovalEfficiency);//#1941
+            parameters.Add((float)TSSRemovalEfficiency);
+            parameters.Add((float)TPRemovalEfficiency);
 
             // -1 is always written as the last value.
             parameters.Add(-1);//Undocumented
