@@ -57,13 +57,13 @@ namespace VO3.BusinessObjects.COtthymo
                 {
                     // The file starts and ends with the same 4-byte mark. The trailing copy is
                     // written last, so a mismatch means the run has not finished writing.
-                    if (_reader.BaseStream.Length < 2 * (int)4)
+                    if (_reader.BaseStream.Length < 2 * BYTE_SIZE)
                     {
                         //incomplete write, do not compute
                         return;
                     }
                     int _fileRunSequenceBeginMark = _reader.ReadInt32();
-                    _reader.BaseStream.Seek(-1 * (int)4, SeekOrigin.End);
+                    _reader.BaseStream.Seek(-1 * BYTE_SIZE, SeekOrigin.End);
                     int _fileRunSequenceEndMark = _reader.ReadInt32();
                     if (_fileRunSequenceBeginMark != _fileRunSequenceEndMark)
                     {
@@ -79,7 +79,7 @@ namespace VO3.BusinessObjects.COtthymo
                     // Skips the 4-byte begin mark read above. The fields that follow are version,
                     // a reserved slot, start year/month/day, interval, end year/month/day, command
                     // count, and then one offset per command.
-                    _reader.BaseStream.Seek(1 * (int)4, SeekOrigin.Begin);
+                    _reader.BaseStream.Seek(1 * BYTE_SIZE, SeekOrigin.Begin);
                     _version = _reader.ReadInt32();
                     _reader.ReadInt32(); //basin area reserved
                     // The start and end dates carry no time of day, so the series always begins at
@@ -100,7 +100,7 @@ namespace VO3.BusinessObjects.COtthymo
                         // mark. Subtracting 1 and adding the 4-byte mark gives an absolute stream
                         // position. Example: a stored 1 becomes position 4, the first byte after
                         // the mark.
-                        int _byteOffset = _reader.ReadInt32() - 1 + (1 * (int)4); //size of _fileRunSequenceBeginMark
+                        int _byteOffset = _reader.ReadInt32() - 1 + (1 * BYTE_SIZE); //size of _fileRunSequenceBeginMark
                         _resultOffsets.Add(_byteOffset);
                     }
                     // Set only after every offset has been read. A header cut short throws from
