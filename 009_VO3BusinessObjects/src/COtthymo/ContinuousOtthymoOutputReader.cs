@@ -84,9 +84,9 @@ namespace VO3.BusinessObjects.COtthymo
                     _reader.ReadInt32(); //basin area reserved
                     // The start and end dates carry no time of day, so the series always begins at
                     // midnight of the start day.
-                    _startingTime = new DateTime((int)_reader.ReadInt32(), (int)_reader.ReadInt32(), (int)_reader.ReadInt32());
-                    _timeInterval = (int)_reader.ReadInt32();
-                    _endingTime = new DateTime((int)_reader.ReadInt32(), (int)_reader.ReadInt32(), (int)_reader.ReadInt32());
+                    _startingTime = new DateTime(_reader.ReadInt32(), _reader.ReadInt32(), _reader.ReadInt32());
+                    _timeInterval = _reader.ReadInt32();
+                    _endingTime = new DateTime(_reader.ReadInt32(), _reader.ReadInt32(), _reader.ReadInt32());
 
                     // The end day is counted in full, so there is one extra day. Example: start
                     // Jan 1, end Jan 2, interval 3600 gives (1 + 1) * 86400 / 3600 = 48 records.
