@@ -106,10 +106,10 @@ namespace VO3.BusinessObjects.COtthymo.Route
             p.Add(Convert.ToInt32(NHYD));
             p.Add(2f);
             p.Add((float)DT);
-            p.Add((float)((float)ChLgth));
-            p.Add((float)((float)ChSlope));
-            p.Add((float)((float)FpSlope));
-            p.Add((float)((float)Vsn));
+            p.Add((float)ChLgth);
+            p.Add((float)ChSlope);
+            p.Add((float)FpSlope);
+            p.Add((float)Vsn);
             // Roughness segments beyond the sixth are dropped, and the count written here matches
             // the number of pairs that follow.
             p.Add(Math.Min(6, RoughnessSegmentTable.Count));
