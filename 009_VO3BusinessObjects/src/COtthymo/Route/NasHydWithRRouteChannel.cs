@@ -148,7 +148,7 @@ namespace VO3.BusinessObjects.COtthymo.Route
                 p[2] = (float)ParentGlyphs[0].RunSequence;
             }
             // Slot 3 carries the hydraulic conductivity, replacing the placeholder DT value.
-            p[3] = (float)((float)EffectiveK);
+            p[3] = (float)EffectiveK;
             return p.ToArray();
         }
 
