@@ -101,55 +101,55 @@ namespace VO3.BusinessObjects.COtthymo.Route
         /// </summary>
         public override float[] GenerateParameters()
         {
-            List<float> p = new List<float>();
-            p.Add(1f);
-            p.Add(Convert.ToInt32(NHYD));
-            p.Add(2f);
-            p.Add((float)DT);
-            p.Add((float)ChLgth);
-            p.Add((float)ChSlope);
-            p.Add((float)FpSlope);
-            p.Add((float)Vsn);
+            List<float> parameters = new List<float>();
+            parameters.Add(1f);
+            parameters.Add(Convert.ToInt32(NHYD));
+            parameters.Add(2f);
+            parameters.Add((float)DT);
+            parameters.Add((float)ChLgth);
+            parameters.Add((float)ChSlope);
+            parameters.Add((float)FpSlope);
+            parameters.Add((float)Vsn);
             // Roughness segments beyond the sixth are dropped, and the count written here matches
             // the number of pairs that follow.
-            p.Add(Math.Min(6, RoughnessSegmentTable.Count));
+            parameters.Add(Math.Min(6, RoughnessSegmentTable.Count));
             for (int i = 0; i < Math.Min(6, RoughnessSegmentTable.Count); i++)
             {
                 BusinessObjects.Schema.RoughnessSegment rs = RoughnessSegmentTable[i];
-                p.Add(Convert.ToSingle(rs.Rough));
-                p.Add(Convert.ToSingle(rs.SegmentDistance));
+                parameters.Add(Convert.ToSingle(rs.Rough));
+                parameters.Add(Convert.ToSingle(rs.SegmentDistance));
             }
             for (int i = 0; i < Math.Min(20, DistanceElevationTable.Count); i++)
             {
                 BusinessObjects.Schema.DistanceElevation rs = DistanceElevationTable[i];
-                p.Add(Convert.ToSingle(rs.Distance));
-                p.Add(Convert.ToSingle(rs.Elevation));
+                parameters.Add(Convert.ToSingle(rs.Distance));
+                parameters.Add(Convert.ToSingle(rs.Elevation));
             }
             // Padding keeps the cross-section block at 40 values, so the inflow type always lands
             // at the same index.
             for (int i = Math.Min(20, DistanceElevationTable.Count); i < 20; i++)
             {
-                p.Add(0f);
-                p.Add(0f);
+                parameters.Add(0f);
+                parameters.Add(0f);
             }
-            p.Add((float)InflowType);
+            parameters.Add((float)InflowType);
 
             Glyph hydGlyph = this.NearestUpstreamGenerateHyd();
             if (hydGlyph != null)
             {
                 // Slot 1 becomes the run sequence of the nearest upstream hydrograph source. If
                 // none is found, it keeps the NHYD value set above.
-                p[1] = (float)hydGlyph.RunSequence;
+                parameters[1] = (float)hydGlyph.RunSequence;
             }
             if (ParentGlyphs.Count > 0)
             {
                 // Slot 2 holds the first parent's run sequence, or the placeholder 2 when there is
                 // no parent.
-                p[2] = (float)ParentGlyphs[0].RunSequence;
+                parameters[2] = (float)ParentGlyphs[0].RunSequence;
             }
             // Slot 3 carries the hydraulic conductivity, replacing the placeholder DT value.
-            p[3] = (float)EffectiveK;
-            return p.ToArray();
+            parameters[3] = (float)EffectiveK;
+            return parameters.ToArray();
         }
 
         [DataMember]
