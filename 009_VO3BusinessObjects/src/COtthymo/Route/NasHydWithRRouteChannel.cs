@@ -121,9 +121,9 @@ namespace VO3.BusinessObjects.COtthymo.Route
             }
             for (int i = 0; i < Math.Min(20, DistanceElevationTable.Count); i++)
             {
-                BusinessObjects.Schema.DistanceElevation rs = DistanceElevationTable[i];
-                parameters.Add(Convert.ToSingle(rs.Distance));
-                parameters.Add(Convert.ToSingle(rs.Elevation));
+                BusinessObjects.Schema.DistanceElevation distanceElevation = DistanceElevationTable[i];
+                parameters.Add(Convert.ToSingle(distanceElevation.Distance));
+                parameters.Add(Convert.ToSingle(distanceElevation.Elevation));
             }
             // Padding keeps the cross-section block at 40 values, so the inflow type always lands
             // at the same index.
