@@ -454,53 +454,53 @@ namespace VO3.BusinessObjects.COtthymo.LID
         /// </summary>
         public override float[] GenerateParameters()
         {
-            List<float> array = new List<float>();
+            List<float> parameters = new List<float>();
 
             // Leading constant 1 begins the record.
-            array.Add(1);
-            array.Add(ParentGlyphs[0].RunSequence);
-            array.Add((float)Width);
-            array.Add((float)Length);
-            array.Add(StormIndex);
-            array.Add(TemperatureIndex);
-            array.Add(EvaporationIndex);
-            array.Add((float)EngineeredMoisture);
-            array.Add((float)TotalPorosity);
-            array.Add((float)FieldCapacity);
-            array.Add((float)WiltingPoint);
-            array.Add((float)SaturatedHydaulicConductivity);
-            array.Add((float)WettingFrontSuctionHead);
-            array.Add((float)EngineeredDepth);
-            array.Add((float)Height);
-            array.Add((float)Porosity);
+            parameters.Add(1);
+            parameters.Add(ParentGlyphs[0].RunSequence);
+            parameters.Add((float)Width);
+            parameters.Add((float)Length);
+            parameters.Add(StormIndex);
+            parameters.Add(TemperatureIndex);
+            parameters.Add(EvaporationIndex);
+            parameters.Add((float)EngineeredMoisture);
+            parameters.Add((float)TotalPorosity);
+            parameters.Add((float)FieldCapacity);
+            parameters.Add((float)WiltingPoint);
+            parameters.Add((float)SaturatedHydaulicConductivity);
+            parameters.Add((float)WettingFrontSuctionHead);
+            parameters.Add((float)EngineeredDepth);
+            parameters.Add((float)Height);
+            parameters.Add((float)Porosity);
             // A stage-discharge outlet sends an invert of 0 instead of the Invert value.
-            array.Add(OutletType == LIDOutletType.StageDischarge ? 0 : (float)Invert);
-            array.Add((float)GrowthIndexPanEvaporationRatio);
-            array.Add((float)ETOpportunityCoefficient);
-            array.Add((float)InflowType);
+            parameters.Add(OutletType == LIDOutletType.StageDischarge ? 0 : (float)Invert);
+            parameters.Add((float)GrowthIndexPanEvaporationRatio);
+            parameters.Add((float)ETOpportunityCoefficient);
+            parameters.Add((float)InflowType);
             // Each curve is written as its count followed by (x, y) pairs, with at most 100 pairs.
             // For example, a 2-point storage curve adds 1 + 4 = 5 floats.
-            array.Add(Math.Min(100, StorageCurve.Count));
+            parameters.Add(Math.Min(100, StorageCurve.Count));
             for (int i = 0; i < Math.Min(100, StorageCurve.Count); i++)
             {
                 StageArea sa = StorageCurve[i];
-                array.Add(Convert.ToSingle(sa.Stage));
-                array.Add(Convert.ToSingle(sa.Area));
+                parameters.Add(Convert.ToSingle(sa.Stage));
+                parameters.Add(Convert.ToSingle(sa.Area));
             }
-            array.Add(Math.Min(100, DepthCurve.Count));
+            parameters.Add(Math.Min(100, DepthCurve.Count));
             for (int i = 0; i < Math.Min(100, DepthCurve.Count); i++)
             {
                 DepthDischarge dd = DepthCurve[i];
-                array.Add(Convert.ToSingle(dd.Depth));
-                array.Add(Convert.ToSingle(dd.Discharge));
+                parameters.Add(Convert.ToSingle(dd.Depth));
+                parameters.Add(Convert.ToSingle(dd.Discharge));
             }
 
-            array.Add((float)TSSRemovalEfficiency);
-            array.Add((float)TPRemovalEfficiency);
+            parameters.Add((float)TSSRemovalEfficiency);
+            parameters.Add((float)TPRemovalEfficiency);
             // -1 closes the record.
-            array.Add((float)-1); // end marker
+            parameters.Add((float)-1); // end marker
 
-            return array.ToArray();
+            return parameters.ToArray();
         }
                 
         #endregion

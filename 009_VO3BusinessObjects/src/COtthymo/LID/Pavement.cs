@@ -320,48 +320,48 @@ namespace VO3.BusinessObjects.COtthymo.LID
         /// </summary>
         public override float[] GenerateParameters()
         {
-            List<float> array = new List<float>();
+            List<float> parameters = new List<float>();
 
-            array.Add(1);
-            array.Add(ParentGlyphs[0].RunSequence);
-            array.Add((float)Width);
-            array.Add((float)Length);
-            array.Add((float)Height);
-            array.Add((float)Porosity);
-            array.Add((float)PavementPermeability);
-            array.Add((float)Moisture);
-            array.Add((float)TotalPorosity);
-            array.Add((float)FieldCapacity);
-            array.Add((float)WiltingPoint);
-            array.Add((float)SaturatedHydaulicConductivity);
-            array.Add((float)WettingFrontSuctionHead);
-            array.Add((float)Depth);
-            array.Add((float)InflowType);
+            parameters.Add(1);
+            parameters.Add(ParentGlyphs[0].RunSequence);
+            parameters.Add((float)Width);
+            parameters.Add((float)Length);
+            parameters.Add((float)Height);
+            parameters.Add((float)Porosity);
+            parameters.Add((float)PavementPermeability);
+            parameters.Add((float)Moisture);
+            parameters.Add((float)TotalPorosity);
+            parameters.Add((float)FieldCapacity);
+            parameters.Add((float)WiltingPoint);
+            parameters.Add((float)SaturatedHydaulicConductivity);
+            parameters.Add((float)WettingFrontSuctionHead);
+            parameters.Add((float)Depth);
+            parameters.Add((float)InflowType);
             // Underdrain flag is sent as 1 or 0.
-            array.Add(SimulateUnderdrain ? 1 : 0);
+            parameters.Add(SimulateUnderdrain ? 1 : 0);
             // A stage-discharge outlet sends an invert of 0.
-            array.Add(OutletType == LIDOutletType.StageDischarge ? 0 : (float)Invert);
+            parameters.Add(OutletType == LIDOutletType.StageDischarge ? 0 : (float)Invert);
             // Each curve is a count followed by (x, y) pairs.
-            array.Add(StorageCurve.Count);
+            parameters.Add(StorageCurve.Count);
             for (int i = 0; i < StorageCurve.Count; i++)
             {
                 StageArea sa = StorageCurve[i];
-                array.Add(Convert.ToSingle(sa.Stage));
-                array.Add(Convert.ToSingle(sa.Area));
+                parameters.Add(Convert.ToSingle(sa.Stage));
+                parameters.Add(Convert.ToSingle(sa.Area));
             }
-            array.Add(Math.Min(100, DepthCurve.Count));
+            parameters.Add(Math.Min(100, DepthCurve.Count));
             for (int i = 0; i < Math.Min(100,DepthCurve.Count); i++)
             {
                 DepthDischarge dd = DepthCurve[i];
-                array.Add(Convert.ToSingle(dd.Depth));
-                array.Add(Convert.ToSingle(dd.Discharge));
+                parameters.Add(Convert.ToSingle(dd.Depth));
+                parameters.Add(Convert.ToSingle(dd.Discharge));
             }
-            array.Add((float)TSSRemovalEfficiency);
-            array.Add((float)TPRemovalEfficiency);
+            parameters.Add((float)TSSRemovalEfficiency);
+            parameters.Add((float)TPRemovalEfficiency);
             // -1 closes the record.
-            array.Add((float)-1); // end marker
+            parameters.Add((float)-1); // end marker
 
-            return array.ToArray();
+            return parameters.ToArray();
         }
 
         #endregion
