@@ -200,8 +200,8 @@ namespace VO3.BusinessObjects.COtthymo.LID
                 // Changing land cover overwrites GI/PAN and VEGK3 with the table values for the
                 // new cover, so earlier manual edits to those two are lost. They are assigned
                 // after the land cover is stored, so each of them records its own modification.
-                GrowthIndexPanEvaporationRatio = (decimal)LandCover.getGrowthIndexPanEvaporationRatio(value);
-                ETOpportunityCoefficient = (decimal)LandCover.getETOpportunityCoefficient(value);
+                GrowthIndexPanEvaporationRatio = LandCover.getGrowthIndexPanEvaporationRatio(value);
+                ETOpportunityCoefficient = LandCover.getETOpportunityCoefficient(value);
             }
         }
 
@@ -408,7 +408,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
         {
             // Always derived from Texture; the empty setter drops any assigned value, so old
             // bindings or data that set it still load.
-            get { return (decimal)Soil.getPercolationCoefficient(Texture); }
+            get { return Soil.getPercolationCoefficient(Texture); }
             set { }
         }
 

@@ -221,7 +221,7 @@ namespace VO3.BusinessObjects.COtthymo.LID
         {
             // Derived from Texture; the empty setter drops any assigned value, so older data or
             // bindings that set it still work.
-            get { return (decimal)Soil.getPercolationCoefficient(Texture); }
+            get { return Soil.getPercolationCoefficient(Texture); }
             set { }
         }
 
