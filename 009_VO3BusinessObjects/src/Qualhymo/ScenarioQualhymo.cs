@@ -376,7 +376,7 @@ namespace VO3.BusinessObjects.Qualhymo
             var state = this.State;
             Scenario scenarioClone = null;
 
-            var includeResults = true;
+            var includeGlyphs = true;
             var includeRuns = true;
             var includeTemperatures = true;
             foreach (var option in options)
@@ -386,7 +386,7 @@ namespace VO3.BusinessObjects.Qualhymo
                     // The Glyphs option controls whether glyphs are copied into the clone.
                     if ((ScenarioCloneableFields)option.Field == ScenarioCloneableFields.Glyphs)
                     {
-                        includeResults = option.Include;
+                        includeGlyphs = option.Include;
                     }
                     else if ((ScenarioCloneableFields)option.Field == ScenarioCloneableFields.Runs)
                     {
@@ -412,7 +412,7 @@ namespace VO3.BusinessObjects.Qualhymo
             // are reattached by reference afterwards.
             _project = null;
             _parentScenario = null;
-            if (!includeResults)
+            if (!includeGlyphs)
             {
                 _glyphs = new ObservableCollection<Glyph>();
                 _glyphSummary = new Dictionary<string, ObservableCollection<Glyph>>();
@@ -430,7 +430,7 @@ namespace VO3.BusinessObjects.Qualhymo
             scenarioClone.Project = project;
             _parentScenario = parentScenario;
             scenarioClone.ParentScenario = parentScenario;
-            if (!includeResults)
+            if (!includeGlyphs)
             {
                 _glyphs = glyphsSafe;
                 _glyphSummary = glyphSummarySafe;   
