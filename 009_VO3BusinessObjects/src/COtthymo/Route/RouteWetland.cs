@@ -692,63 +692,63 @@ namespace VO3.BusinessObjects.COtthymo.Route
         /// </summary>
         public override float[] GenerateParameters()
         {
-            var g = new System.Collections.Generic.List<float>();
+            var parameters = new System.Collections.Generic.List<float>();
             // The first two slots are a fixed 1 and the run sequence of the first parent glyph, or
             // -1 when there is no parent.
-            g.Add(1.0f);
-            g.Add(-1.0f);
+            parameters.Add(1.0f);
+            parameters.Add(-1.0f);
             if (this.ParentGlyphs.Count > 0)
-                g[1] = this.ParentGlyphs[0].RunSequence;
+                parameters[1] = this.ParentGlyphs[0].RunSequence;
 
-            g.Add((float)this.BottomEffectiveK);
-            g.Add((float)this.BottomThickness);
-            g.Add((float)this.BottomElevation);
+            parameters.Add((float)this.BottomEffectiveK);
+            parameters.Add((float)this.BottomThickness);
+            parameters.Add((float)this.BottomElevation);
 
-            g.Add((float)this.TotalPorosity);
-            g.Add((float)this.FieldCapacity);
-            g.Add((float)this.WiltingPoint);
-            g.Add((float)this.SaturatedHydaulicConductivity);
+            parameters.Add((float)this.TotalPorosity);
+            parameters.Add((float)this.FieldCapacity);
+            parameters.Add((float)this.WiltingPoint);
+            parameters.Add((float)this.SaturatedHydaulicConductivity);
 
-            g.Add((float)this.PercolationCoefficient);
+            parameters.Add((float)this.PercolationCoefficient);
 
-            g.Add((float)this.GrowthIndexPanEvaporationRatio);
-            g.Add((float)this.ETOpportunityCoefficient);
+            parameters.Add((float)this.GrowthIndexPanEvaporationRatio);
+            parameters.Add((float)this.ETOpportunityCoefficient);
 
-            g.Add((float)this.CN);
-            g.Add((float)this.IA);
-            g.Add((float)this.InitialWaterDepth);
+            parameters.Add((float)this.CN);
+            parameters.Add((float)this.IA);
+            parameters.Add((float)this.InitialWaterDepth);
             // InflowType is stored as a float like every other entry; its values are 0, 1, 3 or 4.
-            g.Add(this.InflowType);
+            parameters.Add(this.InflowType);
 
             // The storage curve is written as a count, then Stage and Area pairs in collection
             // order. Example: the default four-row curve adds 1 + 4 × 2 = 9 values.
-            g.Add(this.StorageCurve.Count);
+            parameters.Add(this.StorageCurve.Count);
             for (int i = 0; i < StorageCurve.Count; i++)
             {
                 var area = StorageCurve[i];
-                g.Add(System.Convert.ToSingle(area.Stage));
-                g.Add(System.Convert.ToSingle(area.Area));
+                parameters.Add(System.Convert.ToSingle(area.Stage));
+                parameters.Add(System.Convert.ToSingle(area.Area));
             }
 
             // The outlet type goes in as its enum integer, and only stage-discharge and
             // storage-indication outlets are followed by the discharge curve's count and
             // Stage/Flow pairs. For any other type the next value is the closing -1.
-            g.Add((int)this.OutletType);
+            parameters.Add((int)this.OutletType);
             if (this.OutletType == WetlandOutletType.StageDischarge || this.OutletType == WetlandOutletType.StorageIndication)
             {
-                g.Add(this.DischargeCurve.Count);
+                parameters.Add(this.DischargeCurve.Count);
                 for (int i = 0; i < DischargeCurve.Count; i++)
                 {
                     var area = DischargeCurve[i];
-                    g.Add(System.Convert.ToSingle(area.Stage));
-                    g.Add(System.Convert.ToSingle(area.Flow));
+                    parameters.Add(System.Convert.ToSingle(area.Stage));
+                    parameters.Add(System.Convert.ToSingle(area.Flow));
                 }
             }
 
             // The closing -1 marks the end of this element's parameter list.
-            g.Add(-1.0f);
+            parameters.Add(-1.0f);
 
-            return g.ToArray();
+            return parameters.ToArray();
         }
 
         /// <summary>
