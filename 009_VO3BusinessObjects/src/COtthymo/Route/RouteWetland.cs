@@ -739,9 +739,9 @@ namespace VO3.BusinessObjects.COtthymo.Route
                 parameters.Add(this.DischargeCurve.Count);
                 for (int i = 0; i < DischargeCurve.Count; i++)
                 {
-                    var area = DischargeCurve[i];
-                    parameters.Add(System.Convert.ToSingle(area.Stage));
-                    parameters.Add(System.Convert.ToSingle(area.Flow));
+                    var stageFlow = DischargeCurve[i];
+                    parameters.Add(System.Convert.ToSingle(stageFlow.Stage));
+                    parameters.Add(System.Convert.ToSingle(stageFlow.Flow));
                 }
             }
 
