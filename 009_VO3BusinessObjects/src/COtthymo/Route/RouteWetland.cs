@@ -622,9 +622,9 @@ namespace VO3.BusinessObjects.COtthymo.Route
         {
             get
             {
-                int iin = 0;
+                int inflowType = 0;
                 if (this.ParentGlyphs.Count() == 0)
-                    return iin;
+                    return inflowType;
 
                 if (this.ParentGlyphs[0] is VO3.BusinessObjects.Otthymo.LID.LID)
                 {
@@ -635,26 +635,26 @@ namespace VO3.BusinessObjects.COtthymo.Route
                     if (this.ParentGlyphs[0] is VO3.BusinessObjects.Otthymo.LID.Chamber.Chamber || this.ParentGlyphs[0] is VO3.BusinessObjects.Otthymo.LID.Bioretention)
                     {
                         if (ReferenceEquals(this, (this.ParentGlyphs[0] as VO3.BusinessObjects.Otthymo.LID.LID).MajorFlowGlyph))
-                            iin = 1;
+                            inflowType = 1;
                         else if (ReferenceEquals(this, (this.ParentGlyphs[0] as VO3.BusinessObjects.Otthymo.LID.LID).MinorFlowGlyph))
-                            iin = 3;
+                            inflowType = 3;
                         else if (ReferenceEquals(this, (this.ParentGlyphs[0] as VO3.BusinessObjects.Otthymo.LID.LID).UnderdrainFlowGlyph))
-                            iin = 4;
+                            inflowType = 4;
                     }
                     else
                     {
                         if (ReferenceEquals(this, (this.ParentGlyphs[0] as VO3.BusinessObjects.Otthymo.LID.LID).MajorFlowGlyph))
-                            iin = 3;
+                            inflowType = 3;
                         else if (ReferenceEquals(this, (this.ParentGlyphs[0] as VO3.BusinessObjects.Otthymo.LID.LID).MinorFlowGlyph))
-                            iin = 4;
+                            inflowType = 4;
                     }
                 }
                 else
                 {
-                    iin = 1;
+                    inflowType = 1;
                 }
 
-                return iin;
+                return inflowType;
             }
         }
 
