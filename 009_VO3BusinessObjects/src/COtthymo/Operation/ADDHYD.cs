@@ -17,21 +17,21 @@ namespace VO3.BusinessObjects.COtthymo.Operation
         /// </summary>
         public override float[] GenerateParameters()
         {
-            var l = new List<float>();
+            var parameters = new List<float>();
             // Parents are sorted by NHYD before Distinct, so the run sequences and inflow types
             // stay paired and in a stable order; duplicates appear once.
             var parents = new List<Glyph>(ParentGlyphs.OrderBy(item => item.NHYD).Distinct());
-            l.Add(parents.Count);
+            parameters.Add(parents.Count);
             foreach (var parentglyph in parents)
             {
-                l.Add(parentglyph.RunSequence);
+                parameters.Add(parentglyph.RunSequence);
             }
-            l.Add(System.Convert.ToInt32(this.NHYD));
+            parameters.Add(System.Convert.ToInt32(this.NHYD));
             foreach (var parentglyph in parents)
             {
-                l.Add((int)GetInflowType(parentglyph));
+                parameters.Add((int)GetInflowType(parentglyph));
             }
-            return l.ToArray();
+            return parameters.ToArray();
         }
 
         #region implemented abstract member
