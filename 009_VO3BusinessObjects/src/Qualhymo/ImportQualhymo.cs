@@ -59,10 +59,10 @@ namespace VO3.BusinessObjects.Qualhymo
             // endless recursion.
             _processedGlyph.Add(glyph_vo);
 
-            foreach (Glyph childGlyph in glyph_vo.ParentGlyphs)
+            foreach (Glyph parentGlyph in glyph_vo.ParentGlyphs)
             {
-                if (!_processedGlyph.Contains(childGlyph))
-                    ImportFromOTTHYMO(scenario, childGlyph);
+                if (!_processedGlyph.Contains(parentGlyph))
+                    ImportFromOTTHYMO(scenario, parentGlyph);
             }
 
             var glyph_quhymo = glyph_vo.ToQUALHYMO();
@@ -75,10 +75,10 @@ namespace VO3.BusinessObjects.Qualhymo
             {
                 // Links are found by hydrograph number, so parents that were skipped or that share
                 // a number may link to the wrong glyph or to none.
-                var aux = scenario.GetGlyphByHydroGraphNumber(parentGlyph.NHYD);
-                if (aux != null)
+                var convertedParent = scenario.GetGlyphByHydroGraphNumber(parentGlyph.NHYD);
+                if (convertedParent != null)
                 {
-                    aux.AddLink(glyph_quhymo, false);
+                    convertedParent.AddLink(glyph_quhymo, false);
                 }
             }
             scenario.GlyphAdd(glyph_quhymo, Unit.Metric, false);
