@@ -54,9 +54,7 @@ namespace VO3.BusinessObjects.Qualhymo
 
                 foreach (var rg in scenario.RainGauges)
                 {
-                    var list = rg.InputFiles.OfType<ClimateData>();
-
-                    foreach (ClimateData rainFile in list)
+                    foreach (ClimateData rainFile in rg.InputFiles.OfType<ClimateData>())
                     {
                         // Rain files are written next to the command file. Characters that are
                         // invalid in file names are removed, so two names that differ only in
