@@ -245,8 +245,8 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 Flow.Clear();
                 // Each point uses two values, Arriving then Diverted. A count of n therefore reads
                 // 2n values.
-                int count1 = Convert.ToInt32(parameters[idx++]);
-                for (int ix = 0; ix < count1; ix++)
+                int pointCount = Convert.ToInt32(parameters[idx++]);
+                for (int ix = 0; ix < pointCount; ix++)
                 {
                     Flow.Add(new SplitFlow()
                     {
