@@ -84,9 +84,9 @@ namespace VO3.BusinessObjects.COtthymo.Route
             var param = base.GenerateParameters();
             // Slot 1 is overwritten only when an upstream hydrograph is found; otherwise the base
             // value stays.
-            var nud = this.NearestUpstreamGenerateHyd();
-            if (nud != null)
-                param[1] = nud.RunSequence;
+            var hydGlyph = this.NearestUpstreamGenerateHyd();
+            if (hydGlyph != null)
+                param[1] = hydGlyph.RunSequence;
             // Slot 2 takes the run sequence of the first parent glyph only; with no parents it
             // keeps whatever the base array put there.
             if (ParentGlyphs.Count > 0)
