@@ -321,15 +321,15 @@ namespace VO3.BusinessObjects.COtthymo.LID
         /// </summary>
         public override Dictionary<string, bool> GetPropertiesAndBrowsables()
         {
-            var d = base.GetPropertiesAndBrowsables() ?? new Dictionary<string, bool>();
-            d.Add(GetPropertyName(() => Depth), !Impermeable);
-            d.Add(GetPropertyName(() => Moisture), !Impermeable);
-            d.Add(GetPropertyName(() => TotalPorosity), !Impermeable);
-            d.Add(GetPropertyName(() => FieldCapacity), !Impermeable);
-            d.Add(GetPropertyName(() => WiltingPoint), !Impermeable);
-            d.Add(GetPropertyName(() => SaturatedHydaulicConductivity), !Impermeable);
-            d.Add(GetPropertyName(() => WettingFrontSuctionHead), !Impermeable);
-            return d;
+            var browsableDict = base.GetPropertiesAndBrowsables() ?? new Dictionary<string, bool>();
+            browsableDict.Add(GetPropertyName(() => Depth), !Impermeable);
+            browsableDict.Add(GetPropertyName(() => Moisture), !Impermeable);
+            browsableDict.Add(GetPropertyName(() => TotalPorosity), !Impermeable);
+            browsableDict.Add(GetPropertyName(() => FieldCapacity), !Impermeable);
+            browsableDict.Add(GetPropertyName(() => WiltingPoint), !Impermeable);
+            browsableDict.Add(GetPropertyName(() => SaturatedHydaulicConductivity), !Impermeable);
+            browsableDict.Add(GetPropertyName(() => WettingFrontSuctionHead), !Impermeable);
+            return browsableDict;
         }
 
         /// <summary>
