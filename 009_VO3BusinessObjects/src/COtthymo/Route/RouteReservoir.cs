@@ -96,7 +96,7 @@ namespace VO3.BusinessObjects.COtthymo.Route
             param[3] = (float)EffectiveK;
             var parameter = param.ToList();
             //Integer number
-            parameter.Add((int)InflowType);
+            parameter.Add(InflowType);
             //Boolean number
             parameter.Add(SimulateOverflow ? 1 : 0);
 
