@@ -43,7 +43,7 @@ namespace VO3.BusinessObjects.COtthymo.Utility
                 {
                     return;
                 }
-                SetModified(this, "FlowIndex", _flowIndex, (int)value);
+                SetModified(this, "FlowIndex", _flowIndex, value);
                 _flowIndex = value;
                 this.OnPropertyChanged("FlowIndex");
             }
