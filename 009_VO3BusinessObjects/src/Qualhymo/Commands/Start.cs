@@ -451,7 +451,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
 
                 if (ICASE == ICase.Used)
                 {
-                    CPAN = Convert.ToDecimal(parameters[idx++]);
+                    CPAN = parameters[idx++];
                     EVAP.Clear();
                     EVAP.Add(new Evaporation("JAN", parameters[idx++]));
                     EVAP.Add(new Evaporation("FEB", parameters[idx++]));
