@@ -117,36 +117,36 @@ namespace VO3.BusinessObjects.COtthymo
         {
             // The combined summary uses the one-argument constructor, so NHYD is -1 and GlyphId is
             // the scenario id; the list must not be empty or First() throws.
-            var ss = new SimulationSummaryContinuousOtthymo(glyphSimulationSummary.First().Run);
+            var combinedSummary = new SimulationSummaryContinuousOtthymo(glyphSimulationSummary.First().Run);
 
             // Depths in mm are weighted by area, e.g. 100 mm over 2 and 200 mm over 3 give (200 +
             // 600) / 5 = 160 mm. A total area of zero gives NaN. PeakFlow and PeakFlowTime are not
             // combined here and stay at their defaults.
-            var totalArea = glyphSimulationSummary.Sum(ss1 => ss1.Area);
-            ss.Area = totalArea;
-            ss.Precipitation = glyphSimulationSummary.Sum(ss1 => ss1.Precipitation * ss1.Area) / totalArea;
-            ss.Rainfall = glyphSimulationSummary.Sum(ss1 => ss1.Rainfall * ss1.Area) / totalArea;
-            ss.Snowfall = glyphSimulationSummary.Sum(ss1 => ss1.Snowfall * ss1.Area) / totalArea;
-            ss.SnowMelt = glyphSimulationSummary.Sum(ss1 => ss1.SnowMelt * ss1.Area) / totalArea;
-            ss.ET = glyphSimulationSummary.Sum(ss1 => ss1.ET * ss1.Area) / totalArea;
-            ss.Infiltration = glyphSimulationSummary.Sum(ss1 => ss1.Infiltration * ss1.Area) / totalArea;
-            ss.GWI = glyphSimulationSummary.Sum(ss1 => ss1.GWI * ss1.Area) / totalArea;
-            ss.Runoff = glyphSimulationSummary.Sum(ss1 => ss1.Runoff * ss1.Area) / totalArea;
+            var totalArea = glyphSimulationSummary.Sum(summary => summary.Area);
+            combinedSummary.Area = totalArea;
+            combinedSummary.Precipitation = glyphSimulationSummary.Sum(summary => summary.Precipitation * summary.Area) / totalArea;
+            combinedSummary.Rainfall = glyphSimulationSummary.Sum(summary => summary.Rainfall * summary.Area) / totalArea;
+            combinedSummary.Snowfall = glyphSimulationSummary.Sum(summary => summary.Snowfall * summary.Area) / totalArea;
+            combinedSummary.SnowMelt = glyphSimulationSummary.Sum(summary => summary.SnowMelt * summary.Area) / totalArea;
+            combinedSummary.ET = glyphSimulationSummary.Sum(summary => summary.ET * summary.Area) / totalArea;
+            combinedSummary.Infiltration = glyphSimulationSummary.Sum(summary => summary.Infiltration * summary.Area) / totalArea;
+            combinedSummary.GWI = glyphSimulationSummary.Sum(summary => summary.GWI * summary.Area) / totalArea;
+            combinedSummary.Runoff = glyphSimulationSummary.Sum(summary => summary.Runoff * summary.Area) / totalArea;
 
             var yearlyWaterBalance = new List<WaterBalance>();
             // The year range comes from the first summary only; years the others have outside it
             // are dropped. The Year > 0 filter keeps the -1 long-term row out of the range. A year
             // absent from every summary still passes an empty list to CombineWaterBalance here,
             // unlike the monthly loop.
-            var minYear = glyphSimulationSummary.First().WaterBalanceYearly.Where(ss2 => (ss2 as WaterBalanceYearly).Year > 0).Min(ss2 => (ss2 as WaterBalanceYearly).Year);
-            var maxYear = glyphSimulationSummary.First().WaterBalanceYearly.Max(ss2 => (ss2 as WaterBalanceYearly).Year);
+            var minYear = glyphSimulationSummary.First().WaterBalanceYearly.Where(waterBalance => (waterBalance as WaterBalanceYearly).Year > 0).Min(waterBalance => (waterBalance as WaterBalanceYearly).Year);
+            var maxYear = glyphSimulationSummary.First().WaterBalanceYearly.Max(waterBalance => (waterBalance as WaterBalanceYearly).Year);
 
             for (int year = minYear; year <= maxYear; year++)
             {
                 var yearWaterBalances = new List<WaterBalance>();
                 foreach (var simulationSummary in glyphSimulationSummary)
                 {
-                    yearWaterBalances.AddRange(simulationSummary.WaterBalanceYearly.Where(ss2 => (ss2 as WaterBalanceYearly).Year == year));
+                    yearWaterBalances.AddRange(simulationSummary.WaterBalanceYearly.Where(waterBalance => (waterBalance as WaterBalanceYearly).Year == year));
                 }
                 yearlyWaterBalance.Add(WaterBalance.CombineWaterBalance(yearWaterBalances));
 
@@ -157,7 +157,7 @@ namespace VO3.BusinessObjects.COtthymo
                     yearWaterBalances.Clear();
                     foreach (var simulationSummary in glyphSimulationSummary)
                     {
-                        yearWaterBalances.AddRange(simulationSummary.WaterBalanceYearly.Where(ss2 => (ss2 as WaterBalanceYearly).Year == -1));
+                        yearWaterBalances.AddRange(simulationSummary.WaterBalanceYearly.Where(waterBalance => (waterBalance as WaterBalanceYearly).Year == -1));
                     }
                     yearlyWaterBalance.Add(WaterBalance.CombineWaterBalance(yearWaterBalances));
                 }
@@ -166,15 +166,15 @@ namespace VO3.BusinessObjects.COtthymo
             var monthlyWaterBalance = new List<WaterBalance>();
             // Month > 0 leaves out both the -1 average row and the -2 yearly total row; the -2
             // rows are never carried into the combined summary.
-            var minMonth = glyphSimulationSummary.First().WaterBalanceMonthly.Where(ss2 => (ss2 as WaterBalanceMonthly).Month > 0).Min(ss2 => (ss2 as WaterBalanceMonthly).Month);
-            var maxMonth = glyphSimulationSummary.First().WaterBalanceMonthly.Max(ss2 => (ss2 as WaterBalanceMonthly).Month);
+            var minMonth = glyphSimulationSummary.First().WaterBalanceMonthly.Where(waterBalance => (waterBalance as WaterBalanceMonthly).Month > 0).Min(waterBalance => (waterBalance as WaterBalanceMonthly).Month);
+            var maxMonth = glyphSimulationSummary.First().WaterBalanceMonthly.Max(waterBalance => (waterBalance as WaterBalanceMonthly).Month);
 
             for (int month = minMonth; month <= maxMonth; month++)
             {
                 var monthWaterBalances = new List<WaterBalance>();
                 foreach (var simulationSummary in glyphSimulationSummary)
                 {
-                    monthWaterBalances.AddRange(simulationSummary.WaterBalanceMonthly.Where(ss2 => (ss2 as WaterBalanceMonthly).Month == month));
+                    monthWaterBalances.AddRange(simulationSummary.WaterBalanceMonthly.Where(waterBalance => (waterBalance as WaterBalanceMonthly).Month == month));
                 }
                 if (monthWaterBalances.Count > 0)
                 {
@@ -186,7 +186,7 @@ namespace VO3.BusinessObjects.COtthymo
                     monthWaterBalances.Clear();
                     foreach (var simulationSummary in glyphSimulationSummary)
                     {
-                        monthWaterBalances.AddRange(simulationSummary.WaterBalanceMonthly.Where(ss2 => (ss2 as WaterBalanceMonthly).Month == -1));
+                        monthWaterBalances.AddRange(simulationSummary.WaterBalanceMonthly.Where(waterBalance => (waterBalance as WaterBalanceMonthly).Month == -1));
                     }
                     monthlyWaterBalance.Add(WaterBalance.CombineWaterBalance(monthWaterBalances));
                 }
@@ -194,15 +194,15 @@ namespace VO3.BusinessObjects.COtthymo
 
             var seasonalWaterBalance = new List<WaterBalance>();
             // Seasons have no negative summary rows, so the whole range of enum values is used.
-            var minSeason = glyphSimulationSummary.First().WaterBalanceSeasonal.Min(ss2 => Convert.ToInt32((ss2 as WaterBalanceSeasonal).Season));
-            var maxSeason = glyphSimulationSummary.First().WaterBalanceSeasonal.Max(ss2 => Convert.ToInt32((ss2 as WaterBalanceSeasonal).Season));
+            var minSeason = glyphSimulationSummary.First().WaterBalanceSeasonal.Min(waterBalance => Convert.ToInt32((waterBalance as WaterBalanceSeasonal).Season));
+            var maxSeason = glyphSimulationSummary.First().WaterBalanceSeasonal.Max(waterBalance => Convert.ToInt32((waterBalance as WaterBalanceSeasonal).Season));
 
             for (int season = minSeason; season <= maxSeason; season++)
             {
                 var seasonWaterBalances = new List<WaterBalance>();
                 foreach (var simulationSummary in glyphSimulationSummary)
                 {
-                    seasonWaterBalances.AddRange(simulationSummary.WaterBalanceSeasonal.Where(ss2 => Convert.ToInt32((ss2 as WaterBalanceSeasonal).Season) == season));
+                    seasonWaterBalances.AddRange(simulationSummary.WaterBalanceSeasonal.Where(waterBalance => Convert.ToInt32((waterBalance as WaterBalanceSeasonal).Season) == season));
                 }
                 if (seasonWaterBalances.Count > 0)
                 {
@@ -210,10 +210,10 @@ namespace VO3.BusinessObjects.COtthymo
                 }
             }
 
-            ss.WaterBalanceYearly = yearlyWaterBalance;
-            ss.WaterBalanceMonthly = monthlyWaterBalance;
-            ss.WaterBalanceSeasonal = seasonalWaterBalance;
-            return ss;
+            combinedSummary.WaterBalanceYearly = yearlyWaterBalance;
+            combinedSummary.WaterBalanceMonthly = monthlyWaterBalance;
+            combinedSummary.WaterBalanceSeasonal = seasonalWaterBalance;
+            return combinedSummary;
         }
         
         public virtual void CalculateYearMonthWaterBalance(IEnumerable<WaterBalance> yearMonthWaterBalance)
