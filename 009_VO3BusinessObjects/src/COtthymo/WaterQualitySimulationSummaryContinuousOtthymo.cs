@@ -136,12 +136,12 @@ namespace VO3.BusinessObjects.COtthymo {
         public WaterQualitySimulationSummaryContinuousOtthymo(IRunSimulationSummary run, Glyph glyph) : base(run) {
             this.NHYD = System.Convert.ToInt32(glyph.NHYD);
             this.GlyphId = glyph.Id;
-            var runGtt = run as BusinessObjects.Data.RunGroupContinuousOtthymo;
+            var contRun = run as BusinessObjects.Data.RunGroupContinuousOtthymo;
             // For any other run type, the water balance and water quality lists stay null. Only
             // NHYD and GlyphId are set.
-            if (runGtt == null) return;
-            var monthlyWaterBalance = runGtt.GetMonthlyWaterBalance(glyph);
-            var monthlyWaterQuality = runGtt.GetMonthlyWaterQuality(glyph);
+            if (contRun == null) return;
+            var monthlyWaterBalance = contRun.GetMonthlyWaterBalance(glyph);
+            var monthlyWaterQuality = contRun.GetMonthlyWaterQuality(glyph);
             // Water balance runs before water quality, so the quality step's Area, PeakFlow and
             // PeakFlowTime are the ones that remain on this object.
             this.CalculateYearMonthWaterBalance(monthlyWaterBalance);
