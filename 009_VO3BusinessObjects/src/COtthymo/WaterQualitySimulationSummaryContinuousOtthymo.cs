@@ -166,7 +166,7 @@ namespace VO3.BusinessObjects.COtthymo {
                 // and 30 give 20. Peak flow is the maximum in the group. Its time comes from the
                 // first row with that maximum, because OrderByDescending keeps source order on
                 // ties.
-                foreach (WaterBalanceMonthly item in yearMonthWaterBalance.GroupBy(item1 => item1.PeakFlowTime.Month, (month, data) => new WaterBalanceMonthly {
+                foreach (WaterBalanceMonthly item in yearMonthWaterBalance.GroupBy(waterBalance => waterBalance.PeakFlowTime.Month, (month, data) => new WaterBalanceMonthly {
                     Month = month,
                     Area = data.First().Area,
                     Precipitation = data.Average(d => d.Precipitation),
@@ -203,7 +203,7 @@ namespace VO3.BusinessObjects.COtthymo {
             if (yearMonthWaterBalance.Count() > 0) {
                 // Yearly rows sum each month of the same calendar year. For example, twelve months
                 // of 5 runoff give 60. A partial first or last year only sums the months present.
-                foreach (WaterBalanceYearly item in yearMonthWaterBalance.GroupBy(item1 => item1.PeakFlowTime.Year, (year, data) => new WaterBalanceYearly {
+                foreach (WaterBalanceYearly item in yearMonthWaterBalance.GroupBy(waterBalance => waterBalance.PeakFlowTime.Year, (year, data) => new WaterBalanceYearly {
                     Year = year,
                     Area = data.First().Area,
                     Precipitation = data.Sum(d => d.Precipitation),
@@ -327,7 +327,7 @@ namespace VO3.BusinessObjects.COtthymo {
             // inside the selector cannot meet an empty sequence. Only the whole-input emptiness
             // needs checking.
             if (yearMonthWaterQuality.Count() > 0) {
-                foreach (WaterQualityMonthly item in yearMonthWaterQuality.GroupBy(item1 => item1.PeakFlowTime.Month, (month, data) => new WaterQualityMonthly {
+                foreach (WaterQualityMonthly item in yearMonthWaterQuality.GroupBy(waterQuality => waterQuality.PeakFlowTime.Month, (month, data) => new WaterQualityMonthly {
                     Month = month,
                     Area = data.First().Area,
                     TP = data.Average(d => d.TP),
@@ -361,7 +361,7 @@ namespace VO3.BusinessObjects.COtthymo {
             if (yearMonthWaterQuality.Count() > 0) {
                 // Loads are summed per year; average concentrations such as TPAvg and TSSAvg are
                 // averaged.
-                foreach (WaterQualityYearly item in yearMonthWaterQuality.GroupBy(item1 => item1.PeakFlowTime.Year, (year, data) => new WaterQualityYearly {
+                foreach (WaterQualityYearly item in yearMonthWaterQuality.GroupBy(waterQuality => waterQuality.PeakFlowTime.Year, (year, data) => new WaterQualityYearly {
                     Year = year,
                     Area = data.First().Area,
                     TP = data.Sum(d => d.TP),
