@@ -36,7 +36,7 @@ namespace VO3.BusinessObjects.COtthymo
                 var firstInt32 = binaryReader.ReadInt32();
                 // The file must start and end with the same Int32; otherwise it is rejected and
                 // HasResult stays false.
-                binaryReader.BaseStream.Seek(-4, SeekOrigin.End);
+                binaryReader.BaseStream.Seek(-BYTE_SIZE, SeekOrigin.End);
                 var lastInt32 = binaryReader.ReadInt32();
                 //if the first and last Int32 byte are not the same, then the file is not valid
                 if (firstInt32 != lastInt32)
