@@ -301,7 +301,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 if (jcaseInt < 5)
                 {
                     // Any value other than 1 maps to washoff method 2.
-                    IWM = (WashOffMethod)(Convert.ToInt32(parameters[propertyIndex++]) == 1 ? 1 : 2);
+                    IWM = Convert.ToInt32(parameters[propertyIndex++]) == 1 ? WashOffMethod.RatingCurve : WashOffMethod.BuildupWashoff;
                 }
 
                 PCO = parameters[propertyIndex++];
@@ -314,7 +314,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                     if (IWM == WashOffMethod.BuildupWashoff)
                     {
                         // Any value other than 1 maps to build-up method 2.
-                        IBM = (ChosenBuildupMethod)(Convert.ToInt32(parameters[propertyIndex++]) == 1 ? 1 : 2);
+                        IBM = Convert.ToInt32(parameters[propertyIndex++]) == 1 ? ChosenBuildupMethod.PowerLinear : ChosenBuildupMethod.Exponential;
                         DAYSIN = Convert.ToInt32(parameters[propertyIndex++]);
                         PMAX = Convert.ToInt32(parameters[propertyIndex++]);
                         PK1 = parameters[propertyIndex++];
