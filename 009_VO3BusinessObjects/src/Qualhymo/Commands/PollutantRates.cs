@@ -233,7 +233,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
 
             ProcessProperty(GetPropertyName(() => this.JCase));
 
-            if (Convert.ToInt32(this.JCase) <= 4)
+            if (this.JCase <= JCase.SedimentPerviousArea)
             {
                 ProcessProperty(GetPropertyName(() => this.IWM));
             }
@@ -241,7 +241,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
             ProcessProperty(GetPropertyName(() => this.PCO));
             ProcessProperty(GetPropertyName(() => this.PEX));
 
-            if (Convert.ToInt32(this.JCase) <= 4 && this.IWM == WashOffMethod.BuildupWashoff)
+            if (this.JCase <= JCase.SedimentPerviousArea && this.IWM == WashOffMethod.BuildupWashoff)
             {
                 ProcessProperty(GetPropertyName(() => this.IBM));
                 ProcessProperty(GetPropertyName(() => this.DAYSIN));
