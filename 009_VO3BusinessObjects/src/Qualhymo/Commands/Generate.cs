@@ -1470,7 +1470,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 // Start.ICASE is not 0. The reader tests the same flag, so both sides must see the
                 // same ICASE value or the lists go out of step. The cast with "as" yields null for
                 // any other scenario type, and reading Start then throws.
-                if ((Scenario as VO3.BusinessObjects.Qualhymo.ScenarioQualhymo).Start.ICASE != 0)
+                if ((Scenario as VO3.BusinessObjects.Qualhymo.ScenarioQualhymo).Start.ICASE != ICase.NotUsed)
                 {
                     ProcessProperty(GetPropertyName(() => this.ImperviousCETIMP));
                 }
@@ -1491,7 +1491,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 ProcessProperty(GetPropertyName(() => this.PerviousAPIK));
                 ProcessProperty(GetPropertyName(() => this.PerviousAPI));
                 ProcessProperty(GetPropertyName(() => this.PerviousABSER));
-                if ((Scenario as VO3.BusinessObjects.Qualhymo.ScenarioQualhymo).Start.ICASE != 0)
+                if ((Scenario as VO3.BusinessObjects.Qualhymo.ScenarioQualhymo).Start.ICASE != ICase.NotUsed)
                 {
                     ProcessProperty(GetPropertyName(() => this.PerviousCEPTER));
                 }
@@ -1517,7 +1517,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 ProcessProperty(GetPropertyName(() => this.BaseflowSFIELD));
                 ProcessProperty(GetPropertyName(() => this.BaseflowSLOSKA));
                 ProcessProperty(GetPropertyName(() => this.BaseflowSLOSKB));
-                if ((Scenario as VO3.BusinessObjects.Qualhymo.ScenarioQualhymo).Start.ICASE != 0)
+                if ((Scenario as VO3.BusinessObjects.Qualhymo.ScenarioQualhymo).Start.ICASE != ICase.NotUsed)
                 {
                     ProcessProperty(GetPropertyName(() => this.BaseflowCET));
                 }
@@ -1602,7 +1602,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                     ImperviousTP = parameters[index++];
                     ImperviousABSIMP = parameters[index++];
                     ImperviousRIMP = parameters[index++];
-                    if ((Scenario as VO3.BusinessObjects.Qualhymo.ScenarioQualhymo).Start.ICASE != 0)
+                    if ((Scenario as VO3.BusinessObjects.Qualhymo.ScenarioQualhymo).Start.ICASE != ICase.NotUsed)
                         ImperviousCETIMP = parameters[index++];
                 }
                 if (FRIMP != 1)
@@ -1619,7 +1619,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                     PerviousAPIK = parameters[index++];
                     PerviousAPI = parameters[index++];
                     PerviousABSER = parameters[index++];
-                    if ((Scenario as VO3.BusinessObjects.Qualhymo.ScenarioQualhymo).Start.ICASE != 0)
+                    if ((Scenario as VO3.BusinessObjects.Qualhymo.ScenarioQualhymo).Start.ICASE != ICase.NotUsed)
                         PerviousCEPTER = parameters[index++];
                 }
                 decimal nsvol = parameters[index++];
@@ -1646,7 +1646,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                     BaseflowSFIELD = parameters[index++];
                     BaseflowSLOSKA = parameters[index++];
                     BaseflowSLOSKB = parameters[index++];
-                    if ((Scenario as VO3.BusinessObjects.Qualhymo.ScenarioQualhymo).Start.ICASE != 0)
+                    if ((Scenario as VO3.BusinessObjects.Qualhymo.ScenarioQualhymo).Start.ICASE != ICase.NotUsed)
                         BaseflowCET = parameters[index++];
                 }
                 if ((Scenario as VO3.BusinessObjects.Qualhymo.ScenarioQualhymo).Temperature != null)
