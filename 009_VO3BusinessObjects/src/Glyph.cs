@@ -264,9 +264,9 @@ namespace VO3.BusinessObjects
             get
             {
                 // A missing or non-numeric NHYD reads as 0.
-                int num = 0;
-                int.TryParse(_nhydString, out num);
-                return num;
+                int nhyd = 0;
+                int.TryParse(_nhydString, out nhyd);
+                return nhyd;
             }
             set
             {
@@ -1027,17 +1027,17 @@ namespace VO3.BusinessObjects
         {
             if (glyph.ParentGlyphs.Count() > 0)
             {
-                foreach (var glyphGlyph in glyph.ParentGlyphs.ToArray())
+                foreach (var parentGlyph in glyph.ParentGlyphs.ToArray())
                 {
-                    glyphGlyph.DeleteLink(glyph);
+                    parentGlyph.DeleteLink(glyph);
                 }
             }
 
             if (glyph.ChildGlyphs.Count() > 0)
             {
-                foreach (var glyphChildGlyph in glyph.ChildGlyphs.ToArray())
+                foreach (var childGlyph in glyph.ChildGlyphs.ToArray())
                 {
-                    glyph.DeleteLink(glyphChildGlyph);
+                    glyph.DeleteLink(childGlyph);
                 }
             }
 
@@ -1486,14 +1486,14 @@ namespace VO3.BusinessObjects
             {
                 string propertyName;
 
-                PropertyInfo p = GetType().GetProperty(property);
-                propertyName = CheckAttribute(p);
+                PropertyInfo propertyInfo = GetType().GetProperty(property);
+                propertyName = CheckAttribute(propertyInfo);
 
                 // case: property is a collection
 
-                if (p.GetValue(this, null) is ICollection)
+                if (propertyInfo.GetValue(this, null) is ICollection)
                 {
-                    var collectionView = CollectionViewSource.GetDefaultView(p.GetValue(this, null));
+                    var collectionView = CollectionViewSource.GetDefaultView(propertyInfo.GetValue(this, null));
 
                     if (collectionView.MoveCurrentToFirst())
                     {
@@ -1534,10 +1534,10 @@ namespace VO3.BusinessObjects
                 }
                 else
                 {
-                    _parameters.Add(Convert.ToSingle(p.GetValue(this, null)));
+                    _parameters.Add(Convert.ToSingle(propertyInfo.GetValue(this, null)));
                     // Enums and booleans are written as integers, matching the value added to
                     // Parameters.
-                    _builder.AppendFormat("{0} = {1}", propertyName, (p.GetValue(this, null) is Enum || p.GetValue(this, null) is bool) ? Convert.ToInt32(p.GetValue(this, null)).ToString() : p.GetValue(this, null));
+                    _builder.AppendFormat("{0} = {1}", propertyName, (propertyInfo.GetValue(this, null) is Enum || propertyInfo.GetValue(this, null) is bool) ? Convert.ToInt32(propertyInfo.GetValue(this, null)).ToString() : propertyInfo.GetValue(this, null));
                     _builder.AppendLine();
                 }
             }
@@ -1547,13 +1547,13 @@ namespace VO3.BusinessObjects
             }
         }
 
-        public void ProcessProperty(string property, object something)
+        public void ProcessProperty(string property, object value)
         {
             try
             {
-                if (something is DateTime)
+                if (value is DateTime)
                 {
-                    DateTime date = (DateTime)something;
+                    DateTime date = (DateTime)value;
                     // Dates are written as two-digit year, month and day. For example, 2015-03-07
                     // becomes "15 03 07".
                     _builder.AppendFormat("{0} {1:00} {2:00} {3:00}", property, date.Year % 100, date.Month, date.Day);
@@ -1566,8 +1566,8 @@ namespace VO3.BusinessObjects
 
                 else
                 {
-                    _parameters.Add(Convert.ToSingle(something));
-                    _builder.AppendFormat("{0} = {1}", property, something);
+                    _parameters.Add(Convert.ToSingle(value));
+                    _builder.AppendFormat("{0} = {1}", property, value);
                     _builder.AppendLine();
                 }
             }
