@@ -551,19 +551,19 @@ namespace VO3.BusinessObjects {
 
 					foreach(Glyph glyph in Glyphs) {
 						//Remove unused glyph...
-						foreach (var glyph2 in glyph.ParentGlyphs.ToArray()) {
-							if (Glyphs.IndexOf(glyph2) == -1) {
-								glyph.ParentGlyphs.Remove(glyph2);
+						foreach (var parentGlyph in glyph.ParentGlyphs.ToArray()) {
+							if (Glyphs.IndexOf(parentGlyph) == -1) {
+								glyph.ParentGlyphs.Remove(parentGlyph);
 							}
 						}
 
 						//Remove unused glyph...
-						foreach(var glyph2 in glyph.ChildGlyphs.ToArray()) {
-							if(Glyphs.IndexOf(glyph2) == -1) {
-								glyph.ChildGlyphs.Remove(glyph2);
+						foreach(var childGlyph in glyph.ChildGlyphs.ToArray()) {
+							if(Glyphs.IndexOf(childGlyph) == -1) {
+								glyph.ChildGlyphs.Remove(childGlyph);
 							}
 							else {
-								_visualItemSource.AddVisualObject(new GlyphConnector(this, glyph, glyph2, GIS.Layer.ConnectorLayer.GetConnectorType(glyph, glyph2)), 100);
+								_visualItemSource.AddVisualObject(new GlyphConnector(this, glyph, childGlyph, GIS.Layer.ConnectorLayer.GetConnectorType(glyph, childGlyph)), 100);
 							}
 						}
 					}
@@ -1234,8 +1234,8 @@ namespace VO3.BusinessObjects {
 					}
 					//Manually add connectors to the Visual/GIS network
 					foreach (Glyph childGlyph in glyph.ChildGlyphs) {
-						var type2 = GIS.Layer.ConnectorLayer.GetConnectorType(glyph, childGlyph);
-						GlyphConnector connector = new GlyphConnector(this, glyph, childGlyph, type2);
+						var connectorType = GIS.Layer.ConnectorLayer.GetConnectorType(glyph, childGlyph);
+						GlyphConnector connector = new GlyphConnector(this, glyph, childGlyph, connectorType);
 						VisualItemSource.AddVisualObject(connector);
 
 						GISMap.AddConnector(glyph, childGlyph, false, connector);
@@ -1290,7 +1290,7 @@ namespace VO3.BusinessObjects {
         }
 
         public bool SaveSimulationTextSummaries(IEnumerable<Glyph> glyphs, bool isDetail, string outputpath) {
-            bool b = false;
+            bool saved = false;
             try {
 
                 // The output file is overwritten. Runs are written in name order, and a run whose
@@ -1331,12 +1331,12 @@ namespace VO3.BusinessObjects {
 						}
 					}
 				}
-                b = true;
+                saved = true;
             }
             catch (Exception ed) {
                 Logger.Log.Debug(ed);
             }
-            return b;
+            return saved;
 
         }
         #endregion //Save Simulation
