@@ -1902,10 +1902,10 @@ namespace VO3.BusinessObjects {
 								}
 								else {
 									if (unit == Unit.Imperial) {
-										prop.SetValue(glyph, Math.Round(((Double)value) * ((Double)attribute.ConversionFactor), attribute.DecimalPlaces), null);
+										prop.SetValue(glyph, Math.Round(((Double)value) * attribute.ConversionFactor, attribute.DecimalPlaces), null);
 									}
 									else {
-										prop.SetValue(glyph, Math.Round(((Double)value) / ((Double)attribute.ConversionFactor), attribute.DecimalPlaces), null);
+										prop.SetValue(glyph, Math.Round(((Double)value) / attribute.ConversionFactor, attribute.DecimalPlaces), null);
 									}
 								}
 							}
