@@ -102,7 +102,7 @@ namespace VO3.BusinessObjects
         Routes = 5,
         Operations = 6,
         Utility = 7 ,
-        Support= 8,//#1865
+        Support= 8,
         LID = 9
     }
 
