@@ -187,16 +187,16 @@ namespace VO3.BusinessObjects
                 else
                 {
                     // A glyph that is not an IRainGauge throws, which is logged.
-                    var index2 = Scenario.RainGauges.IndexOf((glyph as VO3.BusinessObjects.Interfaces.IRainGauge).RainGauge);
-                    var dataValues = StormDatas[index2].DataValues;
+                    var rainGaugeIndex = Scenario.RainGauges.IndexOf((glyph as VO3.BusinessObjects.Interfaces.IRainGauge).RainGauge);
+                    var dataValues = StormDatas[rainGaugeIndex].DataValues;
                     x = new double[dataValues.Count];
                     y = new double[dataValues.Count];
-                    var t = new DateTime(1, 1, 1);
+                    var stormTimeOrigin = new DateTime(1, 1, 1);
                     foreach (var dataValue in dataValues)
                     {
                         // Storm times count from 1 January of year 1, so subtracting that gives an
                         // offset that is added to dateTimeOffset.
-                        x[index] = dateTimeOffset.Add(dataValue.DateTime - t).ToOADate();
+                        x[index] = dateTimeOffset.Add(dataValue.DateTime - stormTimeOrigin).ToOADate();
                         y[index] = dataValue.Value;
                         index++;
                     }
@@ -273,21 +273,21 @@ namespace VO3.BusinessObjects
                 _simulationSummary = new MTObservableCollection<SimulationSummary>();
                 _simulationTextSummary = new MTObservableCollection<SimulationTextSummary>();
                 var filename = TempFolderPath + ID;
-                object overJSON;
+                object loadedObject;
                 if (File.Exists(filename + ".sim"))
                 {
-                    overJSON = VALRENO.Functions.OpenCompressedObject<MTObservableCollection<SimulationSummary>>(filename + ".sim", null);
-                    if (overJSON != null)
+                    loadedObject = VALRENO.Functions.OpenCompressedObject<MTObservableCollection<SimulationSummary>>(filename + ".sim", null);
+                    if (loadedObject != null)
                     {
-                        _simulationSummary = (MTObservableCollection<SimulationSummary>)overJSON;
+                        _simulationSummary = (MTObservableCollection<SimulationSummary>)loadedObject;
                     }
                 }
                 if (File.Exists(filename + ".simText"))
                 {
-                    overJSON = VALRENO.Functions.OpenCompressedObject<MTObservableCollection<SimulationTextSummary>>(filename + ".simText", null);
-                    if (overJSON != null)
+                    loadedObject = VALRENO.Functions.OpenCompressedObject<MTObservableCollection<SimulationTextSummary>>(filename + ".simText", null);
+                    if (loadedObject != null)
                     {
-                        _simulationTextSummary = (MTObservableCollection<SimulationTextSummary>)overJSON;
+                        _simulationTextSummary = (MTObservableCollection<SimulationTextSummary>)loadedObject;
                     }
                 }
             }
