@@ -71,11 +71,11 @@ namespace VO3.BusinessObjects.Data
 			// 2, 3 in collection order.
 			FlowGroup flowGroup = base.Clone() as FlowGroup;
 			flowGroup.Id = Guid.NewGuid();
-			int num = 1;
+			int order = 1;
 			foreach (Flow flow in flowGroup.Flows)
 			{
 				flow.Id = Guid.NewGuid();
-				flow.Order = num++;
+				flow.Order = order++;
 			}
 			return flowGroup;
 		}
