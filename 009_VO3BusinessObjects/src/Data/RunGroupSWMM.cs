@@ -141,8 +141,8 @@ namespace VO3.BusinessObjects.Data
 		{
 			// Both bounds stay null until a storm with at least one value is seen; storms with no
 			// values or a null list are skipped.
-			DateTime? dateTime = null;
-			DateTime? dateTime2 = null;
+			DateTime? startDateTime = null;
+			DateTime? endDateTime = null;
 			if (RainGroup != null)
 			{
 				foreach (Storm item in RainGroup.Storms)
@@ -152,26 +152,26 @@ namespace VO3.BusinessObjects.Data
 					{
 						continue;
 					}
-					if (!dateTime.HasValue)
+					if (!startDateTime.HasValue)
 					{
 						// Each storm's list is taken as sorted in time: only its first and last
 						// entries are compared.
-						dateTime = dataValuesList.First().DateTime;
-						dateTime2 = dataValuesList.Last().DateTime;
+						startDateTime = dataValuesList.First().DateTime;
+						endDateTime = dataValuesList.Last().DateTime;
 						continue;
 					}
 					// The overall span widens to cover every storm, e.g. storms running
 					// 01:00–05:00 and 03:00–08:00 give 01:00–08:00.
-					dateTime = new DateTime(Math.Min(dateTime.Value.Ticks, dataValuesList.First().DateTime.Ticks));
-					dateTime2 = new DateTime(Math.Max(dateTime2.Value.Ticks, dataValuesList.Last().DateTime.Ticks));
+					startDateTime = new DateTime(Math.Min(startDateTime.Value.Ticks, dataValuesList.First().DateTime.Ticks));
+					endDateTime = new DateTime(Math.Max(endDateTime.Value.Ticks, dataValuesList.Last().DateTime.Ticks));
 				}
 				// If no storm had data, the dates keep their earlier values. The sweeping dates
 				// are never set here.
-				if (dateTime.HasValue && dateTime2.HasValue)
+				if (startDateTime.HasValue && endDateTime.HasValue)
 				{
-					StartAnalysisOn = dateTime.Value;
-					StartReportingOn = dateTime.Value;
-					EndAnalysisOn = dateTime2.Value;
+					StartAnalysisOn = startDateTime.Value;
+					StartReportingOn = startDateTime.Value;
+					EndAnalysisOn = endDateTime.Value;
 				}
 			}
 		}
@@ -182,27 +182,27 @@ namespace VO3.BusinessObjects.Data
 		/// </summary>
 		public override bool GetDataResult(Glyph glyph, Enum enumValue, int childIndex, DateTime dateTimeOffset, out double[] x, out double[] y)
 		{
-			SWMMOutputReader sWMMOutputReader = new SWMMOutputReader();
+			SWMMOutputReader swmmOutputReader = new SWMMOutputReader();
 			x = null;
 			y = null;
 			bool result = false;
 			try
 			{
-				if (HasData() && sWMMOutputReader.OpenSwmmOutFile(TempFolderPath + "report.bin"))
+				if (HasData() && swmmOutputReader.OpenSwmmOutFile(TempFolderPath + "report.bin"))
 				{
-					SWMMOutputReader.SWMMObject swmmResult = sWMMOutputReader.GetSwmmResult(glyph);
+					SWMMOutputReader.SWMMObject swmmResult = swmmOutputReader.GetSwmmResult(glyph);
 					x = new double[swmmResult.Results.Rows.Count];
 					y = new double[swmmResult.Results.Rows.Count];
-					int num = 0;
+					int rowIndex = 0;
 					// The resource text for the enum value is used as the column name, so it has
 					// to match a column of the result table exactly.
 					string columnName = ResourceEnumConverter.ConvertToString(enumValue);
 					foreach (DataRow row in swmmResult.Results.Rows)
 					{
 						// X values are OLE Automation dates, as used for chart axes.
-						x[num] = ((DateTime)row["Date"]).ToOADate();
-						y[num] = Convert.ToDouble(row[columnName]);
-						num++;
+						x[rowIndex] = ((DateTime)row["Date"]).ToOADate();
+						y[rowIndex] = Convert.ToDouble(row[columnName]);
+						rowIndex++;
 					}
 					result = true;
 				}
@@ -250,14 +250,14 @@ namespace VO3.BusinessObjects.Data
 					{
 						// Month and day may be separated by '-' or '/', e.g. "04/15" or "4-15";
 						// the year is always the current one.
-						string[] array = parameters[1].Replace('-', '/').Split(new char[1] { '/' }, StringSplitOptions.RemoveEmptyEntries);
-						StartSweepingOn = new DateTime(DateTime.Now.Year, Convert.ToInt32(array[0]), Convert.ToInt32(array[1]));
+						string[] monthDay = parameters[1].Replace('-', '/').Split(new char[1] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+						StartSweepingOn = new DateTime(DateTime.Now.Year, Convert.ToInt32(monthDay[0]), Convert.ToInt32(monthDay[1]));
 						break;
 					}
 					case "SWEEP_END":
 					{
-						string[] array = parameters[1].Replace('-', '/').Split(new char[1] { '/' }, StringSplitOptions.RemoveEmptyEntries);
-						EndSweepingOn = new DateTime(DateTime.Now.Year, Convert.ToInt32(array[0]), Convert.ToInt32(array[1]));
+						string[] monthDay = parameters[1].Replace('-', '/').Split(new char[1] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+						EndSweepingOn = new DateTime(DateTime.Now.Year, Convert.ToInt32(monthDay[0]), Convert.ToInt32(monthDay[1]));
 						break;
 					}
 					case "DRY_DAYS":
