@@ -222,8 +222,7 @@ namespace VO3.BusinessObjects.Data
 				// unknown keywords, are ignored.
 				if (parameters.Length == 2)
 				{
-					string text = parameters[0].ToUpper();
-					switch (text)
+					switch (parameters[0].ToUpper())
 					{
 					case "START_DATE":
 						StartAnalysisOn = DateTime.Parse(parameters[1], CultureInfo.InvariantCulture);
