@@ -32,8 +32,7 @@ namespace VO3.BusinessObjects
                 {
                     // The cast yields null for any piece that is not a polygon. That null is
                     // passed on to the caller unchanged.
-                    IPolygon cutedPolygon = resultGeometryCollection.get_Geometry(i) as IPolygon;
-                    yield return cutedPolygon;
+                    yield return resultGeometryCollection.get_Geometry(i) as IPolygon;
                 }
             }
 

@@ -223,8 +223,7 @@ namespace VO3.BusinessObjects.Data
             }
             foreach (var entry in this.ChangeTracker.Entries())
             {
-                var state = entry.State;
-                switch (state)
+                switch (entry.State)
                 {
                     case EntityState.Deleted:
                         entry.State = EntityState.Unchanged;
