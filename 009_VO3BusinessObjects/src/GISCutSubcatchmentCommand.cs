@@ -24,10 +24,10 @@ namespace VO3.BusinessObjects
         {
             if (polygon != null || cutter != null)
             {
-                ITopologicalOperator4 operator4 = polygon as ITopologicalOperator4;
+                ITopologicalOperator4 topologicalOperator = polygon as ITopologicalOperator4;
                 // Cut2 returns every piece in one collection. A line that does not fully cross the
                 // polygon can give fewer pieces than expected.
-                IGeometryCollection resultGeometryCollection = operator4.Cut2(cutter);
+                IGeometryCollection resultGeometryCollection = topologicalOperator.Cut2(cutter);
                 for (int i = 0; i < resultGeometryCollection.GeometryCount; i++)
                 {
                     // The cast yields null for any piece that is not a polygon. That null is
