@@ -280,7 +280,7 @@ namespace VO3.BusinessObjects.Data
 			// StationID is escaped and, when set, must begin the line after any spaces. A null or
 			// empty ID adds no prefix.
 			Regex regex = new Regex("^\\s*" + (string.IsNullOrEmpty(StationID) ? "" : Regex.Escape(StationID)) + "[\\D]*(?<Year>\\d{4})\\D+(?<Month>\\d{1,2})\\D+(?<Day>\\d{1,2})\\D+(?<Hour>\\d{1,2})\\D+(?<Minute>\\d{1,2})\\D+(?<Value>\\d*(?:\\.\\d*)?)");
-			DateTime tempDateTime = DateTime.MinValue;
+			DateTime lastDateTime = DateTime.MinValue;
 			// Lazy iterator: the file is only opened once enumeration starts, and a missing
 			// FilePath throws at that point, not here.
 			if (DataSource == RainGaugeDataSource.TIMESERIES)
@@ -301,17 +301,17 @@ namespace VO3.BusinessObjects.Data
 					{
 						continue;
 					}
-					DateTime tempDateTime2 = new DateTime(int.Parse(match.Groups["Year"].Value), int.Parse(match.Groups["Month"].Value), int.Parse(match.Groups["Day"].Value), int.Parse(match.Groups["Hour"].Value), int.Parse(match.Groups["Minute"].Value), 0);
+					DateTime lineDateTime = new DateTime(int.Parse(match.Groups["Year"].Value), int.Parse(match.Groups["Month"].Value), int.Parse(match.Groups["Day"].Value), int.Parse(match.Groups["Hour"].Value), int.Parse(match.Groups["Minute"].Value), 0);
 					// Only strictly later timestamps are yielded, which drops duplicates and
 					// out-of-order lines, e.g. 10:00, 10:00, 09:55, 10:05 gives 10:00 and 10:05.
-					if (tempDateTime2 > tempDateTime)
+					if (lineDateTime > lastDateTime)
 					{
 						yield return new StormTimeSeries
 						{
-							DateTime = tempDateTime2,
+							DateTime = lineDateTime,
 							Value = double.Parse(match.Groups["Value"].Value, System.Globalization.CultureInfo.InvariantCulture)
 						};
-						tempDateTime = tempDateTime2;
+						lastDateTime = lineDateTime;
 					}
 				}
 			}
