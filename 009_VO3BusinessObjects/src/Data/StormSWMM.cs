@@ -293,10 +293,10 @@ namespace VO3.BusinessObjects.Data
 			}
 			using (StreamReader streamReader = new StreamReader(new FileStream(FilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
 			{
-				string value;
-				while ((value = streamReader.ReadLine()) != null)
+				string line;
+				while ((line = streamReader.ReadLine()) != null)
 				{
-					Match match = regex.Match(value);
+					Match match = regex.Match(line);
 					if (match == null || !match.Success)
 					{
 						continue;
