@@ -780,15 +780,15 @@ namespace VO3.BusinessObjects.Data
                                     sumXX += tempX * tempX;
                                     sumYY += tempY * tempY;
                                 }
-                                var n1Sqaure = sumX * sumX;
-                                var n3Sqaure = sumY * sumY;
+                                var sumXSquared = sumX * sumX;
+                                var sumYSquared = sumY * sumY;
 
-                                var finalA = (sumY * sumXX - sumX * sumXY) / (sizeXY * sumXX - n1Sqaure);
-                                var finalB = (sizeXY * sumXY - sumX * sumY) / (sizeXY * sumXX - n1Sqaure);
+                                var finalA = (sumY * sumXX - sumX * sumXY) / (sizeXY * sumXX - sumXSquared);
+                                var finalB = (sizeXY * sumXY - sumX * sumY) / (sizeXY * sumXX - sumXSquared);
                                 // If all (t + b) are equal, the denominators are zero and the
                                 // results are NaN or infinity. NaN never beats maxCoef, so index 0
                                 // stays selected.
-                                var finalR = (sizeXY * sumXY - sumX * sumY) / (Convert.ToSingle(Math.Sqrt((sizeXY * sumXX - n1Sqaure) * (sizeXY * sumYY - n3Sqaure))));
+                                var finalR = (sizeXY * sumXY - sumX * sumY) / (Convert.ToSingle(Math.Sqrt((sizeXY * sumXX - sumXSquared) * (sizeXY * sumYY - sumYSquared))));
 
                                 rcoefs[loop] = Math.Abs(finalR);
                                 rcoef = finalR;
@@ -969,24 +969,24 @@ namespace VO3.BusinessObjects.Data
                 string path = FilePath.CurrentFilePath;
                 if (string.IsNullOrEmpty(path) || !File.Exists(path)) return timeSeriesValues;
 
-                using (var sw = new StreamReader(path))
+                using (var reader = new StreamReader(path))
                 {
                     if (Type == StormFileType.Read)
                     {
                         // Setting TimeStep and IUnit here raises change events, so reading also
                         // changes the object.
-                        IUnit = Convert.ToInt32(sw.ReadLine().Trim()) == (int)Unit.Metric ? Unit.Metric : Unit.Imperial;
+                        IUnit = Convert.ToInt32(reader.ReadLine().Trim()) == (int)Unit.Metric ? Unit.Metric : Unit.Imperial;
                     }
-                    Description = sw.ReadLine().Trim();
-                    TimeStep = Convert.ToDecimal(sw.ReadLine().Trim());
-                    Convert.ToInt32(sw.ReadLine().Trim());
-                    var c = 0;
-                    for (var line = sw.ReadLine(); line != null && !line.Trim().StartsWith("-1"); line = sw.ReadLine(), c++)
+                    Description = reader.ReadLine().Trim();
+                    TimeStep = Convert.ToDecimal(reader.ReadLine().Trim());
+                    Convert.ToInt32(reader.ReadLine().Trim());
+                    var valueIndex = 0;
+                    for (var line = reader.ReadLine(); line != null && !line.Trim().StartsWith("-1"); line = reader.ReadLine(), valueIndex++)
                     {
-                        DateTime dt = new DateTime(1, 1, 1);
+                        DateTime timeOrigin = new DateTime(1, 1, 1);
                         // Values are spaced by TimeStep minutes from 0001-01-01, truncated to
                         // whole minutes.
-                        timeSeriesValues.Add(new DataValue(dt.AddMinutes(Convert.ToInt32(TimeStep * c)), Convert.ToSingle(line.Trim())));
+                        timeSeriesValues.Add(new DataValue(timeOrigin.AddMinutes(Convert.ToInt32(TimeStep * valueIndex)), Convert.ToSingle(line.Trim())));
                     }
                 }
             }
@@ -1340,11 +1340,11 @@ namespace VO3.BusinessObjects.Data
             // The increment count is duration over step, with no check that the generated series
             // has that length.
             readStorm.NumberOfIncrements = Convert.ToInt32(TotalDuration * 60 / TimeStep);
-            int c = 0;
+            int valueIndex = 0;
             var dataValues = new List<DataValue>();
             foreach (var timeSeries in GetDataValues())
             {
-                int atMinutes = Convert.ToInt32(TimeStep * c++);
+                int atMinutes = Convert.ToInt32(TimeStep * valueIndex++);
                 var dataValue = new DataValue();
                 // The day field carries hours past 24, so long storms do not overflow the hour
                 // argument. Example: 1500 min gives day 2, 01:00.
