@@ -202,7 +202,7 @@ namespace VO3.BusinessObjects.Data
                     command.Parameters.Add("DateTime", System.Data.DbType.DateTime);
                     command.Parameters.Add("Value", System.Data.DbType.Double);
                     command.Prepare();
-                    var fetem = values.FirstOrDefault();
+                    var firstItem = values.FirstOrDefault();
                     // Captured once before the loop so the first and last points are kept even
                     // when zero; comparison is by reference, so a zero point equal in value but a
                     // different instance is dropped.
@@ -212,7 +212,7 @@ namespace VO3.BusinessObjects.Data
                         // With removeZeroValue, interior points of zero or below are skipped,
                         // leaving the series bounds intact so start time and duration read back
                         // unchanged.
-                        if (!removeZeroValue || (item.Value > 0 || item == fetem || item == lastitem))
+                        if (!removeZeroValue || (item.Value > 0 || item == firstItem || item == lastitem))
                         {
                             command.Parameters[1].Value = item.DateTime;
                             command.Parameters[2].Value = item.Value;
