@@ -2100,7 +2100,7 @@ namespace VO3.BusinessObjects.GIS
                 foreach (SewageType sewageType in Enum.GetValues(typeof(SewageType)))
                 {
                     // The zero member is skipped because it is never set in any mask.
-                    if (sewageType != 0 && ((this.SystemType & sewageType) == 0))
+                    if (sewageType != SewageType.Blank && ((this.SystemType & sewageType) == 0))
                     {
 
                         displayFilter += String.Format(" and \"SystemType\" <> '{0}'", sewageType.ToString());
