@@ -75,8 +75,8 @@ namespace VO3.BusinessObjects.GIS.Geometry
                 {
                     // Compares against the full enum name and against the short name shown in
                     // FactoryCodes.
-                    var n = ptype.ToString();
-                    if (n == value || n.Substring(n.IndexOf('_') + 1) == value)
+                    var name = ptype.ToString();
+                    if (name == value || name.Substring(name.IndexOf('_') + 1) == value)
                     {
                         factoryCode = (int)ptype;
                         break;
@@ -86,8 +86,8 @@ namespace VO3.BusinessObjects.GIS.Geometry
                 {
                     foreach (esriSRPrimeM2Type ptype in Enum.GetValues(typeof(esriSRPrimeM2Type)))
                     {
-                        var n = ptype.ToString();
-                        if (n == value || n.Substring(n.IndexOf('_') + 1) == value)
+                        var name = ptype.ToString();
+                        if (name == value || name.Substring(name.IndexOf('_') + 1) == value)
                         {
                             factoryCode = (int)ptype; break;
                         }
