@@ -388,18 +388,18 @@ namespace VO3.BusinessObjects.Data
                     // Smallest gap between consecutive points, in list order; points at 00:00,
                     // 00:10, 00:15 give 5. With a single point there is no gap and the step is 0.
                     _timeStepMinute_extra = Double.MaxValue;
-                    DateTime laset_ctime = DateTime.MinValue;
+                    DateTime previousDateTime = DateTime.MinValue;
                     foreach (var item in list)
                     {
                         // MinValue marks the first item, which has no predecessor to measure
                         // against.
-                        if (laset_ctime > DateTime.MinValue)
+                        if (previousDateTime > DateTime.MinValue)
                         {
                             // A negative gap from unordered points would become the minimum, so
                             // the list is expected ascending by time.
-                            _timeStepMinute_extra = Math.Min(_timeStepMinute_extra, item.DateTime.Subtract(laset_ctime).TotalMinutes);
+                            _timeStepMinute_extra = Math.Min(_timeStepMinute_extra, item.DateTime.Subtract(previousDateTime).TotalMinutes);
                         }
-                        laset_ctime = item.DateTime;
+                        previousDateTime = item.DateTime;
                     }
                     if (_timeStepMinute_extra == Double.MaxValue)
                         _timeStepMinute_extra = default(Double);
