@@ -53,24 +53,24 @@ namespace VO3.BusinessObjects
                     graph, vertexPositions, vertexSizes, LayoutMode.Simple);
 
                 String algorthim = "EfficientSugiyama";
-                EfficientSugiyamaLayoutParameters yamaLayoutParameters = new EfficientSugiyamaLayoutParameters();
+                EfficientSugiyamaLayoutParameters sugiyamaLayoutParameters = new EfficientSugiyamaLayoutParameters();
 
-                yamaLayoutParameters.MinimizeEdgeLength = true; // True increases layout time
+                sugiyamaLayoutParameters.MinimizeEdgeLength = true; // True increases layout time
                 // Layer width relative to height; the main factor in spreading the diagram.
-                yamaLayoutParameters.WidthPerHeight = 50;
-                yamaLayoutParameters.LayerDistance = 50;
-                yamaLayoutParameters.EdgeRouting = SugiyamaEdgeRoutings.Orthogonal;
+                sugiyamaLayoutParameters.WidthPerHeight = 50;
+                sugiyamaLayoutParameters.LayerDistance = 50;
+                sugiyamaLayoutParameters.EdgeRouting = SugiyamaEdgeRoutings.Orthogonal;
 
                 StandardLayoutAlgorithmFactory<Glyph, Edge<Glyph>, BidirectionalGraph<Glyph, Edge<Glyph>>> factory = new StandardLayoutAlgorithmFactory<Glyph, Edge<Glyph>, BidirectionalGraph<Glyph, Edge<Glyph>>>();
 
-                var layoutAlgorithm = factory.CreateAlgorithm(algorthim, layoutContext, yamaLayoutParameters);
+                var layoutAlgorithm = factory.CreateAlgorithm(algorthim, layoutContext, sugiyamaLayoutParameters);
 
                 layoutAlgorithm.Compute();
 
-                foreach (var vp in layoutAlgorithm.VertexPositions)
+                foreach (var vertexPosition in layoutAlgorithm.VertexPositions)
                 {
-                    var glyph = (vp.Key as Glyph);
-                    Point position = vp.Value;
+                    var glyph = (vertexPosition.Key as Glyph);
+                    Point position = vertexPosition.Value;
 
                     // Center the glyph
                     glyph.Left = (position.X - (glyphSize.Width / 2)) * 2; // Slightly increases the spread of the glyphs to make them look nicer
