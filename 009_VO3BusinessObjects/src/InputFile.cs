@@ -267,13 +267,13 @@ namespace VO3.BusinessObjects {
     /// Simple MD5 Hash for an enumerable collection of objects.
     /// </summary>
     /// <returns>the hash as a hex string</returns>
-    public static string ComputeHash(IEnumerable<InputFile> test) {
+    public static string ComputeHash(IEnumerable<InputFile> inputFiles) {
       // Hashes each file's data, then its name and any design storm parameters, and finally hashes
       // the joined bytes, so a change in any file, in its name or in the file order changes the
       // result.
       MD5 md5 = MD5.Create();
       var bytes = new List<byte>();
-      foreach (var file in test) {
+      foreach (var file in inputFiles) {
         bytes.AddRange(md5.ComputeHash(file.SerializedData));
         bytes.AddRange(GetBytes(file.Name));
         if (file is DesignStorm) {
