@@ -57,23 +57,23 @@ namespace VO3.BusinessObjects {
     // distributes the glyph
     public override bool Execute() {
       //find distance between glyphs
-      var distX = 0.0;
+      var offset = 0.0;
       // Gaps are equal over the shrunk box, for example width 300 across 4 glyphs gives 100. A
       // single glyph divides by zero, which for doubles gives infinity rather than throwing.
-      var distribute = (_distributeType == DistributeType.Horizontal) ? _boundingBox.Width / (_selectedGlyphs.Count - 1) : _boundingBox.Height / (_selectedGlyphs.Count - 1);
+      var spacing = (_distributeType == DistributeType.Horizontal) ? _boundingBox.Width / (_selectedGlyphs.Count - 1) : _boundingBox.Height / (_selectedGlyphs.Count - 1);
 
       //do distribution
       foreach (var glyph in _selectedGlyphs) {
         switch (_distributeType) {
           case DistributeType.Horizontal:
-            glyph.Left = _boundingBox.Left + distX;
+            glyph.Left = _boundingBox.Left + offset;
             break;
           case DistributeType.Vertical:
-            glyph.Top = _boundingBox.Top + distX;
+            glyph.Top = _boundingBox.Top + offset;
             break;
         }
         // The first glyph stays on the box edge and the last lands on the far edge.
-        distX += distribute;
+        offset += spacing;
       }
       //update the quad tree
       _scenario.VisualItemSource.ReIndexQuadTree();
