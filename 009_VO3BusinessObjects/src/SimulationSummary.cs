@@ -115,22 +115,22 @@ namespace VO3.BusinessObjects
             // item.
             for (var i = 0; i < simulationSummary.OutFlow.Length; i++)
             {
-                double dt;
+                double x;
                 // Without a start date, x is elapsed hours, e.g. DT 0.5 at i=4 gives 2. With a
                 // start date, x is an OLE date, and callers that add it as hours get a different
                 // scale.
                 if (!simulationSummary.StartDate.HasValue)
                 {
-                    dt = (double)simulationSummary.DT * i;
+                    x = (double)simulationSummary.DT * i;
                 }
                 else
                 {
                     var date = simulationSummary.StartDate.Value;
                     date = date.AddHours(simulationSummary.DT * i);
-                    dt = (double)new ZedGraph.XDate(date.ToOADate());
+                    x = (double)new ZedGraph.XDate(date.ToOADate());
                 }
                 
-                yield return new OutflowData(dt, simulationSummary.OutFlow[i] * simulationSummary.OutflowFactor);
+                yield return new OutflowData(x, simulationSummary.OutFlow[i] * simulationSummary.OutflowFactor);
             }
         }
     }
