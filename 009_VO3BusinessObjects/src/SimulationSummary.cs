@@ -127,7 +127,7 @@ namespace VO3.BusinessObjects
                 {
                     var date = simulationSummary.StartDate.Value;
                     date = date.AddHours(simulationSummary.DT * i);
-                    x = (double)new ZedGraph.XDate(date.ToOADate());
+                    x = new ZedGraph.XDate(date.ToOADate());
                 }
                 
                 yield return new OutflowData(x, simulationSummary.OutFlow[i] * simulationSummary.OutflowFactor);
