@@ -76,24 +76,24 @@ namespace VO3.BusinessObjects.Data
 		public IEnumerable<WaterQualityLandUse> GetLandUseData()
 		{
 
-			List<WaterQualityLandUse> _landUses = new List<WaterQualityLandUse>();
+			List<WaterQualityLandUse> landUses = new List<WaterQualityLandUse>();
 
 			try
 			{
-				SQLiteTransaction _dbContextTransaction = Project.ActiveProject.DBContext.GetStartTransaction() as SQLiteTransaction;
-				using (SQLiteCommand data = _dbContextTransaction.Connection.CreateCommand())
+				SQLiteTransaction transaction = Project.ActiveProject.DBContext.GetStartTransaction() as SQLiteTransaction;
+				using (SQLiteCommand command = transaction.Connection.CreateCommand())
 				{
 
-					data.Transaction = _dbContextTransaction;
+					command.Transaction = transaction;
 					// Rows are ordered by name, so the collection order follows the names, not the
 					// insertion order.
-					data.CommandText = "Select Name, TSS, TP from WaterQualityLandUse where WaterQualityId = ? Order by Name asc";
-					data.Parameters.AddWithValue("WaterQualityId", Id);
-					using (SQLiteDataReader dataReader = data.ExecuteReader())
+					command.CommandText = "Select Name, TSS, TP from WaterQualityLandUse where WaterQualityId = ? Order by Name asc";
+					command.Parameters.AddWithValue("WaterQualityId", Id);
+					using (SQLiteDataReader dataReader = command.ExecuteReader())
 					{
 						while (dataReader.Read())
 						{
-							_landUses.Add(
+							landUses.Add(
 								new WaterQualityLandUse()
 								{
 									Name = Convert.ToString(dataReader["Name"]),
@@ -109,23 +109,23 @@ namespace VO3.BusinessObjects.Data
 			{
 				Logger.Log.Debug(ex);
 			}
-			return _landUses;
+			return landUses;
 		}
 
 		public override VALRENO.VALRENOObject Clone()
 		{
 			// Each land use in the copy is pointed at the copy's new Id and object, so saving it
 			// does not link rows to the source case.
-			WaterQuality _WaterQuality = (base.Clone() as WaterQuality);
+			WaterQuality clone = (base.Clone() as WaterQuality);
 			// Load the land uses under the source Id before the copy gets its own Id.
-			var _landUses = _WaterQuality.WaterQualityLandUse;
-			_WaterQuality.Id = Guid.NewGuid();
-			foreach(var _waterqualityLandUse in _WaterQuality.WaterQualityLandUse)
+			var landUses = clone.WaterQualityLandUse;
+			clone.Id = Guid.NewGuid();
+			foreach(var landUse in clone.WaterQualityLandUse)
 			{
-				_waterqualityLandUse.WaterQualityId = _WaterQuality.Id;
-				_waterqualityLandUse.WaterQuality = _WaterQuality;
+				landUse.WaterQualityId = clone.Id;
+				landUse.WaterQuality = clone;
 			}
-			return _WaterQuality;
+			return clone;
 		}
 	
 	}
