@@ -200,10 +200,10 @@ namespace VO3.BusinessObjects.Data
                     var startingTime = values.FirstOrDefault();
                     var endingTime = values.LastOrDefault();
 
-                    foreach (var riTS in values)
+                    foreach (var item in values)
                     {
-                        command.Parameters[1].Value = riTS.DateTime;
-                        command.Parameters[2].Value = riTS.Value;
+                        command.Parameters[1].Value = item.DateTime;
+                        command.Parameters[2].Value = item.Value;
 
                         command.ExecuteNonQuery();
                     }

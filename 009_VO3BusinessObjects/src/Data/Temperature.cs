@@ -165,11 +165,11 @@ namespace VO3.BusinessObjects.Data
                     var first = values.FirstOrDefault();
                     var end = values.LastOrDefault();
 
-                    foreach (var y in values)
+                    foreach (var item in values)
                     {
-                        command.Parameters[1].Value = y.DateTime;
-                        command.Parameters[2].Value = y.Min;
-                        command.Parameters[3].Value = y.Max;
+                        command.Parameters[1].Value = item.DateTime;
+                        command.Parameters[2].Value = item.Min;
+                        command.Parameters[3].Value = item.Max;
                         command.ExecuteNonQuery();
 
                     }
