@@ -794,12 +794,12 @@ namespace VO3.BusinessObjects.Data
                 List<Glyph> catchments = GetAllUpstreamCatchments(item);
                 if (catchments.Count > 0)
                 {
-                    var uppotential = SimulationSummaryContinuousOtthymo.CombineSimulationSummary(simulationSummaryContinuousOtthymos.Where(x => catchments.Contains(x.Glyph)));
-                    uppotential.PeakFlow = summary.PeakFlow;
-                    uppotential.PeakFlowTime = summary.PeakFlowTime;
-                    uppotential.GlyphId = item.Id;
-                    uppotential.NHYD = Convert.ToInt32(item.NHYD);
-                    _simulationSummary.Add(uppotential);
+                    var upstreamSummary = SimulationSummaryContinuousOtthymo.CombineSimulationSummary(simulationSummaryContinuousOtthymos.Where(x => catchments.Contains(x.Glyph)));
+                    upstreamSummary.PeakFlow = summary.PeakFlow;
+                    upstreamSummary.PeakFlowTime = summary.PeakFlowTime;
+                    upstreamSummary.GlyphId = item.Id;
+                    upstreamSummary.NHYD = Convert.ToInt32(item.NHYD);
+                    _simulationSummary.Add(upstreamSummary);
                 }
 
             }
@@ -825,10 +825,10 @@ namespace VO3.BusinessObjects.Data
         /// channel parents are skipped, which leaves the junction summary as built from its own
         /// output.
         /// </summary>
-        public SimulationSummaryContinuousOtthymo AssignWaterQualityBalance(SimulationSummaryContinuousOtthymo junctionSimulation, Glyph g)
+        public SimulationSummaryContinuousOtthymo AssignWaterQualityBalance(SimulationSummaryContinuousOtthymo junctionSimulation, Glyph junction)
         {
-            SimulationSummaryContinuousOtthymo parentSimulation = new SimulationSummaryContinuousOtthymo(this, g.ParentGlyphs[0]);
-            if (!(g.ParentGlyphs[0] is RouteReservoir) && !(g.ParentGlyphs[0] is RouteChannel))
+            SimulationSummaryContinuousOtthymo parentSimulation = new SimulationSummaryContinuousOtthymo(this, junction.ParentGlyphs[0]);
+            if (!(junction.ParentGlyphs[0] is RouteReservoir) && !(junction.ParentGlyphs[0] is RouteChannel))
             {
                 junctionSimulation.WaterBalanceMonthly = parentSimulation.WaterBalanceMonthly;
                 junctionSimulation.WaterBalanceYearly = parentSimulation.WaterBalanceYearly;
