@@ -304,10 +304,9 @@ namespace StormLibrary.BusinessObjects
         public override Storm toRainGroupStorm()
         {
             var anwser = base.toRainGroupStorm() as StormOtthymo;
-            // UserTimeStep is assigned before the null check, so a null base result throws here.
-            anwser.UserTimeStep = UserTimeStepMinute;
             if (anwser != null)
             {
+                anwser.UserTimeStep = UserTimeStepMinute;
                 String filePath=MassCurveFilePath;
                 // A missing curve file is written under a "MASS" folder next to the active
                 // project, or under a new temp folder when the project has no directory.
