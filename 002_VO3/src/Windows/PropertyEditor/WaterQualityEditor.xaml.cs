@@ -87,12 +87,14 @@ namespace VO3.Windows.PropertyEditor
                                                      {
                                                          // A total area of zero turns this division into
                                                          // infinity or NaN rather than an exception. Text
-                                                         // that does not parse throws out of the handler.
-                                                         activeLandUseGroup.Percentage = Math.Round((Double.Parse(((TextBox)e.EditingElement).Text)*100 / (double)totalArea), Settings.Singleton.Precision);
+                                                         // that does not parse leaves the other column as it is.
+                                                         if (Double.TryParse(((TextBox)e.EditingElement).Text, out double area))
+                                                             activeLandUseGroup.Percentage = Math.Round((area*100 / (double)totalArea), Settings.Singleton.Precision);
                                                      }
                                                      else if (e.Column.Header.ToString().ToLower() == "percent")
                                                      {
-                                                         activeLandUseGroup.Area = Math.Round(((totalArea * decimal.Parse(((TextBox)e.EditingElement).Text)) / 100 ), Settings.Singleton.Precision);
+                                                         if (decimal.TryParse(((TextBox)e.EditingElement).Text, out decimal percent))
+                                                             activeLandUseGroup.Area = Math.Round(((totalArea * percent) / 100 ), Settings.Singleton.Precision);
                                                      }
 
                                                  }
