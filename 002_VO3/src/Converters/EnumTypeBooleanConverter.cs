@@ -42,13 +42,13 @@ namespace VO3.Converters
         /// <param name="targetType">The type of the binding source property </param>
         /// <param name="parameter">The name of the enum member.</param>
         /// <param name="culture">(nil)</param>
-        /// <returns>The enum value named by the parameter.</returns>
+        /// <returns>The enum value named by the parameter, or Binding.DoNothing when the value is not true.</returns>
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
 
-            // Returns the named member whatever the bool is, so unchecking writes the same flag
-            // back; the flags are not combined.
-            return Enum.Parse(targetType, parameter.ToString(), true);
+            // Only a checked box writes the named member back; unchecking leaves the source as it
+            // is. The flags are not combined.
+            return true.Equals(value) ? Enum.Parse(targetType, parameter.ToString(), true) : Binding.DoNothing;
         }
     }
 }
