@@ -209,11 +209,10 @@ namespace VO3.Windows.RainGaugeManagement
                 var answer = MessageBox.Show("There are unsaved changes. Do you want to save these changes before closing library?",
                     StormLibrary.BusinessObjects.StormLibrary.LibraryName, MessageBoxButton.YesNoCancel, MessageBoxImage.Warning);
 
-                // Cancel keeps the window open with the database closed, and closing again passes
-                // through the same prompt.
+                // Cancel keeps the window open with the database and its pending changes, and
+                // closing again passes through the same prompt.
                 if (answer == MessageBoxResult.Cancel)
                 {
-                    StormLibrary.BusinessObjects.StormLibrary.Singleton.DBContext.CloseDatabase();
                     e.Cancel = true;
                     return;
                 }
