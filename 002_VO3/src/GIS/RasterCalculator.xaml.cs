@@ -41,8 +41,8 @@ namespace VO3.GIS
 		public GenericMap Map { get { return VO3MainViewModel.Singleton.ActiveScenarioMainViewModel.Scenario.GISMap; } }
 
 		/// <summary>
-		/// Layer names become dictionary keys, so they must be unique: Dictionary.Add throws on a
-		/// duplicate name, and the catch below then skips the rest of the constructor.
+		/// Layer names become dictionary keys; where two rasters share a name, the name maps to the
+		/// path of the last one.
 		/// </summary>
 		public RasterCalculator()
 		{
@@ -59,7 +59,7 @@ namespace VO3.GIS
 						// A raster with no file extension maps to its own full path. Any other
 						// raster maps to its containing folder, so "...\rasters\dem.tif" maps to
 						// "...\rasters".
-						this.namePathPair.Add(((GenericLayer)layer).Name, string.IsNullOrEmpty(rasterInfo.Extension) ? rasterInfo.FullName : rasterInfo.Directory.FullName);
+						this.namePathPair[((GenericLayer)layer).Name] = string.IsNullOrEmpty(rasterInfo.Extension) ? rasterInfo.FullName : rasterInfo.Directory.FullName;
 					}
 				}
 				CreateComplexOperationsList();
