@@ -298,12 +298,13 @@ namespace VO3.Windows.SWMM
         /// statistics that we require to show on the side-bar in the hydrograph.
         /// </summary>
         /// <param name="points">The list of point pairs we're plotting.</param>
-        public Rect CalculateStatistics(IPointList points, out double volume, double xMinLimit = double.MinValue, double xMaxLimit = double.MaxValue)
+        public Rect CalculateStatistics(IPointList points, out double volume, double xMinLimit = double.MinValue, double xMaxLimit = double.MaxValue, bool includeZero = true)
         {
-            // Min and max start at 0 rather than at the first value, so the returned Y range
-            // always includes zero. For values 2..7 the range is 0..7, and for -3..5 it is -3..5.
-            double min = 0.0;
-            double max = 0.0;
+            // With includeZero, min and max start at 0 rather than at the first value, so the
+            // returned Y range always includes zero, as the axes want. For values 2..7 the range is
+            // 0..7, and for -3..5 it is -3..5. Without it, values 2..7 give their own range 2..7.
+            double min = includeZero ? 0.0 : double.MaxValue;
+            double max = includeZero ? 0.0 : double.MinValue;
             double minX = double.MaxValue;
             double maxX = double.MinValue;
             volume = 0.0;
@@ -345,8 +346,10 @@ namespace VO3.Windows.SWMM
                         }
                     }
                     // In a WPF Rect, Top holds the smaller Y (the minimum) and Bottom the larger
-                    // (the maximum). Callers read min and max from these.
-                    rect = new Rect(new System.Windows.Point(minX, min), new System.Windows.Point(maxX, max));
+                    // (the maximum). Callers read min and max from these. Without includeZero and
+                    // with no point counted, min stays above max and the rect stays empty.
+                    if (min <= max)
+                        rect = new Rect(new System.Windows.Point(minX, min), new System.Windows.Point(maxX, max));
                 }
             }
             catch (Exception ex) { ThirdParty.Logger.Logger.Log.Debug(ex); }
@@ -721,8 +724,8 @@ namespace VO3.Windows.SWMM
             _summaryTable.Columns.Clear();
             if (_scenario.Project.Type == ProjectType.TUFLOW)
             {
-                Rect measuredStats = this.CalculateStatistics(this._measuredPoints, out volumnMeasured, minX, maxX);
-                Rect modeledStats = this.CalculateStatistics(this._modeledPoints, out volumnModeled, minX, maxX);
+                Rect measuredStats = this.CalculateStatistics(this._measuredPoints, out volumnMeasured, minX, maxX, false);
+                Rect modeledStats = this.CalculateStatistics(this._modeledPoints, out volumnModeled, minX, maxX, false);
 
                 this._summaryTable.Columns.Add("Header");
                 this._summaryTable.Columns.Add("Min");
