@@ -551,12 +551,12 @@ namespace VO3.Windows.SWMM
         /// value 2 one hour after the previous point adds 7200. Points with Y equal to
         /// Double.MaxValue count as gaps and are skipped.
         /// </summary>
-        public Rect CalculateStatistics(IPointList points, out double volume, double xMinLimit = Double.MinValue, double xMaxLimit = Double.MaxValue)
+        public Rect CalculateStatistics(IPointList points, out double volume, double xMinLimit = Double.MinValue, double xMaxLimit = Double.MaxValue, bool includeZero = true)
         {
-            // The Y range starts at 0, so the returned range always includes zero. An all-positive
-            // series therefore reports its minimum as 0.
-            double minY = 0;
-            double maxY = 0;
+            // With includeZero, the Y range starts at 0, so the returned range always includes
+            // zero, as the axes want. Without it, an all-positive series reports its own minimum.
+            double minY = includeZero ? 0 : Double.MaxValue;
+            double maxY = includeZero ? 0 : Double.MinValue;
             double minX = Double.MaxValue;
             double maxX = Double.MinValue;
             volume = 0;
@@ -590,9 +590,11 @@ namespace VO3.Windows.SWMM
                         }
                     }
 
-                    // If no point passes the filter, minX > maxX and the Rect spans from MaxValue
-                    // to MinValue rather than being Rect.Empty.
-                    result = new Rect(new Point(minX, minY), new Point(maxX, maxY));
+                    // If no point passes the filter, minX > maxX and, with includeZero, the Rect
+                    // spans from MaxValue to MinValue rather than being Rect.Empty. Without
+                    // includeZero, minY stays above maxY and the Rect stays empty.
+                    if (minY <= maxY)
+                        result = new Rect(new Point(minX, minY), new Point(maxX, maxY));
                 }
 
             }
@@ -907,8 +909,8 @@ namespace VO3.Windows.SWMM
 
 			if (_scenario.Project.Type == ProjectType.ContinuousOtthymo)
 			{
-				var timeSeries = CalculateStatistics(this.Measured.getPointList(this.SelectedInterval), out outflow, minX, maxX);
-				var emgaamte = CalculateStatistics(this.Modeled.getPointList(this.SelectedInterval), out influent, minX, maxX);
+				var timeSeries = CalculateStatistics(this.Measured.getPointList(this.SelectedInterval), out outflow, minX, maxX, false);
+				var emgaamte = CalculateStatistics(this.Modeled.getPointList(this.SelectedInterval), out influent, minX, maxX, false);
 
 				_summaryTable.Columns.Add("Header");
 				_summaryTable.Columns.Add("Min");
@@ -1001,8 +1003,8 @@ namespace VO3.Windows.SWMM
 				dataCalibration["NSE"] = double.IsNaN(nse) || double.IsInfinity(nse) ? "" : nse.ToString(format);
 				_summaryTable.Rows.Add(dataCalibration);
 
-				var timeSeries = CalculateStatistics(this.Measured.getPointList(this.SelectedInterval), out outflow, minX, maxX);
-				var emgaamte = CalculateStatistics(this.Modeled.getPointList(this.SelectedInterval), out influent, minX, maxX);
+				var timeSeries = CalculateStatistics(this.Measured.getPointList(this.SelectedInterval), out outflow, minX, maxX, false);
+				var emgaamte = CalculateStatistics(this.Modeled.getPointList(this.SelectedInterval), out influent, minX, maxX, false);
 
 				_summaryTimeSeriesTable.Columns.Add("Header");
 				_summaryTimeSeriesTable.Columns.Add("Min");
