@@ -414,8 +414,8 @@ namespace VO3
             // get R² and NSE; any other type gets an empty table.
             if (Project.ActiveProject.Type == ProjectType.SWMM)
             {
-                Rect measuredRect = CalculateStatistics(_measuredPoints, out measuredFlowVolume, minX, maxX);
-                Rect modeledRect = CalculateStatistics(_modeledPoints, out modeledFlowVolume, minX, maxX);
+                Rect measuredRect = CalculateStatistics(_measuredPoints, out measuredFlowVolume, minX, maxX, false);
+                Rect modeledRect = CalculateStatistics(_modeledPoints, out modeledFlowVolume, minX, maxX, false);
 
                 statisticsTable.Columns.Add("Header");
                 statisticsTable.Columns.Add("Min");
@@ -479,11 +479,11 @@ namespace VO3
         /// Returns the time and value bounds of the points inside the limits and sets volume to the
         /// sum of value × seconds since the previous kept point.
         /// </summary>
-        private Rect CalculateStatistics(IPointList points, out double volume, double xMinLimit = Double.MinValue, double xMaxLimit = Double.MaxValue)
+        private Rect CalculateStatistics(IPointList points, out double volume, double xMinLimit = Double.MinValue, double xMaxLimit = Double.MaxValue, bool includeZero = true)
         {
-            // Value bounds start at zero, so zero is always within the range: all-positive data
-            // reports a minimum of 0.
-            double minValue = 0, maxValue = 0;
+            // With includeZero, value bounds start at zero, so zero is always within the range, as
+            // the axes want. Without it, all-positive data reports its own minimum.
+            double minValue = includeZero ? 0 : double.MaxValue, maxValue = includeZero ? 0 : double.MinValue;
             double minTime = double.MaxValue, maxTime = double.MinValue;
             volume = 0;
             Rect rect = Rect.Empty;
