@@ -315,7 +315,7 @@ namespace VO3.Windows.Qualhymo
 
                         // First assume that it is Arc-Env Style, then assume it is HEC-HMS style
                         if (ClimateData.ParseRainfallAsAES(temperatureData, filePath) ||
-                            ClimateData.ParseRainfallAsHEC(temperatureData, filePath, false))
+                            ClimateData.ParseRainfallAsHEC(temperatureData, filePath, true))
                         {
                             // Unlike rainfall, the parsed object itself is stored, not a clone.
                             QualhymoScenario.Temperature = temperatureData;
