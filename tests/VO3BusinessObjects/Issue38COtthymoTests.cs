@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.Serialization;
 using VO3.BusinessObjects;
@@ -41,5 +42,25 @@ namespace VO3.Tests.VO3BusinessObjects
             }
         }
 
+        /// <summary>
+        /// Over two years the summary's quality values are the mean of the yearly values, as the
+        /// water balance gives, not the last year's.
+        /// </summary>
+        [Fact]
+        public void QualitySummaryAveragesTheYears()
+        {
+            var summary = (WaterQualitySimulationSummaryContinuousOtthymo)FormatterServices.GetUninitializedObject(typeof(WaterQualitySimulationSummaryContinuousOtthymo));
+
+            summary.CalculateYearMonthWaterQuality(new List<WaterQuality>
+            {
+                new WaterQualityMonthly { PeakFlowTime = new DateTime(2000, 6, 1), PeakFlow = 5, TPAvg = 2, TSSOutflow = 10 },
+                new WaterQualityMonthly { PeakFlowTime = new DateTime(2001, 6, 1), PeakFlow = 3, TPAvg = 4, TSSOutflow = 30 },
+            });
+
+            Assert.Equal(3f, summary.TPAvg);
+            Assert.Equal(20f, summary.TSSOutflow);
+            Assert.Equal(5, summary.PeakFlow);
+            Assert.Equal(new DateTime(2000, 6, 1), summary.PeakFlowTime);
+        }
     }
 }

@@ -383,10 +383,30 @@ namespace VO3.BusinessObjects.COtthymo {
                 }
             }
             if (this.WaterQualityYearly.Count > 0) {
-                // No Year = -1 row is appended to WaterQualityYearly. Last() is therefore the
-                // final year group, in order of first appearance in the input. The summary quality
-                // values come from that single year's sums. Area, PeakFlow and PeakFlowTime set
-                // here overwrite the values the water balance step wrote.
+                // As with the water balance, Year = -1 is the mean of the yearly values, and
+                // Last() is that row, so the summary quality values are averages over the years.
+                // Area, PeakFlow and PeakFlowTime set here overwrite the values the water balance
+                // step wrote.
+                this.WaterQualityYearly.Add(new WaterQualityYearly {
+                    Year = -1,
+                    Area = this.WaterQualityYearly.First().Area,
+                    TP = this.WaterQualityYearly.Average(ss => ss.TP),
+                    TSS = this.WaterQualityYearly.Average(ss => ss.TSS),
+                    TPAvg = this.WaterQualityYearly.Average(ss => ss.TPAvg),
+                    TSSAvg = this.WaterQualityYearly.Average(ss => ss.TSSAvg),
+                    TPOutflow = this.WaterQualityYearly.Average(ss => ss.TPOutflow),
+                    TSSOutflow = this.WaterQualityYearly.Average(ss => ss.TSSOutflow),
+                    TPOverflow = this.WaterQualityYearly.Average(ss => ss.TPOverflow),
+                    TSSOverflow = this.WaterQualityYearly.Average(ss => ss.TSSOverflow),
+                    TPUnderdrainflow = this.WaterQualityYearly.Average(ss => ss.TPUnderdrainflow),
+                    TSSUnderdrainflow = this.WaterQualityYearly.Average(ss => ss.TSSUnderdrainflow),
+                    TPIN = this.WaterQualityYearly.Average(ss => ss.TPIN),
+                    TPAvgIN = this.WaterQualityYearly.Average(ss => ss.TPAvgIN),
+                    TSSIN = this.WaterQualityYearly.Average(ss => ss.TSSIN),
+                    TSSAvgIN = this.WaterQualityYearly.Average(ss => ss.TSSAvgIN),
+                    PeakFlow = this.WaterQualityYearly.Max(ss => ss.PeakFlow),
+                    PeakFlowTime = this.WaterQualityYearly.OrderByDescending(d => d.PeakFlow).Select(d => d.PeakFlowTime).First()
+                });
                 var data = this.WaterQualityYearly.Last() as WaterQualityYearly;
                 this.Area = data.Area;
                 this.TPAvg = data.TPAvg;
