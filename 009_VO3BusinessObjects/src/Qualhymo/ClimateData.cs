@@ -664,8 +664,9 @@ namespace VO3.BusinessObjects.Qualhymo
                         iYear = Convert.ToInt32(sText.Substring(2, 2));
                         iMonth = Convert.ToInt32(sText.Substring(4, 2));
                         iDay = Convert.ToInt32(sText.Substring(6, 2));
-                        // HEC years are always placed in the 1900s, unlike the AES pivot at 50.
-                        iCentury = 1900;
+                        // HEC years take the same two-digit pivot as AES: 51 to 99 map to the
+                        // 1900s and 00 to 50 map to the 2000s, so 05 becomes 2005.
+                        iCentury = iYear > 50 ? 1900 : 2000;
 
                         for (int iC4 = 0; iC4 < 24; iC4++)
                         {
