@@ -185,8 +185,8 @@ namespace VO3.BusinessObjects.Qualhymo
                     {
                         dataValue = dataValues[count];
 
-                        // The 24th value of a line is padded to 3 characters, not 4. With the
-                        // 8-character date prefix this gives 2 + 6 + 23*4 + 3 = 103 characters.
+                        // Every value is padded to the 3 characters that ParseRainfallAsHEC reads.
+                        // With the 8-character date prefix this gives 2 + 6 + 24*3 = 80 characters.
                         if (iCount == 23)
                         {
                             dateTime = Convert.ToDateTime(dataValue.DateTime);
@@ -206,7 +206,7 @@ namespace VO3.BusinessObjects.Qualhymo
                         }
                         else
                         {
-                            sData += ((dataValue.Value * multiplier).ToString()).PadLeft(4);
+                            sData += ((dataValue.Value * multiplier).ToString()).PadLeft(3);
                             iCount++;
                         }
                     }
