@@ -122,10 +122,10 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
             ProcessProperty("ID", NHYD);
             ProcessProperty("ISER", NHYD);
 
-            // ID1 and ID2 are always written as the fixed values 1 and 2, not taken from the
-            // connected parents.
-            ProcessProperty("ID1", 1);
-            ProcessProperty("ID2", 2);
+            // ID1 and ID2 name the first two connected parents, as IDIN does for Pond; a missing
+            // parent is written as 0.
+            ProcessProperty("ID1", ParentGlyphs.Count > 0 ? ParentGlyphs[0].NHYD : null);
+            ProcessProperty("ID2", ParentGlyphs.Count > 1 ? ParentGlyphs[1].NHYD : null);
 
             return Parameters.ToArray();
         }
