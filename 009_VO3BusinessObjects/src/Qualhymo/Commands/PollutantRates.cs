@@ -305,9 +305,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 }
 
                 PCO = parameters[propertyIndex++];
-                // PEX, DAYSIN and PMAX are rounded to whole numbers on read. An exponent of 0.85
-                // read back this way becomes 1.
-                PEX = Convert.ToInt32(parameters[propertyIndex++]);
+                PEX = parameters[propertyIndex++];
 
                 if (jcaseInt < 5)
                 {
@@ -315,8 +313,8 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                     {
                         // Any value other than 1 maps to build-up method 2.
                         IBM = Convert.ToInt32(parameters[propertyIndex++]) == 1 ? ChosenBuildupMethod.PowerLinear : ChosenBuildupMethod.Exponential;
-                        DAYSIN = Convert.ToInt32(parameters[propertyIndex++]);
-                        PMAX = Convert.ToInt32(parameters[propertyIndex++]);
+                        DAYSIN = parameters[propertyIndex++];
+                        PMAX = parameters[propertyIndex++];
                         PK1 = parameters[propertyIndex++];
 
                         if (IBM == ChosenBuildupMethod.PowerLinear)
