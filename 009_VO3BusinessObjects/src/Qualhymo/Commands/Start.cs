@@ -436,9 +436,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 }
 
                 IRAIN = Convert.ToInt32(parameters[idx++]);
-                // The IPFORM value is read here, but GenerateParameters writes RainFileFormat in
-                // this position.
-                IPFORM = Convert.ToInt32(parameters[idx++]) == 1 ? RainTempDataFormat.AES : RainTempDataFormat.HEC;
+                RainFileFormat = Convert.ToInt32(parameters[idx++]);
                 IFLOW = Convert.ToInt32(parameters[idx++]);
                 // hasTemperature has to match what was written, or every later index shifts by
                 // one.
