@@ -347,8 +347,8 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
             ProcessProperty(GetPropertyName(() => IFLOW));
 
             // The temperature flag comes from the scenario, not from this object. Its form value
-            // is written only when temperature data exists, which matches the hasTemperature check
-            // when reading.
+            // is written only when temperature data exists, and the reader takes the flag to know
+            // whether it follows.
             if ((Scenario as ScenarioQualhymo).Temperature != null)
             {
                 // The flag goes straight into Parameters without a Builder entry.
@@ -438,9 +438,8 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 IRAIN = Convert.ToInt32(parameters[idx++]);
                 RainFileFormat = Convert.ToInt32(parameters[idx++]);
                 IFLOW = Convert.ToInt32(parameters[idx++]);
-                // hasTemperature has to match what was written, or every later index shifts by
-                // one.
-                if (hasTemperature)
+                // The temperature flag says whether the form value follows.
+                if (Convert.ToInt32(parameters[idx++]) != 0)
                 {
                     ITFORM = Convert.ToInt32(parameters[idx++]) == 1 ? RainTempDataFormat.AES : RainTempDataFormat.HEC;
                 }
