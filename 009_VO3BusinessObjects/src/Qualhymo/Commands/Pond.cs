@@ -909,8 +909,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
         {
             int index = 0;
             // If the list is too short or a value does not convert, the exception is logged at
-            // debug level and swallowed. Properties already assigned before the failure keep their
-            // new values, and the rest keep their old ones.
+            // debug level and passed on to the importer, which reports the import as failed.
             try
             {
                 // Slot order matches the writer: IDOUT first, then ISER, then IDIN.
@@ -1075,6 +1074,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
             catch (Exception ex)
             {
                 Logger.Log.Debug(ex);
+                throw;
             }
         }
 
