@@ -104,9 +104,10 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
             }
             catch (Exception e)
             {
-                // Failures, such as a list with fewer than four values, are only logged, leaving
-                // the glyph partly populated.
+                // Failures, such as a list with fewer than four values, are logged and passed on
+                // to the importer, which reports the import as failed.
                 Logger.Log.Debug(e);
+                throw;
             }
         }
 

@@ -327,6 +327,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
             catch (Exception ex)
             {
                 EL.Logger.Log.Debug(ex);
+                throw;
             }
         }
     }
