@@ -178,9 +178,9 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
             var index = 0;
             try
             {
-                // The first value is the glyph id used to connect this glyph to its entry in
-                // glyphIdBlocks.
-                ConnectGlyphBlocks(glyphIdBlocks, Convert.ToInt32(parameters[index++]));
+                // The first value is this glyph's id in the input, recorded in glyphIdBlocks so
+                // that later commands can connect to it.
+                InsertIntoGlyphIdBlocks(glyphIdBlocks, Convert.ToInt32(parameters[index++]), -1);
 
                 var nhyd = parameters[index++].ToString();
                 // Appends the smallest count that gives a name no other glyph uses, e.g. "5" with
