@@ -570,13 +570,16 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 {
                     DateSpan newItem = new DateSpan();
                     // Each date takes three consecutive values: year, month, day. One span uses
-                    // six values, so NUMINT = 2 means twelve date values follow NHYD.
+                    // six values, so NUMINT = 2 means twelve date values follow NHYD. Years are
+                    // written as two digits: 51 to 99 map to the 1900s and 00 to 50 to the 2000s.
+                    int year = Convert.ToInt32(parameters[runner++]);
                     newItem.StartDate = new DateTime(
-                        Convert.ToInt32(parameters[runner++]),
+                        year + (year > 50 ? 1900 : 2000),
                         Convert.ToInt32(parameters[runner++]),
                         Convert.ToInt32(parameters[runner++]));
+                    year = Convert.ToInt32(parameters[runner++]);
                     newItem.EndDate = new DateTime(
-                        Convert.ToInt32(parameters[runner++]),
+                        year + (year > 50 ? 1900 : 2000),
                         Convert.ToInt32(parameters[runner++]),
                         Convert.ToInt32(parameters[runner++]));
 
