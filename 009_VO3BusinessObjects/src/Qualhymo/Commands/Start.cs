@@ -418,11 +418,12 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                     day2 = Convert.ToInt32(parameters[idx++]);
                     try
                     {
-                        // Years are stored as offsets from 1900, so 65 becomes 1965. If a date is
+                        // Years are stored as two digits: 51 to 99 map to the 1900s and 00 to 50
+                        // to the 2000s, so 65 becomes 1965 and 05 becomes 2005. If a date is
                         // out of range, both dates keep their previous values. If the start date
                         // is valid and the end date is not, only the start date changes.
-                        StartDate = new DateTime(1900 + year1, month1, day1);
-                        EndDate = new DateTime(1900 + year2, month2, day2);
+                        StartDate = new DateTime(year1 + (year1 > 50 ? 1900 : 2000), month1, day1);
+                        EndDate = new DateTime(year2 + (year2 > 50 ? 1900 : 2000), month2, day2);
                     }
                     catch
                     {
