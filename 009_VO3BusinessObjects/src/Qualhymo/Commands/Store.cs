@@ -194,9 +194,10 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
             }
             catch (Exception e)
             {
-                // A short or malformed list stops the import here; properties set before the
-                // failure keep their new values.
+                // A short or malformed list stops the import here and is passed on to the
+                // importer, which reports the import as failed.
                 Logger.Log.Debug(e);
+                throw;
             }
         }
 
