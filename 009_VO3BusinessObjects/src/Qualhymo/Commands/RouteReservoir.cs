@@ -222,6 +222,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
             catch (Exception exception)
             {
                 Logger.Log.Debug(exception);
+                throw;
             }
         }
 
