@@ -416,6 +416,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
             catch (Exception ex)
             {
                 Logger.Log.Debug(ex);
+                throw;
             }
         }
         #endregion
