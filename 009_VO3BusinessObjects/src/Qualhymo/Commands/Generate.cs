@@ -1573,8 +1573,9 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
         /// advances one shared index, so each condition here must match the writer exactly: FRIMP
         /// not 0 or 1, ICASE, the reservoir count, a non-null Temperature, KFLAG, ISNOW and IZFLAG.
         /// If one branch differs, every later value lands in the wrong property. Any exception,
-        /// such as running past the end of the list, is only logged at debug level, so properties
-        /// read before the failure keep their new values and the rest keep their old ones.
+        /// such as running past the end of the list, is logged at debug level and passed on to the
+        /// importer, which reports the import as failed. A list that ends after base flow, as
+        /// written without temperature data, leaves the snow values as they are.
         /// </summary>
         public override void PopulateProperties(List<decimal> parameters, Dictionary<int, Tuple<Glyph, int>> glyphIdBlocks, bool hasRainfall, bool hasTemperature)
         {
@@ -1649,7 +1650,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                     if ((Scenario as VO3.BusinessObjects.Qualhymo.ScenarioQualhymo).Start.ICASE != ICase.NotUsed)
                         BaseflowCET = parameters[index++];
                 }
-                if ((Scenario as VO3.BusinessObjects.Qualhymo.ScenarioQualhymo).Temperature != null)
+                if ((Scenario as VO3.BusinessObjects.Qualhymo.ScenarioQualhymo).Temperature != null && index < parameters.Count)
                 {
                     SnowmeltcoefficientISNOW = (SnowMeltCofficientISNOW)Convert.ToInt32(parameters[index++]);
                     SnowmeltcoefficientBASET = parameters[index++];
@@ -1699,6 +1700,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
             catch (Exception error)
             {
                 Logger.Log.Debug(error);
+                throw;
             }
         }
         /// <summary>
