@@ -529,7 +529,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 CONCENTRATIONEXES.Clear();
                 for (int i = 0; i < repeatingBlock; i++)
                 {
-                    CONCENTRATIONEXES.Add(new Concentration() { ConcentrationLevel = (decimal)Convert.ToInt32(parameters[runner++]) });
+                    CONCENTRATIONEXES.Add(new Concentration() { ConcentrationLevel = parameters[runner++] });
                 }
 
                 repeatingBlock = Convert.ToInt32(parameters[runner++]);
@@ -548,7 +548,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
                 SEDIMENTEXES.Clear();
                 for (int i = 0; i < repeatingBlock; i++)
                 {
-                    SEDIMENTEXES.Add(new Concentration() { ConcentrationLevel = (decimal)Convert.ToInt32(parameters[runner++]) });
+                    SEDIMENTEXES.Add(new Concentration() { ConcentrationLevel = parameters[runner++] });
                 }
 
                 // QBAS is stored only in base-flow mode, after all three level groups.
