@@ -590,6 +590,7 @@ namespace VO3.BusinessObjects.Qualhymo.Commands
             catch (Exception ex)
             {
                 ThirdParty.Logger.Logger.Log.Debug(ex);
+                throw;
             }
         }
         #endregion
