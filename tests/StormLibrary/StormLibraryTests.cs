@@ -127,6 +127,23 @@ namespace VO3.Tests.StormLibraryBusinessObjects
         }
 
         [Fact]
+        public void EvaporationGauge_RecordsAddedBeforeItsListIsRead_AreListedOnce()
+        {
+            // A record read from a file, and a new one, on gauges whose Items were never read. The
+            // add ends by refreshing the item view (ListCollectionView is WPF's), which throws under
+            // Mono after both collections are updated.
+            OpenSharedLibrary();
+            var read = new EvaporationGauge();
+            var created = new EvaporationGauge();
+
+            Record.Exception(() => read.AddNewMoniteredEvaporation(new MonitoredEvaporation()));
+            Record.Exception(() => created.AddNewMoniteredEvaporation());
+
+            Assert.Single(read.Items);
+            Assert.Single(created.Items);
+        }
+
+        [Fact]
         public void NewLibrary_IsCreatedByTheSchemaScript_AndOpensAsValid()
         {
             string path = Path.Combine(_folder, "stormlibary.sqlite");

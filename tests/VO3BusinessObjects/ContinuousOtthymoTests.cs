@@ -8,7 +8,7 @@ using Xunit;
 
 namespace VO3.Tests.VO3BusinessObjects
 {
-    public class Issue38COtthymoTests
+    public class ContinuousOtthymoTests
     {
         /// <summary>
         /// In Imperial the soil table gives inches for its mm columns and ft/hr for its m/hr
