@@ -222,14 +222,13 @@ namespace VO3.BusinessObjects.Otthymo.DesignStorms
             // the cumulative fraction is multiplied by the total depth and divided by this value
             // to give an intensity in mm/h.
             decimal precipitationTimeStepReduction = this.TimeStep / 60.0m;
-            int numberOfIncrements = this.NumberOfIncrements;
-            // Sized by the header count. A file with more values than the header states overflows
-            // the array, and the exception is only logged.
-            decimal[] dataValuesForStorm = new decimal[numberOfIncrements];
             try
             {
                 this.ResetOriginalStormValue();
                 List<DataValue> originalValues = this.OriginalValues;
+                // Sized by the values read, not by the header count, which a file may not match.
+                int numberOfIncrements = originalValues.Count;
+                decimal[] dataValuesForStorm = new decimal[numberOfIncrements];
 
                 if (this._userTimeStep > 0)
                 {
@@ -287,6 +286,9 @@ namespace VO3.BusinessObjects.Otthymo.DesignStorms
             }
             catch (Exception ex)
             {
+                // No intensities could be made (a zero file step, say), so the raw cumulative
+                // fractions are not left in their place.
+                this.DataValues = null;
                 Logger.Log.Debug(ex);
             }
         }
