@@ -285,11 +285,10 @@ namespace StormLibrary.BusinessObjects
            
             using (var w = new StreamWriter(filePath))
             {
-                w.WriteLine(string.Format(OUTPUT_FORMAT, "time(minute)", "rainfall intensity(mm/hr)"));
+                w.WriteLine(string.Format(OUTPUT_FORMAT, "time(minute)", Unit == Unit.Imperial ? "rainfall intensity(in/hr)" : "rainfall intensity(mm/hr)"));
                 foreach (var item in DesignStormTimeSeries)
                 {
-                    // The column header always says mm/hr, and the values are written as stored,
-                    // whatever the Unit setting.
+                    // The values are written as stored, in the storm's Unit, as the header says.
                     w.WriteLine(string.Format(OUTPUT_FORMAT, (item as DesignStormTimeSeries).DateTime, item.Value1.ToString("F3")));
                 }
             }

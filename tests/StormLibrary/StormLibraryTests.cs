@@ -312,6 +312,19 @@ namespace VO3.Tests.StormLibraryBusinessObjects
         }
 
         [Fact]
+        public void DesignStorm_ExportedToCsvInImperialUnits_LabelsTheIntensityInInchesPerHour()
+        {
+            OpenSharedLibrary();
+            var storm = new DesignStormManualInput { Unit = VO3.BusinessObjects.Unit.Imperial };
+            storm.MappedDesignStormTimeSeries.Add(new DesignStormTimeSeries { DateTime = 0, Amount = 1.5, DesignStormManualInput = storm });
+            string file = Path.Combine(_folder, "storm.csv");
+
+            storm.Export2CSV(file);
+
+            Assert.Equal("time(minute),rainfall intensity(in/hr)", File.ReadLines(file).First());
+        }
+
+        [Fact]
         public void DesignStormChicago_WithThePeakRatio0_PutsThePeakInTheFirstStep()
         {
             // The peak ratio's range (0 to 1) allows 0. The calculation ends by refreshing the
