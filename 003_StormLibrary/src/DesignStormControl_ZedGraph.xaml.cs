@@ -90,11 +90,13 @@ namespace StormLibrary
 
                 if( masterPane != null )
                 {
+                    bool imperial = ( DataContext is DesignStorm && ( DataContext as DesignStorm ).Unit == VO3.BusinessObjects.Unit.Imperial ) ||
+                                    ( DataContext is StormOtthymo && ( DataContext as StormOtthymo ).IUnit == VO3.BusinessObjects.Unit.Imperial );
                     GraphPane myPane = new GraphPane(
                         new System.Drawing.Rectangle( 20, 20, 20, 20 ),
                         "",
                         "Time (minute)",
-                        "Rainfall Intensity (mm/hr)" );
+                        imperial ? "Rainfall Intensity (in/hr)" : "Rainfall Intensity (mm/hr)" );
 
                     myPane.BarSettings.MinBarGap = 0;
                     myPane.BarSettings.MinClusterGap = 0;
