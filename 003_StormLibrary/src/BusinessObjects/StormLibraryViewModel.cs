@@ -891,8 +891,16 @@ namespace StormLibrary.BusinessObjects
             string file = getFile("aes", "AES File (*.123) | *.123", true, storm.Name + "_SWMHYMO");
             if (!string.IsNullOrWhiteSpace(file))
             {
-                storm.ExportSWMHYMOAESHourlyFile(file);
-                MessageBox.Show("Export Succsessfully!", StormLibrary.LibraryName, MessageBoxButton.OK, MessageBoxImage.Information);
+                try
+                {
+                    storm.ExportSWMHYMOAESHourlyFile(file);
+                    MessageBox.Show("Export Succsessfully!", StormLibrary.LibraryName, MessageBoxButton.OK, MessageBoxImage.Information);
+                }
+                catch (Exception ex)
+                {
+                    Logger.Log.Debug(ex);
+                    MessageBox.Show("Something is wrong when trying to write the data! Please check if you have rights to the given file.", StormLibrary.LibraryName, MessageBoxButton.OK, MessageBoxImage.Warning);
+                }
             }
         }
 
