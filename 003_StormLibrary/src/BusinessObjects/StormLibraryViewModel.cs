@@ -1618,6 +1618,7 @@ namespace StormLibrary.BusinessObjects
                     return;
                 }
                 monitoredStorm.ReadCSV(fileName);
+                monitoredStorm.SaveTimeSeries(monitoredStorm.DataCollection);
                 updateHasChangeProperty();
             }
         }
