@@ -888,9 +888,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
             parameters.Add((float)EngineeredMoisture);
             parameters.Add((float)EngineeredDepth);
             parameters.Add((float)EngineeredWidth);
-            // The base Length is sent here rather than EngineeredLength, while width comes from
-            // EngineeredWidth.
-            parameters.Add((float)Length);
+            parameters.Add((float)EngineeredLength);
             parameters.Add((float)EngineeredPorosity);
             parameters.Add((float)StorageSeepage);
 
