@@ -827,7 +827,7 @@ namespace VO3.BusinessObjects.Otthymo.LID
                     {
                         if (OutletType.Equals(LIDOutletType.Orifice))
                         {
-                            if (PipeLength > Length)
+                            if (PipeLength > EngineeredLength)
                                 error += Properties.Resources.SOAKAWAYPIT_VALIDATE_UNDERDRAIN + Environment.NewLine;
                         }
                     }
