@@ -612,7 +612,6 @@ namespace VO3.BusinessObjects.Otthymo.HydroGraph
                     (standHyd as ScsHyd).Area = this.Area;
                     (standHyd as ScsHyd).Dwf = this.Dwf;
                     (standHyd as ScsHyd).Cn = this.LossMethod.Cn;
-                    (standHyd as ScsHyd).Tp = this.Dpsi;
                 }
             }
             return standHyd;
