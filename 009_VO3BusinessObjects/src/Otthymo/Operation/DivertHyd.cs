@@ -465,6 +465,7 @@ namespace VO3.BusinessObjects.Otthymo.Operation
             catch (Exception ex)
             {
                 Logger.Log.Debug(ex);
+                throw;
             }
         }
     }
