@@ -170,7 +170,7 @@ namespace VO3.BusinessObjects.Otthymo.Route
                 }
 
                 // Reads every remaining pair as a cross-section point with no cap of 20; an odd
-                // leftover token throws when the elevation is read and is only logged.
+                // leftover token throws when the elevation is read and is passed on to the importer.
                 while (count * 2 + index < matches.Count)
                 {
                     var dis = new DistanceElevation();
@@ -187,6 +187,7 @@ namespace VO3.BusinessObjects.Otthymo.Route
             catch (Exception ex)
             {
                 ThirdParty.Logger.Logger.Log.Debug(ex);
+                throw;
             }
         }
 
