@@ -410,6 +410,7 @@ namespace VO3.BusinessObjects.Otthymo.Route
             catch (Exception e)
             {
                 Logger.Log.Debug(e);
+                throw;
             }
         }
 
