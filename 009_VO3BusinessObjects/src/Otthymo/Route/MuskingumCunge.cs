@@ -136,7 +136,8 @@ namespace VO3.BusinessObjects.Otthymo.Route
             var count = 0;
             try
             {
-                var r = new Regex(@"[0-9]+\.?[0-9]+|\.?[0-9]+");
+                // Signed values, so the negative roughness that marks the main channel is kept.
+                var r = new Regex(@"-?[0-9]+\.?[0-9]+|-?\.?[0-9]+");
                 var matches = r.Matches(parameter);
                 inputId = ParseInt32(matches[0].Value);
                 NHYD = matches[1].Value;
