@@ -408,7 +408,7 @@ namespace VO3.BusinessObjects.Otthymo.Operation
 
                 // Each row needs outputCount diversions plus a total, so parsing stops once a full
                 // row can no longer fit.
-                while ((valueIndex + outputCount + 1) < collection.Count)
+                while ((valueIndex + outputCount + 1) <= collection.Count)
                 {
                     // Stop at end of table
                     if (Convert.ToDecimal(collection[valueIndex].Value) == -1)
