@@ -308,8 +308,7 @@ namespace VO3.BusinessObjects.SWMM
                             string[] sweepEnd = parameters[1].Replace('-', '/').Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
                             EndSweepingOn = new DateTime(DateTime.Now.Year, Convert.ToInt32(sweepEnd[0]), Convert.ToInt32(sweepEnd[1]));
                             break;
-                        // Uses the current culture, unlike the date keys.
-                        case "DRY_DAYS": AntecedentDryDays = Convert.ToDouble(parameters[1]); break;
+                        case "DRY_DAYS": AntecedentDryDays = Convert.ToDouble(parameters[1], System.Globalization.CultureInfo.InvariantCulture); break;
                     }
                 }
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using VO3.BusinessObjects.Schema;
 using VO3.BusinessObjects.SWMM;
@@ -35,6 +36,26 @@ namespace VO3.Tests.VO3BusinessObjects.SWMM
             flow.Diversion2 = 5m;
 
             Assert.Equal(6m, flow.Total);
+        }
+
+        /// <summary>
+        /// An [OPTIONS] DRY_DAYS value reads the same under a culture with a comma decimal separator.
+        /// </summary>
+        [Fact]
+        public void ARunReadsFractionalDryDaysUnderACommaCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var run = new RunSWMM(null);
+                run.PopulateProperties(new[] { "DRY_DAYS", "2.5" });
+                Assert.Equal(2.5, run.AntecedentDryDays);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }
