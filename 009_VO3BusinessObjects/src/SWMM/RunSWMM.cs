@@ -171,12 +171,14 @@ namespace VO3.BusinessObjects.SWMM
                         }
                     }
                 }
-                // If Rain is set but no input file has any values, startDate is still null and
-                // .Value throws InvalidOperationException.
-                StartAnalysisOn = startDate.Value;
-                // Reporting starts at the same moment as the analysis.
-                StartReportingOn = startDate.Value;
-                EndAnalysisOn = endDate.Value;
+                // If no input file has any values, the dates keep their earlier values.
+                if (startDate != null)
+                {
+                    StartAnalysisOn = startDate.Value;
+                    // Reporting starts at the same moment as the analysis.
+                    StartReportingOn = startDate.Value;
+                    EndAnalysisOn = endDate.Value;
+                }
             }
         }
 
