@@ -132,6 +132,10 @@ namespace VO3.BusinessObjects.SWMM.Hydraulics.Nodes
             //A node of defined type is initialised and the geometry of the node is set to the point.
             try
             {
+                //Clears the list of the added features and the deleted features.
+                AddedFeatures.Clear();
+                DeletedFeatures.Clear();
+
                 //If the DEM Raster Layer is present then the point is projected to the spatial reference of the raster.
                 if (_demRasterLayer != null)
                 {
