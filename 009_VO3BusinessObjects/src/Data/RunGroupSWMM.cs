@@ -260,8 +260,7 @@ namespace VO3.BusinessObjects.Data
 						break;
 					}
 					case "DRY_DAYS":
-						// Parsed with the current culture, unlike the dates above.
-						AntecedentDryDays = Convert.ToDouble(parameters[1]);
+						AntecedentDryDays = Convert.ToDouble(parameters[1], CultureInfo.InvariantCulture);
 						break;
 					}
 				}

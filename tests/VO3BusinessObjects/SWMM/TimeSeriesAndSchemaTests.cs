@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using VO3.BusinessObjects.Data;
 using VO3.BusinessObjects.Schema;
 using VO3.BusinessObjects.SWMM;
 using Xunit;
@@ -51,6 +52,9 @@ namespace VO3.Tests.VO3BusinessObjects.SWMM
                 var run = new RunSWMM(null);
                 run.PopulateProperties(new[] { "DRY_DAYS", "2.5" });
                 Assert.Equal(2.5, run.AntecedentDryDays);
+                var runGroup = new RunGroupSWMM();
+                runGroup.PopulateProperties(new[] { "DRY_DAYS", "2.5" });
+                Assert.Equal(2.5, runGroup.AntecedentDryDays);
             }
             finally
             {
