@@ -72,16 +72,17 @@ namespace VO3.BusinessObjects.Qualhymo
                 }
 
                 // The first pass assigns data indices in NHYD order: one per glyph for child slot
-                // 0, then one for each further child. A glyph with no children still gets a slot-0
-                // index, keyed by a synthetic GUID. These keys must exist before commands are
-                // generated, because the commands refer to each other by index.
+                // 0, and each further child is keyed to that same index, since every command writes
+                // only its slot-0 index. A glyph with no children still gets a slot-0 index, keyed
+                // by a synthetic GUID. These keys must exist before commands are generated, because
+                // the commands refer to each other by index.
                 foreach (var glyph in scenario.FindGlyphs<Glyph>().OrderBy(item => item.NHYD))
                 {
                     AddDataIndex(glyph, 0);
 
                     for (int i = 1; i < glyph.ChildGlyphs.Count; i++)
                     {
-                        AddDataIndex(glyph, i);
+                        _glyphIndex.Add(new KeyValuePair<System.Guid, System.Guid>(glyph.Id, glyph.ChildGlyphs[i].Id), GetDataIndex(glyph, 0));
                     }
                 }
 
