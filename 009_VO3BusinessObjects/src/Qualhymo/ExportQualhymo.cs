@@ -160,10 +160,14 @@ namespace VO3.BusinessObjects.Qualhymo
                 {
                     param[0] = GetDataIndex(glyph, 0);
 
-                    // When there is no upstream parent, 9999 is written as the inflow index.
-                    param[3] = (glyph.ParentGlyphs.Count > 0 ? GetDataIndex(glyph.ParentGlyphs[0], glyph) : 9999);
+                    // Each headwater, then each distributed source id is written as that parent's
+                    // index, stepping over the NIDL count between the two lists; RTINC follows
+                    // IFAORM, NELS, SMAX and XLEN after the last of them.
+                    int index = 3;
+                    foreach (Glyph parentGlyph in (glyph as Reach).HeadwaterSources) param[index++] = GetDataIndex(parentGlyph, glyph);
+                    foreach (Glyph parentGlyph in (glyph as Reach).DistributedSources) param[++index] = GetDataIndex(parentGlyph, glyph);
 
-                    param[9] = 1;
+                    param[index + 5] = 1;
 
                     command = "REACH";
                 }
