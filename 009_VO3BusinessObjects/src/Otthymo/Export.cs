@@ -254,7 +254,9 @@ namespace VO3.BusinessObjects.Otthymo
                 }
                 else if (glyph is RouteReservoir)
                 {                    
-                    commandParameters[0] = GetDataIndex(glyph, 0);
+                    // The one output goes to the outflow child, which MajorFirst false puts second;
+                    // this command writes no overflow, so the overflow child reads no data.
+                    commandParameters[0] = GetDataIndex(glyph, (glyph as RouteReservoir).MajorFirst ? 0 : 1);
                     commandParameters[2] = glyph.ParentGlyphs.Count > 0 ? GetDataIndex(glyph.ParentGlyphs[0], glyph) : 9999;
                     commandName = "ROUTE RESERVOIR";
                 }
