@@ -111,10 +111,9 @@ namespace VO3.GIS
                         var res = Project.ActiveProject.WaterQualitys[0].WaterQualityLandUse.Count() > 0 ? Project.ActiveProject.WaterQualitys[0].WaterQualityLandUse : Project.ActiveProject.WaterQualitys[0].GetLandUseData();
                         foreach (KeyValuePair<string, decimal> item in landUses)
                         {
-                            // Matching is a case-insensitive substring test, so a value contained
-                            // in an existing name (for example "Road" within "Roads") adds no new
-                            // entry.
-                            if (res.Any(lu => lu.Name.ToLower().Contains(item.Key.ToLower())) == false)
+                            // Matching ignores case, as the area match below does, so "Road" is
+                            // added beside an existing "Roads".
+                            if (res.Any(lu => lu.Name.ToLower() == item.Key.ToLower()) == false)
                                 waterQualityLandUses.Add(new WaterQualityLandUse()
                                 {
                                     Name = item.Key,
