@@ -44,12 +44,16 @@ namespace VO3.GIS.Converters
         {
             try
             {
-                // With no prior Convert, _mapping is null and Add throws; the error is logged and
-                // nothing is written.
+                // With no prior Convert, _mapping is null and its first use throws; the error is
+                // logged and nothing is written.
                 if (value != null)
                 {
-                    // Several names may map to the same shape; a name is never removed when it is
-                    // chosen for another shape.
+                    // The name chosen for the shape replaces the one it had, as the name
+                    // converter shows one name for each shape.
+                    foreach (string str in new List<string>(_mapping.Keys))
+                    {
+                        if (_mapping[str] == Shape) _mapping.Remove(str);
+                    }
                     if (_mapping.ContainsKey(value.ToString()))
                     {
                         _mapping[value.ToString()] = Shape;
