@@ -163,7 +163,7 @@ namespace VO3.BusinessObjects.COtthymo
                         Texture = SoilTextureType.SandyClay,
                         TotalPorosity = 0.430M,
                         FieldCapacity = 0.321M,
-                        WiltingPoint =0.221M *Unit_mm_inch,
+                        WiltingPoint =0.221M,
                         SaturatedHydaulicConductivity = 0.02M * 25.4M * 24M*Unit_mm_inch,
                         PercolationCoefficient = 0.03M *Unit_m_ft,
                         WettingFrontSuctionHead = 239.0M *Unit_mm_inch,
